@@ -1,0 +1,15 @@
+namespace WELSANIA.Core
+{
+    public enum EMoveDirection
+    {
+        Left,
+        Right,
+        Up,
+        Down,
+        LeftUp,
+        LeftDown,
+        RightUp,
+        RightDown,
+        None
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace WELSANIA.Core
+{
+    public class LocalLocalizator : MonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,8 @@
+namespace WELSANIA.Menu
+{
+    public enum Languages
+    {
+        english,
+        russian
+    }
+}

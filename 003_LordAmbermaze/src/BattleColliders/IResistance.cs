@@ -1,0 +1,14 @@
+using System;
+using LordAmbermaze.Damage;
+
+namespace LordAmbermaze.BattleColliders
+{
+	public interface IResistance
+	{
+		ShieldType Type { get; }
+		/// <summary>
+		/// ref lets the resistance alter the damage details that the caller continues with.
+		/// </summary>
+		bool OnGetHit(ref DamageDetails damageDetails);
+	}
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Consumables
+{
+	public interface ILightRewardHelp
+	{
+		void ClaimReward();
+	}
+}

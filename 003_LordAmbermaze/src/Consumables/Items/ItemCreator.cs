@@ -1,0 +1,22 @@
+using WELSANIA.Core;
+using LordAmbermaze.Consumables.Items.ItemsList;
+using UnityEngine;
+
+namespace LordAmbermaze.Consumables.Items
+{
+    /// <summary>
+    /// Spawns dropped items from one prefab.
+    /// </summary>
+    public class ItemCreator : Singleton<ItemCreator>
+    {
+        [SerializeField] 
+        private GameObject _itemPrefab;
+
+        public void Create(Item item, Vector2 position)
+        {
+            // A prefab without ItemObject is spawned without an item set.
+            Instantiate(_itemPrefab, position, Quaternion.identity)
+                .GetComponent<ItemObject>()?.Init(item);
+        }
+    }
+}

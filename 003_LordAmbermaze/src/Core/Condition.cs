@@ -1,0 +1,50 @@
+using WELSANIA.Core;
+using WELSANIA.Core.Depot;
+using LordAmbermaze.Depot;
+using System;
+using System.Linq;
+
+namespace LordAmbermaze.Core
+{
+    [Serializable]
+    public class Condition : BaseCondition
+    {
+        public Condition(StorageType storageType, string key, float value, comparators comparator = comparators.GreateOrEqual) : base(storageType, key, value, comparator) { }
+
+        /// <summary>
+        /// Storage's own check runs first and the base check only when it fails, so either source
+        /// can satisfy the condition.
+        /// </summary>
+        public override bool Test()
+        {
+            var v = ((BaseStorage)Storage.Instance).Test(storageType, key, value, comparator);
+
+            if (!v)
+            {
+                v = base.Test();
+            }
+
+            return v;
+        }
+
+        public static bool Test(Condition condition)
+        {
+            return condition.Test();
+        }
+
+        /// <summary>
+        /// A null or empty array passes. If any single condition fails, the base class's array
+        /// check decides the result.
+        /// </summary>
+        public static bool Test(Condition[] conditions)
+        {
+            if (conditions == null) return true;
+            if (conditions.Length == 0) return true;
+
+            if (!conditions.All(condition => condition.Test()))
+                return BaseCondition.Test(conditions);
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Core
+{
+	public interface IClearable
+	{
+		void Clear();
+	}
+}

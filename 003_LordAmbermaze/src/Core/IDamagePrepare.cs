@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Core
+{
+	public interface IDamagePrepare
+	{
+		void PrepareTakeHit();
+	}
+}

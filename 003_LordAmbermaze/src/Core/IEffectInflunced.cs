@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace LordAmbermaze.Core
+{
+	public interface IEffectInflunced
+	{
+		void OnEffect(CellEffect effect);
+	}
+}

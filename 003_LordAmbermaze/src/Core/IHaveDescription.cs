@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LordAmbermaze.Core
+{
+	public interface IHaveDescription
+	{
+		string GetFullDescription();
+	}
+}

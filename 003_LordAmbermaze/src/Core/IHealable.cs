@@ -1,0 +1,8 @@
+namespace LordAmbermaze.Core
+{
+	public interface IHealable
+	{
+		void Heal(int amount);
+		bool IsDamaged();
+	}
+}

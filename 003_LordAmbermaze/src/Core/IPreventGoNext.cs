@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Core
+{
+	public interface IPreventGoNext
+	{
+		bool IsCleared();
+	}
+}

@@ -1,0 +1,8 @@
+namespace LordAmbermaze.Core
+{
+	public interface IRestoreManaAdapter
+	{
+		void RestoreMana(int amount);
+		bool NotFullMana();
+	}
+}

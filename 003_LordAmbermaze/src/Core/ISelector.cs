@@ -1,0 +1,8 @@
+namespace LordAmbermaze.Core
+{
+	public interface ISelector
+	{
+		void CustomUpdate();
+		void Deactivate();
+	}
+}

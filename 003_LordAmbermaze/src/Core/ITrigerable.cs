@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LordAmbermaze.Core
+{
+	internal interface ITrigerable
+	{
+		void Trigger();
+	}
+}

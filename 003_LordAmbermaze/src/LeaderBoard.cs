@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LordAmbermaze
+{
+    /// <summary>
+    /// Empty MonoBehaviour with no members.
+    /// </summary>
+    public class LeaderBoard : MonoBehaviour
+    {
+    }
+}

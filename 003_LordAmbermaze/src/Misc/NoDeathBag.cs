@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace LordAmbermaze.Misc
+{
+    /// <summary>
+    /// Marker with no members; only its presence on a GameObject matters.
+    /// </summary>
+    public class NoDeathBag : MonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,15 @@
+using WELSANIA.Core;
+using AZ.TurnBased;
+using LordAmbermaze.Core;
+using UnityEngine;
+
+namespace LordAmbermaze.Monsters.MoveBehaviour
+{
+    /// <summary>
+    /// Same walker as BehaviourTwoWays, but waiting turns do nothing.
+    /// </summary>
+    public class BehaviourTwoWaysSpider : BehaviourTwoWays
+    {
+        public override void Wait() { }
+    }
+}

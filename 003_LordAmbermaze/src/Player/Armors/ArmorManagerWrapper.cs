@@ -1,0 +1,14 @@
+using LordAmbermaze.Core;
+using LordAmbermaze.Player.State.GameMaster;
+using UnityEngine;
+
+namespace LordAmbermaze.Player.Armors
+{
+    public class ArmorManagerWrapper: MonoBehaviour, IArmorManagerWrapper
+    {
+        /// <summary>
+        /// Exposes the shared manager to scene objects through IArmorManagerWrapper.
+        /// </summary>
+        public ArmorManager ArmorManager => PlayerSystem.ArmorManager;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Has no members; adding it to an object does nothing.
+/// </summary>
+public class SteamUserStatsTest : MonoBehaviour
+{
+}

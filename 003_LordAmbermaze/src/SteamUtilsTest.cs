@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty MonoBehaviour; attaching it adds no runtime behaviour.
+/// </summary>
+public class SteamUtilsTest : MonoBehaviour {
+}

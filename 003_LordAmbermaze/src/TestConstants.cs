@@ -1,0 +1,5 @@
+/// <summary>
+/// Has no members and holds no constants.
+/// </summary>
+public class TestConstants {
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace LordAmbermaze
+{
+    public class DefaultTmpFont : MonoBehaviour
+    {
+        void Start()
+        {
+        }
+
+        void Update()
+        {
+        }
+    }
+}
