@@ -93,5 +93,7 @@ public enum SoundType
     mush_jump,
     stone_destroy,
     spawn_bomb,
-    wall_open
+    wall_open,
+    TicTac,
+    Shoot
 }

@@ -37,6 +37,7 @@ namespace WELSANIA.Core
         Skill = 7,
         PermanentEffect = 8,
         PlayerState = 9,
+        Statistics = Stats,
     }
 
     public enum comparators
@@ -82,6 +83,15 @@ namespace WELSANIA.Core
         SkillSetup,
         Cutscene,
         SaveSlots,
+        Fade,
+        QuestComs,
+        NotSaved,
+        PasswordInput,
+        DeathFade,
+        CustomCommon,
+        BackMenu,
+        CommonBlocker,
+        CutScene = Cutscene,
     }
 
 

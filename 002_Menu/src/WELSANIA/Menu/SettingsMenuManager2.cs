@@ -1,6 +1,5 @@
 using System.Linq;
 using WELSANIA.Core;
-using WELSANIA.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;

@@ -3,9 +3,16 @@ using UnityEngine;
 
 namespace WELSANIA.Core.Depot
 {
+    /// <summary>
+    /// Metadata of a save slot, written beside the save as name + ".meta".
+    /// </summary>
     [Serializable]
-    public class SaveMetaS
+    public class MetaSave
     {
+        public string name;
+        public int biom;
+        public int level;
+        public float playedTime;
         public DateTime date;
         public byte[] imageBytes;
         [NonSerialized]
@@ -13,16 +20,24 @@ namespace WELSANIA.Core.Depot
         [NonSerialized]
         public Texture2D texture;
 
-        public SaveMetaS() {
+        public MetaSave() {
             if (imageBytes != null && imageBytes.Length > 0) {
                 Init();
             }
         }
 
-        public SaveMetaS(DateTime date, byte[] imageBytes) {
+        public MetaSave(DateTime date, byte[] imageBytes) {
             this.date = date;
             this.imageBytes = imageBytes;
             Init();
+        }
+
+        public MetaSave(DateTime date, int biom, int level, float playedTime, string name) {
+            this.date = date;
+            this.biom = biom;
+            this.level = level;
+            this.playedTime = playedTime;
+            this.name = name;
         }
 
         public void Init() {
