@@ -42,6 +42,17 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>True when no coroutine, timer, scene load or destroy is waiting.</summary>
+        public static bool Idle => Coroutines.Count == 0 && Timers.Count == 0 && DestroyQueue.Count == 0 && !SceneManager.HasPending;
+
+        /// <summary>Makes a prefab: an object outside every scene, never awake, for Instantiate to copy.</summary>
+        public static GameObject CreatePrefab(string name)
+        {
+            var go = new GameObject(name);
+            go.sceneHandle = Scene.PrefabHandle;
+            return go;
+        }
+
         internal static int ActiveSceneHandle => SceneManager.activeHandle;
 
         /// <summary>Registers the code that builds a scene's content when the scene is loaded.</summary>

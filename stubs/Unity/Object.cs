@@ -136,7 +136,8 @@ namespace UnityEngine
         public Transform transform => _transform;
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
-        public bool activeInHierarchy => _activeSelf && !destroyed && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => _activeSelf && !destroyed &&
+            (_transform.parent == null ? sceneHandle != Scene.PrefabHandle : _transform.parent.gameObject.activeInHierarchy);
         public Scene scene => new Scene(_transform.root.gameObject.sceneHandle);
         public bool isStatic { get; set; }
 

@@ -16,6 +16,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene : IEquatable<Scene>
     {
         internal const int DontDestroyHandle = -1;
+        internal const int PrefabHandle = -2;
         private readonly int _handle;
 
         internal Scene(int handle)
@@ -51,6 +52,7 @@ namespace UnityEngine.SceneManagement
         private static int _nextHandle = 2;
         internal static int activeHandle = 1;
         internal static bool Loading;
+        internal static bool HasPending => Pending.Count > 0;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;

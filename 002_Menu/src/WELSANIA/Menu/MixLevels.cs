@@ -31,7 +31,7 @@ namespace WELSANIA.Menu
             float value = PlayerPrefs.GetFloat(key, 1f);
             if (slider != null)
             {
-                slider.value = value;
+                slider.SetValueWithoutNotify(value);
                 // The slider clamps to its range; the mixer gets the clamped level.
                 value = slider.value;
                 slider.onValueChanged.AddListener(level => SetLevel(key, level));

@@ -1,0 +1,205 @@
+// The scenes the game loads, built in code from the game's own components (engine scenes are not shipped).
+// Inspector values are set here as a scene would hold them; art and sounds are blank.
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Localization;
+using UnityEngine.UI;
+using WELSANIA.Core;
+using WELSANIA.Menu;
+
+public static class Scenes
+{
+    public const string First = "Main menu";
+
+    public static void Register()
+    {
+        Host.RegisterScene("Main menu", MainMenu);
+    }
+
+    private static readonly AudioMixer Mixer = new AudioMixer { name = "Master" };
+
+    /// <summary>The main menu: its settings menu (pages, sliders, localized labels), sound and music.</summary>
+    private static void MainMenu()
+    {
+        Systems();
+        var menuMusic = Clip("main_menu_music", 60f);
+        var music = new GameObject("MenuMusic").AddComponent<LevelMusicConstant>();
+        music.scene_music = menuMusic;
+        var volumes = new GameObject("MusicVolume").AddComponent<MusicVolume>();
+        volumes.elements = new[] { new VolumeElement { Clip = menuMusic, Volume = 0.4f } };
+
+        var canvas = Ui("Canvas", null);
+        canvas.gameObject.AddComponent<Canvas>();
+        var menuGo = Ui("SettingsMenu", canvas);
+        var manager = menuGo.gameObject.AddComponent<SettingsMenuManager2>();
+        var mix = menuGo.gameObject.AddComponent<MixLevels>();
+        var scroll = menuGo.gameObject.AddComponent<ScrollIntoView>();
+        var settings = Ui("Settings", menuGo);
+        settings.gameObject.SetActive(false);
+        var changed = Label(Ui("Changed", settings), "Changed");
+        changed.gameObject.SetActive(false);
+        var confirmer = Ui("Confirmer", settings);
+        confirmer.gameObject.SetActive(false);
+        var settingsTab = Ui("Tabs/SettingsTab", settings);
+        var controlsTab = Ui("Tabs/ControlsTab", settings);
+
+        var mainPage = Page(settings, "Main", SettingsPages.settings);
+        var audioPage = Page(settings, "Audio", SettingsPages.audio);
+        var controlsPage = Page(settings, "Controls", SettingsPages.controls);
+        mainPage.items = new[]
+        {
+            Item(mainPage, 0, "Audio", () => manager.select_page((int)SettingsPages.audio)),
+            Item(mainPage, 1, "Controls", () => manager.select_page((int)SettingsPages.controls)),
+            Item(mainPage, 2, "Exit", manager.exit),
+        };
+        var musicItem = Item(audioPage, 0, "Music", null);
+        var soundItem = Item(audioPage, 1, "Sounds", null);
+        audioPage.items = new[] { musicItem, soundItem, Item(audioPage, 2, "Apply", manager.ApplySettings) };
+        var musicSlider = Slider(musicItem, manager);
+        var soundSlider = Slider(soundItem, manager);
+        var hints = Item(controlsPage, 0, "Hints", null);
+        controlsPage.items = new[] { hints };
+        var controls = hints.gameObject.AddComponent<ControlsImage>();
+        controls.hints = new[]
+        {
+            new ControlHint { device = InputDevice.keyboard, gameObject = Label(Ui("Keyboard", hints.transform), "KeyboardHints").gameObject },
+            new ControlHint { device = InputDevice.xbox, gameObject = Label(Ui("Xbox", hints.transform), "GamepadHints").gameObject },
+        };
+        var scrollRect = controlsPage.gameObject.AddComponent<ScrollRect>();
+        scrollRect.content = (RectTransform)controlsPage.transform;
+
+        manager.items = mainPage.items;
+        Set(manager, "settingsObj", settings.gameObject);
+        Set(manager, "pages", new[] { mainPage, audioPage, controlsPage });
+        Set(manager, "_mainMenu", true);
+        Set(manager, "_changedObj", changed.gameObject);
+        Set(manager, "_settingsTab", settingsTab.gameObject);
+        Set(manager, "_controlsTab", controlsTab.gameObject);
+        Set(manager, "backToMenuConfirmer", confirmer.gameObject);
+        Set(manager, "paused", Mixer.FindSnapshot("Paused"));
+        Set(manager, "unpaused", Mixer.FindSnapshot("Unpaused"));
+        var onApply = new UnityEngine.Events.UnityEvent();
+        onApply.AddListener(mix.force_save);
+        Set(manager, "onApplySettings", onApply);
+        Set(mix, "mixer", Mixer);
+        Set(mix, "musicSlider", musicSlider);
+        Set(mix, "soundSlider", soundSlider);
+        Set(scroll, "scrollRect", scrollRect);
+
+        var open = Label(Ui("Menu/SettingsButton", canvas), "Settings").gameObject.AddComponent<Button>();
+        open.onClick.AddListener(manager.Activate);
+    }
+
+    /// <summary>What every scene holds: input, sounds, music player, localization preload.</summary>
+    private static void Systems()
+    {
+        var systems = new GameObject("Systems");
+        systems.AddComponent<Rewired.InputManager>();
+        systems.AddComponent<LocalizationHelper>();
+        var sounds = new GameObject("SoundManager").AddComponent<SoundManager>();
+        var sourcePrefab = Host.CreatePrefab("AudioSource");
+        sourcePrefab.AddComponent<AudioSource>();
+        sounds.audioSourcePrefab = sourcePrefab;
+        sounds.soundsGroup = Group("Sounds");
+        sounds.soundsUiGroup = Group("SoundsUI");
+        sounds.musicGroup = Group("Music");
+        sounds.sounds = new[]
+        {
+            new SoundEl { SoundType = SoundType.TicTac, Clip = Clip("tic_tac", 0.1f) },
+            new SoundEl { SoundType = SoundType.Shoot, Clip = Clip("shoot", 0.2f) },
+            new SoundEl { SoundType = SoundType.button_click, Clip = Clip("button_click", 0.1f) },
+        };
+        new GameObject("LevelMusicManager").AddComponent<LevelMusicManager>().musicGroup = Group("Music");
+    }
+
+    private static SettingsPage Page(Transform parent, string name, SettingsPages type)
+    {
+        var page = Ui(name, parent).gameObject.AddComponent<SettingsPage>();
+        page.page = type;
+        page.rect = page.gameObject.AddComponent<VerticalLayoutGroup>();
+        page.event_ = new UnityEngine.Events.UnityEvent();
+        page.gameObject.SetActive(false);
+        return page;
+    }
+
+    private static SettingsMenuItem Item(SettingsPage page, int id, string key, Action onActivate)
+    {
+        var t = Ui(key, page.transform);
+        var item = t.gameObject.AddComponent<SettingsMenuItem>();
+        var selection = Ui("Selection", t);
+        selection.gameObject.SetActive(false);
+        Label(Ui("Label", t), key);
+        var activate = new UnityEngine.Events.UnityEvent();
+        if (onActivate != null)
+            activate.AddListener(() => onActivate());
+        Set(item, "id", id);
+        Set(item, "selection", selection.gameObject);
+        Set(item, "onActivate", activate);
+        return item;
+    }
+
+    private static Slider Slider(SettingsMenuItem item, SettingsMenuManager2 manager)
+    {
+        var slider = item.gameObject.AddComponent<Slider>();
+        var handler = item.gameObject.AddComponent<SettingsSliderMusic>();
+        handler.leftArrow = Arrow(item.transform, "LeftArrow");
+        handler.rightArrow = Arrow(item.transform, "RightArrow");
+        slider.onValueChanged.AddListener(_ => manager.OnChange());
+        return slider;
+    }
+
+    private static MenuArrow Arrow(Transform parent, string name)
+    {
+        var t = Ui(name, parent);
+        var arrow = t.gameObject.AddComponent<MenuArrow>();
+        Set(arrow, "image", t.gameObject.AddComponent<Image>());
+        return arrow;
+    }
+
+    /// <summary>A text whose string comes from the UI table through the game's FontManager.</summary>
+    private static Transform Label(Transform t, string key)
+    {
+        t.gameObject.AddComponent<TextMeshProUGUI>();
+        t.gameObject.AddComponent<LordAmbermaze.FontManager>().localizedString = new LocalizedString("UI", key);
+        return t;
+    }
+
+    private static Transform Ui(string path, Transform parent)
+    {
+        foreach (var name in path.Split('/'))
+        {
+            var existing = parent?.Find(name);
+            if (existing != null)
+            {
+                parent = existing;
+                continue;
+            }
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            parent = go.transform;
+        }
+        return parent;
+    }
+
+    private static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+
+    private static AudioMixerGroup Group(string name) => new AudioMixerGroup { name = name, audioMixer = Mixer };
+
+    /// <summary>Sets a serialized field as the scene file would.</summary>
+    private static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}

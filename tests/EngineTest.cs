@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts a fresh player with its own data folder.</summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected EngineTest()
+    {
+        Host.Reset();
+        Host.DataPath = DataDir;
+        Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        WELSANIA.Core.CommonBlocker.UnblockAll();
+        PlayerPrefs.DeleteAll();
+    }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        if (Directory.Exists(DataDir))
+            Directory.Delete(DataDir, true);
+    }
+
+    /// <summary>An inactive object to fill in before it wakes, as a scene holds it.</summary>
+    protected static GameObject Inactive(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+}
