@@ -70,7 +70,8 @@ namespace WELSANIA.Core.Selector
         }
 
         /// <summary>
-        /// Wraps across the row width. With fewer than two items there is nothing to move.
+        /// Wraps across the row width, or across the filled slots of the short last row. With
+        /// fewer than two items there is nothing to move.
         /// </summary>
         private void MoveRight()
         {
@@ -78,7 +79,7 @@ namespace WELSANIA.Core.Selector
                 return;
             
             var minX = 0;
-            var maxX = _itemsCountX-1;
+            var maxX = SelectedYId == _itemsCountY - 1 ? GetMaxRowEl() : _itemsCountX - 1;
 
             SelectedXId++;
 
@@ -92,7 +93,7 @@ namespace WELSANIA.Core.Selector
                 return;
             
             var minX = 0;
-            var maxX = _itemsCountX - 1;
+            var maxX = SelectedYId == _itemsCountY - 1 ? GetMaxRowEl() : _itemsCountX - 1;
 
             SelectedXId--;
 
