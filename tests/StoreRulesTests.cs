@@ -38,7 +38,10 @@ public class StoreRulesTests : EngineTest
         BasePrice.Spend(new[] { price, price });
         Assert.Equal(2, storage.get(StorageType.Resources, ResType.Gold));
         Assert.False(price.EnoughAmount());
-        Assert.Throws<System.Exception>(() => new BasePrice(StorageType.Counters, "keys", 1).Spend());
+        new BasePrice(StorageType.Statistics, "keys", 1).Spend();
+        Assert.Equal(1, new BaseCondition(StorageType.Statistics, "keys", 0).get_current_value());
+        Assert.True(new BaseCondition(StorageType.Counters, "keys", 2, comparators.NotEqual).Test());
+        Assert.Throws<System.Exception>(() => new BasePrice(StorageType.Event, "keys", 1).Spend());
         Assert.Throws<System.Exception>(() => new BasePrice(StorageType.Statistics, "kills", 1).EnoughAmount());
     }
 }

@@ -5,5 +5,12 @@ public enum SoundGroup
 {
     sound,
     music,
-    soundUI
+    soundUI,
+    Ambient,
+    Both,
+    gameState,
+    UI = soundUI,
+    SFX = sound,
+    Default = sound,
+    Skill = sound,
 }

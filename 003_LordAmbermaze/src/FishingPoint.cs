@@ -180,7 +180,7 @@ namespace LordAmbermaze
                 // stored for this run only and no longer as its original storage type.
                 if (amount > 0 && reward.value < 10 && reward.key == ResType.Gold)
                 {
-                    reward = new Reward(type: StorageType.OnlyThisRun, key: reward.key, value: reward.value * amount);
+                    reward = new Reward(storage: StorageType.OnlyThisRun, key: reward.key, value: reward.value * amount);
                 }
                 reward.Claim();
 

@@ -11,6 +11,7 @@ namespace LordAmbermaze.Core
 		fall,
 		toxicDrown,
 		teleport,
-		teleportArrival
+		teleportArrival,
+		Drown = drown,
 	}
 }

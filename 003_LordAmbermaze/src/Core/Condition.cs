@@ -9,7 +9,13 @@ namespace LordAmbermaze.Core
     [Serializable]
     public class Condition : BaseCondition
     {
-        public Condition(StorageType storageType, string key, float value, comparators comparator = comparators.GreateOrEqual) : base(storageType, key, value, comparator) { }
+        public Condition(StorageType storageType, string key, float value = 1, comparators comparator = comparators.GreateOrEqual) : base(storageType, key, value, comparator) { }
+
+        public Condition(string key, float value = 1) : this(StorageType.Counters, key, value) { }
+
+        public StorageType storage_type => storageType;
+        public new string key => base.key;
+        public float current_value => get_current_value();
 
         /// <summary>
         /// Storage's own check runs first and the base check only when it fails, so either source

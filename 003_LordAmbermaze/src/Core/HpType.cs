@@ -6,6 +6,7 @@ namespace LordAmbermaze.Core
 	public enum HpType
 	{
 		red_heart,
-		blue_heart
+		blue_heart,
+		main = red_heart,
 	}
 }

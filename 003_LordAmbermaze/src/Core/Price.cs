@@ -11,9 +11,11 @@ namespace LordAmbermaze.Core
         public Price(StorageType storage, string key, float value) : base(storage, key, value)
         {
         }
+
+        public Price(string key, float value) : this(StorageType.Counters, key, value) { }
         /// <summary>
-        /// Only coins, stones and souls can pay. Any other storage type throws here and in
-        /// EnoughAmount.
+        /// Coins, stones and souls pay here; other storage types pay as the base price does, which
+        /// throws for a type it cannot spend, here and in EnoughAmount.
         /// </summary>
         public override void Spend()
         {
@@ -28,7 +30,7 @@ namespace LordAmbermaze.Core
                 Storage.Instance.Subtract(storage, key, value);
             }
             else
-                throw new Exception("Wrong price storage type");
+                base.Spend();
         }
 
         public override bool EnoughAmount()
@@ -42,7 +44,7 @@ namespace LordAmbermaze.Core
                 return Storage.Instance.EnoughAmount(storage, key, value);
             }
 
-            throw new Exception("Wrong price storage type");
+            return base.EnoughAmount();
         }
 
         /// <summary>

@@ -8,16 +8,18 @@ namespace LordAmbermaze.Core
     [Serializable]
     public class Reward : BaseReward
     {
-        public Reward(StorageType storage, string key, float value) : base(storage, key, value) { }
+        public Reward(StorageType storage, string key, float value = 1) : base(storage, key, value) { }
+
+        public Reward(string key, float value = 1) : this(StorageType.Counters, key, value) { }
 
         /// <summary>
-        /// Coins, stones and souls go to Assign. Events fire by key. For skills, upgrades and
+        /// Coins, stones, souls and counters go to Assign. Events fire by key. For skills, upgrades and
         /// armour the key must parse as an integer, or int.Parse throws. Other types grant nothing,
         /// but the callback still fires.
         /// </summary>
         public override void Claim()
         {
-            if (storage == StorageType.Coins || storage == StorageType.Stone)
+            if (storage == StorageType.Coins || storage == StorageType.Stone || storage == StorageType.Counters)
             {
                 Storage.Instance.Assign(storage, key, value);
             }

@@ -92,6 +92,8 @@ namespace LordAmbermaze.Depot
             Save(GetSaveName());
         }
 
+        public float Get(string key) => get(key);
+
         public bool IsSet(string key)
         {
             return Test("counters", key, 1, "gte");

@@ -17,7 +17,7 @@ namespace WELSANIA.Core
 
         [SerializeField] protected float value;
         [SerializeField] protected comparators comparator = comparators.gte;
-        public BaseCondition(StorageType storageType, string key, float value, comparators comparator = comparators.gte)
+        public BaseCondition(StorageType storageType, string key, float value = 1, comparators comparator = comparators.gte)
         {
             this.storageType = storageType;
             this.key = key;

@@ -18,7 +18,9 @@ namespace WELSANIA.Core
         [SerializeField]public float value;
         [SerializeField] public UnityEvent m_MyEvent;
 
-        public BaseReward(StorageType storage, string key, float value)
+        public BaseReward(string key, float value) : this(StorageType.Counters, key, value) { }
+
+        public BaseReward(StorageType storage, string key, float value = 1)
         {
             this.storage = storage;
             this.key = key;

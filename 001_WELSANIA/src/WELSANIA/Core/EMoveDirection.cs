@@ -10,6 +10,12 @@ namespace WELSANIA.Core
         LeftDown,
         RightUp,
         RightDown,
-        None
+        None,
+        Clockwise,
+        Counterclockwise,
+        UpLeft = LeftUp,
+        UpRight = RightUp,
+        DownLeft = LeftDown,
+        DownRight = RightDown,
     }
 }

@@ -91,6 +91,9 @@ namespace WELSANIA.Core.Depot
 
                 case comparators.lte:
                     return valueToCheck <= value;
+
+                case comparators.NotEqual:
+                    return !Mathf.Approximately(valueToCheck, value);
             }
 
             return true;
