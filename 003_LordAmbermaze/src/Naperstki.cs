@@ -14,6 +14,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using DG.Tweening;
 using LordAmbermaze.DropRewards;
+using Difficulty = LordAmbermaze.FishingDifficulty;
 using AZ.UI.Bread;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace WELSANIA.Core
+{
+    public static class UtilsExtensions
+    {
+        /// <summary>
+        /// Removes a random element from the list and returns it.
+        /// </summary>
+        public static T RandPop<T>(this List<T> list)
+        {
+            return Utils.RandPop(list);
+        }
+
+        /// <summary>
+        /// Translates the key through KeyMultiLocalization.tr in the given string table.
+        /// </summary>
+        public static string tr(this string key, string table = "Biom0")
+        {
+            return KeyMultiLocalization.tr(key, table);
+        }
+    }
+}

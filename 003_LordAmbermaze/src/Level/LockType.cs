@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Level
+{
+    public enum LockType
+    {
+        none
+    }
+}

@@ -1,0 +1,10 @@
+namespace LordAmbermaze.Player.Skills
+{
+    public enum SkillType
+    {
+        None,
+        Common,
+        Sword,
+        Bow
+    }
+}

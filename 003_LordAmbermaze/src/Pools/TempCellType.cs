@@ -1,0 +1,6 @@
+namespace LordAmbermaze.Pools
+{
+    public enum TempCellType
+    {
+    }
+}
