@@ -81,7 +81,7 @@ namespace LordAmbermaze
         string tryCounter => ID + "try";
         IChallengeChest _challengeChest;
         public float delayBetweenSequence = 1f;
-        public Coroutine sequnceProcess;
+        public UnityEngine.Coroutine sequnceProcess;
 
         [SerializeField]
         ColorButton[] exampleColorButtons;

@@ -12,9 +12,9 @@ namespace LordAmbermaze
         RectTransform rect;
         Transform _characterTr;
 
-        Camera _camera;
+        UnityEngine.Camera _camera;
 
-        internal void Init(Camera camera, Transform characterTr)
+        internal void Init(UnityEngine.Camera camera, Transform characterTr)
         {
             rect = GetComponent<RectTransform>();
             // Resets the scale to 1 before the endless 1 to 0.95 pulse.

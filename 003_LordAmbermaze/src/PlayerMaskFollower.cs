@@ -16,7 +16,7 @@ namespace LordAmbermaze
         Transform characterTr;
 
         [SerializeField]
-        Camera _camera;
+        UnityEngine.Camera _camera;
 
         void Start()
         {

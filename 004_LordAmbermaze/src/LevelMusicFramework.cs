@@ -16,7 +16,7 @@ public class LevelMusicController : MonoBehaviour
 {
     public static LevelMusicController Instance;
     public MusicVariation[] musicConf;
-    public LocationMusic[] locationConf; // для множественных ассетов
+    public LordAmbermaze.Music.LevelMusicData[] locationConf; // для множественных ассетов
     public AudioClip caveMusic;
     private float change_time = 0.2f;
     /// <summary>
@@ -83,8 +83,8 @@ public class LevelMusicController : MonoBehaviour
             }
             else
             {
-                var levelMusic = locationConf.FirstOrDefault(levelConf => levelConf.biom == LevelManager.Instance.CurBiom && levelConf.level == LevelManager.Instance.CurLevel);
-                return levelMusic.scene_music;
+                var levelMusic = locationConf.FirstOrDefault(levelConf => levelConf.BiomId == LevelManager.Instance.CurBiom && levelConf.LevelId == LevelManager.Instance.CurLevel);
+                return levelMusic.SceneMusic;
             }
         }
 

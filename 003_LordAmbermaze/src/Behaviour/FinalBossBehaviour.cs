@@ -249,7 +249,7 @@ namespace LordAmbermaze.Behaviour
 				lastAttacks.Dequeue();
 			}
 			
-			// The random pick is restricted to the last up to three stages plus None.
+			// The random pick leaves out the last up to three stages and None.
 			_stage = Utils.GetRandomEnumValue(lastAttacks.ToArray().Append(BossStage.None).ToArray());
 		}
 		

@@ -23,7 +23,7 @@ namespace LordAmbermaze.Core
         /// </summary>
         public override bool Test()
         {
-            var v = ((BaseStorage)Storage.Instance).Test(storageType, key, value, comparator);
+            var v = ((BaseStorage)LordAmbermaze.Depot.Storage.Instance).Test(storageType, key, value, comparator);
 
             if (!v)
             {

@@ -3,11 +3,11 @@ using UnityEngine.UI;
 
 namespace LordAmbermaze.Core
 {
-    [RequireComponent(typeof(Camera))]
+    [RequireComponent(typeof(UnityEngine.Camera))]
     public class RenderParticlesEffect : MonoBehaviour
     {
         [SerializeField]
-        private Camera particlesCamera;
+        private UnityEngine.Camera particlesCamera;
 
         [SerializeField]
         private RawImage targetImage;
@@ -21,7 +21,7 @@ namespace LordAmbermaze.Core
             // Falls back to the Camera this object is required to have.
             if (!particlesCamera)
             {
-                particlesCamera = this.GetComponent<Camera>();
+                particlesCamera = this.GetComponent<UnityEngine.Camera>();
             }
             renderTexture = new RenderTexture(imageResolution.x, imageResolution.y, 32);
             particlesCamera.targetTexture = renderTexture;

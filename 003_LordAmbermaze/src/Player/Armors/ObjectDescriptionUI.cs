@@ -19,7 +19,7 @@ namespace LordAmbermaze.Player.Armors
         private Canvas _canvas;
         [SerializeField]
         private Vector2 _offset;
-        private Camera _mainCamera;
+        private UnityEngine.Camera _mainCamera;
         private RectTransform _canvasRectTransform;
         private Transform _targetTransform;
 
@@ -29,7 +29,7 @@ namespace LordAmbermaze.Player.Armors
             Instance = this;
             SetVisibility(false);
             // Camera.main is cached once; later camera changes are not picked up.
-            _mainCamera = Camera.main;
+            _mainCamera = UnityEngine.Camera.main;
             _canvasRectTransform = _canvas.GetComponent<RectTransform>();
         }
 
