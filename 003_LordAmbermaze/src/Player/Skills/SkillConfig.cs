@@ -1,7 +1,6 @@
 using WELSANIA.Core;
 using LordAmbermaze.Player.ActiveEffects;
 using LordAmbermaze.Core;
-using LordAmbermaze.Player.State.GameMaster.PlayerSystem;
 using QuickEngine.Core;
 using UnityEngine;
 using SkillObtainType = LordAmbermaze.Core.SkillObtainType;

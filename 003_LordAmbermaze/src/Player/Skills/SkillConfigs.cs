@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using WELSANIA.Core;
-using LordAmbermaze.Player.State.GameMaster.PlayerSystem;
+using LordAmbermaze.Player.State;
 using UnityEngine;
 
 namespace LordAmbermaze.Player.Skills
@@ -24,8 +24,8 @@ namespace LordAmbermaze.Player.Skills
                 skillConfig => skillConfig);
             // The dictionary is filled before the managers start, since they may look configs up
             // during init.
-            SkillsManager.Init(this);
-            SkillSlotsManager.ActivateSlots();
+            GameMaster.PlayerSystem.SkillsManager.Init(this);
+            GameMaster.PlayerSystem.SkillSlotsManager.ActivateSlots();
         }
 
         private void OnEnable()
@@ -40,14 +40,14 @@ namespace LordAmbermaze.Player.Skills
 
         private void OnDeath()
         {
-            SkillSlotsManager.CheckSlots();
+            GameMaster.PlayerSystem.SkillSlotsManager.CheckSlots();
         }
 
         public void Update()
         {
             if (ButtonWrap.GetButtonDown(Buttons.SwitchSlots))
             {
-                SkillSlotsManager.SwitchSlots();
+                GameMaster.PlayerSystem.SkillSlotsManager.SwitchSlots();
             }
         }
 

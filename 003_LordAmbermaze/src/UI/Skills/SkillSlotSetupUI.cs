@@ -1,6 +1,6 @@
 using LordAmbermaze.Depot;
 using LordAmbermaze.Player.Skills;
-using LordAmbermaze.Player.State.GameMaster.PlayerSystem;
+using LordAmbermaze.Player.State;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,14 +25,14 @@ namespace LordAmbermaze.UI.Skills
 
         void OnEnable()
         {
-            SkillSlotsManager.OnSlotChanged += CheckSlotChange;
+            GameMaster.PlayerSystem.SkillSlotsManager.OnSlotChanged += CheckSlotChange;
             // Refreshes on enable so a change made while disabled, when no event was received, is
             // still shown.
             OnSlotChanged();
         }
         void OnDisable()
         {
-            SkillSlotsManager.OnSlotChanged -= CheckSlotChange;
+            GameMaster.PlayerSystem.SkillSlotsManager.OnSlotChanged -= CheckSlotChange;
         }
         /// <summary>
         /// The event fires for every slot, so only changes to this slot's id are applied.
@@ -70,7 +70,7 @@ namespace LordAmbermaze.UI.Skills
         {
             // Caches the slot here rather than in Awake; Set fetches it again if Start has not run
             // yet.
-            _skillSlot = SkillSlotsManager.GetSlot(_slotId);
+            _skillSlot = GameMaster.PlayerSystem.SkillSlotsManager.GetSlot(_slotId);
             
             OnSlotChanged();
         }
@@ -97,7 +97,7 @@ namespace LordAmbermaze.UI.Skills
 
         void Set(int skillId)
         {
-            var skill = SkillsManager.GetSkill(skillId);
+            var skill = GameMaster.PlayerSystem.SkillsManager.GetSkill(skillId);
             Set(skill);
         }
         
@@ -124,7 +124,7 @@ namespace LordAmbermaze.UI.Skills
 
             if (_skillSlot == null)
             {
-                _skillSlot = SkillSlotsManager.GetSlot(_slotId);
+                _skillSlot = GameMaster.PlayerSystem.SkillSlotsManager.GetSlot(_slotId);
             }
             // Writing to the slot may raise the slot-changed event, which reads the skill back;
             // the Equals check above stops that from repeating the work.
