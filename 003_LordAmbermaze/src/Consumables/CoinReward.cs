@@ -4,7 +4,7 @@ using UnityEngine;
 using WELSANIA.Core;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.Interactions;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 
 namespace LordAmbermaze.Consumables {
 	public class CoinReward : ActiveObject, IBlocked {

@@ -2,7 +2,7 @@ using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.Interactions;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.Consumables

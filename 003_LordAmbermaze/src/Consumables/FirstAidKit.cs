@@ -2,7 +2,7 @@ using System.Collections;
 using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.Consumables {

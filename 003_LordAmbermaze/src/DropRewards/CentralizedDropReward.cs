@@ -1,5 +1,5 @@
 using LordAmbermaze.Core;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.DropRewards

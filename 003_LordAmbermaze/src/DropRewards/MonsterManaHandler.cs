@@ -1,7 +1,7 @@
 using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.DropRewards

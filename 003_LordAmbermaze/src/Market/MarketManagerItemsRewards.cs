@@ -2,7 +2,7 @@ using WELSANIA.Core;
 using UnityEngine;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 
 namespace LordAmbermaze.Market
 {

@@ -8,7 +8,7 @@ using WELSANIA.Menu;
 using LordAmbermaze.Animations;
 using System.Linq;
 using LordAmbermaze.LocalizationText;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using LordAmbermaze.Player.Statues;
 using UnityEngine.Events;
 using Screen = WELSANIA.Menu.Screen;

@@ -1,6 +1,6 @@
 using WELSANIA.Core;
 using LordAmbermaze.Player.Armors.ArmorList;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using System.Collections.Generic;
 using System.Linq;
 

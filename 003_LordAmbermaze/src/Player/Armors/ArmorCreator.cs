@@ -1,6 +1,6 @@
 using WELSANIA.Core;
 using WELSANIA.Core.UUID;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.Player.Armors

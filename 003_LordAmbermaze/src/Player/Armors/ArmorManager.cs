@@ -3,7 +3,7 @@ using WELSANIA.Core.Depot;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Level;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using LordAmbermaze.Consumables;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player.Armors.ArmorList;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using LordAmbermaze.UI.ProgressBar;
 using UnityEngine;
 

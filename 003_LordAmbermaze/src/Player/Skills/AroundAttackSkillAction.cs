@@ -7,7 +7,7 @@ using LordAmbermaze.Player.State.Skills;
 using WELSANIA.Core;
 using UnityEngine;
 using LordAmbermaze.Core.Enums;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 
 namespace LordAmbermaze.Player.Skills {
 

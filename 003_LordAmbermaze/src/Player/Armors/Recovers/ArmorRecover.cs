@@ -1,5 +1,5 @@
 using UnityEngine;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using WELSANIA.Core;
 
 namespace LordAmbermaze.Player.Armors.Recovers

@@ -1,7 +1,7 @@
 using WELSANIA.Core.Depot;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Level;
-using LordAmbermaze.Player.State.GameMaster;
+using static LordAmbermaze.Player.State.GameMaster;
 using WELSANIA.Core;
 
 namespace LordAmbermaze.Player.Armors.Recovers
