@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
-using UI;
 using UnityEngine;
 using LordAmbermaze.Player.State;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
-using LordAmbermaze.Map;
 
 /// <summary>
 /// Shows hover descriptions from a fixed pool of panels, one per transform. The position is

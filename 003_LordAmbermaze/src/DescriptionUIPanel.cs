@@ -1,6 +1,5 @@
 using System;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 

@@ -2,7 +2,6 @@ using System;
 using DG.Tweening;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player.State;
-using LordAmbermaze.UiEvents;
 using UnityEngine;
 
 namespace LordAmbermaze

@@ -1,5 +1,6 @@
 using WELSANIA.Core;
 using DG.Tweening;
+using LordAmbermaze.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

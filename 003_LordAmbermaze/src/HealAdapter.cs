@@ -1,4 +1,5 @@
 using LordAmbermaze.Player.State;
+using LordAmbermaze.Core;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LordAmbermaze.Core;
 using UnityEngine;
 
 public class SimpleShieldUI : MonoBehaviour, IShieldUI

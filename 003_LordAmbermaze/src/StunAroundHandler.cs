@@ -3,7 +3,6 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;
 using LordAmbermaze.Player.State;
-using LordAmbermaze.Traps;
 using UnityEngine;
 
 namespace LordAmbermaze

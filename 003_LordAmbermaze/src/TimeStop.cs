@@ -3,7 +3,6 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Monsters;
 using UnityEngine;
 using WELSANIA.Core;
-using LordAmbermaze.Overworld;
 
 namespace LordAmbermaze
 {

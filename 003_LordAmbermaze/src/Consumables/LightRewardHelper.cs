@@ -1,4 +1,5 @@
 using Febucci.UI.Actions;
+using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.ScenesManagement;

@@ -1,3 +1,4 @@
+using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.Player;

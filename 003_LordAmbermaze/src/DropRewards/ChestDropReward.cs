@@ -1,7 +1,6 @@
 using LordAmbermaze.Core;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 
 namespace LordAmbermaze.DropRewards
 {

@@ -1,5 +1,3 @@
-using AZ.UI;
-using DamageSystem;
 using LordAmbermaze.Core;
 using UnityEngine;
 

@@ -2,8 +2,6 @@ using System.Linq;
 using WELSANIA.Core;
 using LordAmbermaze;
 using LordAmbermaze.Core;
-using LordAmbermaze.Core.UI;
-using LordAmbermaze.Scenaries;
 using UnityEngine;
 
 namespace LordAmbermaze.DropRewards {

@@ -1,6 +1,6 @@
 using WELSANIA.Core;
 using LordAmbermaze.Core;
-using LordAmbermaze.Player;
+using PlayerState = LordAmbermaze.Player.PlayerState;
 using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 

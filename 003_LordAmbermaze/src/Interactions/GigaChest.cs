@@ -5,6 +5,7 @@ using DG.Tweening;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.ScenesManagement;
+using Enums = LordAmbermaze.Core.Enums;
 using UnityEngine;
 
 namespace LordAmbermaze.Interactions

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using LordAmbermaze.Player;
+using LordAmbermaze.Core;
 using UnityEngine;
 
 namespace LordAmbermaze.Interactions

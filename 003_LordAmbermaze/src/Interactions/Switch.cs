@@ -1,5 +1,4 @@
 using WELSANIA.Core;
-using WELSANIA.Core.Interface;
 using WELSANIA.Core.UUID;
 using LordAmbermaze.Assets.Scripts.ScenesManagement;
 using LordAmbermaze.Core;

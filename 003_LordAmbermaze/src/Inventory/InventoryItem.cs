@@ -4,7 +4,6 @@ using DG.Tweening;
 using LordAmbermaze.Depot;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace LordAmbermaze.Inventory

@@ -1,6 +1,4 @@
 using WELSANIA.Core;
-using WELSANIA.Core.Mechanics;
-using WELSANIA.Core.Settings;
 using WELSANIA.Core.UUID;
 using DG.Tweening;
 using LordAmbermaze.Animations;

@@ -1,7 +1,7 @@
 using WELSANIA.Core;
 using UnityEngine;
 using LordAmbermaze.Core;
-using LordAmbermaze.Player;
+using PlayerState = LordAmbermaze.Player.PlayerState;
 using static LordAmbermaze.Player.State.GameMaster;
 
 namespace LordAmbermaze.Market

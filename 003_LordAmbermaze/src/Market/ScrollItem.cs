@@ -1,6 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using LordAmbermaze.Interactions;
+using LordAmbermaze.Core;
 using LordAmbermaze.Detectors;
 using System.Collections.Generic;
 using WELSANIA.Core;
@@ -11,7 +12,6 @@ using LordAmbermaze.LocalizationText;
 using static LordAmbermaze.Player.State.GameMaster;
 using LordAmbermaze.Player.Statues;
 using UnityEngine.Events;
-using Screen = WELSANIA.Menu.Screen;
 using StorageType = WELSANIA.Core.StorageType;
 
 namespace LordAmbermaze.Market

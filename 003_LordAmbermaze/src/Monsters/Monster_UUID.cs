@@ -8,7 +8,5 @@ namespace LordAmbermaze.Monsters
         public bool WasKilled() => used_id();
 
         public void SaveKill() => save_id();
-
-        public void TrySaveID() => save_id();
     }
 }

@@ -3,7 +3,6 @@ using LordAmbermaze.Animations;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player.State;
-using LordAmbermaze.Player.State.Skills;
 using WELSANIA.Core;
 using UnityEngine;
 using LordAmbermaze.Core.Enums;

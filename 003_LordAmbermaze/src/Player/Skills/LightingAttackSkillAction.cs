@@ -12,7 +12,6 @@ using LordAmbermaze.Effects;
 using LordAmbermaze.Misc;
 using LordAmbermaze.Monsters;
 using LordAmbermaze.Player.State;
-using LordAmbermaze.Util;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
 

@@ -5,7 +5,6 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Player.State;
 using UnityEngine;
-using Animator = LordAmbermaze.Animations.Animator;
 using LordAmbermaze.BattleColliders;
 using LordAmbermaze.Depot;
 

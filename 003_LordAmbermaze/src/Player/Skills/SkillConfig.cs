@@ -1,9 +1,9 @@
 using WELSANIA.Core;
 using LordAmbermaze.Player.ActiveEffects;
 using LordAmbermaze.Core;
-using QuickEngine.Core;
 using UnityEngine;
 using SkillObtainType = LordAmbermaze.Core.SkillObtainType;
+using ArmorList = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList;
 
 namespace LordAmbermaze.Player.Skills
 {

@@ -2,6 +2,7 @@ using LordAmbermaze.Player.ActiveEffects;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player.State;
 using UnityEngine;
+using ArmorList = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList;
 
 namespace LordAmbermaze.Player.Skills
 {

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using LordAmbermaze.Core;
-using LordAmbermaze.Player.Levels.Skills;
 using LordAmbermaze.UI.ProgressBar;
 using LordAmbermaze.UI.Toggles;
 using TMPro;

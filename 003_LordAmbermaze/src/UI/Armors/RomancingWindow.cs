@@ -1,6 +1,7 @@
 using System;
 using WELSANIA.Core;
 using WELSANIA.Core.Selector;
+using LordAmbermaze.CellHighlight;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

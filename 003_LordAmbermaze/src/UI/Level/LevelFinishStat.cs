@@ -1,3 +1,4 @@
+using LordAmbermaze.Core;
 using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Level;
 using LordAmbermaze.UI.FinishStat;
@@ -10,10 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using WELSANIA.Core;
-using AZ.Sound;
 using DG.Tweening;
-using DG.Tweening.Core;
-using LordAmbermaze.Add;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Stats;
 using UnityEngine;

@@ -1,16 +1,10 @@
 using LordAmbermaze.Core;
 using LordAmbermaze.Level;
 using LordAmbermaze.UI.Tutor;
-using LordAmbermaze.UI.Tutor.Cutscenes;
 using UnityEngine;
 using WELSANIA.Core;
 using TMPro;
-using AZ.Settings;
-using AZ.Sound;
-using AZ.UI;
 using DG.Tweening;
-using LordAmbermaze.Level.Doors;
-using UnityEngine.Localization.Components;
 
 namespace LordAmbermaze.UI.LevelHeaders
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using WELSANIA.Core;
 using DG.Tweening;
-using DG.Tweening.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Player.Skills;

@@ -1,7 +1,6 @@
 using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
-using LordAmbermaze.Depot.Tables.Storage;
 using LordAmbermaze.Player;
 using LordAmbermaze.Player.Skills;
 using LordAmbermaze.Player.State;

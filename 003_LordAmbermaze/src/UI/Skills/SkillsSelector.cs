@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using WELSANIA.Core;
 using WELSANIA.Core.Selector;
-using AZ.UI;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Linq;
 using WELSANIA.Core;
 using WELSANIA.Core.Selector;
 using WELSANIA.Menu;
-using AZ.UI;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using UnityEngine;

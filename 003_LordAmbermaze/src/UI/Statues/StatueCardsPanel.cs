@@ -2,7 +2,6 @@ using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.Player;
 using LordAmbermaze.Player.Statues;
-using Settings.Menu;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using LordAmbermaze.Core;
-using LordAmbermaze.Utils;
 
 
 namespace LordAmbermaze.UI.Tutor

@@ -2,7 +2,6 @@ using System.Collections;
 using WELSANIA.Core;
 using LordAmbermaze.Core;
 using LordAmbermaze.UI.Admin;
-using LordAmbermaze.Utils;
 using UnityEngine;
 
 namespace LordAmbermaze.UI.Tutor

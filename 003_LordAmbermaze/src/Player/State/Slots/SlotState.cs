@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Settings.Batle;
-using Settings.Utility;
 
 namespace LordAmbermaze.Player.State.Slots {
     [Serializable]

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LordAmbermaze.Utils;
 using UnityEngine;
 
 namespace LordAmbermaze.UI.FinishStat.Formatter

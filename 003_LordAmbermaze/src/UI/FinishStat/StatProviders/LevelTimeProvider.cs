@@ -1,5 +1,4 @@
 using LordAmbermaze.Level;
-using Smart.Attributes;
 
 namespace LordAmbermaze.UI.FinishStat.StatProviders
 {

@@ -1,6 +1,4 @@
-using LordAmbermaze.Localization;
 using LordAmbermaze.UI.Level;
-using Smart.Attributes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

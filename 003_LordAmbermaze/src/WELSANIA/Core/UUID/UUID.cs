@@ -5,12 +5,14 @@ namespace WELSANIA.Core.UUID
 {
     /// <summary>
     /// An object the save remembers by its id: a counter under the id counts how often it was
-    /// used. The id is the object's path in its scene unless one is set; spawned copies take
-    /// their position into it through force_registrate.
+    /// used, up to counter_max. The id is the object's path in its scene unless one is set;
+    /// copies spawned at run time get a new one through force_registrate.
     /// </summary>
     public class UUID : MonoBehaviour
     {
         [SerializeField] private string _id;
+
+        public int counter_max = 1;
 
         public string ID
         {
@@ -24,7 +26,7 @@ namespace WELSANIA.Core.UUID
 
         public bool used_id()
         {
-            return used_id(1);
+            return used_id(counter_max);
         }
 
         /// <summary>
@@ -36,12 +38,17 @@ namespace WELSANIA.Core.UUID
         }
 
         /// <summary>
-        /// Marks the id used; a used id stays at one.
+        /// Counts one use while the id is not used up; a used-up id stays at counter_max.
         /// </summary>
         public virtual void save_id()
         {
             if (!used_id())
                 save_id_unsafe();
+        }
+
+        public void TrySaveID()
+        {
+            save_id();
         }
 
         /// <summary>
@@ -53,12 +60,11 @@ namespace WELSANIA.Core.UUID
         }
 
         /// <summary>
-        /// Gives a copy made at run time an id of its own, from where it lies.
+        /// Gives a copy made at run time an id of its own.
         /// </summary>
         public void force_registrate()
         {
-            Vector2 pos = transform.position;
-            _id = gameObject.scene.name + ":" + GetPath(transform) + "@" + pos.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "," + pos.y.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+            _id = gameObject.scene.name + ":" + GetPath(transform) + ":" + System.Guid.NewGuid().ToString("N");
         }
 
         private static string GetPath(Transform t)

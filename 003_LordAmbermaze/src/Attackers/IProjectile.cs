@@ -1,0 +1,8 @@
+namespace LordAmbermaze.Projectiles
+{
+    public interface IProjectile
+    {
+        void MakeMove();
+        void OnActivated();
+    }
+}

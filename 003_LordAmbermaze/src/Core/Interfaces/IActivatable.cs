@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Core.Interfaces
+{
+	public interface IActivatable
+	{
+		void SetActivate(bool activate);
+	}
+}

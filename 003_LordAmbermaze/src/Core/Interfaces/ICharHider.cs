@@ -1,0 +1,8 @@
+namespace LordAmbermaze.Core.Interfaces
+{
+	public interface ICharHider
+	{
+		void Show();
+		void Hide();
+	}
+}

@@ -1,0 +1,9 @@
+using LordAmbermaze.Core;
+
+namespace LordAmbermaze.EffectHandler
+{
+    public interface IEffectHandlingManager
+    {
+        void Handle(CellEffect cellEffect);
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Effects
+{
+    public interface IEffectPool
+    {
+        void Free(IPooledEffect pooledEffect);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace LordAmbermaze.Monsters
+{
+    public interface IChangeSize
+    {
+        void ChangeSize(Vector2 size);
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Player.Armors
+{
+    public interface IArmorManagerWrapper
+    {
+        ArmorManager ArmorManager { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Projectiles
+{
+    public interface ITempCell
+    {
+        void OnActivated();
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Sounds
+{
+    public interface ISound
+    {
+        void Play();
+    }
+}

@@ -1,0 +1,7 @@
+namespace LordAmbermaze.UI.FinishStat.Formatter
+{
+    public interface IFormatter
+    {
+        string Format(int digits);
+    }
+}

@@ -1,0 +1,10 @@
+namespace LordAmbermaze.UI.FinishStat.MedalCalculator
+{
+    public enum MedalType
+    {
+        None,
+        Bronze,
+        Silver,
+        Gold
+    }
+}

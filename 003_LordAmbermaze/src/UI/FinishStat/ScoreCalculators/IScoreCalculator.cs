@@ -1,0 +1,7 @@
+namespace LordAmbermaze.UI.FinishStat.ScoreCalculators
+{
+    public interface IScoreCalculator
+    {
+        int Calc(int stat);
+    }
+}

@@ -1,0 +1,6 @@
+namespace LordAmbermaze.UI.ProgressBar
+{
+    public interface IProgressBarColor
+    {
+    }
+}
