@@ -3,9 +3,8 @@ using UnityEngine;
 
 namespace LordAmbermaze
 {
-	public interface IWindowElement
+	public interface IWindowElement : IHaveRect
 	{
-		RectTransform RectTransform { get; }
 		GameObject highlightObj { get; }
 		/// <summary>
 		/// Inside an implementation, calling Deactivate() here invokes this delegate parameter, not

@@ -67,7 +67,7 @@ namespace LordAmbermaze
         /// <summary>
         /// Marks every visible dot whose idx is in curPages; hidden dots are skipped.
         /// </summary>
-        public void SetActive(int[] curPages)
+        public void SetActive(params int[] curPages)
         {
             foreach (var page in pagesList)
             {

@@ -50,7 +50,7 @@ namespace LordAmbermaze.UI.FinishStat
             Initialized = true;
         }
 
-        public virtual void Show(float showTime, float delay)
+        public virtual void Show(float showTime = 1f, float delay = 0f)
         {
             var sequence = DOTween.Sequence();
 

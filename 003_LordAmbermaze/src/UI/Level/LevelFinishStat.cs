@@ -106,7 +106,7 @@ namespace LordAmbermaze.UI.Level
         /// <summary>
         /// If no instance is live, the callback still runs so the level flow is not stalled.
         /// </summary>
-        public static void OpenS(Action callBack, LevelStatConfig levelStatConfig)
+        public static void OpenS(Action callBack, LevelStatConfig levelStatConfig = null)
         {
             if(Instance != null)
             {

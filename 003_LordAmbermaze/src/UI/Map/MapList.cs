@@ -16,7 +16,7 @@ namespace LordAmbermaze.UI.Map
         
         private bool _active;
         
-        private Level.LevelManager _levelManager;
+        private LordAmbermaze.Level.LevelManager _levelManager;
 
         private List<MapListElement> _mapList = new List<MapListElement>();
         private List<MapListElement> _activeMapList = new List<MapListElement>();
@@ -32,7 +32,7 @@ namespace LordAmbermaze.UI.Map
             _clickCallback = clickCallback;
             _selectCallback = selectCallback;
             
-            _levelManager = Level.LevelManager.Instance;
+            _levelManager = LordAmbermaze.Level.LevelManager.Instance;
             // Without a LevelManager nothing is built and no selector exists. Activate, Deactivate
             // and HandleInput rely on one.
             if (_levelManager == null)
@@ -57,7 +57,7 @@ namespace LordAmbermaze.UI.Map
             var roomMarks = _levelManager.MarksConfig.Data;
             foreach (var roomMark in roomMarks)
             {
-                if (!roomMark.ContainsMark(Level.MarkType.Portal))
+                if (!roomMark.ContainsMark(LordAmbermaze.Level.MarkType.Portal))
                 {
                     continue;
                 }

@@ -48,7 +48,7 @@ namespace LordAmbermaze.UI.FinishStat.Summary
             goldAmount = (int) rewards.GetAmount(StorageType.Session, ResType.Gold);
         }
 
-        public void Show(float showTime, float delay)
+        public void Show(float showTime = 1f, float delay = 0f)
         {
             OnShow(out var sumScore, out var goldAmount);
             _goldAmount = sumScore;
