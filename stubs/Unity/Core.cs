@@ -454,6 +454,20 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) => false;
     }
 
+    public enum CursorLockMode
+    {
+        None,
+        Locked,
+        Confined
+    }
+
+    /// <summary>No pointer here: the cursor only keeps its settings.</summary>
+    public static class Cursor
+    {
+        public static bool visible { get; set; } = true;
+        public static CursorLockMode lockState { get; set; }
+    }
+
     // ---- textures and sprites ----
 
     public class Texture : Object
@@ -551,6 +565,34 @@ namespace UnityEngine
         }
 
         public void ResetTrigger(string name) => _triggers.Remove(name);
+
+        private static readonly Dictionary<int, string> HashNames = new Dictionary<int, string>();
+
+        /// <summary>The CRC-32 of the name; the overloads that take an id use the name it was made from.</summary>
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (var b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+            }
+            int id = (int)~crc;
+            lock (HashNames)
+                HashNames[id] = name ?? "";
+            return id;
+        }
+
+        private static string NameOf(int id)
+        {
+            lock (HashNames)
+                return HashNames.TryGetValue(id, out var n) ? n : "#" + id;
+        }
+
+        public void SetTrigger(int id) => SetTrigger(NameOf(id));
+        public void ResetTrigger(int id) => ResetTrigger(NameOf(id));
+        public void SetBool(int id, bool value) => SetBool(NameOf(id), value);
         public bool IsTriggerSet(string name) => _triggers.Contains(name);
         public void SetBool(string name, bool value) => Param(name, AnimatorControllerParameterType.Bool).defaultBool = value;
         public bool GetBool(string name) => _params.TryGetValue(name, out var p) && p.defaultBool;

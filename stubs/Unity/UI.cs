@@ -29,6 +29,49 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; } = true;
         public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+        public float aspect => pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
+
+        /// <summary>Half the view's height at a distance in front of the camera, in world units.</summary>
+        private float HalfHeight(float depth) => orthographic ? orthographicSize : depth * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+
+        /// <summary>Pixels from the bottom-left of the view; z is the distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float h = HalfHeight(local.z);
+            if (h == 0f)
+                return new Vector3(pixelWidth / 2f, pixelHeight / 2f, local.z);
+            return new Vector3((local.x / (h * aspect) + 1f) * pixelWidth / 2f, (local.y / h + 1f) * pixelHeight / 2f, local.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float h = HalfHeight(position.z);
+            var local = new Vector3((position.x * 2f / pixelWidth - 1f) * h * aspect, (position.y * 2f / pixelHeight - 1f) * h, position.z);
+            return transform.rotation * local + transform.position;
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>
+        /// The point of the rectangle's plane under a screen point, in the rectangle's local space. With no camera
+        /// (an overlay canvas) world units are screen pixels.
+        /// </summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            Vector3 world = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            if (cam != null)
+            {
+                var forward = cam.transform.rotation * Vector3.forward;
+                world = cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, Vector3.Dot(rect.position - cam.transform.position, forward)));
+            }
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
     }
 }
 
@@ -293,10 +336,25 @@ namespace UnityEngine
         public int bottom { get; set; }
     }
 
+    /// <summary>Keeps the float properties set on it; with no shader here, those are the properties it has.</summary>
     public class Material : Object
     {
+        private readonly System.Collections.Generic.Dictionary<string, float> _floats = new System.Collections.Generic.Dictionary<string, float>();
+
+        public Material() { }
+
+        public Material(Material source)
+        {
+            name = source.name;
+            color = source.color;
+            foreach (var p in source._floats)
+                _floats[p.Key] = p.Value;
+        }
+
         public Color color { get; set; } = Color.white;
-        public void SetFloat(string name, float value) { }
+        public void SetFloat(string name, float value) => _floats[name] = value;
+        public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
+        public bool HasFloat(string name) => _floats.ContainsKey(name);
         public void SetColor(string name, Color value) { }
     }
 }

@@ -18,6 +18,7 @@ using LordAmbermaze.Effects;
 using LordAmbermaze.Environment;
 using LordAmbermaze.Monsters;
 using LordAmbermaze.Player;
+using LordAmbermaze.Player.State;
 using LordAmbermaze.Generator;
 using LordAmbermaze.Room_Managers;
 using System.Collections;

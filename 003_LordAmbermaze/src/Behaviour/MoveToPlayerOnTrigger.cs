@@ -8,11 +8,11 @@ using UnityEngine;
 namespace LordAmbermaze.Behaviour
 {
     /// <summary>
-    /// Holds a calm and an aggro behaviour, added as components of the types the subclass names,
-    /// and hands every turn call to the one its condition selects. The detect effect plays on
+    /// Holds a calm and an aggro behaviour, added as components of the types the subclass names
+    /// (by default a walker that chases the hero once triggered), and hands every turn call to the one its condition selects. The detect effect plays on
     /// turning aggro and the miss effect on calming down.
     /// </summary>
-    public abstract class MoveToPlayerOnTrigger : MonoBehaviour, IBehaviour
+    public class MoveToPlayerOnTrigger : MonoBehaviour, IBehaviour
     {
         [SerializeField] protected GameObject _detectEffectObj;
         [SerializeField] protected GameObject _missEffectObj;
@@ -40,8 +40,15 @@ namespace LordAmbermaze.Behaviour
             }
         }
 
-        public abstract Type GetAgroType();
-        public abstract Type GetCommonType();
+        public virtual Type GetAgroType()
+        {
+            return typeof(MoveToPlayerBehaviour);
+        }
+
+        public virtual Type GetCommonType()
+        {
+            return typeof(MoveAttackBehaviour);
+        }
 
         public virtual void Init(Transform moveTransform, ICharacterEngine characterEngine, ITileChecker tileChecker)
         {

@@ -1,4 +1,4 @@
-using LordAmbermaze.Refresh;
+using LordAmbermaze.Monsters.MoveBehaviour;
 using UnityEngine;
 
 namespace LordAmbermaze.Refresher

@@ -6,7 +6,7 @@ using WELSANIA.Core;
 
 namespace LordAmbermaze.Assets.ArmorDrops
 {
-    [U13.Serializable]
+    [System.Serializable]
     public class ArmorDropEl
     {
         public int Id;
@@ -17,7 +17,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
     /// <summary>
     /// Drop table for one biome and level, read from the saved data in Depot storage.
     /// </summary>
-    [U13.Serializable]
+    [System.Serializable]
     public class ArmorDropsState
     {
         public int _biomId;

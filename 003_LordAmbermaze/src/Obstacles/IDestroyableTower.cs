@@ -1,0 +1,7 @@
+namespace LordAmbermaze.Obstacles
+{
+    public interface IDestroyableTower
+    {
+        void TryDestroy();
+    }
+}
