@@ -175,9 +175,14 @@ public class SoundManager : MonoBehaviour
     /// <summary>
     /// Unlike Play, this entry point varies pitch by default.
     /// </summary>
-    public static void PlaySound(SoundType type, float volume = 0,  bool pitch = true, float lowPitch = 0f, float highPitch = 0f, SoundGroup group = SoundGroup.sound)
+    public static void PlaySound(SoundType type, float volume = 0,  bool pitch = true, float lowPitch = 0f, float highPitch = 0f, SoundGroup group = SoundGroup.sound, bool startLoop = false)
     {
         if (Instance == null) return;
+        if (startLoop)
+        {
+            PlayLoopSound(type, volume > 0 ? volume : 1f, group: group);
+            return;
+        }
         Instance.TryPlaySound(type, volume, pitch, lowPitch, highPitch, group);
     }
     

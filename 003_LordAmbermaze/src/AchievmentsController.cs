@@ -1,12 +1,10 @@
 using WELSANIA.Core;
 using Galaxy.Api;
 using LordAmbermaze.DropRewards;
-using LordAmbermaze.Levels;
 using LordAmbermaze.Player.State;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Profiling.Memory.Experimental;
 
 public class AchievmentsController : SingletonConstant<AchievmentsController> {
 

@@ -1,7 +1,6 @@
 using WELSANIA.Core;
 using DG.Tweening;
 using LordAmbermaze.Battle;
-using LordAmbermaze.Cells;
 using LordAmbermaze.Core;
 using LordAmbermaze.Damage;
 using LordAmbermaze.Physics;

@@ -10,7 +10,6 @@ using LordAmbermaze.Effects;
 using LordAmbermaze.Player.State;
 using LordAmbermaze.ScenesManagement;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 namespace LordAmbermaze

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using LordAmbermaze.Characters.Player;
-using LordAmbermaze.Levels;
 using LordAmbermaze.Player.State;
 using LordAmbermaze.Dialogs;
 namespace LordAmbermaze

@@ -6,8 +6,6 @@ using UnityEngine;
 using LordAmbermaze.Pools;
 using LordAmbermaze.Projectiles;
 using WELSANIA.Core;
-using LordAmbermaze.Cells;
-using static UnityEngine.EventSystems.EventTrigger;
 using System.Xml.Linq;
 using UnityEngine.Events;
 using LordAmbermaze.Battle;

@@ -15,12 +15,8 @@ using UnityEngine.Events;
 using DG.Tweening;
 using LordAmbermaze.DropRewards;
 using Difficulty = LordAmbermaze.FishingDifficulty;
-using AZ.UI.Bread;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
-using buttonColors = Settings.buttonColors;
-using MessagePack.Formatters;
-using static InputManager.UI.AYellowpaper.SerializedCollections.SerializedAttributes;
 
 
 //Moves between the chests, guess the right one to get the treasure

@@ -1,6 +1,7 @@
 // Stand-in for DOTween's tweener core and value plugins (DG.Tweening.Core, DG.Tweening.Plugins*): how each value type moves.
 using System;
 using System.Collections.Generic;
+using DG.Tweening.Core;
 using DG.Tweening.Plugins.Core;
 using DG.Tweening.Plugins.Core.PathCore;
 using DG.Tweening.Plugins.Options;
@@ -105,12 +106,12 @@ namespace DG.Tweening.Plugins.Core
 {
     public abstract class ABSTweenPlugin<T1, T2, TPlugOptions> where TPlugOptions : struct, IPlugOptions
     {
-        internal abstract T2 ConvertToStartValue(Core.TweenerCore<T1, T2, TPlugOptions> t, T1 value);
-        internal abstract void SetRelativeEndValue(Core.TweenerCore<T1, T2, TPlugOptions> t);
-        internal abstract void SetChangeValue(Core.TweenerCore<T1, T2, TPlugOptions> t);
+        internal abstract T2 ConvertToStartValue(TweenerCore<T1, T2, TPlugOptions> t, T1 value);
+        internal abstract void SetRelativeEndValue(TweenerCore<T1, T2, TPlugOptions> t);
+        internal abstract void SetChangeValue(TweenerCore<T1, T2, TPlugOptions> t);
 
         /// <summary>The value at an eased percentage of the current loop, plus whole changes for incremental loops.</summary>
-        internal abstract T1 Evaluate(Core.TweenerCore<T1, T2, TPlugOptions> t, float e, int increments);
+        internal abstract T1 Evaluate(TweenerCore<T1, T2, TPlugOptions> t, float e, int increments);
     }
 }
 
@@ -180,7 +181,6 @@ namespace DG.Tweening.Plugins.Core.PathCore
 
 namespace DG.Tweening.Plugins
 {
-    using DG.Tweening.Core;
 
     internal sealed class FloatPlugin : ABSTweenPlugin<float, float, FloatOptions>
     {
@@ -315,7 +315,6 @@ namespace DG.Tweening.Plugins
     internal sealed class Vector3ArrayPlugin : ABSTweenPlugin<Vector3, Vector3[], Vector3ArrayOptions>
     {
         internal static readonly Vector3ArrayPlugin Instance = new Vector3ArrayPlugin();
-        private Vector3 _origin;
 
         internal override Vector3[] ConvertToStartValue(TweenerCore<Vector3, Vector3[], Vector3ArrayOptions> t, Vector3 value)
         {

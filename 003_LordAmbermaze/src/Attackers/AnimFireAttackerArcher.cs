@@ -13,7 +13,6 @@ using LordAmbermaze.Player.Skills;
 using LordAmbermaze.Pools;
 using LordAmbermaze.Projectiles;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace LordAmbermaze.Attackers
 {

@@ -3,7 +3,6 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Animations;
 using LordAmbermaze.Projectiles;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace LordAmbermaze.Attackers
 {

@@ -7,7 +7,6 @@ using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;
 using LordAmbermaze.Sounds;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace LordAmbermaze.Attackers
 {

@@ -8,7 +8,6 @@ using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;
 using LordAmbermaze.Sounds;
 using UnityEngine;
-using WELSANIA.Menu.Utils;
 
 namespace LordAmbermaze.Attackers
 {

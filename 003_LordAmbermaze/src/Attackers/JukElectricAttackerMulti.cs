@@ -10,7 +10,6 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Effects;
 using LordAmbermaze.Projectiles;
 using UnityEngine;
-using WELSANIA.Menu.Utils;
 
 namespace LordAmbermaze.Attackers
 {

@@ -6,13 +6,10 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Cutscenes;
 using LordAmbermaze.Damage;
 using LordAmbermaze.DropRewards;
-using LordAmbermaze.Levels;
 using LordAmbermaze.Player.State;
 using System;
-using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Playables;
 
 namespace LordAmbermaze.Battle {
 	/// <summary>

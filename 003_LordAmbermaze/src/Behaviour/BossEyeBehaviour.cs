@@ -7,7 +7,6 @@ using LordAmbermaze.CellHighlight;
 using LordAmbermaze.Core;
 using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;
-using LordAmbermaze.Monsters.Shields;
 using LordAmbermaze.Player;
 using System;
 using System.Collections;

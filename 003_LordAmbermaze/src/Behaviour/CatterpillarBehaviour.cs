@@ -6,6 +6,7 @@ using LordAmbermaze.Core.Interfaces;
 using LordAmbermaze.Damage;
 using LordAmbermaze.InteractableSlots;
 using LordAmbermaze.Monsters;
+using WELSANIA.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LordAmbermaze.Animations;
 using LordAmbermaze.Battle;
-using LordAmbermaze.BossIntro;
 using LordAmbermaze.CellHighlight;
 using LordAmbermaze.Core;
 using LordAmbermaze.Core.Interfaces;

@@ -5,6 +5,7 @@ using LordAmbermaze.Animations;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Core;
 using LordAmbermaze.Damage;
+using LordAmbermaze.Effects;
 using UnityEngine;
 using WELSANIA.Core;
 

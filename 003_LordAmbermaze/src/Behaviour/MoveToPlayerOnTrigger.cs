@@ -9,8 +9,9 @@ namespace LordAmbermaze.Behaviour
 {
     /// <summary>
     /// Holds a calm and an aggro behaviour, added as components of the types the subclass names
-    /// (by default a walker that chases the hero once triggered), and hands every turn call to the one its condition selects. The detect effect plays on
-    /// turning aggro and the miss effect on calming down.
+    /// (by default a walker that chases the hero once triggered), and hands every turn call to the
+    /// one its condition selects. The detect effect plays on turning aggro and the miss effect on
+    /// calming down; a monster about to die keeps its mode.
     /// </summary>
     public class MoveToPlayerOnTrigger : MonoBehaviour, IBehaviour
     {
@@ -78,6 +79,8 @@ namespace LordAmbermaze.Behaviour
 
         protected virtual void OnChangeState(DamageDetails damageDetails)
         {
+            if (_monster != null && _monster.WillBeKilled)
+                return;
             SyncState(true);
         }
 

@@ -41,7 +41,7 @@ namespace LordAmbermaze.Behaviour
 
         private void RefreshMoveDirection()
         {
-            if (_moveBehaviour is MoveBehaviour.IRefresheable refresheable)
+            if (_moveBehaviour is Monsters.MoveBehaviour.IRefresheable refresheable)
             {
                 refresheable.Refresh();
             }

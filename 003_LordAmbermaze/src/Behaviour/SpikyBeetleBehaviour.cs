@@ -414,7 +414,7 @@ namespace LordAmbermaze.Behaviour
                 TileData tileData = _battleGround.GetTileData(previewPosition);
                 IBattleCollider battleCollider = _battleGround.CheckComponent<IBattleCollider>(previewPosition);
                 Vector2 playerPos = _battleGround.PlayerNextPos;
-                if (tileData.slotType == TileSlotType.normal && battleCollider == null &&
+                if (tileData.slotType == SlotType.Empty && battleCollider == null &&
                     Vector2.Distance(previewPosition, playerPos) > 0.1f)
                 {
                     CreateMinion(preview.transform.position);

@@ -42,7 +42,7 @@ namespace LordAmbermaze.Core
         /// A null or empty array passes. If any single condition fails, the base class's array
         /// check decides the result.
         /// </summary>
-        public static bool Test(Condition[] conditions)
+        public static bool Test(params Condition[] conditions)
         {
             if (conditions == null) return true;
             if (conditions.Length == 0) return true;

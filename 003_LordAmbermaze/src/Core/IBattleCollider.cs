@@ -12,7 +12,7 @@ namespace LordAmbermaze.Core
 		void Hit(DamageDetails damageDetails);
 		void AddDebuff(DebuffDetails debuffDetails);
 		void PrepareHit();
-		void Push(Vector2Int pushDirection, Action callback, bool noPushDelay = false);
+		void Push(Vector2Int pushDirection, Action callback = null, bool noPushDelay = false);
 		bool IsObject();
 		bool IsCritDamageIgnored();
 		bool IsInvincible();

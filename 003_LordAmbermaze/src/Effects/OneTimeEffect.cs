@@ -29,7 +29,7 @@ namespace LordAmbermaze.Effects
         /// <summary>
         /// material is ignored. Only the show trigger fires.
         /// </summary>
-        public void Execute(Material material)
+        public void Execute(Material material = null)
         {
             _anim.SetTrigger(Show);
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WELSANIA.Core;
-using AZ.UI;
 using DG.Tweening;
 using LordAmbermaze;
 using LordAmbermaze.Battle;

@@ -4,7 +4,6 @@ using WELSANIA.Core;
 using LordAmbermaze.Assets.Scripts.ScenesManagement;
 using LordAmbermaze.Interactions;
 using LordAmbermaze.Level;
-using LordAmbermaze.Managers;
 using UnityEngine;
 
 namespace LordAmbermaze.Environment

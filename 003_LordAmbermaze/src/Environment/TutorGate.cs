@@ -1,5 +1,3 @@
-using LordAmbermaze.Characters;
-using LordAmbermaze.Controllers;
 using LordAmbermaze.Interactions;
 using UnityEngine;
 

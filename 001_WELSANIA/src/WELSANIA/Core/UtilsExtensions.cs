@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace WELSANIA.Core
 {
@@ -10,6 +11,11 @@ namespace WELSANIA.Core
         public static T RandPop<T>(this List<T> list)
         {
             return Utils.RandPop(list);
+        }
+
+        public static Vector2 DirectionToVector(this EMoveDirection direction)
+        {
+            return Utils.DirectionToVector(direction);
         }
 
         /// <summary>

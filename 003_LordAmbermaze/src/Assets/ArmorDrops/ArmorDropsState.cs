@@ -1,4 +1,5 @@
 using LordAmbermaze.Player.Armors;
+using ArmorList = LordAmbermaze.Player.Armors.ArmorList;
 using System.Collections.Generic;
 using System.Linq;
 using U13 = UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using WELSANIA.Core;
-using AZ.NMenu;
 using LordAmbermaze.Animations;
 using LordAmbermaze.Core;
 using UnityEngine;

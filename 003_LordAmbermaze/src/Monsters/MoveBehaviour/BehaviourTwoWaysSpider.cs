@@ -1,5 +1,4 @@
 using WELSANIA.Core;
-using AZ.TurnBased;
 using LordAmbermaze.Core;
 using UnityEngine;
 

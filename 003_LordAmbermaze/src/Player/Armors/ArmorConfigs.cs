@@ -1,11 +1,12 @@
 using WELSANIA.Core;
 using LordAmbermaze.Player.Armors.ArmorList;
-using static LordAmbermaze.Player.State.GameMaster;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace LordAmbermaze.Player.Armors
 {
+    using static LordAmbermaze.Player.State.GameMaster;
+
     public class ArmorConfigs : Singleton<ArmorConfigs>
     {
         public ArmorConfig[] _armorConfigs;

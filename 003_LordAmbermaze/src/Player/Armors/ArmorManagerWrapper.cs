@@ -1,9 +1,10 @@
 using LordAmbermaze.Core;
-using static LordAmbermaze.Player.State.GameMaster;
 using UnityEngine;
 
 namespace LordAmbermaze.Player.Armors
 {
+    using static LordAmbermaze.Player.State.GameMaster;
+
     public class ArmorManagerWrapper: MonoBehaviour, IArmorManagerWrapper
     {
         /// <summary>

@@ -2,6 +2,7 @@ using LordAmbermaze.Consumables;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Player.State;
+using WELSANIA.Core;
 using UnityEngine;
 
 namespace LordAmbermaze.Player.DeathBag

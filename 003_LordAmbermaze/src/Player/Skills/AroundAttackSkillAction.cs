@@ -6,9 +6,9 @@ using LordAmbermaze.Player.State;
 using WELSANIA.Core;
 using UnityEngine;
 using LordAmbermaze.Core.Enums;
-using static LordAmbermaze.Player.State.GameMaster;
 
 namespace LordAmbermaze.Player.Skills {
+    using static LordAmbermaze.Player.State.GameMaster;
 
     public class AroundAttackSkillAction : MonoBehaviour, ISkillAction {
         [SerializeField]

@@ -3,6 +3,7 @@ using DG.Tweening;
 using LordAmbermaze.Animations;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Core;
+using Enums = LordAmbermaze.Core.Enums;
 using LordAmbermaze.CellHighlight;
 using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;

@@ -8,6 +8,7 @@ using LordAmbermaze.Battle;
 using LordAmbermaze.BattleColliders;
 using LordAmbermaze.CellHighlight;
 using LordAmbermaze.Core;
+using Enums = LordAmbermaze.Core.Enums;
 using LordAmbermaze.Damage;
 using LordAmbermaze.Effects;
 using LordAmbermaze.Pools;

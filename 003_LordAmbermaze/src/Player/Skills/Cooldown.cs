@@ -1,5 +1,6 @@
 using System;
 using LordAmbermaze.Core;
+using WELSANIA.Core;
 using UnityEngine;
 
 namespace LordAmbermaze.Player.Skills

@@ -13,6 +13,7 @@ using LordAmbermaze.Misc;
 using LordAmbermaze.Monsters;
 using LordAmbermaze.Player.State;
 using UnityEngine;
+using CellSlotType = LordAmbermaze.Core.SlotType;
 using Debug = System.Diagnostics.Debug;
 
 namespace LordAmbermaze.Player.Skills

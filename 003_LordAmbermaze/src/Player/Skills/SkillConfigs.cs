@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using WELSANIA.Core;
+using LordAmbermaze.Core;
 using LordAmbermaze.Player.State;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using LordAmbermaze.Actions;
 using LordAmbermaze.Core;
 using LordAmbermaze.Damage;
 using UnityEngine;

@@ -1,9 +1,10 @@
 using UnityEngine;
-using static LordAmbermaze.Player.State.GameMaster;
 using WELSANIA.Core;
 
 namespace LordAmbermaze.Player.Armors.Recovers
 {
+    using static LordAmbermaze.Player.State.GameMaster;
+
     public class ArmorRecover : MonoBehaviour
     {
         public void Start()
