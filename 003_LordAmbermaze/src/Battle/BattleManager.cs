@@ -208,7 +208,7 @@ namespace LordAmbermaze.Battle
 		private void MoveUnits()
 		{
 			var monsters = _monsters.ToArray();
-			var turnableObjects = _turnableObjects.Where(IsAlive).ToArray();
+			var turnableObjects = _turnableObjects.Where(IsOn).ToArray();
 
 			foreach (var monster in monsters.Where(IsActive))
 			{
@@ -230,7 +230,7 @@ namespace LordAmbermaze.Battle
 				monster.AllMovementsStarted();
 			}
 
-			foreach (var turnableObject in turnableObjects.Where(IsAlive))
+			foreach (var turnableObject in turnableObjects.Where(IsOn))
 			{
 				turnableObject.MakeMove();
 			}
@@ -292,6 +292,14 @@ namespace LordAmbermaze.Battle
 		private bool IsActive(IMonster monster)
 		{
 			return IsAlive(monster) && !monster.Killed && _monsters.Contains(monster);
+		}
+
+		/// <summary>
+		/// A turnable object takes steps while its object is on.
+		/// </summary>
+		private static bool IsOn(ITurnableObject turnableObject)
+		{
+			return IsAlive(turnableObject) && (!(turnableObject is Component c) || c.gameObject.activeInHierarchy);
 		}
 
 		private static bool IsAlive(object unit)

@@ -38,11 +38,16 @@ namespace LordAmbermaze.Core
             return condition.Test();
         }
 
+        public static bool Test(Condition first, params Condition[] others)
+        {
+            return Test(others.Prepend(first).ToArray());
+        }
+
         /// <summary>
         /// A null or empty array passes. If any single condition fails, the base class's array
         /// check decides the result.
         /// </summary>
-        public static bool Test(params Condition[] conditions)
+        public static bool Test(Condition[] conditions)
         {
             if (conditions == null) return true;
             if (conditions.Length == 0) return true;

@@ -46,6 +46,7 @@ namespace LordAmbermaze.Monsters
         private bool _connectionFailed;
         private bool _destroyed;
         private int _stepsInTurn;
+        private int _movesInTurn = 1;
         private int _delayedMoves;
 
         public bool MoveMade => _moveMade;
@@ -57,6 +58,8 @@ namespace LordAmbermaze.Monsters
         public bool IsBusy => _delayedMoves > 0;
 
         public IReadOnlyList<TileData> TilesData => _tilesData;
+
+        private bool IsGone => _destroyed || _owner == null || _owner.Killed;
 
         public void Init(IMonster owner, IBattleManager battleManager, IBehaviour behaviour, TileChecker tileChecker,
             SlotType slotType, IBattleCollider battleCollider)
@@ -80,10 +83,11 @@ namespace LordAmbermaze.Monsters
         #region Turn
 
         /// <summary>
-        /// Starts a new turn for the unit.
+        /// Starts a new turn for the unit, once its behaviour has counted its moves.
         /// </summary>
         public void NewTurn()
         {
+            _movesInTurn = Mathf.Max(1, _behaviour != null ? _behaviour.MovesRemain : 1);
             _moveMade = false;
             _moved = false;
             _allMovementsStarted = false;
@@ -225,7 +229,7 @@ namespace LordAmbermaze.Monsters
         public void OnConnectionMove(bool moved)
         {
             _waitingFor = null;
-            if (_destroyed || _owner.Killed)
+            if (IsGone)
             {
                 return;
             }
@@ -413,7 +417,7 @@ namespace LordAmbermaze.Monsters
             _onMoveFinish?.Invoke();
             onFinish?.Invoke();
 
-            if (!_destroyed && !_owner.Killed && _behaviour.MovesRemain > 0)
+            if (!IsGone && _behaviour.MovesRemain > 0 && _stepsInTurn < _movesInTurn)
             {
                 _behaviour.MakeMove();
             }
@@ -421,7 +425,7 @@ namespace LordAmbermaze.Monsters
 
         private void Attack(Vector2 direction, Action onAttack)
         {
-            if (_destroyed || _owner.Killed)
+            if (IsGone)
             {
                 return;
             }

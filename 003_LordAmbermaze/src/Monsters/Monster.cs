@@ -134,8 +134,8 @@ namespace LordAmbermaze.Monsters
 
         public void RefreshMoveSteps()
         {
-            _characterEngine.NewTurn();
             _behaviour?.RefreshMoveSteps();
+            _characterEngine.NewTurn();
         }
 
         /// <summary>

@@ -56,7 +56,8 @@ namespace LordAmbermaze.Player
 
         private void Update()
         {
-            if (_character == null || _character.IsDead || _battleManager == null || _blocker == null)
+            if (_character == null || _character.IsDead || _character.TileChecker == null
+                || _battleManager == null || _blocker == null)
             {
                 return;
             }

@@ -13,7 +13,9 @@ namespace LordAmbermaze.Sounds
     
     public enum EventType
     {
-        Action
+        Action,
+        Hit,
+        Death
     }
     
     public class Sounds: MonoBehaviour
