@@ -1,3 +1,4 @@
+using System.Linq;
 using WELSANIA.Core;
 using LordAmbermaze.ActiveTiles;
 using LordAmbermaze.Core;

@@ -12,11 +12,9 @@ using UnityEngine;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void TweenCallback<in T>(T value);
     public delegate float EaseFunction(float time, float duration, float overshootOrAmplitude, float period);
 
     public enum LoopType { Restart, Yoyo, Incremental }
-    public enum UpdateType { Normal, Late, Fixed, Manual }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
     public enum PathType { Linear, CatmullRom, CubicBezier }
     public enum PathMode { Ignore, Full3D, TopDown2D, Sidescroller2D }
@@ -41,9 +39,6 @@ namespace DG.Tweening
 
         public static TweenerCore<float, float, FloatOptions> To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
             new TweenerCore<float, float, FloatOptions>(getter, setter, endValue, duration, FloatPlugin.Instance);
-
-        public static TweenerCore<int, int, NoOptions> To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) =>
-            new TweenerCore<int, int, NoOptions>(getter, setter, endValue, duration, IntPlugin.Instance);
 
         public static TweenerCore<Vector2, Vector2, VectorOptions> To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) =>
             new TweenerCore<Vector2, Vector2, VectorOptions>(getter, setter, endValue, duration, Vector2Plugin.Instance);
@@ -87,21 +82,6 @@ namespace DG.Tweening
             return n;
         }
 
-        public static int Complete(object targetOrId, bool withCallbacks = false)
-        {
-            int n = 0;
-            foreach (var t in TweenManager.Filter(targetOrId))
-                if (t.loops >= 0)
-                {
-                    t.Complete(withCallbacks);
-                    n++;
-                }
-            return n;
-        }
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false) =>
-            TweenManager.Filter(targetOrId).Any(t => !alsoCheckIfIsPlaying || t.isPlaying);
-
         public static int TotalActiveTweens() => TweenManager.Live().Count();
         public static int TotalPlayingTweens() => TweenManager.Live().Count(t => t.isPlaying);
 
@@ -121,7 +101,6 @@ namespace DG.Tweening
         public float timeScale = 1f;
         public object id;
         public object target;
-        public UpdateType updateType;
         public bool isIndependentUpdate;
         public TweenCallback onPlay, onPause, onRewind, onUpdate, onStepComplete, onComplete, onKill;
         public float easeOvershootOrAmplitude = DOTween.defaultEaseOvershootOrAmplitude;
@@ -320,7 +299,7 @@ namespace DG.Tweening
         {
             if (!creationLocked && active)
                 return false;
-            Debug.LogWarning($"DOTWEEN ► The Sequence has started and is now locked: you can't {what} anymore");
+            Debug.LogWarning($"DOTWEEN ► The Sequence has started (or was killed) and is now locked: you can't {what} anymore");
             return true;
         }
 

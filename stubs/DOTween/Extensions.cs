@@ -6,20 +6,6 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
-        {
-            if (t != null && t.active && !t.creationLocked)
-                t.autoKill = autoKillOnCompletion;
-            return t;
-        }
-
-        public static T SetId<T>(this T t, object objectId) where T : Tween
-        {
-            if (t != null && t.active)
-                t.id = objectId;
-            return t;
-        }
-
         public static T SetTarget<T>(this T t, object target) where T : Tween
         {
             if (t != null && t.active)
@@ -56,43 +42,11 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween
-        {
-            if (t != null && t.active)
-                t.easeOvershootOrAmplitude = overshoot;
-            return t.SetEase(ease);
-        }
-
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.easeOvershootOrAmplitude = amplitude;
-                t.easePeriod = period;
-            }
-            return t.SetEase(ease);
-        }
-
-        public static T SetEase<T>(this T t, EaseFunction customEase) where T : Tween
-        {
-            if (t != null && t.active)
-            {
-                t.easeType = Ease.INTERNAL_Custom;
-                t.customEase = customEase;
-            }
-            return t;
-        }
-
         /// <summary>True: the tween runs on unscaled time (it goes on while Time.timeScale is 0).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => SetUpdate(t, UpdateType.Normal, isIndependentUpdate);
-
-        public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
         {
             if (t != null && t.active)
-            {
-                t.updateType = updateType;
                 t.isIndependentUpdate = isIndependentUpdate;
-            }
             return t;
         }
 
@@ -119,13 +73,6 @@ namespace DG.Tweening
         {
             if (t != null && t.active)
                 t.onStart = action;
-            return t;
-        }
-
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active)
-                t.onPlay = action;
             return t;
         }
 
@@ -157,7 +104,6 @@ namespace DG.Tweening
         public static Sequence AppendInterval(this Sequence s, float interval) => s?.DoAppendInterval(interval);
         public static Sequence PrependInterval(this Sequence s, float interval) => s?.DoPrependInterval(interval);
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s?.DoInsertCallback(s.duration, callback);
-        public static Sequence PrependCallback(this Sequence s, TweenCallback callback) => s?.DoInsertCallback(0f, callback);
         public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => s?.DoInsertCallback(atPosition, callback);
     }
 
@@ -201,14 +147,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static void TogglePause(this Tween t)
-        {
-            if (t != null && t.isPlaying)
-                t.Pause();
-            else
-                t.Play();
-        }
-
         public static void Rewind(this Tween t, bool includeDelay = true)
         {
             if (t == null || !t.active || t.isSequenced)
@@ -230,33 +168,12 @@ namespace DG.Tweening
             t.isPlaying = true;
         }
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.active || t.isSequenced)
-                return;
-            t.elapsedDelay = t.delay;
-            t.isPlaying = andPlay;
-            if (t.Goto(to, false, false) && t.autoKill)
-                t.DoKill();
-        }
-
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
         public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
-        public static int CompletedLoops(this Tween t) => t != null && t.active ? t.completedLoops : 0;
         public static int Loops(this Tween t) => t != null && t.active ? t.loops : 0;
-        public static float Delay(this Tween t) => t != null && t.active ? t.delay : 0f;
         public static float Duration(this Tween t, bool includeLoops = true) => t == null || !t.active ? 0f : includeLoops ? t.FullDuration : t.duration;
         public static float Elapsed(this Tween t, bool includeLoops = true) => t == null || !t.active ? 0f : includeLoops ? t.fullPosition : t.position;
-
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.active)
-                return 0f;
-            if (includeLoops)
-                return t.loops < 0 || t.FullDuration <= 0f ? (t.isComplete ? 1f : 0f) : t.fullPosition / t.FullDuration;
-            return t.duration <= 0f ? 1f : t.position / t.duration;
-        }
 
         /// <summary>The share of the current loop, counted backwards while a yoyo loop goes back.</summary>
         public static float ElapsedDirectionalPercentage(this Tween t)

@@ -54,11 +54,6 @@ namespace DG.Tweening.Plugins.Options
         void Reset();
     }
 
-    public struct NoOptions : IPlugOptions
-    {
-        public void Reset() { }
-    }
-
     public struct FloatOptions : IPlugOptions
     {
         public bool snapping;
@@ -194,17 +189,6 @@ namespace DG.Tweening.Plugins
             float v = e >= 1f && increments == 0 ? t.endValue : t.startValue + t.changeValue * (increments + e);
             return t.plugOptions.snapping ? (float)Math.Round(v) : v;
         }
-    }
-
-    internal sealed class IntPlugin : ABSTweenPlugin<int, int, NoOptions>
-    {
-        internal static readonly IntPlugin Instance = new IntPlugin();
-        internal override int ConvertToStartValue(TweenerCore<int, int, NoOptions> t, int value) => value;
-        internal override void SetRelativeEndValue(TweenerCore<int, int, NoOptions> t) => t.endValue += t.startValue;
-        internal override void SetChangeValue(TweenerCore<int, int, NoOptions> t) => t.changeValue = t.endValue - t.startValue;
-
-        internal override int Evaluate(TweenerCore<int, int, NoOptions> t, float e, int increments) =>
-            e >= 1f && increments == 0 ? t.endValue : (int)Math.Round(t.startValue + t.changeValue * (increments + e));
     }
 
     internal sealed class Vector2Plugin : ABSTweenPlugin<Vector2, Vector2, VectorOptions>

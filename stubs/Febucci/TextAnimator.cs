@@ -37,7 +37,7 @@ namespace Febucci.UI.Core
         }
 
         /// <summary>The text as shown, without tags.</summary>
-        public string text => _text;
+        internal string ShownText => _text;
 
         public int CharactersCount => _text.Length;
         public int maxVisibleCharacters => _visible;
@@ -144,7 +144,7 @@ namespace Febucci.UI.Core
                     return;
                 }
                 anim.SetVisibleCount(shown + 1);
-                onCharacterVisible.Invoke(anim.text[shown]);
+                onCharacterVisible.Invoke(anim.ShownText[shown]);
                 _wait = GetWaitAppearanceTimeOf(shown);
             }
         }
@@ -195,7 +195,7 @@ namespace Febucci.UI
 
         protected override float GetWaitAppearanceTimeOf(int charIndex)
         {
-            string text = TextAnimator.text;
+            string text = TextAnimator.ShownText;
             if (charIndex >= text.Length - 1 && !waitForLastCharacter)
                 return 0f;
             char c = text[charIndex];

@@ -34,37 +34,24 @@ namespace UnityEngine.Rendering.PostProcessing
     }
 
     [Serializable] public sealed class FloatParameter : ParameterOverride<float> { }
-    [Serializable] public sealed class IntParameter : ParameterOverride<int> { }
     [Serializable] public sealed class BoolParameter : ParameterOverride<bool> { }
-    [Serializable] public sealed class ColorParameter : ParameterOverride<Color> { }
 
     [Serializable]
     public class PostProcessEffectSettings : ScriptableObject
     {
         public bool active = true;
         public BoolParameter enabled = new BoolParameter { overrideState = true, value = false };
-
-        public virtual bool IsEnabledAndSupported() => enabled.value;
     }
 
     [Serializable]
     public sealed class ColorGrading : PostProcessEffectSettings
     {
-        public FloatParameter postExposure = new FloatParameter();
-        public FloatParameter temperature = new FloatParameter();
-        public FloatParameter tint = new FloatParameter();
-        public ColorParameter colorFilter = new ColorParameter { value = Color.white };
-        public FloatParameter hueShift = new FloatParameter();
-        public FloatParameter saturation = new FloatParameter();
-        public FloatParameter brightness = new FloatParameter();
-        public FloatParameter contrast = new FloatParameter();
+        [Range(-100f, 100f)] public FloatParameter saturation = new FloatParameter { value = 0f };
     }
 
     public sealed class PostProcessProfile : ScriptableObject
     {
         public List<PostProcessEffectSettings> settings = new List<PostProcessEffectSettings>();
-
-        public T AddSettings<T>() where T : PostProcessEffectSettings => (T)AddSettings(CreateInstance<T>());
 
         public PostProcessEffectSettings AddSettings(PostProcessEffectSettings effect)
         {
@@ -74,23 +61,14 @@ namespace UnityEngine.Rendering.PostProcessing
             return effect;
         }
 
-        public void RemoveSettings<T>() where T : PostProcessEffectSettings => settings.RemoveAll(s => s is T);
-        public bool HasSettings<T>() where T : PostProcessEffectSettings => HasSettings(typeof(T));
         public bool HasSettings(Type type) => settings.Any(s => s.GetType() == type);
         public T GetSetting<T>() where T : PostProcessEffectSettings => settings.OfType<T>().FirstOrDefault();
-
-        public bool TryGetSettings<T>(out T outSetting) where T : PostProcessEffectSettings
-        {
-            outSetting = GetSetting<T>();
-            return outSetting != null;
-        }
     }
 
     public sealed class PostProcessVolume : MonoBehaviour
     {
         public PostProcessProfile sharedProfile;
         public bool isGlobal;
-        public float blendDistance;
         [Range(0f, 1f)] public float weight = 1f;
         public float priority;
 
@@ -113,8 +91,6 @@ namespace UnityEngine.Rendering.PostProcessing
         }
 
         internal PostProcessProfile profileRef => _profile != null ? _profile : sharedProfile;
-
-        public bool HasInstantiatedProfile() => _profile != null;
 
         private void OnEnable() => PostProcessManager.instance.volumes.Add(this);
         private void OnDisable() => PostProcessManager.instance.volumes.Remove(this);

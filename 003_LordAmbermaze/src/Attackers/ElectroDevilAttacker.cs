@@ -67,11 +67,11 @@ namespace LordAmbermaze.Attackers
             if (active)
             {
                 // Keyed by this instance's id, so removing it clears only this enemy's marker.
-                SingletonOne<TargetHighlightManager>.Instance.PermanentBlinkTargets(GetInstanceID(), new Vector2[] {lastPlayerPos});
+                SingletonOne<CellHighlightManager>.Instance.PermanentBlinkTargets(GetInstanceID(), new Vector2[] {lastPlayerPos});
             }
             else
             {
-                SingletonOne<TargetHighlightManager>.Instance.RemoveHighlightTargets(GetInstanceID());
+                SingletonOne<CellHighlightManager>.Instance.RemoveHighlightTargets(GetInstanceID());
             }
         }
 

@@ -192,11 +192,11 @@ namespace LordAmbermaze.Attackers
 		{
 			if (active)
 			{
-				TargetHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(), attackCells, CellHighlightType.Red);
+				CellHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(), attackCells, CellHighlightType.Red);
 			}
 			else
 			{
-				TargetHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
+				CellHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
 			}
 		}
 		private void OnDisable()

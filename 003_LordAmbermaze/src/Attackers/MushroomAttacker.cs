@@ -85,10 +85,10 @@ namespace LordAmbermaze.Attackers
             {
                 // The instance ID keys the blink, so RemovePermanentBlinkCells clears only this
                 // attacker's cell.
-                TargetHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(), new[] { (Vector2)transform.position + _customDirection }, CellHighlightType.Red);
+                CellHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(), new[] { (Vector2)transform.position + _customDirection }, CellHighlightType.Red);
                 return;
             }
-            TargetHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
+            CellHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
         }
 
         private void OnDisable()

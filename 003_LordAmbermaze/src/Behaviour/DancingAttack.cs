@@ -98,7 +98,7 @@ namespace LordAmbermaze.Behaviour
         private void PrepareAttack(AttackType attackType)
         {
             var offsets = attacksDict[attackType];
-            TargetHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(),
+            CellHighlightManager.Instance.PermanentBlinkCells(GetInstanceID(),
                 offsets
                     .Select(cell => (Vector2)cell + zoneDelta)
                     .ToList(),
@@ -107,7 +107,7 @@ namespace LordAmbermaze.Behaviour
 
         void ClearCells()
         {
-            TargetHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
+            CellHighlightManager.Instance.RemovePermanentBlinkCells(GetInstanceID());
         }
 
         /// <summary>

@@ -55,6 +55,16 @@ namespace LordAmbermaze.CellHighlight
         /// <summary>
         /// Removes both the coloured and the blinking cells of the id.
         /// </summary>
+        public void PermanentBlinkTargets(int id, IEnumerable<Vector2> targets)
+        {
+            PermanentBlinkCells(id, targets, CellHighlightType.Red);
+        }
+
+        public void RemoveHighlightTargets(int id)
+        {
+            RemoveHighlightCells(id);
+        }
+
         public void RemoveHighlightCells(int id)
         {
             RemoveCellsColor(id);

@@ -7,7 +7,7 @@ namespace LordAmbermaze.Core
 	public interface IBattleCollider
 	{
 		Transform BattleTransform { get; }
-		void Init(IDamageable damageable, IMoveConnector battleUnitConnector, Group group);
+		void Init(IDamageable damageable, IMoveConnector battleUnitConnector = null, Group group = Group.None);
 		IMoveConnector GetMoveable();
 		void Hit(DamageDetails damageDetails);
 		void AddDebuff(DebuffDetails debuffDetails);

@@ -8,6 +8,6 @@ namespace LordAmbermaze.Cutscenes
     [System.Serializable]
     public class CustomUnityEvent
     {
-        public UnityEvent @event;
+        public UnityEvent event_;
     }
 }

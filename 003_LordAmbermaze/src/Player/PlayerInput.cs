@@ -29,6 +29,21 @@ namespace LordAmbermaze.Player
         /// </summary>
         public event Action SkillUsed;
 
+        /// <summary>
+        /// Pause, windows, dialogs, cutscenes and scripted moves hold the hero's input; the blocks
+        /// the skills themselves take are not among them.
+        /// </summary>
+        private static readonly CommonBlocks[] WindowCommonBlocks =
+        {
+            CommonBlocks.Pause, CommonBlocks.Player, CommonBlocks.InGameInput, CommonBlocks.Main,
+            CommonBlocks.ScriptedMove, CommonBlocks.Transition, CommonBlocks.SCREEN, CommonBlocks.Stop,
+            CommonBlocks.ChangeActiveFloor, CommonBlocks.CatalogOpened, CommonBlocks.Tutor, CommonBlocks.Map
+        };
+        private static readonly Blocks[] WindowBlocks =
+        {
+            Blocks.Dialog, Blocks.Info, Blocks.Cutscene, Blocks.MapClosed, Blocks.BoxOpened, Blocks.LetterOpened
+        };
+
         private readonly InputModeState _inputMode = new InputModeState();
         private ISkillActionsManager _skillActionsManager;
         private IBattleManager _battleManager;
@@ -137,9 +152,9 @@ namespace LordAmbermaze.Player
 
         private bool IsBlocked()
         {
-            return CommonBlocker.IsBlocked(CommonBlocks.Pause)
-                || (_battleManager != null && _battleManager.IsTurnActive)
-                || (_blocker != null && (_blocker.IsBlocked(Blocks.Dialog) || _blocker.IsBlocked(Blocks.Info)));
+            return (_battleManager != null && _battleManager.IsTurnActive)
+                || Array.Exists(WindowCommonBlocks, CommonBlocker.IsBlocked)
+                || (_blocker != null && Array.Exists(WindowBlocks, _blocker.IsBlocked));
         }
     }
 }

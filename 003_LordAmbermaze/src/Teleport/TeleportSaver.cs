@@ -1,5 +1,6 @@
 using System;
 using LordAmbermaze.Core;
+using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Level;
 using LordAmbermaze.Player;
