@@ -1,9 +1,10 @@
 namespace LordAmbermaze.Player
 {
     /// <summary>
-    /// Marks the component that shows the hero's attack buffs on the sprite.
+    /// Shows the hero's attack buffs on the sprite; UpdateEffect refreshes them.
     /// </summary>
     public interface IPlayerAttackEffect
     {
+        void UpdateEffect();
     }
 }

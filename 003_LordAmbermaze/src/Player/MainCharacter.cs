@@ -62,10 +62,15 @@ namespace LordAmbermaze.Player
             _tileChecker.Init(battleManager.BattleGround, transform, _interactableSlots, this);
 
             _damageHandler?.Init(transform);
+            foreach (var attackArea in GetComponentsInChildren<IPlayerAttackArea>())
+            {
+                attackArea.Init(battleManager, transform);
+            }
             foreach (var attacker in GetComponentsInChildren<IAttacker>())
             {
                 attacker.Init(battleManager, transform);
             }
+            GetComponentInChildren<IInteractionsManager>()?.Init(transform);
             _battleCollider?.Init(this, this, Group.Ally);
             _battleGround?.RegisterPlayer(this, _battleCollider, transform.position);
             return _battleCollider;

@@ -1,6 +1,7 @@
 using WELSANIA.Core;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Core;
+using LordAmbermaze.Interactions;
 using LordAmbermaze.Player.Skills;
 using LordAmbermaze.Player.State;
 using LordAmbermaze.Stats;
@@ -10,9 +11,9 @@ namespace LordAmbermaze.Player
 {
     /// <summary>
     /// Moves the hero from the direction input: each press is one turn, a step where the tile
-    /// checker allows it or a strike at a monster in the way, after which the battle manager runs
-    /// the monsters' turn. A press against a wall only turns the hero. Presses made while a turn
-    /// runs are kept and played once it is over.
+    /// checker allows it, a strike at a monster in the way or the use of a thing in the way, after
+    /// which the battle manager runs the monsters' turn. A press against a wall only turns the
+    /// hero. Presses made while a turn runs are kept and played once it is over.
     /// </summary>
     public class PlayerBehaviour : MonoBehaviour
     {
@@ -21,6 +22,7 @@ namespace LordAmbermaze.Player
         private BattleManager _battleManager;
         private MainCharacter _character;
         private PlayerInput _playerInput;
+        private IInteractionsManager _interactions;
         private Vector2 _savedDirection;
 
         protected ISkillActionsManager SkillActionsManager { get; private set; }
@@ -29,6 +31,7 @@ namespace LordAmbermaze.Player
         {
             _character = GetComponent<MainCharacter>() ?? GetComponentInParent<MainCharacter>();
             _playerInput = GetComponent<PlayerInput>() ?? GetComponentInChildren<PlayerInput>();
+            _interactions = GetComponentInChildren<IInteractionsManager>();
             SkillActionsManager = GetComponentInChildren<ISkillActionsManager>();
         }
 
@@ -159,7 +162,17 @@ namespace LordAmbermaze.Player
             var tileChecker = _character.TileChecker;
             tileChecker.UpdateChecker(direction);
 
-            if (tileChecker.CouldAttack())
+            var interactable = _interactions != null
+                ? _battleManager.BattleGround.CheckComponent<IInteractable>(_character.CurrentPos + direction)
+                : null;
+
+            if (interactable != null && interactable.Available)
+            {
+                EventManager.TriggerEvent(EventList.BeforeMovementStart);
+                _character.Turn(direction);
+                _interactions.Interact(interactable, _battleManager.MakeTurn);
+            }
+            else if (tileChecker.CouldAttack())
             {
                 EventManager.TriggerEvent(EventList.BeforeMovementStart);
                 _character.Attack(direction);
