@@ -12,11 +12,19 @@ using WELSANIA.Menu;
 
 public static class Scenes
 {
-    public const string First = "Main menu";
+    public const string First = "Trailer";
 
     public static void Register()
     {
+        Host.RegisterScene("Trailer", Trailer);
         Host.RegisterScene("Main menu", MainMenu);
+    }
+
+    /// <summary>The first scene: the trailer waits for Use or Jump and opens the main menu.</summary>
+    private static void Trailer()
+    {
+        Systems();
+        new GameObject("Trailer").AddComponent<LordAmbermaze.Trailer>();
     }
 
     private static readonly AudioMixer Mixer = new AudioMixer { name = "Master" };
@@ -91,12 +99,22 @@ public static class Scenes
 
         var open = Label(Ui("Menu/SettingsButton", canvas), "Settings").gameObject.AddComponent<Button>();
         open.onClick.AddListener(manager.Activate);
+        var init = Ui("Menu", canvas).gameObject.AddComponent<LordAmbermaze.ScenesManagement.StartInitScene>();
+        var newGame = Label(Ui("Menu/NewGameButton", canvas), "NewGame").gameObject.AddComponent<Button>();
+        newGame.onClick.AddListener(() => LordAmbermaze.Depot.Storage.Instance.StartNew());
+        newGame.onClick.AddListener(init.Execute);
+        var proceed = Label(Ui("Menu/ContinueButton", canvas), "Continue").gameObject.AddComponent<Button>();
+        proceed.onClick.AddListener(init.Execute);
+        Ui("Version", canvas).gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<LordAmbermaze.Core.Version>();
     }
 
-    /// <summary>What every scene holds: input, sounds, music player, localization preload.</summary>
+    /// <summary>What the game keeps across scenes: input, sounds, music player, localization preload.</summary>
     private static void Systems()
     {
+        if (GameObject.Find("Systems") != null)
+            return;
         var systems = new GameObject("Systems");
+        UnityEngine.Object.DontDestroyOnLoad(systems);
         systems.AddComponent<Rewired.InputManager>();
         systems.AddComponent<LocalizationHelper>();
         var sounds = new GameObject("SoundManager").AddComponent<SoundManager>();

@@ -18,7 +18,7 @@ public class SettingsMenuTests : EngineTest
     public void TheMenuOpensPausesChangesAVolumeAppliesAndCloses()
     {
         Scenes.Register();
-        SceneManager.LoadScene(Scenes.First);
+        SceneManager.LoadScene("Main menu");
         Host.Frames(3);
         const string settings = "Canvas/SettingsMenu/Settings";
         Assert.False(Shown(settings));
@@ -61,7 +61,7 @@ public class SettingsMenuTests : EngineTest
     public void AHeldBlockKeepsTheMenuFromReadingInput()
     {
         Scenes.Register();
-        SceneManager.LoadScene(Scenes.First);
+        SceneManager.LoadScene("Main menu");
         Host.Frames(3);
         GameObject.Find("Canvas/Menu/SettingsButton").GetComponent<Button>().onClick.Invoke();
         CommonBlocker.Block(CommonBlocks.Dialog);

@@ -63,9 +63,10 @@ namespace LordAmbermaze.Monsters
         public bool ShouldBeKilled => WillBeKilled;
 
         /// <summary>
-        /// Whether the room counts as cleared only once this monster is dead.
+        /// Whether the room counts as cleared only once this monster is dead; a unit with no
+        /// health cannot be killed and never counts.
         /// </summary>
-        public bool NeedBeKilled => _needBeKilled && IsMonster();
+        public bool NeedBeKilled => _needBeKilled && IsMonster() && _health != null;
 
         public bool IsObject() => InteractableSlots.SlotType != SlotType.Enemy;
         public bool IsMonster() => !IsObject();
