@@ -275,6 +275,7 @@ namespace LordAmbermaze.Player
             IsMoving = false;
             _battleGround?.SetPlayerPos(transform.position);
             _battleManager?.Blocker.Unblock(Blocks.CELL_MOVE_DONE);
+            GetComponentInChildren<ICellEffector>()?.Check();
         }
     }
 }

@@ -42,7 +42,7 @@ namespace LordAmbermaze.DamageHandler.Logic
             }
 
             // Below 0.01 counts as dead, so a leftover of 0.005 still kills.
-            if (_health.ChangeHealth(-damageDetails.Amount) < 0.01f)
+            if (_health.ChangeHealth(-damageDetails.Amount, damageDetails.IgnoreShield) < 0.01f)
             {
                 _killed = true;
                 _onDeath?.Invoke();
