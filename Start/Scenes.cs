@@ -18,6 +18,7 @@ public static class Scenes
     {
         Host.RegisterScene("Trailer", Trailer);
         Host.RegisterScene("Main menu", MainMenu);
+        GameScenes.Register();
     }
 
     /// <summary>The first scene: the trailer waits for Use or Jump and opens the main menu.</summary>

@@ -327,6 +327,7 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         AdminSettings.IS_FOR_TESTERS = true;
         Assert.Equal("v. " + Application.version + "devg", Label());
 
+        Assert.Equal("en", MultiLocalization.Instance.pref_lang);
         PlayerPrefs.SetString("lang", "ru");
         Host.RunInitializeMethods(RuntimeInitializeLoadType.BeforeSceneLoad, typeof(LanguageInitializer).Assembly);
         Assert.Equal("ru", LocalizationSettings.SelectedLocale.Identifier.Code);

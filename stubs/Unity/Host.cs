@@ -647,6 +647,36 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>
+        /// As Unity's serializer leaves them, a new component's or asset's serialized strings,
+        /// arrays, lists and serializable classes are empty rather than null.
+        /// </summary>
+        internal static void FillSerialized(object target, int depth)
+        {
+            if (depth > 7)
+                return;
+            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f) || f.GetValue(target) != null)
+                        continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string))
+                        f.SetValue(target, "");
+                    else if (ft.IsArray && ft.GetArrayRank() == 1)
+                        f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(target, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                             && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        var value = Activator.CreateInstance(ft);
+                        FillSerialized(value, depth + 1);
+                        f.SetValue(target, value);
+                    }
+                }
+        }
+
         private static bool IsSerialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.IsLiteral)

@@ -175,6 +175,7 @@ namespace UnityEngine
                 return rect;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Host.FillSerialized(c, 0);
             c.gameObject_ = this;
             components.Add(c);
             Host.OnComponentAdded(c);
@@ -396,6 +397,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Host.FillSerialized(so, 0);
             so.name = "";
             Host.Send(so, "Awake", null);
             Host.Send(so, "OnEnable", null);
