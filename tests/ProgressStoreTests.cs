@@ -30,7 +30,6 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         Dispose();
     }
 
-    /// <summary>Counts how often the event fires during this test.</summary>
     private int[] Listen(string eventName)
     {
         var count = new int[1];
@@ -52,8 +51,7 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
 
         storage.Assign(StorageType.Permanent, "P::fish", 2);
         storage.Assign(StorageType.GameSave, "P::fish", 1);
-        Assert.Equal(3, storage.get(StorageType.Counters, "P::fish"));
-        Assert.True(storage.IsSet("P::fish"));
+        Assert.True(storage.IsSet("P::fish") && storage.get(StorageType.Counters, "P::fish") == 3);
         storage.Subtract(StorageType.Memory, "P::fish", 5);
         Assert.Equal(0, storage.Get("P::fish"));
 
@@ -66,11 +64,10 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         var itemsChanged = Listen(CommonEventList.ItemsChanged);
         storage.Assign(StorageType.Item, "14", 2);
         storage.Subtract(StorageType.Equipment, "14", 1);
-        Assert.Equal(1, storage.DataS.items.Get(14));
-        Assert.Equal(2, itemsChanged[0]);
+        Assert.Equal((1, 2), (storage.DataS.items.Get(14), itemsChanged[0]));
         Assert.True(storage.EnoughAmount(StorageType.Item, "14", 1));
         Assert.False(storage.EnoughAmount(StorageType.Item, "14", 2));
-        Assert.True(storage.Test(StorageType.Inventory, "14", 1, comparators.gte));
+        Assert.True(storage.Test(StorageType.Equipment, "14", 1, comparators.gte));
         Assert.False(storage.Test(StorageType.Item, "15", 1, comparators.gte));
         Assert.ThrowsAny<System.Exception>(() => storage.Subtract(StorageType.Item, "14", 2));
         Assert.Equal(1, storage.DataS.items.Get(14));
@@ -139,11 +136,8 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         Assert.True(storage.IsSaveCheckpointNeed(storage.DataS));
 
         storage.LooseProgressToCheckpoint();
-        Assert.Equal(1, storage.Get("chest"));
-        Assert.Equal(1, storage.Get("P::statue"));
-        Assert.Equal(1, storage.Get("LP::lever"));
-        Assert.Equal(0, storage.DataS.Estus);
-        Assert.Equal(3, storage.DataS.CurHp);
+        Assert.Equal((1f, 1f, 1f), (storage.Get("chest"), storage.Get("P::statue"), storage.Get("LP::lever")));
+        Assert.Equal((0, 3f), (storage.DataS.Estus, storage.DataS.CurHp));
         Assert.True(storage.DataS.DroppedDeathBag.HaveDeathBagInRoom(room));
 
         storage.Assign(StorageType.Counters, "chest", 1);
@@ -151,14 +145,11 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         storage.Assign(StorageType.Counters, "chest", 1);
         storage.Assign(StorageType.Counters, "P::statue", 1);
         storage.LooseProgress();
-        Assert.Equal(2, storage.Get("chest"));
-        Assert.Equal(2, storage.Get("P::statue"));
+        Assert.Equal((2f, 2f), (storage.Get("chest"), storage.Get("P::statue")));
 
         storage.DataS.LevelPlayTime = 40;
         storage.LooseLevelProgress();
-        Assert.Equal(0, storage.Get("LP::lever"));
-        Assert.Equal(2, storage.Get("P::statue"));
-        Assert.Equal(0, storage.DataS.LevelPlayTime);
+        Assert.Equal((0f, 2f, 0f), (storage.Get("LP::lever"), storage.Get("P::statue"), storage.DataS.LevelPlayTime));
     }
 
     [Fact]
@@ -186,9 +177,7 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
 
         var price = new Price(StorageType.Coins, ResType.Gold, 10);
         var sale = price.CreateSalePrice(25);
-        Assert.Equal(8, sale.GetAmount());
-        Assert.Equal(0, price.CreateSalePrice(100).GetAmount());
-        Assert.Equal(15, price.Add(5).GetAmount());
+        Assert.Equal((8f, 0f, 15f), (sale.GetAmount(), price.CreateSalePrice(100).GetAmount(), price.Add(5).GetAmount()));
         Assert.True(sale.EnoughAmount());
         sale.Spend();
         Assert.Equal(12, storage.get(StorageType.Coins, ResType.Gold));
@@ -204,12 +193,9 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         Stat.PlayerDeath();
         Stat.PlayerDeath();
         Stat.SecretFound();
-        Assert.Equal(2, storage.Get("LP::Death"));
-        Assert.Equal(2, storage.Get("P::Death"));
-        Assert.Equal(1, storage.Get("P::SecretFound"));
+        Assert.Equal((2f, 2f, 1f), (storage.Get("LP::Death"), storage.Get("P::Death"), storage.Get("P::SecretFound")));
         storage.LooseLevelProgress();
-        Assert.Equal(0, storage.Get("LP::Death"));
-        Assert.Equal(2, storage.Get("P::Death"));
+        Assert.Equal((0f, 2f), (storage.Get("LP::Death"), storage.Get("P::Death")));
     }
 
     private static SimpleSaver Lever(UnityAction onSaved, UnityAction onAction)
@@ -235,8 +221,7 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         Assert.Equal(0, saved);
         lever.Do();
         lever.Do();
-        Assert.Equal(2, acted);
-        Assert.Equal(1, Storage.Instance.Get(lever.ID));
+        Assert.Equal((2, 1f), (acted, Storage.Instance.Get(lever.ID)));
         Storage.Instance.Save("save0");
 
         Host.Reset();
@@ -306,8 +291,7 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
         PlayerState.AddOverHp(1.5f);
         PlayerState.AddOverHp(1.5f);
         PlayerState.OnHpChange -= onHp;
-        Assert.Equal((3f, 2), (data.OverHp, hpChanges));
-        Assert.Equal(3f, data.CurHp);
+        Assert.Equal((3f, 2, 3f), (data.OverHp, hpChanges, data.CurHp));
     }
 
     [Fact]

@@ -5,8 +5,8 @@ using WELSANIA.Core.Depot;
 namespace WELSANIA.Core
 {
     /// <summary>
-    /// A cost deducted from BaseStorage. Only Statistics, Inventory and Resources can be spent; any
-    /// other type throws.
+    /// A cost deducted from BaseStorage. Only Statistics, Inventory, Resources and Item can be
+    /// spent; any other type throws.
     /// </summary>
     [Serializable]
     public class BasePrice
@@ -25,7 +25,7 @@ namespace WELSANIA.Core
         public virtual void Spend()
         {
             if (storage == StorageType.Statistics || storage == StorageType.Inventory ||
-                storage == StorageType.Resources)
+                storage == StorageType.Resources || storage == StorageType.Item)
             {
                 BaseStorage.Instance.Subtract(storage, key, value);
             }
@@ -53,12 +53,12 @@ namespace WELSANIA.Core
         }
 
         /// <summary>
-        /// Statistics can be spent but not checked here; only Inventory and Resources pass, and
-        /// every other type throws.
+        /// Statistics can be spent but not checked here; only Inventory, Resources and Item pass,
+        /// and every other type throws.
         /// </summary>
         public virtual bool EnoughAmount()
         {
-            if (storage == StorageType.Inventory || storage == StorageType.Resources)
+            if (storage == StorageType.Inventory || storage == StorageType.Resources || storage == StorageType.Item)
             {
                 return BaseStorage.Instance.EnoughAmount(storage, key, value);
             }

@@ -40,6 +40,7 @@ namespace WELSANIA.Core
         PlayerSkill = 10,
         None = 11,
         Souls = 12,
+        Item = 13,
         Statistics = Counters,
         Counter = Counters,
         GameSave = Counters,
@@ -76,8 +77,7 @@ namespace WELSANIA.Core
         Lighter = Resources,
         Coins = Resources,
         Stone = Resources,
-        Item = Inventory,
-        Equipment = Inventory,
+        Equipment = Item,
         Armor = Armors,
     }
 

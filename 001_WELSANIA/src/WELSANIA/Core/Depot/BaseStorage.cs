@@ -37,7 +37,7 @@ namespace WELSANIA.Core.Depot {
     }
 
     public virtual void Subtract(StorageType storageType, string key, float value) {
-      if (storageType == StorageType.Resources) {
+      if (storageType == StorageType.Resources || storageType == StorageType.Inventory) {
         Data.resources.Subtract(key, (int) value);
         EventManager.TriggerEvent("resource");
         EventManager.TriggerEvent("resource:" + key);
@@ -51,7 +51,7 @@ namespace WELSANIA.Core.Depot {
     }
 
     public virtual bool EnoughAmount(StorageType storageType, string key, float value) {
-      return storageType == StorageType.Resources && Data.resources.EnoughAmount(key, (int) value);
+      return (storageType == StorageType.Resources || storageType == StorageType.Inventory) && Data.resources.EnoughAmount(key, (int) value);
     }
 
 
