@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,11 @@ public abstract class EngineTest : IDisposable
         Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         WELSANIA.Core.CommonBlocker.UnblockAll();
         PlayerPrefs.DeleteAll();
+        // A new process would start with no listeners and no hero systems.
+        ((System.Collections.IDictionary)typeof(WELSANIA.Core.EventManager)
+            .GetField("EventDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(LordAmbermaze.Player.State.GameMaster)
+            .GetField("_playerSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()

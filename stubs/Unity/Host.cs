@@ -28,7 +28,7 @@ namespace UnityEngine
         private static int _defer;
         private static bool _inFrame;
 
-        /// <summary>Called at the start of every frame, after time has advanced (input, tweens, ...).</summary>
+        /// <summary>Called at the start of every frame, after time has advanced and pending Starts have run (input, physics, tweens, ...).</summary>
         internal static event Action EarlyFrame;
 
         /// <summary>Called at the end of every frame, before destroyed objects are removed.</summary>
@@ -116,8 +116,8 @@ namespace UnityEngine
             try
             {
                 Time.Advance(FrameStep);
-                EarlyFrame?.Invoke();
                 StartPending();
+                EarlyFrame?.Invoke();
                 foreach (var mb in Behaviours.ToArray())
                     if (mb.started && Runs(mb))
                         Send(mb, "Update", null);
@@ -141,8 +141,9 @@ namespace UnityEngine
         /// <summary>Drops every object, scene, coroutine and timer, and resets the clock: a fresh player.</summary>
         public static void Reset()
         {
-            foreach (var go in Objects.ToArray())
-                DestroyNow(go);
+            for (int i = 0; i < 10 && Objects.Count > 0; i++)
+                foreach (var go in Objects.ToArray())
+                    DestroyNow(go);
             Objects.Clear();
             Behaviours.Clear();
             Coroutines.Clear();

@@ -20,12 +20,12 @@ namespace LordAmbermaze.Animations
         private Animator _animator;
         private Dictionary<AnimTypes, IAnimation> _animations = new Dictionary<AnimTypes, IAnimation>();
         private List<Action> _pendingActions = new List<Action>();
-        private Vector2 _lastDirection;
+        private Vector2 _lastDirection = Vector2.right;
 
         public Animator Animator => _animator;
         public Vector2 LastRotateDirection { get; private set; } = Vector2.right;
         /// <summary>
-        /// The unit direction last turned to, zero before any turn.
+        /// The unit direction last turned to, right before any turn.
         /// </summary>
         public Vector2Int GetLastDirection => new Vector2Int(Math.Sign(_lastDirection.x), Math.Sign(_lastDirection.y));
 

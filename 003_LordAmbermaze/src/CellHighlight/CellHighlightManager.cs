@@ -52,9 +52,6 @@ namespace LordAmbermaze.CellHighlight
             Release(blinking, id);
         }
 
-        /// <summary>
-        /// Removes both the coloured and the blinking cells of the id.
-        /// </summary>
         public void PermanentBlinkTargets(int id, IEnumerable<Vector2> targets)
         {
             PermanentBlinkCells(id, targets, CellHighlightType.Red);
@@ -65,6 +62,9 @@ namespace LordAmbermaze.CellHighlight
             RemoveHighlightCells(id);
         }
 
+        /// <summary>
+        /// Removes both the coloured and the blinking cells of the id.
+        /// </summary>
         public void RemoveHighlightCells(int id)
         {
             RemoveCellsColor(id);

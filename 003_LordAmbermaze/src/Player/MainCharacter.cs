@@ -51,6 +51,7 @@ namespace LordAmbermaze.Player
             _battleManager = battleManager;
             _battleGround = battleManager.BattleGround as BattleGround;
             GameMaster.MainCharacter = this;
+            PlayerState.PlayerLastPos = transform.position;
 
             _battleCollider = GetComponentInChildren<IBattleCollider>();
             _damageHandler = GetComponentInChildren<IDamageHandler>();

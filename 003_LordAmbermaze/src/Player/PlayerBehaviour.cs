@@ -147,6 +147,7 @@ namespace LordAmbermaze.Player
                 || _blocker.IsBlocked(Blocks.Cutscene)
                 || _blocker.IsBlocked(Blocks.MapClosed)
                 || _blocker.IsBlocked(Blocks.BoxOpened)
+                || _blocker.IsBlocked(Blocks.Intercept)
                 || _blocker.IsBlocked(Blocks.LetterOpened)
                 || _blocker.IsBlocked(Blocks.ChestOpening);
         }

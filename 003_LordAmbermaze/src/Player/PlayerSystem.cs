@@ -1,4 +1,5 @@
 using LordAmbermaze.Consumables.Items;
+using LordAmbermaze.Core;
 using LordAmbermaze.Consumables.Recovers;
 using LordAmbermaze.DropRewards;
 using LordAmbermaze.Player.ActiveEffects;
@@ -43,6 +44,7 @@ namespace LordAmbermaze.Player
                 new MonsterAppleHandler(),
                 new MonsterManaHandler()
             });
+            WELSANIA.Core.EventManager.StartListening(EventList.RoomChanged, ActiveEffectsManager.OnRoomChange);
         }
     }
 }

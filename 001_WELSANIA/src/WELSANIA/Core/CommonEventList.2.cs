@@ -145,7 +145,7 @@ namespace WELSANIA.Core
         Info,
         BoxOpened,
         Attacks,
-        Move = Movement,
+        Move = CELL_MOVE_DONE,
         DIALOG = Dialog,
     };
 

@@ -87,10 +87,8 @@ namespace LordAmbermaze.Player.Skills
 				{
 					return;
 				}
-				_onSkillActivate?.Invoke();
 			}
 				
-			// Runs for every shot, so outside tutor mode the callback fires twice per use.
 			_onSkillActivate?.Invoke();
 			_animManager.Turn(_skillUseDirection);
 			// Set before the animation so MakeUpdate ignores input while the bow is firing and the

@@ -137,8 +137,6 @@ namespace LordAmbermaze.Player.Skills
                 {
                     return;
                 }
-
-                _onSkillActivate?.Invoke();
             }
 
             _onSkillActivate?.Invoke();

@@ -134,10 +134,6 @@ namespace LordAmbermaze.Player.Skills
                 {
                     return;
                 }
-                
-                // Outside the tutorial the callback runs here and again below, so it fires twice
-                // per shot.
-                _onSkillActivate?.Invoke();
             }
             _onSkillActivate?.Invoke();
             _animManager.Turn(_skillUseDirection);

@@ -5,7 +5,8 @@ namespace WELSANIA.Core.UUID
 {
     /// <summary>
     /// An object the save remembers by its id: a counter under the id counts how often it was
-    /// used, up to counter_max. The id is the object's path in its scene unless one is set;
+    /// used, up to counter_max. The id is the object's path in its scene (names and places among
+    /// siblings, read the first time it is asked) unless one is set;
     /// copies spawned at run time get a new one through force_registrate.
     /// </summary>
     public class UUID : MonoBehaviour
@@ -69,7 +70,7 @@ namespace WELSANIA.Core.UUID
 
         private static string GetPath(Transform t)
         {
-            return t.parent == null ? t.name : GetPath(t.parent) + "/" + t.name;
+            return t.parent == null ? t.name : GetPath(t.parent) + "/" + t.name + "#" + t.GetSiblingIndex();
         }
     }
 }
