@@ -13,16 +13,17 @@ public abstract class EngineTest : IDisposable
 
     protected EngineTest()
     {
+        // A new process would start with no listeners and no hero systems. This comes first, as
+        // GameMaster's first use makes the save store, which the reset then drops.
+        typeof(LordAmbermaze.Player.State.GameMaster)
+            .GetField("_playerSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Host.Reset();
+        ((System.Collections.IDictionary)typeof(WELSANIA.Core.EventManager)
+            .GetField("EventDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Host.DataPath = DataDir;
         Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         WELSANIA.Core.CommonBlocker.UnblockAll();
         PlayerPrefs.DeleteAll();
-        // A new process would start with no listeners and no hero systems.
-        ((System.Collections.IDictionary)typeof(WELSANIA.Core.EventManager)
-            .GetField("EventDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        typeof(LordAmbermaze.Player.State.GameMaster)
-            .GetField("_playerSystem", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     public void Dispose()
