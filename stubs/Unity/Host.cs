@@ -42,8 +42,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>True when no coroutine, timer, scene load or destroy is waiting.</summary>
-        public static bool Idle => Coroutines.Count == 0 && Timers.Count == 0 && DestroyQueue.Count == 0 && !SceneManager.HasPending;
+        /// <summary>True when no coroutine, timer, scene load, destroy or tween with an end is waiting.</summary>
+        public static bool Idle => Coroutines.Count == 0 && Timers.Count == 0 && DestroyQueue.Count == 0 && !SceneManager.HasPending
+            && (DG.Tweening.DOTween.PlayingTweens()?.TrueForAll(t => t.loops < 0) ?? true);
 
         /// <summary>Makes a prefab: an object outside every scene, never awake, for Instantiate to copy.</summary>
         public static GameObject CreatePrefab(string name)
