@@ -24,28 +24,10 @@ using Object = UnityEngine.Object;
 /// <summary>Issue 7: enemy area attacks and beams, projectiles from their pool, the prefab creator's monsters.</summary>
 public class AttackerTests : EngineTest, System.IDisposable
 {
-    public AttackerTests()
-    {
-        // ButtonWrap and InputManagerC keep static state for the whole process: start as a fresh process would.
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
-    }
-
     void System.IDisposable.Dispose()
     {
         GameObject.Find("Room")?.SetActive(false);
         Dispose();
-    }
-
-    private static void Settle()
-    {
-        Host.Frames(3);
-        for (int i = 0; i < 600 && !Host.Idle; i++)
-            Host.Frame();
     }
 
     private static Vector2Int Cell(GameObject go) => ((Vector2)(go.transform.position - go.transform.root.position)).ToVector2Int();

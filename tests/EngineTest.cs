@@ -22,6 +22,14 @@ public abstract class EngineTest : IDisposable
             .GetField("EventDictionary", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Host.DataPath = DataDir;
         Host.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        // ButtonWrap and InputManagerC keep their input state for the whole process too, and the reset
+        // kills ButtonWrap's release-polling coroutine.
+        var flags = BindingFlags.NonPublic | BindingFlags.Static;
+        ((System.Collections.Generic.HashSet<string>)typeof(WELSANIA.Core.ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
+        typeof(WELSANIA.Core.ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
+        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(WELSANIA.Core.ButtonWrap).GetField("AxisDict", flags).GetValue(null))
+            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
+        typeof(WELSANIA.Core.InputManagerC).GetField("player", flags).SetValue(null, null);
         WELSANIA.Core.CommonBlocker.UnblockAll();
         PlayerPrefs.DeleteAll();
     }
@@ -31,6 +39,14 @@ public abstract class EngineTest : IDisposable
         Host.Reset();
         if (Directory.Exists(DataDir))
             Directory.Delete(DataDir, true);
+    }
+
+    /// <summary>Runs frames until nothing waits any more, as the start does after each command.</summary>
+    protected static void Settle()
+    {
+        Host.Frames(3);
+        for (int i = 0; i < 600 && !Host.Idle; i++)
+            Host.Frame();
     }
 
     /// <summary>An inactive object to fill in before it wakes, as a scene holds it.</summary>

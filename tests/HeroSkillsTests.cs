@@ -31,15 +31,10 @@ public class HeroSkillsTests : EngineTest, IDisposable
 
     public HeroSkillsTests()
     {
-        // ButtonWrap, InputManagerC, GameMaster and the stores keep their state for the whole process (a store made while
+        // GameMaster and the stores keep their state for the whole process (a store made while
         // the last test was torn down outlives the reset): start as a fresh one does.
         typeof(Storage).GetField("_instance", Any).SetValue(null, null);
         typeof(WELSANIA.Core.Depot.BaseStorage).GetField("_instance", Any).SetValue(null, null);
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", Any).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", Any).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", Any).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", Any).SetValue(null, null);
         typeof(GameMaster).GetField("_playerSystem", Any).SetValue(null, null);
     }
 
@@ -109,7 +104,7 @@ public class HeroSkillsTests : EngineTest, IDisposable
     }
 
     /// <summary>Runs a second (tweens do not count as waiting), then until nothing waits.</summary>
-    private static void Settle()
+    private new static void Settle()
     {
         Host.Run(1f);
         for (int i = 0; i < 600 && !Host.Idle; i++)

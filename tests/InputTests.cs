@@ -17,21 +17,6 @@ public class InputTests : EngineTest
 {
     private static readonly Guid Ps4Guid = new Guid("cd9718bf-a87a-44bc-8716-60a0def28a9f");
 
-    public InputTests()
-    {
-        // ButtonWrap and InputManagerC keep static state for the whole process; a Host.Reset kills
-        // the release-polling coroutine, so start every test as a fresh process would.
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (var axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-        {
-            var data = ((System.Collections.DictionaryEntry)axis).Value;
-            data.GetType().GetField("last_input").SetValue(data, false);
-        }
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
-    }
-
     private static void AddRewired() => new GameObject("Input").AddComponent<Rewired.InputManager>();
 
     private static InputPoller Poller(Action tick)

@@ -26,28 +26,10 @@ public class MonsterBehaviourTests : EngineTest, System.IDisposable
 {
     private const string Right = "MoveHorizontal+", Up = "MoveVertical+", Down = "MoveVertical-";
 
-    public MonsterBehaviourTests()
-    {
-        // ButtonWrap and InputManagerC keep static state for the whole process: start as a fresh process would.
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
-    }
-
     void System.IDisposable.Dispose()
     {
         GameObject.Find("Room")?.SetActive(false);
         Dispose();
-    }
-
-    private static void Settle()
-    {
-        Host.Frames(3);
-        for (int i = 0; i < 600 && !Host.Idle; i++)
-            Host.Frame();
     }
 
     private static void Press(string axis)

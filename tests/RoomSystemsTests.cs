@@ -29,13 +29,6 @@ public class RoomSystemsTests : EngineTest
 {
     public RoomSystemsTests()
     {
-        // ButtonWrap keeps its axis edges for the whole process: start as a fresh process would (see InputTests).
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
         new GameObject("Input").AddComponent<Rewired.InputManager>();
     }
 

@@ -33,13 +33,6 @@ public class RoomTilesTests : EngineTest
 
     public RoomTilesTests()
     {
-        // ButtonWrap and InputManagerC keep static state for the whole process: start as a fresh process would.
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
         new GameObject("Input").AddComponent<Rewired.InputManager>();
         Storage.Instance.StartNew();
     }

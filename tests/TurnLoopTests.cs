@@ -25,17 +25,6 @@ public class TurnLoopTests : EngineTest, System.IDisposable
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";
     private readonly List<(string, UnityAction)> _listeners = new List<(string, UnityAction)>();
 
-    public TurnLoopTests()
-    {
-        // ButtonWrap and InputManagerC keep static state for the whole process: start as a fresh process would.
-        var flags = BindingFlags.NonPublic | BindingFlags.Static;
-        ((HashSet<string>)typeof(ButtonWrap).GetField("Buttons", flags).GetValue(null)).Clear();
-        typeof(ButtonWrap).GetField("_waitProcess", flags).SetValue(null, null);
-        foreach (System.Collections.DictionaryEntry axis in (System.Collections.IDictionary)typeof(ButtonWrap).GetField("AxisDict", flags).GetValue(null))
-            axis.Value.GetType().GetField("last_input").SetValue(axis.Value, false);
-        typeof(InputManagerC).GetField("player", flags).SetValue(null, null);
-    }
-
     void System.IDisposable.Dispose()
     {
         foreach (var (name, listener) in _listeners)
@@ -57,13 +46,6 @@ public class TurnLoopTests : EngineTest, System.IDisposable
     }
 
     /// <summary>Runs frames until nothing waits any more, as the start does after each command.</summary>
-    private static void Settle()
-    {
-        Host.Frames(3);
-        for (int i = 0; i < 600 && !Host.Idle; i++)
-            Host.Frame();
-    }
-
     private static void Press(string axis)
     {
         Host.Press(axis);
