@@ -115,7 +115,7 @@ namespace LordAmbermaze.Behaviour
             MovesRemain = _maxMoves;
         }
 
-        public void OnChangeState(bool active)
+        public virtual void OnChangeState(bool active)
         {
         }
     }
