@@ -92,6 +92,8 @@ public static class Program
             foreach (var root in scene.GetRootGameObjects())
                 Show(root.transform, "");
         }
+        if (UnityEngine.Object.FindObjectOfType<LordAmbermaze.Player.MainCharacter>() != null)
+            Console.WriteLine($"hero hp {LordAmbermaze.Player.PlayerState.CurrentHp} mana {LordAmbermaze.Player.PlayerState.CurrentMana} arrows {LordAmbermaze.Player.PlayerState.CurrentArrows}");
         Console.WriteLine("scene DontDestroyOnLoad");
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.scene.name == "DontDestroyOnLoad"))
             Show(t, "");
