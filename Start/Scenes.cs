@@ -1,7 +1,6 @@
 // The scenes the game loads, built in code from the game's own components (engine scenes are not shipped).
 // Inspector values are set here as a scene would hold them; art and sounds are blank.
 using System;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -9,6 +8,7 @@ using UnityEngine.Localization;
 using UnityEngine.UI;
 using WELSANIA.Core;
 using WELSANIA.Menu;
+using static GameScenes;
 
 public static class Scenes
 {
@@ -206,19 +206,4 @@ public static class Scenes
     private static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
 
     private static AudioMixerGroup Group(string name) => new AudioMixerGroup { name = name, audioMixer = Mixer };
-
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using LordAmbermaze.AI;
 using LordAmbermaze.Attackers;
 using LordAmbermaze.Battle;
@@ -22,23 +21,15 @@ using Object = UnityEngine.Object;
 
 /// <summary>Issue 7: walking and attacking monsters, calm/aggro monsters and their triggers, push mechanics,
 /// in a room built as the start builds its room.</summary>
-public class MonsterBehaviourTests : EngineTest, System.IDisposable
+public class MonsterBehaviourTests : RoomTest
 {
     private const string Right = "MoveHorizontal+", Up = "MoveVertical+", Down = "MoveVertical-";
-
-    void System.IDisposable.Dispose()
-    {
-        GameObject.Find("Room")?.SetActive(false);
-        Dispose();
-    }
 
     private static void Press(string axis)
     {
         Host.Press(axis);
         Settle();
     }
-
-    private static Vector2Int Cell(GameObject go) => ((Vector2)(go.transform.position - go.transform.root.position)).ToVector2Int();
 
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
 
@@ -68,7 +59,7 @@ public class MonsterBehaviourTests : EngineTest, System.IDisposable
         return GameObject.Find("Room/Hero");
     }
 
-        /// <summary>A monster as GameScenes.Monster builds one; the parts (move pattern, condition) come before the behaviour.</summary>
+    /// <summary>A monster as GameScenes.Monster builds one; the parts (move pattern, condition) come before the behaviour.</summary>
     private static GameObject Monster<TBehaviour>(string name, Transform room, Vector2Int cell, int health, System.Action<GameObject> parts)
         where TBehaviour : Component
     {
@@ -88,14 +79,6 @@ public class MonsterBehaviourTests : EngineTest, System.IDisposable
     private static void Pattern<T>(GameObject monster, EMoveDirection direction) where T : Component =>
         Set(monster.AddComponent<T>(), "_direction", direction);
 
-    private static GameObject Place(string name, Transform parent, Vector2Int cell, string tag)
-    {
-        var go = new GameObject(name) { tag = tag };
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = cell.ToPosition();
-        return go;
-    }
-
     private static void Body(GameObject unit)
     {
         unit.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
@@ -109,20 +92,6 @@ public class MonsterBehaviourTests : EngineTest, System.IDisposable
         go.transform.SetParent(unit.transform, false);
         go.AddComponent<BoxCollider2D>().isTrigger = true;
         go.AddComponent<BattleCollider>();
-    }
-
-    private static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using LordAmbermaze.AI;
 using LordAmbermaze.Battle;
 using LordAmbermaze.BattleColliders;
@@ -20,7 +19,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>Issue 4: the turn loop in a room, monsters' move patterns, breakable obstacles and towers.</summary>
-public class TurnLoopTests : EngineTest, System.IDisposable
+public class TurnLoopTests : RoomTest, System.IDisposable
 {
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";
     private readonly List<(string, UnityAction)> _listeners = new List<(string, UnityAction)>();
@@ -52,55 +51,12 @@ public class TurnLoopTests : EngineTest, System.IDisposable
         Settle();
     }
 
-    /// <summary>The unit's cell in its room, counted from the room root (the start moves a room to its map place).</summary>
-    private static Vector2Int Cell(GameObject go) => ((Vector2)(go.transform.position - go.transform.root.position)).ToVector2Int();
-
     private static void Load(string scene)
     {
         if (GameObject.Find("Input") == null)
             Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
         SceneManager.LoadScene(scene);
         Settle();
-    }
-
-    /// <summary>A room built as the start builds its room: the root holding the turns, the tile map and the way
-    /// finder, a wall border round width x height cells, the hero on heroCell, then what fill adds.</summary>
-    private static void Arena(int width, int height, Vector2Int heroCell, System.Action<Transform> fill)
-    {
-        Host.RegisterScene("Arena", () =>
-        {
-            var root = new GameObject("Room", typeof(Blocker), typeof(BattleGround), typeof(BattleManager), typeof(AIManager));
-            for (int x = 0; x < width; x++)
-                for (int y = 0; y < height; y++)
-                    if (x == 0 || y == 0 || x == width - 1 || y == height - 1)
-                        Place("Wall", root.transform, V(x, y), Tags.Wall).AddComponent<BoxCollider2D>();
-            var hero = Unit("Hero", root.transform, heroCell, Tags.Player);
-            foreach (var part in new[] { typeof(PlayerDamageHandler), typeof(PlayerDamageCalculator), typeof(PlayerAttackArea),
-                         typeof(PlayerAttacker), typeof(MainCharacter), typeof(PlayerBehaviour) })
-                hero.AddComponent(part);
-            fill(root.transform);
-        });
-        Load("Arena");
-    }
-
-    private static GameObject Place(string name, Transform parent, Vector2Int cell, string tag)
-    {
-        var go = new GameObject(name) { tag = tag };
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = cell.ToPosition();
-        return go;
-    }
-
-    /// <summary>A unit with a sprite and its battle collider on a child over its cell.</summary>
-    private static GameObject Unit(string name, Transform room, Vector2Int cell, string tag)
-    {
-        var unit = Place(name, room, cell, tag);
-        unit.AddComponent<SpriteRenderer>();
-        var collider = new GameObject("BattleCollider") { tag = tag };
-        collider.transform.SetParent(unit.transform, false);
-        collider.AddComponent<BoxCollider2D>().isTrigger = true;
-        collider.AddComponent<BattleCollider>();
-        return unit;
     }
 
     /// <summary>Hit points and a damage handler that hides the unit when it dies.</summary>
@@ -110,10 +66,6 @@ public class TurnLoopTests : EngineTest, System.IDisposable
         Set(unit.AddComponent<Health>(), "_maxHealth", health);
         return unit;
     }
-
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
 
