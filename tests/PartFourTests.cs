@@ -219,7 +219,7 @@ public class PartFourTests : EngineTest
         Assert.False(button.activeSelf);
 
         // A high skill bought: the button comes with its highlight; both tweens run in a paused game.
-        Storage.Instance.Assign(StorageType.Item, "13", 1);
+        Storage.Instance.Assign(StorageType.Equipment, "13", 1);
         EventManager.TriggerEvent(CommonEventList.SkillBuy);
         Assert.True(button.activeSelf && highlight.activeSelf);
         Time.timeScale = 0f;
