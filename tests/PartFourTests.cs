@@ -2,32 +2,33 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Cinemachine;
 using LordAmbermaze;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Player.Statues;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
 using WELSANIA.Core;
 using Xunit;
 using Condition = LordAmbermaze.Core.Condition;
+using EventList = LordAmbermaze.Core.EventList;
 using Object = UnityEngine.Object;
 using Reward = LordAmbermaze.Core.Reward;
-using Cinemachine;
-using UnityEngine.Rendering.PostProcessing;
-using EventList = LordAmbermaze.Core.EventList;
 
-/// <summary>Issue 12: part 004's components (pop-ups, final comics, camera gate, UI effects, tuning panels, CSV export, Colba).</summary>
+/// <summary>Issue 12: part 004's components (pop-ups, final comics, camera gate, UI effects, tuning panels, CSV export, Colba, shader demos).</summary>
 public class PartFourTests : EngineTest
 {
     private static T Set<T>(T target, params (string field, object value)[] values)
     {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         foreach (var (field, value) in values)
         {
             var type = target.GetType();
-            while (type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null)
+            while (type.GetField(field, flags) == null)
                 type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-            type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).SetValue(target, value);
+            type.GetField(field, flags).SetValue(target, value);
         }
         return target;
     }
@@ -97,6 +98,14 @@ public class PartFourTests : EngineTest
             (popup.image.sprite, popup.image.GetComponent<RectTransform>().sizeDelta, popup.hearts.activeSelf, popup.textMesh.text));
         Host.Run(14.6f);
         Assert.Equal(2, finished[0]);
+        Assert.False(Shown(popup) || CommonBlocker.IsBlocked(CommonBlocks.InputUI));
+
+        // A cutscene's reward that stops the watching: the counter moves, no pop-up.
+        var reward = new GameObject("Reward").AddComponent<LordAmbermaze.Cutscenes.EventReward>();
+        Set(reward, ("StopWatchingRomance", true), ("_reward", new Reward(StorageType.Memory, "merch_romancing_found")));
+        reward.Execute();
+        Host.Run(2f);
+        Assert.Equal(3f, Storage.Instance.Get("merch_romancing_found"));
         Assert.False(Shown(popup) || CommonBlocker.IsBlocked(CommonBlocks.InputUI));
     }
 
@@ -314,8 +323,9 @@ public class PartFourTests : EngineTest
         var musicRows = musicPanel.GetComponentsInChildren<MusicVolumeEl>();
         Assert.Equal(new[] { ("cave", "0.5"), ("boss", "0.8") }, musicRows.Select(r => (r.transform.Find("Name").GetComponent<TextMeshProUGUI>().text, r.transform.Find("Input").GetComponent<TMP_InputField>().text)));
         var boss = musicRows[1];
-        boss.transform.Find("Input").GetComponent<TMP_InputField>().text = "0.";
+        boss.transform.Find("Input").GetComponent<TMP_InputField>().text = "0.2x";
         boss.OnVolumeChange();
+        Assert.Equal(0.8f, boss.Volume);
         boss.transform.Find("Input").GetComponent<TMP_InputField>().text = "0.25";
         boss.OnVolumeChange();
         Assert.Equal("0.25", boss.transform.Find("Volume").GetComponent<TextMeshProUGUI>().text);
