@@ -63,11 +63,11 @@ public class ProgressStoreTests : EngineTest, System.IDisposable
 
         var itemsChanged = Listen(CommonEventList.ItemsChanged);
         storage.Assign(StorageType.Item, "14", 2);
-        storage.Subtract(StorageType.Equipment, "14", 1);
+        storage.Subtract(StorageType.Item, "14", 1);
         Assert.Equal((1, 2), (storage.DataS.items.Get(14), itemsChanged[0]));
         Assert.True(storage.EnoughAmount(StorageType.Item, "14", 1));
         Assert.False(storage.EnoughAmount(StorageType.Item, "14", 2));
-        Assert.True(storage.Test(StorageType.Equipment, "14", 1, comparators.gte));
+        Assert.True(storage.Test(StorageType.Item, "14", 1, comparators.gte));
         Assert.False(storage.Test(StorageType.Item, "15", 1, comparators.gte));
         Assert.ThrowsAny<System.Exception>(() => storage.Subtract(StorageType.Item, "14", 2));
         Assert.Equal(1, storage.DataS.items.Get(14));

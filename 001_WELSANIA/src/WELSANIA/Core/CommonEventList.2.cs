@@ -77,7 +77,7 @@ namespace WELSANIA.Core
         Lighter = Resources,
         Coins = Resources,
         Stone = Resources,
-        Equipment = Item,
+        Equipment = Counters,
         Armor = Armors,
     }
 
