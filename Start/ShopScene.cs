@@ -1,0 +1,143 @@
+// The room's lever and shop, built in code from the game's own components: a lever at (1, 1) that lowers the spike wall
+// at (5, 4), the only way to the merchant's shelf at (5, 5), which sells a temporary heart for a coin.
+// The hero gets its kick and poke actions. Inspector values are set here as a scene would hold them; art is blank.
+using System;
+using System.Reflection;
+using LordAmbermaze.BattleColliders;
+using LordAmbermaze.Core;
+using LordAmbermaze.Detectors;
+using LordAmbermaze.Interactions;
+using LordAmbermaze.Market;
+using LordAmbermaze.Player;
+using LordAmbermaze.Player.Armors;
+using LordAmbermaze.Prices;
+using TMPro;
+using UnityEngine;
+using WELSANIA.Core;
+
+public static class ShopScene
+{
+    private static readonly Vector2Int SwitchCell = new Vector2Int(1, 1);
+    private static readonly Vector2Int SpikesCell = new Vector2Int(5, 4);
+    private static readonly Vector2Int ShelfCell = new Vector2Int(5, 5);
+
+    public static void Build(Transform room)
+    {
+        HeroInteractions(room.Find("Hero"));
+        var spikes = Cell("Spikes", room, SpikesCell);
+        spikes.AddComponent<BoxCollider2D>();
+        var wall = spikes.AddComponent<SwitchableWall>();
+        Set(wall, "connectedUUId", "");
+        Set(wall, "spikes", new[] { Child("Up", spikes.transform).AddComponent<SpriteRenderer>() });
+        Set(wall, "spikesHidden", new[] { Child("Down", spikes.transform).AddComponent<SpriteRenderer>() });
+        Switch(room, wall);
+        Shelf(room);
+    }
+
+    /// <summary>The hero's kick and poke, as its prefab holds them.</summary>
+    private static void HeroInteractions(Transform hero)
+    {
+        if (hero.GetComponentInChildren<InteractionsManager>() != null)
+            return;
+        var interactions = new GameObject("Interactions", typeof(InteractionsManager));
+        interactions.transform.SetParent(hero, false);
+        new GameObject("Kick", typeof(KickInteractionAction)).transform.SetParent(interactions.transform, false);
+        new GameObject("Poke", typeof(PokeInteractionAction)).transform.SetParent(interactions.transform, false);
+    }
+
+    /// <summary>A lever, up, with its mark showing until it is used; the hero pokes its battle collider, which hands on to it.</summary>
+    private static void Switch(Transform room, SwitchableWall wall)
+    {
+        var lever = Cell("Switch", room, SwitchCell);
+        lever.AddComponent<SpriteRenderer>();
+        lever.AddComponent<Animator>();
+        var component = lever.AddComponent<Switch>();
+        Set(component, "active", true);
+        Set(component, "haveExclamination", true);
+        Set(component, "_walls", new[] { wall });
+        Set(component, "exclamination", Child("Exclamation", lever.transform));
+        Set(component, "Prefix", "");
+        BattleCollider(lever).AddComponent<SwitchConnector>();
+    }
+
+    /// <summary>The merchant's shelf: one temporary heart for one gold coin, sold once.</summary>
+    private static void Shelf(Transform room)
+    {
+        var shelf = Cell("Shelf", room, ShelfCell);
+        shelf.SetActive(false);
+        shelf.AddComponent<MarketManagerItemsRewards>();
+        BattleCollider(shelf);
+
+        var goods = Child("Goods", shelf.transform);
+        goods.AddComponent<Animator>();
+        goods.AddComponent<BoxCollider2D>().isTrigger = true;
+        var container = goods.AddComponent<MarketItemContainer>();
+        var item = Child("Item", goods.transform);
+        var price = Child("Price", item.transform);
+        price.AddComponent<ItemPrice>();
+        Child("Text", price.transform).AddComponent<TextMeshPro>();
+        var description = Child("Description", goods.transform);
+        // Its hover text waits for the hero's trigger, which this room leaves out (the text's panel is the game's UI).
+        description.AddComponent<PlayerColliderDetector>();
+        description.AddComponent<ObjectDescription>();
+        Set(container, "_itemContainerTransform", item.transform);
+        Set(container, "_disableObBought", item);
+
+        var heart = ScriptableObject.CreateInstance<ItemDescription>();
+        heart.Name = "TempHeart";
+        heart.Description = "TempHeartDescription";
+        var data = ScriptableObject.CreateInstance<MarketItemData>();
+        data.Price = new Price(StorageType.Coins, ResType.Gold, 1);
+        data.reward = new Reward(StorageType.Event, EventList.AddTempHp);
+        data.rewards = new Reward[0];
+        data.conditionPrices = new ConditionPrice[0];
+        data.PurchaseConditions = new Condition[0];
+        data.unavailableConditions = new Condition[0];
+        data.AnimPrefab = Host.CreatePrefab("Heart");
+        data.AnimPrefab.AddComponent<SpriteRenderer>();
+        data.DescriptionProvider = new DescriptionProvider { DescriptionConfig = heart };
+        shelf.AddComponent<MarketManager>()._items = new[] { new MarketItem { ItemData = data, MarketItemContainer = container, Quantity = 1 } };
+        Set(shelf.GetComponent<MarketManager>(), "_bombMonolog", new UnityEngine.Events.UnityEvent());
+        shelf.SetActive(true);
+    }
+
+    /// <summary>A battle collider over the owner's cell, standing as a wall.</summary>
+    private static GameObject BattleCollider(GameObject owner)
+    {
+        var go = Child("BattleCollider", owner.transform);
+        go.tag = Tags.Wall;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        go.AddComponent<BattleCollider>();
+        return go;
+    }
+
+    private static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    private static GameObject Cell(string name, Transform parent, Vector2Int cell)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        go.transform.localPosition = cell.ToPosition();
+        return go;
+    }
+
+    /// <summary>Sets a serialized field as the scene file would.</summary>
+    private static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}
