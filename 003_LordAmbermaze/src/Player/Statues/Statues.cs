@@ -31,7 +31,7 @@ namespace LordAmbermaze.Player.Statues
         /// Built on first read and then cached. It uses the same key and threshold that
         /// Statue.IsStatueOpened builds on each call.
         /// </summary>
-        public Condition Condition => _condition ?? (_condition = new Condition(StorageType.Server, $"Statue:lock:{Id}", 1, comparators.lessOrEquals));
+        public Condition Condition => _condition ?? (_condition = new Condition(StorageType.Server, $"Statue:lock:{Id}", 1, comparators.GreaterOrEqual));
     }
 
     public class StatuesConfig : Singleton<StatuesConfig>
@@ -97,7 +97,7 @@ namespace LordAmbermaze.Player.Statues
             // value each time this is called.
             if (!Conf.NeedFind) return true;
 
-            var condition = new Condition(StorageType.Server, $"Statue:lock:{Conf.Id}", 1, comparators.lessOrEquals);
+            var condition = new Condition(StorageType.Server, $"Statue:lock:{Conf.Id}", 1, comparators.GreaterOrEqual);
             return condition.Test();
         }
 
