@@ -129,11 +129,11 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         return slot;
     }
 
-    private static MarketItem Goods(MarketItemContainer slot, float gold, int quantity, string boughtCounter, params ConditionPrice[] prices)
+    private static MarketItem Goods(MarketItemContainer slot, float gold, int quantity, Reward reward, params ConditionPrice[] prices)
     {
         var data = ScriptableObject.CreateInstance<MarketItemData>();
         data.Price = new Price(StorageType.Coins, ResType.Gold, gold);
-        data.reward = new Reward(StorageType.Counters, boughtCounter);
+        data.reward = reward;
         data.conditionPrices = prices;
         data.AnimPrefab = Host.CreatePrefab("Look");
         data.DescriptionProvider = new DescriptionProvider();
@@ -353,11 +353,11 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
             Hands(room);
             friendly = Slot<MarketItemContainer>(room, V(2, 3));
             limited = Slot<MarketItemContainer>(room, V(3, 2));
-            var friend = Goods(friendly, 5, 0, "bought_friendly",
+            var friend = Goods(friendly, 5, 0, new Reward(StorageType.Event, EventList.AddTempHp),
                 new ConditionPrice(new Condition(StorageType.Counters, "friend", 1, comparators.eq), new Condition[0], new Price(StorageType.Coins, ResType.Gold, 2)),
                 new ConditionPrice(new Condition(StorageType.Counters, "friend", 0, comparators.eq), null, new Price(StorageType.Coins, ResType.Gold, 5)));
             friend.ItemData.watchCounter = "friend";
-            Shelf(room, V(2, 3), friend, Goods(limited, 3, 2, "bought_limited"));
+            Shelf(room, V(2, 3), friend, Goods(limited, 3, 2, new Reward(StorageType.Counters, "bought_limited"))).gameObject.AddComponent<MarketManagerItemsRewards>();
         });
         Build();
         var turns = Listen(EventList.TurnFinished);
@@ -365,7 +365,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
 
         Press(Up);
         Assert.True(friendly.GetComponent<Animator>().IsTriggerSet("error"));
-        Assert.Equal((0f, 0f, 1), (Gold, Storage.Instance.Get("bought_friendly"), turns[0]));
+        Assert.Equal((0f, 0f, 1), (Gold, Storage.Instance.DataS.OverHp, turns[0]));
 
         Storage.Instance.Assign(StorageType.Resources, ResType.Gold, 10);
         Storage.Instance.Assign(StorageType.Counters, "friend", 1);
@@ -374,7 +374,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         Press(Right);
         Assert.True(limited.Available);
         Press(Right);
-        Assert.Equal((2f, 1f, 2f), (Gold, Storage.Instance.Get("bought_friendly"), Storage.Instance.Get("bought_limited")));
+        Assert.Equal((2f, 1f, 2f), (Gold, Storage.Instance.DataS.OverHp, Storage.Instance.Get("bought_limited")));
         Assert.True(friendly.Available && !limited.Available && !limited.transform.Find("Goods").gameObject.activeSelf);
         Press(Right);
         Assert.Equal((2f, 2f, V(2, 2)), (Gold, Storage.Instance.Get("bought_limited"), Cell(GameObject.Find("Room/Hero"))));
@@ -397,7 +397,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         {
             Hands(room);
             slots = new[] { Slot<MarketItemContainer>(room, V(2, 3)), Slot<MarketItemContainer>(room, V(3, 2)) };
-            shelf = Shelf(room, V(2, 3), Goods(slots[0], 10, 1, "bought_0"), Goods(slots[1], 20, 1, "bought_1"));
+            shelf = Shelf(room, V(2, 3), Goods(slots[0], 10, 1, new Reward(StorageType.Counters, "bought_0")), Goods(slots[1], 20, 1, new Reward(StorageType.Counters, "bought_1")));
         });
         Build();
         int onSale = (int)Storage.Instance.Get("merchantItem " + shelf.ID);
@@ -481,6 +481,55 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         Storage.Instance.Assign(StorageType.Item, "4", 1);
         Settle();
         Assert.Equal((true, 10f, 1f), (key.activeSelf, rect.anchoredPosition.y, image.color.a));
+    }
+
+    [Fact]
+    public void ADialogNpcStartsItsDialogOnAPokeOnlyUntilItsConditionHolds()
+    {
+        var face = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
+        face.name = "char1";
+        var ui = Inactive("Dialog");
+        ui.AddComponent<Animator>();
+        var text = new GameObject("Text", typeof(RectTransform));
+        text.transform.SetParent(ui.transform, false);
+        text.AddComponent<TextMeshProUGUI>();
+        text.AddComponent<Febucci.UI.TextAnimator_TMP>();
+        text.AddComponent<Febucci.UI.TypewriterByCharacter>();
+        var portrait = new GameObject("Portrait", typeof(RectTransform));
+        portrait.transform.SetParent(ui.transform, false);
+        portrait.AddComponent<Image>().sprite = face;
+        var dialogs = ui.AddComponent<LordAmbermaze.Dialogs.DialogManager>();
+        dialogs.TextMesh = text.GetComponent<TextMeshProUGUI>();
+        Set(dialogs, "CharSpriteObject", portrait);
+        Set(dialogs, "Content", Child("Content", ui.transform));
+        Set(dialogs, "ContinueObj", Child("Continue", ui.transform));
+        Set(dialogs, "pressButton", ui.AddComponent<LordAmbermaze.PressButton>());
+        ui.AddComponent<DialogImagesStorage>().sprites = new[] { face };
+        Object.DontDestroyOnLoad(ui);
+        ui.SetActive(true);
+        int finished = 0;
+        Arena(5, 5, V(2, 2), room =>
+        {
+            Hands(room);
+            var npc = Merchant<DialogCharacter>(room, V(2, 3));
+            var talk = npc.gameObject.AddComponent<LordAmbermaze.Cutscenes.DialogAction>();
+            Set(talk, "dialog", new TextAsset("{\"dialog\":[{\"id\":1,\"link\":0}]}") { name = "npc" });
+            Set(talk, "reward", new Reward(StorageType.Counters, "met_npc"));
+            Set(talk, "conditions", new[] { new Condition(StorageType.Counters, "met_npc", 1) });
+            var onFinish = new UnityEvent();
+            onFinish.AddListener(() => finished++);
+            Set(talk, "onFinish", onFinish);
+        });
+        var opened = Listen(EventList.DialogOpen);
+        Press(Up);
+        Assert.Equal((1, "npc", 1f), (opened[0], dialogs.CurrentDialogName, Storage.Instance.Get("met_npc")));
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.LevelPlay));
+
+        dialogs.Close();
+        Assert.Equal(1, finished);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.LevelPlay));
+        Press(Up);
+        Assert.Equal((1, 1f), (opened[0], Storage.Instance.Get("met_npc")));
     }
 
     private static T Kind<T>(Transform room, string name, Vector2Int cell, string tag) where T : Monster
