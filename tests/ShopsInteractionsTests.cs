@@ -269,6 +269,45 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
     }
 
     [Fact]
+    public void AMerchantGivesAGrantedSkillWhenTheCrystalAnimationEndsAndAnnouncesItLater()
+    {
+        var lighting = ScriptableObject.CreateInstance<LordAmbermaze.Player.Skills.SkillConfig>();
+        (lighting.Id, lighting.SkillType) = (14, LordAmbermaze.Player.Skills.SkillType.Common);
+        lighting.SkillCooldownConfig = new LordAmbermaze.Player.Skills.SkillCooldownConfig();
+        var look = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
+        GameObject crystal = null, shown = null;
+        Arena(5, 5, V(2, 2), room =>
+        {
+            var configs = Child("SkillConfigs", room);
+            configs.SetActive(false);
+            Set(configs.AddComponent<LordAmbermaze.Player.Skills.SkillConfigs>(), "_skillConfig", new[] { lighting });
+            configs.SetActive(true);
+            Merchant<SkillsMerchant>(room, V(2, 3)).lightingSprite = look;
+            var reward = Child("LightReward", room);
+            reward.SetActive(false);
+            crystal = Child("Crystal", reward.transform);
+            shown = Child("Shown", reward.transform);
+            shown.AddComponent<SpriteRenderer>();
+            Set(reward.AddComponent<LordAmbermaze.DropRewards.LightRewardSprite>(), "crystal_anim", crystal);
+            Set(reward.GetComponent<LordAmbermaze.DropRewards.LightRewardSprite>(), "random_sprite", shown);
+            reward.SetActive(true);
+            Child("Teleports", room).AddComponent<LordAmbermaze.ScenesManagement.TeleportConnector>();
+        });
+        var announced = new[] { Listen("Skill:bought:14"), Listen("StartDelayedTutor") };
+        bool Owned() => Storage.Instance.DataS.SkillsState.HaveSkill(14);
+
+        EventManager.TriggerEvent("ObtainSkillLighting");
+        Host.Run(0.2f);
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.ReceiveLight) && shown.activeSelf && !crystal.activeSelf && !Owned());
+        Assert.Same(look, shown.GetComponent<SpriteRenderer>().sprite);
+        Host.Run(1.5f);
+        Assert.True(Owned() && !CommonBlocker.IsBlocked(CommonBlocks.ReceiveLight) && crystal.activeSelf && !shown.activeSelf);
+        Assert.Equal(new[] { 0, 0 }, announced.Select(a => a[0]));
+        Host.Run(2f);
+        Assert.Equal(new[] { 1, 1 }, announced.Select(a => a[0]));
+    }
+
+    [Fact]
     public void AMerchantTeleportsOutBehindItsFlashThenItsMaskAndAnNpcBehindItsOwnMask()
     {
         SkillsMerchant merchant = null;
@@ -347,7 +386,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
     [Fact]
     public void AShelfPricesByItsConditionsSellsUpToItsQuantityAndRefusesWithoutGold()
     {
-        MarketItemContainer friendly = null, limited = null;
+        MarketItemContainer friendly = null, limited = null, armour = null;
         void Build() => Arena(6, 5, V(2, 2), room =>
         {
             Hands(room);
@@ -357,11 +396,16 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
                 new ConditionPrice(new Condition(StorageType.Counters, "friend", 1, comparators.eq), new Condition[0], new Price(StorageType.Coins, ResType.Gold, 2)),
                 new ConditionPrice(new Condition(StorageType.Counters, "friend", 0, comparators.eq), null, new Price(StorageType.Coins, ResType.Gold, 5)));
             friend.ItemData.watchCounter = "friend";
-            Shelf(room, V(2, 3), friend, Goods(limited, 3, 2, new Reward(StorageType.Counters, "bought_limited"))).gameObject.AddComponent<MarketManagerItemsRewards>();
+            armour = Slot<MarketItemContainer>(room, V(1, 2));
+            var boots = Goods(armour, 0, 0, new Reward(StorageType.Counters, "boots"));
+            (boots.ItemData.isArmor, boots.ItemData.watchCounter) = (true, "b0l2-done");
+            Shelf(room, V(2, 3), friend, Goods(limited, 3, 2, new Reward(StorageType.Counters, "bought_limited")), boots).gameObject.AddComponent<MarketManagerItemsRewards>();
         });
         Build();
         var turns = Listen(EventList.TurnFinished);
-        Assert.Equal(("5", "3"), (Text(friendly.gameObject), Text(limited.gameObject)));
+        Assert.Equal(("5", "3", "45"), (Text(friendly.gameObject), Text(limited.gameObject), Text(armour.gameObject)));
+        Storage.Instance.Assign(StorageType.Settings, "b0l2-done", 1);
+        Assert.Equal("60", Text(armour.gameObject));
 
         Press(Up);
         Assert.True(friendly.GetComponent<Animator>().IsTriggerSet("error"));
@@ -379,8 +423,9 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         Press(Right);
         Assert.Equal((2f, 2f, V(2, 2)), (Gold, Storage.Instance.Get("bought_limited"), Cell(GameObject.Find("Room/Hero"))));
 
+        Storage.Instance.Assign(StorageType.Settings, "b1l1-done", 1);
         Build();
-        Assert.Equal(("2", false), (Text(friendly.gameObject), limited.gameObject.activeSelf));
+        Assert.Equal(("2", false, "70"), (Text(friendly.gameObject), limited.gameObject.activeSelf, Text(armour.gameObject)));
         Storage.Instance.Assign(StorageType.Counters, "friend", 1);
         Assert.True(!friendly.Available && !friendly.transform.Find("Goods").gameObject.activeSelf);
     }

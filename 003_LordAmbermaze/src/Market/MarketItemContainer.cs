@@ -300,8 +300,8 @@ namespace LordAmbermaze.Market
 		// 2 level - 70
 		private ConditionPrice[] armorConditionPrices =
 		{
-			new ConditionPrice(new Condition(StorageType.Settings, "", 0), new[]{new Condition(StorageType.Settings, $"b0l2-done", 0, comparators.GreaterThanOrEquals)}, new Price(StorageType.Inventory, "gold", 45)),
-			new ConditionPrice(new Condition(StorageType.Settings, "", 0), new[] {new Condition(StorageType.Settings, $"b0l2-done", 1), new Condition(StorageType.Settings, $"b1l1-done", 0, comparators.GreaterThanOrEquals)}, new Price(StorageType.Inventory, "gold", 60)),
+			new ConditionPrice(new Condition(StorageType.Settings, "", 0), new[]{new Condition(StorageType.Settings, $"b0l2-done", 0, comparators.lte)}, new Price(StorageType.Inventory, "gold", 45)),
+			new ConditionPrice(new Condition(StorageType.Settings, "", 0), new[] {new Condition(StorageType.Settings, $"b0l2-done", 1), new Condition(StorageType.Settings, $"b1l1-done", 0, comparators.lte)}, new Price(StorageType.Inventory, "gold", 60)),
 			new ConditionPrice(new Condition(StorageType.Settings, "", 0), new[] {new Condition(StorageType.Settings, $"b0l2-done", 1), new Condition(StorageType.Settings, $"b1l1-done", 1)}, new Price(StorageType.Inventory, "gold", 70))
 		};
 
