@@ -234,9 +234,10 @@ public class HeroGearTests : EngineTest, IDisposable
         Assert.True(statues.GetStatue(2).Bought && statues.HaveStatue(2) && !statues.GetStatue(1).Bought);
         Assert.Equal((5, 1), (new Armor(Armour(6, ArmorType.boots, 3, Effect(A.Evasion, 1))).MaxDurability, new Armor(Armour(7, ArmorType.potion, 1, Effect(A.Evasion, 1))).MaxDurability));
         Assert.Equal(-1f, Effects.CheckEffect(A.Evasion));
-        // Left out (fault): statue 1 is not found yet, so it should not count as opened nor be listed before 2 and 3.
         statues.AddStatue(statues.GetStatue(1));
         Assert.Equal((true, true, 1f), (statues.GetStatue(1).Bought, statues.HaveStatue(1), Effects.CheckEffect(A.Evasion)));
+        Assert.False(statues.GetStatue(1).IsStatueOpened());
+        Assert.Equal(new[] { 2, 3, 1 }, statues.GetStatues().Select(statue => statue.Id));
         new Reward(StorageType.Locks, "Statue:lock:1").Claim();
         Assert.True(statues.GetStatue(1).IsStatueOpened());
         Assert.Equal(new[] { 1, 2, 3 }, statues.GetStatues().Select(statue => statue.Id));
