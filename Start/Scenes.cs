@@ -62,7 +62,8 @@ public static class Scenes
         {
             Item(mainPage, 0, "Audio", () => manager.select_page((int)SettingsPages.audio)),
             Item(mainPage, 1, "Controls", () => manager.select_page((int)SettingsPages.controls)),
-            Item(mainPage, 2, "Exit", manager.exit),
+            Item(mainPage, 2, "Language", SoundScene.Languages()),
+            Item(mainPage, 3, "Exit", manager.exit),
         };
         var musicItem = Item(audioPage, 0, "Music", null);
         var soundItem = Item(audioPage, 1, "Sounds", null);

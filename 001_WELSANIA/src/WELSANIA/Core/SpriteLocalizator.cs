@@ -24,6 +24,7 @@ namespace WELSANIA.Core
             switch (lang)
             {
                 case "rus":
+                case "ru":
                     renderer_.sprite = rus;
                     break;
                 case "eng":
@@ -33,6 +34,7 @@ namespace WELSANIA.Core
                     renderer_.sprite = chinese_simp;
                     break;
                 case "zh-TC":
+                case "zh-TW":
                     renderer_.sprite = chinese_trad;
                     break;
                 default:

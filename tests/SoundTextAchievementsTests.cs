@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LordAmbermaze;
+using LordAmbermaze.BattleColliders;
+using LordAmbermaze.Consumables;
+using LordAmbermaze.Core;
+using LordAmbermaze.DropRewards;
+using LordAmbermaze.Level;
+using LordAmbermaze.Music;
+using LordAmbermaze.Player;
+using LordAmbermaze.ScenesManagement;
+using LordAmbermaze.UI.Admin;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using WELSANIA.Core;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>Issue 11: sounds and music in play, localized labels and the language switch, achievements, stats and the
+/// remaining root helpers.</summary>
+public class SoundTextAchievementsTests : EngineTest
+{
+    private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    private readonly AudioMixerGroup _sfx = new AudioMixerGroup { name = "Sounds" };
+    private readonly AudioMixerGroup _ui = new AudioMixerGroup { name = "SoundsUI" };
+    private readonly AudioMixerGroup _music = new AudioMixerGroup { name = "Music" };
+
+    private static AudioClip Clip(string name) => AudioClip.Create(name, 30 * 44100, 1, 44100, false);
+
+    private static T Set<T>(T target, string field, object value)
+    {
+        var type = target.GetType();
+        while (type.GetField(field, Fields | BindingFlags.DeclaredOnly) == null)
+            type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
+        type.GetField(field, Fields | BindingFlags.DeclaredOnly).SetValue(target, value);
+        return target;
+    }
+
+    private static object Get(object target, string field) => target.GetType().GetField(field, Fields).GetValue(target);
+
+    private static void Input() => Object.DontDestroyOnLoad(new GameObject("Input", typeof(Rewired.InputManager)));
+
+    private static void Press(params string[] actions)
+    {
+        foreach (var action in actions)
+        {
+            Host.Press(action);
+            Host.Run(1f);
+            Settle();
+        }
+    }
+
+    private static void Click(string path)
+    {
+        GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+        Settle();
+    }
+
+    /// <summary>The game's sound manager as the start's systems hold it, one long clip per sound type.</summary>
+    private SoundManager Sounds(params SoundType[] types)
+    {
+        var prefab = Host.CreatePrefab("Source");
+        prefab.AddComponent<AudioSource>();
+        var go = Inactive("SoundManager");
+        var manager = go.AddComponent<SoundManager>();
+        (manager.audioSourcePrefab, manager.soundsGroup, manager.soundsUiGroup, manager.musicGroup) = (prefab, _sfx, _ui, _music);
+        manager.sounds = types.Select(type => new SoundEl { SoundType = type, Clip = Clip(type.ToString()) }).ToArray();
+        go.SetActive(true);
+        return manager;
+    }
+
+    /// <summary>The sound types that have played and still sound.</summary>
+    private static HashSet<SoundType> Sounding(SoundManager manager) => (HashSet<SoundType>)Get(manager, "activeSounds");
+
+    private static AudioSource[] Sources(Component owner) => owner.GetComponentsInChildren<AudioSource>(true);
+
+    /// <summary>The start's level: its managers, then room 1 with the hero at (2, 2), the monster at (4, 3), the box at (2, 4)
+    /// and the floor button at (1, 4).</summary>
+    private static void StartLevel()
+    {
+        Input();
+        GameScenes.Register();
+        SceneManager.LoadScene("Init");
+        Host.Run(1f);
+        Settle();
+    }
+
+    [Fact]
+    public void PlaySoundsTheHitAPickupTheFloorButtonAndTheTimeStopsLoopInTheirGroups()
+    {
+        var sounds = Sounds(SoundType.objectHit, SoundType.stone_destroy, SoundType.HealFirstKit, SoundType.ButtonSpringPressure, SoundType.TimeStop);
+        StartLevel();
+        var room = GameObject.Find("Room").transform;
+        Set(GameObject.Find("Room/Box").GetComponent<LordAmbermaze.Sounds.Sounds>(), "_sounds", new[]
+        {
+            new LordAmbermaze.Sounds.SoundEl { eventType = LordAmbermaze.Sounds.EventType.Hit, soundType = SoundType.objectHit },
+            new LordAmbermaze.Sounds.SoundEl { eventType = LordAmbermaze.Sounds.EventType.Death, soundType = SoundType.stone_destroy },
+        });
+        // A dropped first aid kit lies at (1, 3); the hero's collider takes heals as the hero's prefab does.
+        GameObject.Find("Room/Hero/BattleCollider").AddComponent<HealAdapter>();
+        new GameObject("Drops").AddComponent<DropsPositioner>().transform.SetParent(room, false);
+        var drop = new GameObject("Drop", typeof(ConsumableAppear));
+        drop.transform.SetParent(room, false);
+        drop.transform.localPosition = new Vector2Int(1, 3).ToPosition();
+        var kit = new GameObject("FirstAidKit", typeof(BoxCollider2D), typeof(FirstAidKit));
+        kit.GetComponent<BoxCollider2D>().isTrigger = true;
+        kit.transform.SetParent(drop.transform, false);
+
+        Press("SwitchSlots", "Skill4");
+        var loop = Sources(sounds).Single(s => s.isPlaying);
+        Assert.Equal(("TimeStop", true, 1f), (loop.clip.name, loop.loop, loop.volume));
+        Assert.Same(_music, loop.outputAudioMixerGroup);
+
+        Press("MoveVertical+");
+        Assert.False(loop.isPlaying);
+        Press("MoveVertical+");
+        Assert.Null(GameObject.Find("Room/Box"));
+        // The box has one hit point: the blow that breaks it sounds its death, not a hit.
+        Assert.Equal(new[] { SoundType.stone_destroy }, Sounding(sounds));
+        Assert.All(Sources(sounds).Where(s => s.isPlaying), s => Assert.Same(_sfx, s.outputAudioMixerGroup));
+
+        // A hurt hero takes the kit.
+        LordAmbermaze.Player.PlayerState.CurrentHp = 2;
+        Press("MoveHorizontal-");
+        Assert.True(kit == null);
+        Assert.Equal(3f, LordAmbermaze.Player.PlayerState.CurrentHp);
+        Assert.Contains(SoundType.HealFirstKit, Sounding(sounds));
+        Press("MoveVertical+");
+        Assert.True(GameObject.Find("Room/FloorButton/Pressed") != null);
+        Assert.Contains(SoundType.ButtonSpringPressure, Sounding(sounds));
+    }
+}
