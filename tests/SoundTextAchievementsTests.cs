@@ -136,4 +136,77 @@ public class SoundTextAchievementsTests : EngineTest
         Assert.True(GameObject.Find("Room/FloorButton/Pressed") != null);
         Assert.Contains(SoundType.ButtonSpringPressure, Sounding(sounds));
     }
+
+    /// <summary>The music the music player plays now: one source, its clip and volume.</summary>
+    private static (string clip, float volume) Music()
+    {
+        var source = Sources(LevelMusicManager.Instance).Single(s => s.isPlaying);
+        return (source.clip.name, (float)Math.Round(source.volume, 3));
+    }
+
+    /// <summary>A room of the level with the hero at (2, 2) and the music request the rooms hold.</summary>
+    private static void MusicRoom(int id)
+    {
+        var root = new GameObject("Room" + id, typeof(SceneMover), typeof(Blocker), typeof(LordAmbermaze.Battle.BattleGround),
+            typeof(LordAmbermaze.Battle.BattleManager), typeof(LordAmbermaze.AI.AIManager), typeof(SceneTransition), typeof(LevelMusicNew));
+        var hero = new GameObject("Hero", typeof(SpriteRenderer), typeof(Animator), typeof(LordAmbermaze.Animations.AnimationManager),
+            typeof(MainCharacter), typeof(PlayerBehaviour)) { tag = Tags.Player };
+        hero.transform.SetParent(root.transform, false);
+        hero.transform.localPosition = new Vector2Int(2, 2).ToPosition();
+        var collider = new GameObject("BattleCollider", typeof(BattleCollider)) { tag = Tags.Player };
+        collider.transform.SetParent(hero.transform, false);
+        collider.AddComponent<BoxCollider2D>().isTrigger = true;
+    }
+
+    [Fact]
+    public void TheLevelsMusicStartsWithTheLevelTurnsToTheCaveMusicInACaveRoomAndGivesWayToASceneTrackOnClearMusic()
+    {
+        // The start: New game leaves the menu's music for the level's, at its volume in the table.
+        Scenes.Register();
+        SceneManager.LoadScene("Main menu");
+        Settle();
+        Assert.Equal(("main_menu_music", 0.4f), Music());
+        Click("Canvas/Menu/NewGameButton");
+        Assert.Equal(("level_0_music", 0.5f), Music());
+
+        // A level of room 1 and cave room 100 beside it, whose rooms ask the level music controller for the common music.
+        var cave = Clip("cave_music");
+        var room = new Func<int, int, LordAmbermaze.Level.RoomData>((id, x) => new LordAmbermaze.Level.RoomData { SceneId = id, Pos = new Vector2Int(x, 0), RoomsLinks = new RoomLink[0] });
+        var level = ScriptableObject.CreateInstance<LevelConfig>();
+        level.Data = new[] { room(1, 0), room(100, 1) };
+        var biom = ScriptableObject.CreateInstance<BiomConfig>();
+        biom.Levels = new[] { level };
+        var bioms = ScriptableObject.CreateInstance<GameBiomsConfig>();
+        bioms.Bioms = new[] { biom };
+        Host.RegisterScene("Init", () =>
+        {
+            var scenes = new GameObject("ScenesManager").AddComponent<ScenesManager>();
+            Set(Set(new GameObject("LevelManager").AddComponent<LevelManager>(), "_gameBiomsConfig", bioms), "_scenesManager", scenes);
+            new GameObject("Starter", typeof(LevelStarter), typeof(GameplayLoader));
+            SoundScene.LevelMusic();
+            var controller = Inactive("LevelMusicController").AddComponent<LevelMusicController>();
+            controller.locationConf = new[] { new LevelMusicData { SceneMusic = Object.FindObjectOfType<LevelMusicStarter>().defaultMusic } };
+            controller.caveMusic = cave;
+            controller.gameObject.SetActive(true);
+        });
+        Host.RegisterScene("Room1", () => MusicRoom(1));
+        Host.RegisterScene("Room100", () => MusicRoom(100));
+        ScenesManager.StartInit();
+        Settle();
+        Assert.Equal(("level_0_music", 0.5f), Music());
+        LevelManager.Instance.GateTransition(Vector2Int.right);
+        Settle();
+        Assert.Equal(100, LevelManager.Instance.CurRoom);
+        // Not in the volume table: 0.3.
+        Assert.Equal(("cave_music", 0.3f), Music());
+
+        // Back in room 1 a scene's own track starts before the switch back is due: ClearMusic drops the switch.
+        LevelManager.Instance.GateTransition(Vector2Int.left);
+        Host.Frame();
+        new GameObject("BossMusic").AddComponent<LevelMusicConstant>().scene_music = Clip("boss_music");
+        Settle();
+        Host.Run(1f);
+        Assert.Equal(1, LevelManager.Instance.CurRoom);
+        Assert.Equal(("boss_music", 0.3f), Music());
+    }
 }
