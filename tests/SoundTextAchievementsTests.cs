@@ -209,4 +209,51 @@ public class SoundTextAchievementsTests : EngineTest
         Assert.Equal(1, LevelManager.Instance.CurRoom);
         Assert.Equal(("boss_music", 0.3f), Music());
     }
+
+    private static void Menu(params string[] actions)
+    {
+        foreach (var action in actions)
+        {
+            Host.Press(action);
+            Host.Frames(3);
+        }
+    }
+
+    [Fact]
+    public void TheSettingsMenusLanguageItemSwitchesTheLabelsWithTheirParametersTheirFontsAndTheLocalizedPictures()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("Main menu");
+        Settle();
+        var fonts = LocalizationFonts.Instance;
+        var newGame = GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<TMP_Text>();
+        Assert.Equal(("New game", fonts.GetFont("en")), (newGame.text, newGame.font));
+        Assert.NotSame(fonts.GetFont("en"), fonts.GetFont("ru"));
+
+        // A label with a parameter that keeps the font its scene gave it, and a picture per language.
+        var sceneFont = ScriptableObject.CreateInstance<TMP_FontAsset>();
+        var present = Inactive("Present").AddComponent<TextMeshProUGUI>();
+        present.font = sceneFont;
+        var label = present.gameObject.AddComponent<FontManager>();
+        (label.localizedString, label.Params, label.dontChangeFont) = (new UnityEngine.Localization.LocalizedString("UI", "RomancingNeedGivePresent"), new[] { "Zin" }, true);
+        var picture = Inactive("Picture").AddComponent<Image>();
+        var (rus, eng) = (Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero), Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero));
+        var localizator = picture.gameObject.AddComponent<SpriteLocalizator>();
+        (localizator.rus, localizator.eng) = (rus, eng);
+        present.gameObject.SetActive(true);
+        picture.gameObject.SetActive(true);
+        Host.Frames(2);
+        Assert.Equal(("Give <color=#aaab13>Zin</color> a present", sceneFont, eng), (present.text, present.font, picture.sprite));
+
+        Click("Canvas/Menu/SettingsButton");
+        Menu("MoveVertical-", "MoveVertical-", "Use");
+        Assert.Equal("ru", PlayerPrefs.GetString("lang"));
+        Assert.Equal(("Новая игра", fonts.GetFont("ru")), (newGame.text, newGame.font));
+        Assert.Equal("Язык", GameObject.Find("Canvas/SettingsMenu/Settings/Main/Language/Label").GetComponent<TMP_Text>().text);
+        Assert.Equal(("Подарите <color=#aaab13>Zin</color> подарок", sceneFont, rus), (present.text, present.font, picture.sprite));
+        Assert.Equal(present.text, KeyMultiLocalization.tr("RomancingNeedGivePresent", new[] { "Zin" }, "UI"));
+
+        Menu("Use");
+        Assert.Equal(("New game", fonts.GetFont("en"), eng), (newGame.text, newGame.font, picture.sprite));
+    }
 }

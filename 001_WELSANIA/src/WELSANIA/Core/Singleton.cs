@@ -37,11 +37,11 @@ namespace WELSANIA.Core
         }
 
         /// <summary>
-        /// Destroys only this component, not its GameObject.
+        /// Destroys only this component, not its GameObject, when another instance was resolved first.
         /// </summary>
         public virtual void Awake()
         {
-            if (m_Instance != null)
+            if (m_Instance != null && m_Instance != this)
                 Destroy(this);
         }
     }
