@@ -256,4 +256,148 @@ public class SoundTextAchievementsTests : EngineTest
         Menu("Use");
         Assert.Equal(("New game", fonts.GetFont("en"), eng), (newGame.text, newGame.font, picture.sprite));
     }
+
+    [Fact]
+    public void TheHerosStepsNoticeAndCompleteAnAchievementThroughItsFlagsWhileNoPlatformIsSignedIn()
+    {
+        var logs = new List<string>();
+        Application.logMessageReceived += Log;
+        void Log(string text, string trace, LogType type) => logs.Add(text);
+        AdminSettings.HAVE_ACHIEVMENTS = true;
+        try
+        {
+            StartLevel();
+            var conf = Inactive("AchievmentsConf").AddComponent<AchievmentsConf>();
+            conf.asset = Resources.Load<TextAsset>("Achievments");
+            conf.gameObject.SetActive(true);
+            new GameObject("Achievments").AddComponent<AchievmentsController>();
+            Host.Frame();
+            float Flag(string key) => LordAmbermaze.Depot.Storage.Instance.get(StorageType.LocalOnly, key);
+
+            Press("MoveVertical-");
+            Assert.Equal((1f, 1f, 0f), (Flag("P::PlayerMove"), Flag("achivement_FIRST_STEPS_not_1"), Flag("achivementFIRST_STEPS")));
+            Press("MoveHorizontal-");
+            Assert.Equal((2f, 1f), (Flag("P::PlayerMove"), Flag("achivementFIRST_STEPS")));
+            Assert.Equal(new[] { "Achievement FIRST_STEPS could not be unlocked: user not signed in." }, logs.Where(l => l.StartsWith("Achievement")));
+            Assert.DoesNotContain(logs, l => l.StartsWith("GOG SDK initialized"));
+
+            // Done: further steps, and a controller started again over the same flags, unlock nothing more.
+            Object.Destroy(Object.FindObjectOfType<AchievmentsController>().gameObject);
+            Host.Frame();
+            new GameObject("Achievments").AddComponent<AchievmentsController>();
+            Press("MoveVertical+");
+            Assert.Equal(3f, Flag("P::PlayerMove"));
+            Assert.Single(logs, l => l.StartsWith("Achievement"));
+        }
+        finally
+        {
+            AdminSettings.HAVE_ACHIEVMENTS = false;
+            Application.logMessageReceived -= Log;
+        }
+    }
+
+    private static T Child<T>(string name, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    [Fact]
+    public void StatsLeaderRowsTheVisualHelpersAndTheToolsThatRunOnStartDoTheirPart()
+    {
+        StatsController.Instance.increment("levels");
+        StatsController.Instance.increment("gems", 5);
+        StatsController.Instance.increment("coins");
+        Assert.Equal((1, 5, 0), (StatsController.Instance.get("levels"), StatsController.Instance.get("gems"), StatsController.Instance.get("coins")));
+
+        var row = Inactive("Row").AddComponent<LeaderLine>();
+        var (rank, name, time) = (Child<TextMeshProUGUI>("Rank", row.transform), Child<TextMeshProUGUI>("Name", row.transform), Child<TextMeshProUGUI>("Time", row.transform));
+        Set(Set(Set(Set(row, "rank", rank), "name", name), "time", time), "userColor", Color.red);
+        row.gameObject.SetActive(true);
+        row.SetLine(3, "Zin", 83500, true);
+        Assert.Equal(("#3", "Zin", "01:23.500", Color.red), (rank.text, name.text, time.text, time.color));
+
+        // A light source gets a light mask that follows it until it goes out.
+        var shadows = Inactive("Shadows");
+        Set(shadows.AddComponent<ShadowManager>(), "lightMaskPrefab", Host.CreatePrefab("LightMask").transform);
+        shadows.SetActive(true);
+        var torch = Child<LightSource>("Torch");
+        Host.Frame();
+        torch.transform.position = new Vector3(3, 2);
+        Host.Frames(2);
+        var mask = shadows.transform.GetChild(0);
+        Assert.Equal((new Vector3(3, 2), true), (mask.position, mask.gameObject.activeSelf));
+        torch.gameObject.SetActive(false);
+        Host.Frame();
+        Assert.Equal(0, shadows.transform.childCount);
+
+        var highlight = Inactive("Highlight").AddComponent<CellHighlightMoving>();
+        var arrows = new[] { "arrow_up_left", "arrow_up_right", "arrow_down_left", "arrow_down_right" }.Select(n => Child<Transform>(n, highlight.transform)).ToArray();
+        for (int i = 0; i < 4; i++)
+            Set(highlight, arrows[i].name, arrows[i]);
+        highlight.gameObject.SetActive(true);
+        // The up-left arrow swings along its diagonal between half a delta in and a full delta out.
+        var path = Enumerable.Range(0, 12).Select(_ => { Host.Frame(); return (Vector2)arrows[0].localPosition; }).ToArray();
+        Assert.All(path, p => Assert.Equal(-p.x, p.y, 3));
+        Assert.Equal((-0.1f, 0.05f), ((float)Math.Round(path.Min(p => p.x), 3), (float)Math.Round(path.Max(p => p.x), 3)));
+
+        // The sword blinks twice a cycle of 1.8 s while shown.
+        var sword = Inactive("Sword");
+        var sprite = sword.AddComponent<SpriteRenderer>();
+        sword.AddComponent<SwordAnimation>();
+        sword.SetActive(true);
+        var alphas = new[] { 0.6f, 0.4f, 1.1f, 0.3f }.Select(t => { Host.Run(t); return (float)Math.Round(sprite.color.a, 1); }).ToArray();
+        Assert.Equal(new[] { 0f, 1f, 1f, 0f }, alphas);
+        Host.Run(0.4f);
+        sword.SetActive(false);
+        Host.Run(0.4f);
+        Assert.Equal(1f, sprite.color.a, 1);
+
+        var parent = new GameObject("Parent");
+        parent.transform.position = new Vector3(2, 1);
+        var loose = Child<DeatachFromParent>("Loose", parent.transform);
+        var jitter = Child<RandSmallShift>("Jitter", parent.transform);
+        jitter.transform.position = new Vector3(2, 1, 5);
+        Host.Frame();
+        Assert.Equal((null, new Vector3(2, 1)), (loose.transform.parent, loose.transform.position));
+        Assert.Equal((2f, 0f), (jitter.transform.position.x, jitter.transform.position.z));
+        Assert.InRange(jitter.transform.position.y - 1f, 0f, 0.001f);
+
+        var particles = Inactive("ParticlesCamera");
+        var camera = particles.AddComponent<UnityEngine.Camera>();
+        var image = Child<RawImage>("Image");
+        Set(particles.AddComponent<RenderParticlesEffect>(), "targetImage", image);
+        particles.SetActive(true);
+        Assert.Same(camera.targetTexture, image.texture);
+        Assert.Equal((256, 256), (camera.targetTexture.width, camera.targetTexture.height));
+
+        // The developer tools: the CSV merger writes the keys with their translations, the smart-string check logs.
+        var logs = new List<string>();
+        Application.logMessageReceived += Log;
+        void Log(string text, string trace, LogType type) => logs.Add(text);
+        try
+        {
+            var merger = Inactive("CsvMerger").AddComponent<CsvMerger>();
+            merger.keysFile = new TextAsset("file,speaker,id\nintro,Zin,\"hi, there\"\nouttro,Blu,bye");
+            merger.translationsFile = new TextAsset("id,en,ru\n\"hi, there\",Hello,Привет");
+            merger.destinationFile = Path.Combine(Directory.CreateDirectory(DataDir).FullName, "merged");
+            merger.gameObject.SetActive(true);
+            var skill = ScriptableObject.CreateInstance<LordAmbermaze.Player.Skills.SkillConfig>();
+            (skill.Description, skill.DescriptionParams) = ("Deals <s>{0}</s> damage", new[] { "2" });
+            skill.Upgrades = new[] { new LordAmbermaze.Player.Skills.SkillUpgradeConfig { DescriptionParams = new[] { "3" } } };
+            var smart = Inactive("SmartStrings");
+            Set(smart.AddComponent<TestSmartStrings>(), "skillConfig", skill);
+            smart.SetActive(true);
+            Host.Frame();
+        }
+        finally
+        {
+            Application.logMessageReceived -= Log;
+        }
+        Assert.Equal(new[] { "file,speaker,id,en,ru", "intro,Zin,\"hi, there\",Hello,Привет", "outtro,Blu,bye,," },
+            File.ReadAllLines(Path.Combine(DataDir, "merged.csv")));
+        Assert.Equal(new[] { "single - There is 1 item. Mary", "doubled - There are 2 items. Harry",
+            "Deals <color=#aaab13>2</color> damage", "Deals <color=#aaab13>3</color> damage" }, logs.Where(l => !l.StartsWith("Файл")));
+    }
 }
