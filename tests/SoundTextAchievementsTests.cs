@@ -400,4 +400,29 @@ public class SoundTextAchievementsTests : EngineTest
         Assert.Equal(new[] { "single - There is 1 item. Mary", "doubled - There are 2 items. Harry",
             "Deals <color=#aaab13>2</color> damage", "Deals <color=#aaab13>3</color> damage" }, logs.Where(l => !l.StartsWith("Файл")));
     }
+
+    [Fact]
+    public void AnUnlistedLevelPlaysTheDefaultMusicAnUnknownLanguageSelectsEnglishAndAFailedFormatKeepsTheText()
+    {
+        new GameObject("LevelMusicManager").AddComponent<LevelMusicManager>();
+        var (forest, theme) = (Clip("forest"), Clip("theme"));
+        var go = Inactive("LevelMusic");
+        var starter = Set(go.AddComponent<LevelMusicStarter>(), "data", new[] { new LevelMusicData { BiomId = 1, LevelId = 2, SceneMusic = forest } });
+        starter.defaultMusic = theme;
+        go.AddComponent<MusicVolume>().elements = new[] { new VolumeElement { Clip = forest, Volume = 0.6f }, new VolumeElement { Clip = theme, Volume = 0.2f } };
+        go.SetActive(true);
+        starter.TryStartMusic(1, 2);
+        Host.Run(1f);
+        Assert.Equal(("forest", 0.6f), Music());
+        starter.TryStartMusic(1, 3);
+        Host.Run(1f);
+        Assert.Equal(("theme", 0.2f), Music());
+
+        new GameObject("Localization").AddComponent<LocalizationHelper>();
+        PlayerPrefs.SetString("lang", "xx");
+        LanguageInitializer.InitializeLanguage();
+        Assert.Equal("en", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        // A parameter the text has no place for: the text as translated, tags expanded.
+        Assert.Equal("<color=#aaab13>{1}</color> left", KeyMultiLocalization.tr("<s>{1}</s> left", new[] { "3" }, "UI"));
+    }
 }
