@@ -255,7 +255,7 @@ namespace LordAmbermaze.Dialogs
                 }
             }
 
-            if (replica.text != null)
+            if (!string.IsNullOrEmpty(replica.text))
             {
                 DivideIntoSentences("Dialog Manager working wrong (replica.text). Let the developer know.", 2);
             }
