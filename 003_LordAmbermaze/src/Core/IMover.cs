@@ -1,9 +1,10 @@
 using System;
+using LordAmbermaze.Cutscenes;
 using UnityEngine;
 
 namespace LordAmbermaze.Core
 {
-	public interface IMover
+	public interface IMover : ICutsceneMoveable
 	{
 		void Init(Transform moveTransform);
 		void MoveTo(Vector2 destination, Action onMoveFinish = null, float speed = 1f);

@@ -43,6 +43,11 @@ namespace LordAmbermaze.Monsters
             MoveTo(pos + direction, onMoveFinish, speed);
         }
 
+        public void MoveBy(Vector2 direction)
+        {
+            MoveAdd(MoveTransform.position, direction);
+        }
+
         /// <summary>
         /// Stops where the unit is; the finish callback is dropped.
         /// </summary>

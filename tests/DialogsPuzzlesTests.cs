@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Febucci.UI;
+using LordAmbermaze;
+using LordAmbermaze.ActiveTiles;
+using LordAmbermaze.Behaviour;
+using LordAmbermaze.Challenges;
+using LordAmbermaze.Core;
+using LordAmbermaze.Cutscenes;
+using LordAmbermaze.DamageHandler;
+using LordAmbermaze.Depot;
+using LordAmbermaze.Dialogs;
+using LordAmbermaze.Interactions;
+using LordAmbermaze.Market;
+using LordAmbermaze.Monsters;
+using LordAmbermaze.Monsters.MoveBehaviour;
+using LordAmbermaze.Player;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using WELSANIA.Core;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>Issue 9: cutscenes and their steps, dialogs and monologs, room challenges, the puzzles, the merchants' games,
+/// fishing and the tutorial pop-ups.</summary>
+public class DialogsPuzzlesTests : RoomTest
+{
+    private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";
+
+    private static float Gold => Storage.Instance.get(StorageType.Coins, ResType.Gold);
+    private static float Counter(string key) => Storage.Instance.get(StorageType.Counters, key);
+    private static TextAsset NpcDialog => Resources.Load<TextAsset>("jsons/dialogs/NpcDialog");
+
+    /// <summary>Presses an action for a frame and lets the turn or the text run on.</summary>
+    private static void Press(string action, float seconds = 1f)
+    {
+        Host.Press(action);
+        Host.Run(seconds);
+    }
+
+    private static int[] Listen(string eventName)
+    {
+        var count = new int[1];
+        EventManager.StartListening(eventName, () => count[0]++);
+        return count;
+    }
+
+    private static UnityEvent Calls(params UnityAction[] actions)
+    {
+        var e = new UnityEvent();
+        foreach (var action in actions)
+            e.AddListener(action);
+        return e;
+    }
+
+    private static GameObject Ui(string name, Transform parent)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>The dialog window as the start's room builds it: a portrait, the text with its typewriter, the continue
+    /// mark and the hold-to-skip button.</summary>
+    private static DialogManager DialogWindow(Transform room)
+    {
+        var portrait = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
+        portrait.name = "char1";
+        Set(new GameObject("DialogImages").AddComponent<DialogImagesStorage>(), "sprites", new[] { portrait });
+        var window = Ui("Dialog", room);
+        window.AddComponent<Animator>();
+        var press = window.AddComponent<PressButton>();
+        Set(press, "progressHighlights", new Image[0]);
+        var content = Ui("Content", window.transform);
+        var character = Ui("Character", content.transform);
+        character.AddComponent<Image>().sprite = portrait;
+        var text = Ui("Text", content.transform);
+        var mesh = text.AddComponent<TextMeshProUGUI>();
+        text.AddComponent<TextAnimator_TMP>();
+        var typewriter = text.AddComponent<TypewriterByCharacter>();
+        var manager = window.AddComponent<DialogManager>();
+        manager.TextMesh = mesh;
+        Set(manager, "pressButton", press);
+        Set(manager, "Content", content);
+        Set(manager, "CharSpriteObject", character);
+        Set(manager, "ContinueObj", Ui("Continue", content.transform));
+        typewriter.onTextShowed.AddListener(manager.OnTextShowed);
+        return manager;
+    }
+
+    /// <summary>The window's show clip ends by calling OnDialogOpenEvent, as its animation does.</summary>
+    private static void ShowClipEnds(DialogManager manager)
+    {
+        Assert.True(manager.Anim.GetBool("show"));
+        manager.OnDialogOpenEvent();
+    }
+
+    private static bool Continue(DialogManager manager) => manager.transform.Find("Content/Continue").gameObject.activeSelf;
+
+    /// <summary>An NPC that talks when poked: the start's NPC with the dialog shipped under Resources.</summary>
+    private static GameObject Npc(Transform room, Vector2Int cell)
+    {
+        var npc = Place("Npc", room, cell, Tags.Untagged);
+        npc.SetActive(false);
+        npc.AddComponent<Animator>();
+        npc.AddComponent<BoxCollider2D>().isTrigger = true;
+        Set(npc.AddComponent<DialogAction>(), "dialog", NpcDialog);
+        Set(npc.AddComponent<DialogCharacter>(), "_items", new MarketItem[0]);
+        npc.SetActive(true);
+        return npc;
+    }
+
+    private static void Pokes(Transform room)
+    {
+        var interactions = new GameObject("Interactions");
+        interactions.transform.SetParent(room.Find("Hero"), false);
+        interactions.AddComponent<InteractionsManager>();
+        interactions.AddComponent<PokeInteractionAction>();
+    }
+
+    [Fact]
+    public void APokedNpcTalksLetterByLetterAPressSkipsAndTheChoiceWhoseConditionHoldsPaysOnce()
+    {
+        DialogManager manager = null;
+        Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            manager = DialogWindow(room);
+            Npc(room, new Vector2Int(3, 2));
+            Pokes(room);
+        });
+        var (opened, closed) = (Listen(EventList.DialogOpen), Listen(EventList.DialogClose));
+        var text = manager.TextAnimator;
+
+        // A step into the NPC pokes it: the window opens and play is held while it is open.
+        Press(Right, 0.1f);
+        Assert.Equal(1, opened[0]);
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.LevelPlay));
+        ShowClipEnds(manager);
+        Host.Frames(3);
+        Assert.Equal("Take these coins, traveller.", manager.TextMesh.text);
+        Assert.InRange(text.maxVisibleCharacters, 1, 5);
+        Assert.True(manager.IsInProcess && !Continue(manager));
+
+        // Use shows the whole text at once; the next Use takes the one choice whose condition holds, and its reward.
+        Press("Use", 0.1f);
+        Assert.True(!manager.IsInProcess && Continue(manager));
+        Assert.Equal("Take these coins, traveller.".Length, manager.TextMesh.maxVisibleCharacters);
+        Press("Use", 2f);
+        Assert.Equal((5f, 1f), (Gold, Counter("npc_gift")));
+        Assert.Equal("Push the cone onto the slot.", manager.TextMesh.text);
+        Assert.True(text.allLettersShown && Continue(manager));
+        Press("Use");
+        Assert.Equal(1, closed[0]);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.LevelPlay));
+        Assert.False(manager.Anim.GetBool("show"));
+
+        // Spoken to again, the paid choice's condition fails: the dialog has nothing to say and pays nothing.
+        Press(Right, 0.1f);
+        ShowClipEnds(manager);
+        Host.Run(1f);
+        Assert.Equal((2, 2), (opened[0], closed[0]));
+        Assert.Equal(5f, Gold);
+    }
+}
