@@ -164,4 +164,133 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal((2, 2), (opened[0], closed[0]));
         Assert.Equal(5f, Gold);
     }
+
+    /// <summary>The monolog's animation: showing a part ends with onShowNext; "show_next" hides the part (onHidePrev) and
+    /// shows the next.</summary>
+    private class MonologClips : MonoBehaviour
+    {
+        private bool _shown;
+
+        private void LateUpdate()
+        {
+            var anim = GetComponent<Animator>();
+            if (anim.IsTriggerSet("show_next"))
+            {
+                anim.ResetTrigger("show_next");
+                SendMessage("onHidePrev");
+                SendMessage("onShowNext");
+            }
+            else if (anim.GetBool("show") != _shown && (_shown = !_shown))
+                SendMessage("onShowNext");
+        }
+    }
+
+    private static MonologManager Monolog(Transform room)
+    {
+        var monolog = Place("Monolog", room, Vector2Int.zero, Tags.Untagged);
+        monolog.AddComponent<Animator>();
+        monolog.AddComponent<MonologClips>();
+        Ui("Text", monolog.transform).AddComponent<TextMeshPro>();
+        return monolog.AddComponent<MonologManager>();
+    }
+
+    private static T Part<T>(Transform parent, string name = null) where T : Component
+    {
+        var go = new GameObject(name ?? typeof(T).Name);
+        go.transform.SetParent(parent, false);
+        go.SetActive(false);
+        return go.AddComponent<T>();
+    }
+
+    private static T On<T>(T part) where T : Component
+    {
+        part.gameObject.SetActive(true);
+        return part;
+    }
+
+    [Fact]
+    public void ATimedEventStartsACutsceneWhoseStepsRunInTurnHoldingPlayAndPayingAtTheEnd()
+    {
+        DialogManager dialogs = null;
+        MonologManager monolog = null;
+        GameObject walker = null, portal = null;
+        WaitAndDo timer = null;
+        Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            dialogs = DialogWindow(room);
+            monolog = Monolog(room);
+            new GameObject("StartCutscenes").AddComponent<LordAmbermaze.UI.Tutor.StartCutscenesManager>().transform.SetParent(room, false);
+            walker = Place("Walker", room, new Vector2Int(4, 5), Tags.Untagged);
+            walker.AddComponent<Mover>();
+            var cutscene = Part<CutsceneManager>(room, "Cutscene");
+            var steps = cutscene.transform;
+            var reward = Part<EventReward>(steps);
+            Set(reward, "_reward", new Reward("cut:reward"));
+            Set(reward, "StopWatchingRomance", true);
+            var say = Part<MonologAction>(steps);
+            (say.monolog, say.monologManager) = (NpcDialog, monolog);
+            var talk = Part<DialogAction>(steps);
+            Set(talk, "dialog", NpcDialog);
+            Set(talk, "cutsceneDialog", true);
+            var move = Part<MoveByAction>(steps);
+            Set(move, "_vector", new Vector2(0, -2));
+            Set(move, "_moveableCutsene", walker);
+            var show = Part<ShowPortal>(steps);
+            portal = Place("PortalCollider", show.transform, Vector2Int.zero, Tags.Untagged);
+            show.gameObject.AddComponent<Animator>();
+            Set(show, "_portalCollider", portal);
+            cutscene.events = new[]
+            {
+                Calls(reward.Execute, cutscene.next_step), Calls(() => cutscene.wait_time(0.5f)), Calls(say.Execute), Calls(talk.Execute),
+                Calls(move.Execute), Calls(show.Show, cutscene.next_step),
+            }.Select(e => new CustomUnityEvent { event_ = e }).ToList();
+            cutscene.FinishBaseReward = new BaseReward[] { new Reward("cut:finish") };
+            cutscene.FinishAfterBaseReward = new BaseReward[] { new Reward("cut:after") };
+            foreach (var part in steps.GetComponentsInChildren<Transform>(true))
+                part.gameObject.SetActive(true);
+
+            // A timer raises an event; the event's listener tests the condition the timer set and queues the cutscene.
+            var starter = Part<OnConditionDo>(room, "Starter");
+            (starter.onStart, starter.Conditions, starter.event_) = (false, new[] { new Condition("cut:go") }, Calls(cutscene.Execute));
+            var onEvent = Part<OnEventDo>(room, "OnEvent");
+            Set(onEvent, "_eventName", "cut:start");
+            (onEvent.Conditions, onEvent.event_) = (new[] { new Condition("cut:go") }, Calls(starter.check));
+            timer = Part<WaitAndDo>(room, "Timer");
+            Set(timer, "_event", Calls(() => new Reward("cut:go").Claim(), () => EventManager.TriggerEvent("cut:start")));
+            starter.gameObject.SetActive(true);
+            onEvent.gameObject.SetActive(true);
+        });
+        var cut = Object.FindObjectOfType<CutsceneManager>();
+        var blocker = GameObject.Find("Room").GetComponent<Blocker>();
+        var (romance, finished) = (Listen("StopWatchingRomance"), Listen("StartCutsceneStepFinished"));
+
+        timer.gameObject.SetActive(true);
+        Host.Run(0.5f);
+        Assert.False(cut.active);
+        Host.Run(1f);
+        Assert.True(cut.active && blocker.IsBlocked(Blocks.Cutscene) && CommonBlocker.IsBlocked(CommonBlocks.Puzzle));
+        Assert.Equal((1f, 1), (Counter("cut:reward"), romance[0]));
+
+        // After the wait the monolog speaks part by part; Use moves it on, and its end is the step's end.
+        Host.Run(0.5f);
+        Assert.Equal("Take these coins, traveller.", monolog.GetComponentInChildren<TextMeshPro>().text);
+        Press("Use", 0.2f);
+        Assert.Equal("Push the cone onto the slot.", monolog.GetComponentInChildren<TextMeshPro>().text);
+        Press("Use", 0.2f);
+
+        // The dialog step: its close ends the step.
+        ShowClipEnds(dialogs);
+        Press("Use", 2f);
+        Press("Use", 2f);
+        Press("Use", 2f);
+        Assert.Equal(5f, Gold);
+        Assert.False(dialogs.Anim.GetBool("show"));
+
+        // The walker goes down two cells, a step each 0.4 s; the portal shows; the last step ends the cutscene.
+        Host.Run(2f);
+        Assert.Equal(new Vector2Int(4, 3), Cell(walker));
+        Assert.True(portal.activeSelf && portal.transform.parent.GetComponent<Animator>().GetBool("show"));
+        Assert.False(cut.active || blocker.IsBlocked(Blocks.Cutscene) || CommonBlocker.IsBlocked(CommonBlocks.Puzzle));
+        Assert.Equal((1f, 1f, 1), (Counter("cut:finish"), Counter("cut:after"), finished[0]));
+    }
 }
