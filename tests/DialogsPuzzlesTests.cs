@@ -7,6 +7,7 @@ using LordAmbermaze.ActiveTiles;
 using LordAmbermaze.Behaviour;
 using LordAmbermaze.Challenges;
 using LordAmbermaze.Core;
+using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Cutscenes;
 using LordAmbermaze.DamageHandler;
 using LordAmbermaze.Depot;
@@ -292,5 +293,85 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.True(portal.activeSelf && portal.transform.parent.GetComponent<Animator>().GetBool("show"));
         Assert.False(cut.active || blocker.IsBlocked(Blocks.Cutscene) || CommonBlocker.IsBlocked(CommonBlocks.Puzzle));
         Assert.Equal((1f, 1f, 1), (Counter("cut:finish"), Counter("cut:after"), finished[0]));
+    }
+
+    /// <summary>A room challenge as a level holds one: the rule's conditions on it, a sign with the rule's text and a chest.</summary>
+    private static Challenge RoomChallenge(Transform room, string name, ChallengeType type, int limit = 10)
+    {
+        var challenge = Part<Challenge>(room, name);
+        var sign = Place("Sign", challenge.transform, Vector2Int.zero, Tags.Untagged);
+        var text = Ui("Text", sign.transform);
+        text.AddComponent<TextMeshProUGUI>();
+        text.AddComponent<ChallengeDescriptor>();
+        var chest = Place("Chest", challenge.transform, Vector2Int.zero, Tags.Untagged);
+        chest.AddComponent<Animator>();
+        chest.AddComponent<ChallengeChest>();
+        Set(challenge, "_challengeType", type);
+        Set(challenge, "_descriptorObj", text);
+        Set(challenge, "_table", sign.transform);
+        challenge.gameObject.AddComponent<LordAmbermaze.Challenges.Conditions.ChallengeEventCondition>();
+        Set(challenge.gameObject.AddComponent<LordAmbermaze.Challenges.Conditions.KillWithStepsCondition>(), "_maxSteps", limit);
+        Set(challenge.gameObject.AddComponent<LordAmbermaze.Challenges.Conditions.KillWithLimitedAttack>(), "_maxAttacks", limit);
+        return On(challenge);
+    }
+
+    private static string Sign(string challenge) => GameObject.Find($"Room/{challenge}/Sign/Text")?.GetComponent<TextMeshProUGUI>().text;
+    private static Animator Chest(string challenge) => GameObject.Find($"Room/{challenge}/Chest").GetComponent<Animator>();
+
+    /// <summary>A monster that stands still and falls to two hits.</summary>
+    private static GameObject Target(Transform room, Vector2Int cell)
+    {
+        var target = Unit("Target", room, cell, Tags.Enemy);
+        target.SetActive(false);
+        target.AddComponent<Animator>();
+        target.AddComponent<LordAmbermaze.Animations.AnimationManager>();
+        target.AddComponent<AnimColorDamageHandler>();
+        Set(target.AddComponent<Health>(), "_maxHealth", 2);
+        target.AddComponent<CharacterEngine>();
+        target.AddComponent<Monster>();
+        target.SetActive(true);
+        return target;
+    }
+
+    [Fact]
+    public void ChallengesFailOnTheirForbiddenActOrSpentLimitAndPayOnAClearedRoomAndARevisitRestoresThem()
+    {
+        void Room() => Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            Target(room, new Vector2Int(3, 2));
+            RoomChallenge(room, "NoAttack", ChallengeType.NoAttack);
+            RoomChallenge(room, "NoDamage", ChallengeType.NoTakeDamage);
+            RoomChallenge(room, "Steps", ChallengeType.KillWithSteps, 2);
+            RoomChallenge(room, "Attacks", ChallengeType.LimitedAttacks, 2);
+        });
+        Room();
+        Assert.Equal("Don't attack", Sign("NoAttack"));
+        Assert.Equal("Kill them all in time\nMoves left: 2", Sign("Steps"));
+        Assert.Equal("Kill them all with few strikes\nAttacks left: 2", Sign("Attacks"));
+
+        // Each finished turn is a move spent: the second one fails the step challenge, its sign struck through.
+        Press(Up);
+        Assert.Equal("Kill them all in time\nMoves left: 1", Sign("Steps"));
+        Press(Down);
+        Assert.True(Chest("Steps").IsTriggerSet("fail"));
+        Assert.Equal("<s>Kill them all in time</s>", Sign("Steps"));
+
+        // The strike fails the no-attack challenge; the second one kills and clears the room: the others pay.
+        Press(Right);
+        Assert.Equal("Kill them all with few strikes\nAttacks left: 1", Sign("Attacks"));
+        Press(Right);
+        Assert.True(Chest("NoAttack").IsTriggerSet("fail") && !Chest("NoAttack").IsTriggerSet("open"));
+        foreach (var won in new[] { "NoDamage", "Attacks" })
+            Assert.True(Chest(won).IsTriggerSet("open") && !Chest(won).IsTriggerSet("fail"));
+        Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
+        Assert.Null(Sign("NoDamage"));
+
+        // Back in the room, each challenge shows how it ended and listens no more.
+        Room();
+        Assert.True(Chest("NoAttack").GetBool("failed") && Chest("Steps").GetBool("failed"));
+        Assert.True(Chest("NoDamage").GetBool("open") && Chest("Attacks").GetBool("open"));
+        Press(Up);
+        Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
+        Assert.False(Chest("NoDamage").IsTriggerSet("fail"));
     }
 }
