@@ -374,4 +374,146 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
         Assert.False(Chest("NoDamage").IsTriggerSet("fail"));
     }
+
+    /// <summary>A cone of the cone puzzle: five hit points, a hit pushes it a cell away, its collider presses slots.</summary>
+    private static GameObject Cone(GameObject cone)
+    {
+        foreach (var part in new[] { typeof(Animator), typeof(LordAmbermaze.Animations.AnimationManager), typeof(AnimColorDamageHandler) })
+            cone.AddComponent(part);
+        Set(cone.AddComponent<Health>(), "_maxHealth", 5);
+        foreach (var part in new[] { typeof(MoveOnHit), typeof(MoveAttackBehaviour), typeof(CharacterEngine), typeof(ConeBall) })
+            cone.AddComponent(part);
+        cone.transform.Find("BattleCollider").gameObject.AddComponent<ConeCollider>();
+        return cone;
+    }
+
+    private static GameObject Tile<T>(Transform parent, string name, Vector2Int cell, params Type[] parts) where T : TileButton
+    {
+        var tile = Place(name, parent, cell, Tags.Untagged);
+        tile.AddComponent<BoxCollider2D>().isTrigger = true;
+        foreach (var part in parts)
+            tile.AddComponent(part);
+        tile.AddComponent<T>();
+        return tile;
+    }
+
+    private static GameObject PuzzleChest(Transform puzzle)
+    {
+        var chest = Place("Chest", puzzle, Vector2Int.zero, Tags.Untagged);
+        chest.AddComponent<Animator>();
+        chest.AddComponent<ChallengeChest>();
+        return chest;
+    }
+
+    /// <summary>A floor button a puzzle reads, with its look, pressed by calling its trigger as the tile does.</summary>
+    private static T PuzzleButton<T>(Transform puzzle, string name) where T : Component
+    {
+        var button = Place(name, puzzle, Vector2Int.zero, Tags.Untagged);
+        button.AddComponent<Animator>();
+        var tile = button.AddComponent<TileButton>();
+        Set(tile, "_highlight", Place("Highlight", button.transform, Vector2Int.zero, Tags.Untagged));
+        return button.AddComponent<T>();
+    }
+
+    private static bool Lit(Component button) => button.transform.Find("Highlight").gameObject.activeSelf;
+
+    [Fact]
+    public void PuzzlesCountTheirTriesFailOrPayAndASavedIdRestoresThem()
+    {
+        var (right, wrong) = (Listen(EventList.PuzzleSolveRight), Listen(EventList.PuzzleSolveWrong));
+        ColorPuzzle colors = null;
+        FormPuzzle forms = null;
+        void Room() => Arena(7, 7, new Vector2Int(3, 2), room =>
+        {
+            var sokoban = Part<Sokoban>(room, "Sokoban");
+            var prefab = Host.CreatePrefab("Cone");
+            prefab.tag = Tags.Enemy;
+            Place("BattleCollider", prefab.transform, Vector2Int.zero, Tags.Enemy).AddComponent<LordAmbermaze.BattleColliders.BattleCollider>();
+            sokoban.prefab = Cone(prefab);
+            Cone(Unit("Cone", sokoban.transform, new Vector2Int(3, 3), Tags.Enemy));
+            Tile<SokobanTileButton>(sokoban.transform, "Slot", new Vector2Int(5, 3), typeof(SokobanSlot));
+            Tile<TileButton>(sokoban.transform, "Refresh", new Vector2Int(2, 2), typeof(SokobanRefreshButton));
+            PuzzleChest(sokoban.transform);
+            On(sokoban);
+
+            colors = Part<ColorPuzzle>(room, "Colors");
+            Set(colors, "difficulty", ColorPuzzleDifficulty.Test);
+            Set(colors, "maxTries", 2);
+            Set(colors, "triesRenderer", new[] { 0, 1 }.Select(i => Place("Try" + i, colors.transform, Vector2Int.zero, Tags.Untagged).AddComponent<SpriteRenderer>()).ToArray());
+            Set(colors, "grayscale", new Material { name = "Grayscale" });
+            Set(colors, "monologue", Place("Monologue", colors.transform, Vector2Int.zero, Tags.Untagged));
+            var buttons = new[] { PuzzleColor.pink, PuzzleColor.blue, PuzzleColor.red }.Select(c =>
+            {
+                var button = PuzzleButton<ColorButton>(colors.transform, c.ToString());
+                button.color = c;
+                return button;
+            }).ToArray();
+            Set(colors, "exampleColorButtons", buttons);
+            PuzzleButton<ColorPuzzleStarter>(colors.transform, "Start")._manager = colors;
+            PuzzleChest(colors.transform);
+            On(colors);
+
+            forms = Part<FormPuzzle>(room, "Forms");
+            Set(forms, "maxTries", 2);
+            Set(forms, "triesRenderer", new SpriteRenderer[0]);
+            foreach (var (field, name) in new[] { ("monologue", "Monologue"), ("character", "Character"), ("button_start", "StartButton") })
+                Set(forms, field, Place(name, forms.transform, Vector2Int.zero, Tags.Untagged));
+            forms.transform.Find("Character").gameObject.AddComponent<TeleportDepature>();
+            forms.transform.Find("StartButton").gameObject.AddComponent<TeleportDepature>();
+            foreach (var name in new[] { "A", "B", "Wrong" })
+                PuzzleButton<FormButton>(forms.transform, name).isSolution = name != "Wrong";
+            PuzzleButton<FormPuzzleStarter>(forms.transform, "Start")._manager = forms;
+            PuzzleChest(forms.transform);
+            On(forms);
+        });
+        Room();
+        var cone = GameObject.Find("Room/Sokoban/Cone");
+        var (sokobanId, colorsId, formsId) = (GameObject.Find("Room/Sokoban").GetComponent<Sokoban>().ID, colors.ID, forms.ID);
+        IButtonTrigger Button(Component puzzle, string name) => puzzle.transform.Find(name).GetComponent<IButtonTrigger>();
+
+        // The cone puzzle: a hit pushes the cone away from its slot; the refresh button puts it back; two hits push it home.
+        Press(Up);
+        Assert.Equal(new Vector2Int(3, 4), Cell(cone));
+        Press(Left);
+        Assert.Equal(new Vector2Int(3, 3), Cell(cone));
+        foreach (var step in new[] { Up, Right, Right, Right })
+            Press(step);
+        Assert.Equal(1, right[0]);
+        Assert.True(cone.GetComponent<ConeBall>().IsDead);
+        Assert.True(GameObject.Find("Room/Sokoban/Chest").GetComponent<Animator>().IsTriggerSet("open"));
+        Assert.Equal((1f, 1f), (Counter(sokobanId), Counter(CommonCounters.PuzzlePass)));
+
+        // The colour puzzle shows its sequence; a wrong colour costs a try and greys its mark; the right sequence pays.
+        Button(colors, "Start").OnTrigger();
+        Host.Frames(2);
+        Assert.True(Lit(colors.transform.Find("pink")));
+        Host.Run(5f);
+        Button(colors, "blue").OnTrigger();
+        Assert.Equal(1f, Counter(colorsId + "try"));
+        Assert.Equal(new[] { false, true }, new[] { "Try0", "Try1" }.Select(t => colors.transform.Find(t).GetComponent<SpriteRenderer>().sharedMaterial.name == "Grayscale"));
+        Button(colors, "Start").OnTrigger();
+        foreach (var color in new[] { "pink", "blue", "pink", "red" })
+            Button(colors, color).OnTrigger();
+        Assert.True(colors.transform.Find("Chest").GetComponent<Animator>().IsTriggerSet("open"));
+        Assert.Equal((2, 1f, 2f), (right[0], Counter(colorsId), Counter(CommonCounters.PuzzlePass)));
+
+        // The shape puzzle: a tile off the shape is a spent try; with none left the puzzle fails.
+        Button(forms, "Start").OnTrigger();
+        Button(forms, "A").OnTrigger();
+        Button(forms, "Wrong").OnTrigger();
+        Assert.False(Lit(forms.transform.Find("A")));
+        Button(forms, "Start").OnTrigger();
+        Button(forms, "Wrong").OnTrigger();
+        Assert.Equal((1, 2f, 1f), (wrong[0], Counter(formsId + "try"), Counter(formsId + "fail")));
+        Assert.True(forms.transform.Find("Chest").GetComponent<Animator>().IsTriggerSet("fail"));
+
+        // Back in the room each puzzle shows how it ended: the cone puzzle's cone and slot are gone.
+        Room();
+        Host.Frames(2);
+        Assert.Null(GameObject.Find("Room/Sokoban/Slot"));
+        Assert.True(GameObject.Find("Room/Sokoban/Chest").GetComponent<Animator>().GetBool("open"));
+        Assert.True(colors.transform.Find("Chest").GetComponent<Animator>().GetBool("open"));
+        Assert.True(forms.transform.Find("Chest").GetComponent<Animator>().GetBool("failed"));
+        Assert.False(forms.transform.Find("Character").gameObject.activeSelf);
+    }
 }
