@@ -57,6 +57,13 @@ public class DialogsPuzzlesTests : RoomTest
         return e;
     }
 
+    private static GameObject Child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
     private static GameObject Ui(string name, Transform parent)
     {
         var go = new GameObject(name, typeof(RectTransform));
@@ -188,7 +195,7 @@ public class DialogsPuzzlesTests : RoomTest
 
     private static MonologManager Monolog(Transform room)
     {
-        var monolog = Place("Monolog", room, Vector2Int.zero, Tags.Untagged);
+        var monolog = Child("Monolog", room);
         monolog.AddComponent<Animator>();
         monolog.AddComponent<MonologClips>();
         Ui("Text", monolog.transform).AddComponent<TextMeshPro>();
@@ -237,7 +244,7 @@ public class DialogsPuzzlesTests : RoomTest
             Set(move, "_vector", new Vector2(0, -2));
             Set(move, "_moveableCutsene", walker);
             var show = Part<ShowPortal>(steps);
-            portal = Place("PortalCollider", show.transform, Vector2Int.zero, Tags.Untagged);
+            portal = Child("PortalCollider", show.transform);
             show.gameObject.AddComponent<Animator>();
             Set(show, "_portalCollider", portal);
             cutscene.events = new[]
@@ -299,11 +306,11 @@ public class DialogsPuzzlesTests : RoomTest
     private static Challenge RoomChallenge(Transform room, string name, ChallengeType type, int limit = 10)
     {
         var challenge = Part<Challenge>(room, name);
-        var sign = Place("Sign", challenge.transform, Vector2Int.zero, Tags.Untagged);
+        var sign = Child("Sign", challenge.transform);
         var text = Ui("Text", sign.transform);
         text.AddComponent<TextMeshProUGUI>();
         text.AddComponent<ChallengeDescriptor>();
-        var chest = Place("Chest", challenge.transform, Vector2Int.zero, Tags.Untagged);
+        var chest = Child("Chest", challenge.transform);
         chest.AddComponent<Animator>();
         chest.AddComponent<ChallengeChest>();
         Set(challenge, "_challengeType", type);
@@ -399,7 +406,7 @@ public class DialogsPuzzlesTests : RoomTest
 
     private static GameObject PuzzleChest(Transform puzzle)
     {
-        var chest = Place("Chest", puzzle, Vector2Int.zero, Tags.Untagged);
+        var chest = Child("Chest", puzzle);
         chest.AddComponent<Animator>();
         chest.AddComponent<ChallengeChest>();
         return chest;
@@ -408,10 +415,10 @@ public class DialogsPuzzlesTests : RoomTest
     /// <summary>A floor button a puzzle reads, with its look, pressed by calling its trigger as the tile does.</summary>
     private static T PuzzleButton<T>(Transform puzzle, string name) where T : Component
     {
-        var button = Place(name, puzzle, Vector2Int.zero, Tags.Untagged);
+        var button = Child(name, puzzle);
         button.AddComponent<Animator>();
         var tile = button.AddComponent<TileButton>();
-        Set(tile, "_highlight", Place("Highlight", button.transform, Vector2Int.zero, Tags.Untagged));
+        Set(tile, "_highlight", Child("Highlight", button.transform));
         return button.AddComponent<T>();
     }
 
@@ -428,7 +435,10 @@ public class DialogsPuzzlesTests : RoomTest
             var sokoban = Part<Sokoban>(room, "Sokoban");
             var prefab = Host.CreatePrefab("Cone");
             prefab.tag = Tags.Enemy;
-            Place("BattleCollider", prefab.transform, Vector2Int.zero, Tags.Enemy).AddComponent<LordAmbermaze.BattleColliders.BattleCollider>();
+            var collider = Child("BattleCollider", prefab.transform);
+            collider.tag = Tags.Enemy;
+            collider.AddComponent<BoxCollider2D>().isTrigger = true;
+            collider.AddComponent<LordAmbermaze.BattleColliders.BattleCollider>();
             sokoban.prefab = Cone(prefab);
             Cone(Unit("Cone", sokoban.transform, new Vector2Int(3, 3), Tags.Enemy));
             Tile<SokobanTileButton>(sokoban.transform, "Slot", new Vector2Int(5, 3), typeof(SokobanSlot));
@@ -439,9 +449,9 @@ public class DialogsPuzzlesTests : RoomTest
             colors = Part<ColorPuzzle>(room, "Colors");
             Set(colors, "difficulty", ColorPuzzleDifficulty.Test);
             Set(colors, "maxTries", 2);
-            Set(colors, "triesRenderer", new[] { 0, 1 }.Select(i => Place("Try" + i, colors.transform, Vector2Int.zero, Tags.Untagged).AddComponent<SpriteRenderer>()).ToArray());
+            Set(colors, "triesRenderer", new[] { 0, 1 }.Select(i => Child("Try" + i, colors.transform).AddComponent<SpriteRenderer>()).ToArray());
             Set(colors, "grayscale", new Material { name = "Grayscale" });
-            Set(colors, "monologue", Place("Monologue", colors.transform, Vector2Int.zero, Tags.Untagged));
+            Set(colors, "monologue", Child("Monologue", colors.transform));
             var buttons = new[] { PuzzleColor.pink, PuzzleColor.blue, PuzzleColor.red }.Select(c =>
             {
                 var button = PuzzleButton<ColorButton>(colors.transform, c.ToString());
@@ -457,7 +467,7 @@ public class DialogsPuzzlesTests : RoomTest
             Set(forms, "maxTries", 2);
             Set(forms, "triesRenderer", new SpriteRenderer[0]);
             foreach (var (field, name) in new[] { ("monologue", "Monologue"), ("character", "Character"), ("button_start", "StartButton") })
-                Set(forms, field, Place(name, forms.transform, Vector2Int.zero, Tags.Untagged));
+                Set(forms, field, Child(name, forms.transform));
             forms.transform.Find("Character").gameObject.AddComponent<TeleportDepature>();
             forms.transform.Find("StartButton").gameObject.AddComponent<TeleportDepature>();
             foreach (var name in new[] { "A", "B", "Wrong" })
@@ -515,5 +525,102 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.True(colors.transform.Find("Chest").GetComponent<Animator>().GetBool("open"));
         Assert.True(forms.transform.Find("Chest").GetComponent<Animator>().GetBool("failed"));
         Assert.False(forms.transform.Find("Character").gameObject.activeSelf);
+    }
+
+    private static MonologAction Remark(Transform parent, MonologManager monolog)
+    {
+        var action = Child("Remark", parent).AddComponent<MonologAction>();
+        action.monologManager = monolog;
+        return action;
+    }
+
+    private static GameObject Leaver(Transform parent, string name, Vector2Int cell)
+    {
+        var go = Place(name, parent, cell, Tags.Untagged);
+        go.AddComponent<TeleportDepature>();
+        return go;
+    }
+
+    private static SpriteRenderer Look(Transform parent, string name, bool active = true)
+    {
+        var look = Child(name, parent);
+        look.SetActive(active);
+        var sprite = look.AddComponent<SpriteRenderer>();
+        sprite.color = new Color(1, 1, 1, 0);
+        return sprite;
+    }
+
+    [Fact]
+    public void AWrongShellOrBagCostsTheHeroAndTheMerchantLeavesWithHisGameSaved()
+    {
+        Naperstki shells = null;
+        LordAmbermaze.Battle.GuessWhichOne bags = null;
+        Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            new GameObject("LevelManager").AddComponent<LordAmbermaze.Level.LevelManager>().transform.SetParent(room, false);
+            new GameObject("Drops").AddComponent<LordAmbermaze.DropRewards.DropsPositioner>().transform.SetParent(room, false);
+            var monolog = Monolog(room);
+            shells = Part<Naperstki>(room, "Shells");
+            shells.difficulty = FishingDifficulty.Easy;
+            shells.merchant = Leaver(shells.transform, "Merchant", new Vector2Int(5, 5));
+            shells.chests = Enumerable.Range(1, 3).Select(x =>
+            {
+                var chest = Leaver(shells.transform, "Chest" + x, new Vector2Int(x, 5));
+                Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>();
+                return chest.transform;
+            }).ToArray();
+            shells.coins = shells.chests.Select(c => Look(c, "Coins")).ToArray();
+            shells.bombs = shells.chests.Select(c => Look(c, "Bomb")).ToArray();
+            shells.dropper = Look(shells.transform, "Dropper", false);
+            shells.action = Remark(shells.transform, monolog);
+            On(shells);
+
+            bags = Part<LordAmbermaze.Battle.GuessWhichOne>(room, "Bags");
+            bags.merchant = Leaver(bags.transform, "Merchant", new Vector2Int(5, 1));
+            bags.bags = new[] { 1, 3 }.Select(x =>
+            {
+                var bag = Place("Bag" + x, bags.transform, new Vector2Int(x, 2), Tags.Untagged);
+                bag.AddComponent<LordAmbermaze.Consumables.ConsumableAppear>();
+                var coin = Child("Coin", bag.transform);
+                coin.AddComponent<BoxCollider2D>().isTrigger = true;
+                coin.AddComponent<LordAmbermaze.Consumables.CoinRewardGuess>();
+                return bag.transform;
+            }).ToArray();
+            bags.anims = bags.bags.Select(b => b.gameObject.AddComponent<Animator>()).ToArray();
+            bags.action = Remark(bags.transform, monolog);
+            On(bags);
+        });
+        var steps = Listen(EventList.CutsceneStepFinished);
+
+        // The shell game: the merchant shows the coins under one shell, shuffles (each step's end told to the cutscene),
+        // and the hero opens a shell without them: a bomb flies at the hero.
+        shells.ShowSelectedChest();
+        Host.Run(0.8f);
+        int won = Array.FindIndex(shells.coins, c => c.color.a > 0);
+        Assert.True(won >= 0 && shells.bombs.Where((b, i) => i != won).All(b => b.color.a > 0));
+        Host.Run(2.5f);
+        Assert.Equal(1, steps[0]);
+        shells.StartShuffle();
+        Host.Run(8f);
+        Assert.Equal(2, steps[0]);
+        Assert.True(shells.chests.Select(c => c.position).Distinct().Count() == 3);
+        PlayerState.CurrentHp = 3;
+        shells.chests[(won + 1) % 3].GetComponentInChildren<LordAmbermaze.DropRewards.ChestDropReward>().CreateReward();
+        Host.Run(1f);
+        Assert.Equal(1f, PlayerState.CurrentHp);
+        Host.Run(3f);
+        Assert.True(shells.used_id());
+        Assert.False(shells.merchant.activeSelf || shells.chests.Any(c => c.gameObject.activeSelf));
+
+        // The bag game: of two bags the one paying a single coin holds the prize; the hero walks onto the other.
+        var rewards = bags.bags.Select(b => b.GetComponentInChildren<LordAmbermaze.Consumables.CoinRewardGuess>(true)).ToArray();
+        Assert.Equal(new[] { 1f, 3f }, rewards.Select(r => r._reward.value).OrderBy(v => v));
+        var taken = rewards[0]._reward.value > 1f ? 0 : 1;
+        Press(taken == 0 ? Left : Right);
+        Assert.False(rewards[taken].gameObject.activeSelf);
+        Assert.True(rewards.All(r => r.used_id()));
+        Assert.True(bags.anims.All(a => a.IsTriggerSet("hide")) && bags.used_id());
+        Host.Run(4f);
+        Assert.False(bags.merchant.activeSelf || bags.bags.Any(b => b.gameObject.activeSelf));
     }
 }

@@ -20,7 +20,7 @@ namespace LordAmbermaze.Player
     /// takes, its health (kept in PlayerState) and its death. PlayerBehaviour drives it.
     /// </summary>
     public class MainCharacter : MonoBehaviour, IBattlePlayer, IMoveConnector, IPushable, IDamageable, IHealable,
-        IEffectInflunced
+        IEffectInflunced, IHaveAnim
     {
         protected IDamageHandler _damageHandler;
 
@@ -35,6 +35,8 @@ namespace LordAmbermaze.Player
         private readonly AInteractableSlots _interactableSlots = new PlayerInteractableSlots();
 
         protected virtual bool TutorPlayer { get; set; }
+
+        IAnimManager IHaveAnim.GetAnimManager() => _animManager;
 
         public bool IsDead { get; protected set; }
         public bool IsMoving { get; private set; }
