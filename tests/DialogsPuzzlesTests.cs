@@ -623,4 +623,66 @@ public class DialogsPuzzlesTests : RoomTest
         Host.Run(4f);
         Assert.False(bags.merchant.activeSelf || bags.bags.Any(b => b.gameObject.activeSelf));
     }
+
+    /// <summary>A fishing spot: the point in the water and the tile before it where the hero stands to fish.</summary>
+    private static FishingPoint FishingSpot(Transform room, Vector2Int cell, FishingDifficulty difficulty)
+    {
+        var point = Place("Fishing" + difficulty, room, cell, Tags.Untagged);
+        point.SetActive(false);
+        var fishing = point.AddComponent<FishingPoint>();
+        (fishing.difficulty, fishing.fishingDirection) = (difficulty, EMoveDirection.Up);
+        fishing.dropper = Look(point.transform, "Dropper", false);
+        fishing.fishRewardDatas = new[] { new FishingData { difficulty = difficulty, fishingRewards = new[] { new FishReward { reward = new Reward(StorageType.Coins, ResType.Gold, 3), Weight = 1 } } } };
+        fishing.panishments = new[] { new FishPanishment() };
+        var tile = Child("Tile", point.transform);
+        tile.transform.localPosition = Vector3.down;
+        tile.AddComponent<BoxCollider2D>().isTrigger = true;
+        tile.AddComponent<FishingTile>().anim = tile.AddComponent<Animator>();
+        tile.AddComponent<TileButton>();
+        point.SetActive(true);
+        return fishing;
+    }
+
+    [Fact]
+    public void FishingOnASafeRoomsTileCatchesOnAGreenHitMissesWhenLateAndARedHitThrowsABomb()
+    {
+        Animator hero = null;
+        Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            // Easy: one round whose green zone fills the bar; medium: a red zone fills it, and two seconds to press.
+            Set(Part<Fishing>(room), "difficultyZones", new[]
+            {
+                new DifficultyZone { Difficulty = FishingDifficulty.Easy, zoneDatas = new[] { new ZoneData { speed = 50, minGreenZoneRange = 100, maxGreenZoneRange = 100 } } },
+                new DifficultyZone { Difficulty = FishingDifficulty.Medium, zoneDatas = new[] { new ZoneData { speed = 50, reactionTime = 2, minGreenZones = 0, maxGreenZones = 0,
+                    minRedZones = 1, maxRedZones = 1, minRedZoneRange = 100, maxRedZoneRange = 100 } } },
+            });
+            On(room.GetComponentInChildren<Fishing>(true));
+            FishingSpot(room, new Vector2Int(2, 4), FishingDifficulty.Easy);
+            FishingSpot(room, new Vector2Int(3, 4), FishingDifficulty.Medium);
+            hero = room.Find("Hero").gameObject.AddComponent<Animator>();
+            room.Find("Hero").gameObject.AddComponent<LordAmbermaze.Animations.AnimationManager>();
+        });
+        var easy = GameObject.Find("Room/FishingEasy").GetComponent<FishingPoint>();
+
+        // On the tile the game starts and holds the hero; Use in the green zone catches: the fish flies to the hero.
+        Press(Up);
+        Assert.True(hero.IsTriggerSet("fishing") && CommonBlocker.IsBlocked(CommonBlocks.HeroMove));
+        float gold = Gold;
+        Press("Use", 2f);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.HeroMove));
+        Assert.True(hero.IsTriggerSet("fish_catch"));
+        Assert.Equal((gold + 3f, 1f, 1f), (Gold, Counter("P::fishing_coin"), Counter(easy.ID)));
+
+        // Too late on the other tile: a miss; pressing in the red zone there throws a bomb at the hero.
+        Press(Right);
+        hero.ResetTrigger("fish_catch");
+        Host.Run(3f);
+        Assert.True(hero.IsTriggerSet("stop_fishing") && !hero.IsTriggerSet("fish_catch"));
+        Press(Down);
+        Press(Up);
+        PlayerState.CurrentHp = 3;
+        Press("Use", 2f);
+        Assert.Equal(2f, PlayerState.CurrentHp);
+        Assert.Equal((gold + 3f, 0f), (Gold, Counter(GameObject.Find("Room/FishingMedium").GetComponent<FishingPoint>().ID)));
+    }
 }
