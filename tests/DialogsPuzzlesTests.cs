@@ -685,4 +685,72 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(2f, PlayerState.CurrentHp);
         Assert.Equal((gold + 3f, 0f), (Gold, Counter(GameObject.Find("Room/FishingMedium").GetComponent<FishingPoint>().ID)));
     }
+
+    /// <summary>An entry of one of ManyTutorsManager's own serialized lists.</summary>
+    private static Array Entries(string type, params (string field, object value)[][] entries)
+    {
+        var entryType = typeof(LordAmbermaze.UI.Tutor.ManyTutorsManager).GetNestedType(type, System.Reflection.BindingFlags.NonPublic);
+        var array = Array.CreateInstance(entryType, entries.Length);
+        for (int i = 0; i < entries.Length; i++)
+        {
+            var entry = Activator.CreateInstance(entryType);
+            foreach (var (field, value) in entries[i])
+                Set(entry, field, value);
+            array.SetValue(entry, i);
+        }
+        return array;
+    }
+
+    [Fact]
+    public void TutorPopUpsShowOnTheirStarterOrAfterABoughtSkillAndTheStartQueueRunsCutscenesFirst()
+    {
+        GameObject sokobanTutor = null, timeTutor = null;
+        var said = new int[1];
+        Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            var tutors = Part<LordAmbermaze.UI.Tutor.ManyTutorsManager>(room, "Tutors");
+            sokobanTutor = Child("SokobanTutor", tutors.transform);
+            timeTutor = Child("TimeTutor", tutors.transform);
+            sokobanTutor.SetActive(false);
+            timeTutor.SetActive(false);
+            var (sokoban, time) = (LordAmbermaze.UI.Tutor.ManyTutorsManager.ManyTutorType.Sokoban, LordAmbermaze.UI.Tutor.ManyTutorsManager.ManyTutorType.Time);
+            Set(tutors, "tutors", Entries("ManyTutor", new[] { ("obj", (object)sokobanTutor), ("type", sokoban) }, new[] { ("obj", (object)timeTutor), ("type", time) }));
+            Set(tutors, "delayedTutors", Entries("DelayedTutor", new[] { ("skillType", (object)ESkill.Shield), ("type", time) }));
+            On(tutors);
+            Part<LordAmbermaze.UI.Tutor.ManyTutorsStarter>(room, "SokobanStarter").type = sokoban;
+            var sign = Place("Sign", room, new Vector2Int(3, 2), Tags.Untagged);
+            sign.AddComponent<BoxCollider2D>().isTrigger = true;
+            Set(sign.AddComponent<LordAmbermaze.UI.Tutor.TutorActivatorOnTrigger>(), "_event", Calls(() => said[0]++));
+            Child("StartCutscenes", room).AddComponent<LordAmbermaze.UI.Tutor.StartCutscenesManager>();
+        });
+
+        // A starter shows its pop-up a frame after it wakes.
+        On(GameObject.Find("Room").transform.Find("SokobanStarter"));
+        Host.Frames(3);
+        Assert.True(sokobanTutor.activeSelf && !timeTutor.activeSelf);
+
+        // A bought skill's pop-up waits for the delayed tutors' call.
+        EventManager.TriggerEvent("Skill:bought:" + (int)ESkill.Shield);
+        Assert.False(timeTutor.activeSelf);
+        EventManager.TriggerEvent("StartDelayedTutor");
+        Assert.True(timeTutor.activeSelf);
+
+        // A sign speaks the first time the hero steps on it only.
+        Press(Right);
+        Press(Left);
+        Press(Right);
+        Assert.Equal(1, said[0]);
+
+        // The start-of-room queue: held while it fills, cutscenes first, an id queued once at a time.
+        var queue = Object.FindObjectOfType<LordAmbermaze.UI.Tutor.StartCutscenesManager>();
+        var order = new List<string>();
+        queue.RegisterEvent(() => order.Add("tutor"), LordAmbermaze.UI.Tutor.StartCutscenesManager.EventPriority.Tutor);
+        queue.RegisterEvent(() => order.Add("romance"), LordAmbermaze.UI.Tutor.StartCutscenesManager.EventPriority.Romancing, "romance");
+        Assert.False(queue.RegisterEvent(() => order.Add("again"), LordAmbermaze.UI.Tutor.StartCutscenesManager.EventPriority.Romancing, "romance"));
+        queue.RegisterEvent(() => order.Add("cutscene"), LordAmbermaze.UI.Tutor.StartCutscenesManager.EventPriority.Cutscene);
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.StartCutscene));
+        Host.Run(1f);
+        Assert.Equal(new[] { "cutscene", "romance", "tutor" }, order);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.StartCutscene));
+    }
 }
