@@ -753,4 +753,59 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(new[] { "cutscene", "romance", "tutor" }, order);
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.StartCutscene));
     }
+
+    /// <summary>Plays an open dialog through: the window shows, then Use until it closes.</summary>
+    private static void Talk(DialogManager manager)
+    {
+        ShowClipEnds(manager);
+        for (int i = 0; i < 6 && manager.Anim.GetBool("show"); i++)
+            Press("Use", 2f);
+        Assert.False(manager.Anim.GetBool("show"));
+    }
+
+    [Fact]
+    public void ACharactersDialogsPlayOneAVisitInTurnUpToTheLastAndTheMinersThirdBringsTheChertAfterIt()
+    {
+        DialogManager manager = null;
+        void Visit(Action<GameObject> talker) => Arena(7, 7, new Vector2Int(2, 2), room =>
+        {
+            manager = DialogWindow(room);
+            var go = Child(talker.Method.Name, room);
+            go.SetActive(false);
+            talker(go);
+            go.SetActive(true);
+        });
+        var variants = new[] { 1, 2, 3 }.Select(id => new DialogVariant { ID = id, Dialog = NpcDialog }).ToArray();
+        void Sequence(GameObject go)
+        {
+            var sequence = go.AddComponent<CharSequenceDialog>();
+            (sequence.key, sequence.maxPrevDialogs, sequence.maxDialog) = ("seq", 1, 2);
+            Set(sequence, "dialogVariants", variants);
+        }
+        foreach (var visit in new[] { 1f, 2f })
+        {
+            Visit(Sequence);
+            Talk(manager);
+            Assert.Equal(visit, Counter("seq"));
+        }
+        Visit(Sequence);
+        Assert.False(manager.Anim.GetBool("show"));
+
+        void Miner(GameObject go)
+        {
+            var miner = go.AddComponent<MinerDialog>();
+            (miner.maxPrevDialogs, miner.ChertDialog) = (9, NpcDialog);
+            Set(miner, "dialogVariants", variants);
+        }
+        foreach (var visit in new[] { 1f, 2f, 3f })
+        {
+            Visit(Miner);
+            Talk(manager);
+            Assert.Equal(visit, Counter("miner_dialog"));
+            Host.Run(2.5f);
+            Assert.Equal(visit == 3f, manager.Anim.GetBool("show"));
+        }
+        Talk(manager);
+        Assert.Equal(1f, Counter("miner_chert"));
+    }
 }

@@ -103,7 +103,7 @@ namespace WELSANIA.Core
         EqualOrMore = gte,
         Smaller = lt,
         less = lt,
-        lower = lt,
+        lower = lte,
         LOWER = lt,
         LESS_THAN = lt,
         lessOrEquals = lte,
