@@ -173,7 +173,7 @@ namespace LordAmbermaze.Attackers
             CreateDropAnimation(points, fireDropperQueue, (point) =>
             {
                 var pos = (Vector2)_battleManager.BattleGround.BattleTransform.position + point - Vector2.one / 2;
-                _projectileFactory.CreateProjectile(Vector2.zero, pos);
+                _projectileFactory.CreateProjectile(Vector2.zero, pos - (Vector2)_moveTransform.position);
             });
         }
 

@@ -13,6 +13,7 @@ using LordAmbermaze.DamageHandler.Logic;
 using LordAmbermaze.InteractableSlots;
 using LordAmbermaze.KillStreaks;
 using LordAmbermaze.Player.State;
+using LordAmbermaze.Projectiles;
 using UnityEngine;
 
 namespace LordAmbermaze.Monsters
@@ -257,12 +258,14 @@ namespace LordAmbermaze.Monsters
         }
 
         /// <summary>
-        /// Takes the monster off the battle without a death, e.g. a projectile that left the room.
+        /// Takes the monster off the battle without a death, e.g. a projectile that left the room;
+        /// a projectile from a pool goes back to it.
         /// </summary>
         public void MakeDestroy()
         {
             _characterEngine?.CustomDestroy();
             Unregister();
+            GetComponent<PooledProjectile>()?.OnFinish();
         }
 
         /// <summary>

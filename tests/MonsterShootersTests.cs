@@ -1,0 +1,134 @@
+using System.Linq;
+using LordAmbermaze.Attackers;
+using LordAmbermaze.Behaviour;
+using LordAmbermaze.BattleColliders;
+using LordAmbermaze.Core;
+using LordAmbermaze.DamageHandler;
+using LordAmbermaze.Monsters;
+using LordAmbermaze.Monsters.MoveBehaviour;
+using LordAmbermaze.Physics;
+using LordAmbermaze.Player;
+using LordAmbermaze.Pools;
+using LordAmbermaze.Projectiles;
+using UnityEngine;
+using WELSANIA.Core;
+using Xunit;
+using Animation = LordAmbermaze.Animations.AnimationManager;
+
+/// <summary>Issue 7: shooters, fire traps and turrets with their pooled projectiles and temporary cells; the bee nest
+/// and the explosive cactus; creators and spawners; the bosses.</summary>
+public class MonsterShootersTests : RoomTest
+{
+    private static void Turn()
+    {
+        GameObject.Find("Room/Hero").GetComponent<PlayerBehaviour>().Wait();
+        Settle();
+    }
+
+    /// <summary>A standing unit of the room, its parts added before it wakes.</summary>
+    private static GameObject Stander<TBehaviour>(string name, Transform room, Vector2Int cell, System.Action<GameObject> parts)
+        where TBehaviour : Component
+    {
+        var unit = Unit(name, room, cell, Tags.Enemy);
+        unit.SetActive(false);
+        unit.AddComponent<Animator>();
+        unit.AddComponent<Animation>();
+        unit.AddComponent<AnimColorDamageHandler>();
+        Set(unit.AddComponent<Health>(), "_maxHealth", 2);
+        parts(unit);
+        unit.AddComponent<TBehaviour>();
+        unit.AddComponent<CharacterEngine>();
+        unit.AddComponent<Monster>();
+        unit.SetActive(true);
+        return unit;
+    }
+
+    /// <summary>A trap that prepares a turn, then fires to the given sides, then rests a turn.</summary>
+    private static void Trap(GameObject unit, EMoveDirection direction, params EMoveDirection[] sides)
+    {
+        var trap = unit.GetComponent<StayPrepareFireBehaviour>() ?? unit.AddComponent<StayPrepareFireBehaviour>();
+        Set(trap, "_direction", direction);
+        Set(trap, "_fireDirections", sides);
+        Set(trap, "targetSlots", new[] { SlotType.Empty, SlotType.Player });
+        Set(trap, "phase", 1);
+    }
+
+    private static GameObject Pool<TManager>(Transform room, string field, object pools) where TManager : Component
+    {
+        var go = new GameObject(typeof(TManager).Name);
+        go.SetActive(false);
+        go.transform.SetParent(room, false);
+        Set(go.AddComponent<TManager>(), field, pools);
+        go.SetActive(true);
+        return go;
+    }
+
+    /// <summary>A fireball as a projectile prefab holds it: a one-way flying unit that strikes once and is gone.</summary>
+    private static GameObject Fireball()
+    {
+        var ball = Host.CreatePrefab("Fireball");
+        ball.AddComponent<BehaviourOneWay>();
+        ball.AddComponent<ProjectileBehaviour>();
+        ball.AddComponent<DestructionAttacker>();
+        ball.AddComponent<ProjectileEngine>();
+        ball.AddComponent<Projectile>();
+        ball.AddComponent<ProjectileGraphic>();
+        ball.AddComponent<Monster>();
+        var collider = new GameObject("Collider") { tag = Tags.Projectile };
+        collider.transform.SetParent(ball.transform, false);
+        collider.AddComponent<BoxCollider2D>().isTrigger = true;
+        collider.AddComponent<ProjectileCollider>();
+        return ball;
+    }
+
+    [Fact]
+    public void ATurretShootsAPooledFireballAndATrapLaysPooledCellsBothReusedForTheNextShot()
+    {
+        var slime = Host.CreatePrefab("Slime");
+        slime.AddComponent<PooledTempCell>();
+        var fireball = Fireball();
+        Arena(7, 6, new Vector2Int(2, 2), room =>
+        {
+            Pool<ProjectilesManager>(room, "_projectiles", new[] { new ProjectilePool { Type = ProjectileType.fireball, Obj = fireball } });
+            Pool<TempCellsManager>(room, "_tempCells", new[] { new TempCellsPool { Obj = slime } });
+            Stander<ProjectileFactory>("Turret", room, new Vector2Int(5, 2), unit =>
+            {
+                Trap(unit, EMoveDirection.Left, EMoveDirection.Left);
+                Set(unit.AddComponent<AnimFireAttackerMulti>(), "_fireDirections", new[] { EMoveDirection.Left });
+            });
+            Stander<TempCellFactory>("Spreader", room, new Vector2Int(4, 4), unit =>
+            {
+                Trap(unit, EMoveDirection.Left, EMoveDirection.Left, EMoveDirection.Down);
+                Set(unit.AddComponent<MultiCellCreator>(), "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Down });
+            });
+        });
+        var room = GameObject.Find("Room").transform;
+        var projectiles = Object.FindObjectOfType<ProjectilesManager>().transform;
+        float hp = PlayerState.CurrentHp;
+        System.Func<Vector2Int[]> cells = () => room.GetComponentsInChildren<PooledTempCell>().Select(c => Cell(c.gameObject)).OrderBy(c => c.y).ToArray();
+
+        // A turn of preparing, then the shot: the fireball leaves the turret's cell, the trap lays its two cells.
+        Turn();
+        Turn();
+        var ball = room.GetComponentInChildren<Projectile>();
+        Assert.Equal(new Vector2Int(4, 2), Cell(ball.gameObject));
+        Assert.Equal(new[] { new Vector2Int(4, 3), new Vector2Int(3, 4) }, cells());
+        var laid = room.GetComponentsInChildren<PooledTempCell>();
+
+        // It flies one cell a turn and strikes the hero once; spent, it is back in the pool, and the cells are gone.
+        Turn();
+        Assert.Equal(new Vector2Int(3, 2), Cell(ball.gameObject));
+        Turn();
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+        Assert.False(ball.gameObject.activeSelf);
+        Assert.Same(projectiles, ball.transform.parent);
+        Assert.Empty(cells());
+
+        // The next shot and the next cells come from the pools.
+        Turn();
+        Assert.Same(ball, room.GetComponentInChildren<Projectile>());
+        Assert.Equal(new Vector2Int(4, 2), Cell(ball.gameObject));
+        Assert.Equal(laid.OrderBy(c => c.GetInstanceID()), room.GetComponentsInChildren<PooledTempCell>().OrderBy(c => c.GetInstanceID()));
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+    }
+}
