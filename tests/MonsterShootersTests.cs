@@ -1,6 +1,9 @@
 using System.Linq;
 using LordAmbermaze.Attackers;
+using LordAmbermaze.Battle;
 using LordAmbermaze.Behaviour;
+using LordAmbermaze.Behaviour.BehaviourAttackTarget;
+using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.BattleColliders;
 using LordAmbermaze.Core;
 using LordAmbermaze.DamageHandler;
@@ -27,9 +30,10 @@ public class MonsterShootersTests : RoomTest
 
     /// <summary>A standing unit of the room, its parts added before it wakes.</summary>
     private static GameObject Stander<TBehaviour>(string name, Transform room, Vector2Int cell, System.Action<GameObject> parts)
-        where TBehaviour : Component
+        where TBehaviour : Component => Fill<TBehaviour>(Unit(name, room, cell, Tags.Enemy), parts);
+
+    private static GameObject Fill<TBehaviour>(GameObject unit, System.Action<GameObject> parts) where TBehaviour : Component
     {
-        var unit = Unit(name, room, cell, Tags.Enemy);
         unit.SetActive(false);
         unit.AddComponent<Animator>();
         unit.AddComponent<Animation>();
@@ -130,5 +134,95 @@ public class MonsterShootersTests : RoomTest
         Assert.Equal(new Vector2Int(4, 2), Cell(ball.gameObject));
         Assert.Equal(laid.OrderBy(c => c.GetInstanceID()), room.GetComponentsInChildren<PooledTempCell>().OrderBy(c => c.GetInstanceID()));
         Assert.Equal(hp - 1, PlayerState.CurrentHp);
+    }
+
+    [Fact]
+    public void TheBeeNestCountsDownShowsTheSpawnCellThenLetsOutABeeThatFliesSideThenDown()
+    {
+        var bee = Host.CreatePrefab("Bee");
+        bee.tag = Tags.Enemy;
+        bee.AddComponent<SpriteRenderer>();
+        var body = new GameObject("BattleCollider") { tag = Tags.Enemy };
+        body.transform.SetParent(bee.transform, false);
+        body.AddComponent<BoxCollider2D>().isTrigger = true;
+        body.AddComponent<BattleCollider>();
+        Fill<MoveAttackBehaviour>(bee, unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
+        GameObject preview = null;
+        Arena(7, 8, new Vector2Int(1, 1), room => Stander<BeeNestBehaviour>("Nest", room, new Vector2Int(3, 6), unit =>
+        {
+            preview = Place("Preview", unit.transform, Vector2Int.zero, Tags.Untagged);
+            preview.SetActive(false);
+            var nest = unit.AddComponent<BeeNestBehaviour>();
+            nest._beePrefab = bee;
+            nest._beePreviewPrefab = preview;
+        }));
+        var room = GameObject.Find("Room").transform;
+
+        // Seven turns of waiting, then the spawn cell two rows below is shown; the bee comes out there the turn after.
+        for (int i = 0; i < 8; i++)
+            Turn();
+        Assert.True(preview.activeSelf);
+        Assert.Equal(new Vector2Int(3, 4), Cell(preview));
+        Assert.Null(room.Find("Bee(Clone)"));
+        Turn();
+        Assert.False(preview.activeSelf);
+        var spawned = room.Find("Bee(Clone)").gameObject;
+        Assert.Equal(new Vector2Int(3, 4), Cell(spawned));
+
+        // Registered with the turns, it flies to its side, then down.
+        Turn();
+        Assert.Equal(new Vector2Int(2, 4), Cell(spawned));
+        Turn();
+        Assert.Equal(new Vector2Int(2, 3), Cell(spawned));
+    }
+
+    /// <summary>A cactus as a room holds one: it blows up on the four cells around it when a hit wakes its condition.</summary>
+    private static GameObject Cactus<TBehaviour>(Transform room, Vector2Int cell) where TBehaviour : Component =>
+        Stander<TBehaviour>(typeof(TBehaviour).Name, room, cell, unit =>
+        {
+            Set(unit.GetComponent<Health>(), "_maxHealth", 5);
+            var around = unit.AddComponent<AroundAttacker>();
+            Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
+            Set(around, "_attackGroup", Group.Enemy);
+            unit.AddComponent<MaxHpCondition>();
+            unit.AddComponent<Monster_UUID>();
+            Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
+        });
+
+    [Fact]
+    public void AHitCactusExplodesAroundItAndIsArmedAgainAfterThreeTurnsOfRestOrDiesIfForOneUse()
+    {
+        GameObject cactus = null, once = null;
+        Arena(7, 5, new Vector2Int(2, 2), room =>
+        {
+            cactus = Cactus<ExplosiveCactusBehaviour>(room, new Vector2Int(3, 2));
+            once = Cactus<ExplosiveCactusBehaviour2>(room, new Vector2Int(2, 3));
+            Set(once.GetComponent<ExplosiveCactusBehaviour2>(), "singleTimeUse", true);
+            // A monster left in the room, so the room stays uncleared and the cacti armed.
+            Stander<StayBehaviour>("Stone", room, new Vector2Int(5, 3), unit => unit.AddComponent<SimpleAttacker>());
+        });
+        var collider = cactus.transform.Find("BattleCollider");
+        var ground = Object.FindObjectOfType<BattleGround>();
+        float hp = PlayerState.CurrentHp;
+
+        // Struck, it blows up on the cells around it, hero included, and goes inert, off the tile map.
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+        Assert.Equal(Tags.Obstacle, collider.tag);
+        Assert.False(ground.IsRegistered(cactus.GetComponent<Monster>()));
+
+        // The one-use cactus blows up the same way and is gone.
+        Host.Press("MoveVertical+");
+        Settle();
+        Assert.Equal(hp - 2, PlayerState.CurrentHp);
+        Assert.True(once.GetComponent<Monster>().IsDead);
+
+        // The turn of the blast counts as its first turn of rest.
+        Assert.Equal(Tags.Obstacle, collider.tag);
+        Turn();
+        Assert.Equal(Tags.Enemy, collider.tag);
+        Assert.True(ground.IsRegistered(cactus.GetComponent<Monster>()));
+        Assert.Equal(hp - 2, PlayerState.CurrentHp);
     }
 }
