@@ -47,6 +47,19 @@ public class MonsterShootersTests : RoomTest
         return unit;
     }
 
+    /// <summary>A monster prefab, as spawners and creators hold one.</summary>
+    private static GameObject Prefab<TBehaviour>(string name, System.Action<GameObject> parts) where TBehaviour : Component
+    {
+        var prefab = Host.CreatePrefab(name);
+        prefab.tag = Tags.Enemy;
+        prefab.AddComponent<SpriteRenderer>();
+        var body = new GameObject("BattleCollider") { tag = Tags.Enemy };
+        body.transform.SetParent(prefab.transform, false);
+        body.AddComponent<BoxCollider2D>().isTrigger = true;
+        body.AddComponent<BattleCollider>();
+        return Fill<TBehaviour>(prefab, parts);
+    }
+
     /// <summary>A trap that prepares a turn, then fires to the given sides, then rests a turn.</summary>
     private static void Trap(GameObject unit, EMoveDirection direction, params EMoveDirection[] sides)
     {
@@ -139,14 +152,7 @@ public class MonsterShootersTests : RoomTest
     [Fact]
     public void TheBeeNestCountsDownShowsTheSpawnCellThenLetsOutABeeThatFliesSideThenDown()
     {
-        var bee = Host.CreatePrefab("Bee");
-        bee.tag = Tags.Enemy;
-        bee.AddComponent<SpriteRenderer>();
-        var body = new GameObject("BattleCollider") { tag = Tags.Enemy };
-        body.transform.SetParent(bee.transform, false);
-        body.AddComponent<BoxCollider2D>().isTrigger = true;
-        body.AddComponent<BattleCollider>();
-        Fill<MoveAttackBehaviour>(bee, unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
+        var bee = Prefab<MoveAttackBehaviour>("Bee", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
         GameObject preview = null;
         Arena(7, 8, new Vector2Int(1, 1), room => Stander<BeeNestBehaviour>("Nest", room, new Vector2Int(3, 6), unit =>
         {
@@ -224,5 +230,46 @@ public class MonsterShootersTests : RoomTest
         Assert.Equal(Tags.Enemy, collider.tag);
         Assert.True(ground.IsRegistered(cactus.GetComponent<Monster>()));
         Assert.Equal(hp - 2, PlayerState.CurrentHp);
+    }
+
+    [Fact]
+    public void ThePlumpCreatorRingsTheHerosNextCellWithRegisteredMinionsAndIsDoneWhenTheyAllDie()
+    {
+        var plump = Prefab<MoveToPlayerBehaviour>("Plump", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<DeathEvent>(); });
+        var preview = Host.CreatePrefab("PlumpPreview");
+        PlumpCreator creator = null;
+        Arena(9, 7, new Vector2Int(4, 3), room =>
+        {
+            var boss = Place("Boss", room, new Vector2Int(7, 5), Tags.Untagged);
+            creator = boss.AddComponent<PlumpCreator>();
+            Set(creator, "plumpPrefab", plump);
+            Set(creator, "plumpPreviewPrefab", preview);
+        });
+        var room = GameObject.Find("Room").transform;
+        float hp = PlayerState.CurrentHp;
+        System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+        creator.Init();
+
+        // First the four cells around the hero are shown; the minions come around the cell he goes to.
+        Assert.False(creator.Attack());
+        Assert.Equal(new[] { new Vector2Int(3, 3), new Vector2Int(4, 2), new Vector2Int(4, 4), new Vector2Int(5, 3) }, cells("PlumpPreview(Clone)"));
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.False(creator.Attack());
+        Settle();
+        Assert.Empty(cells("PlumpPreview(Clone)"));
+        Assert.Equal(new[] { new Vector2Int(4, 3), new Vector2Int(5, 2), new Vector2Int(5, 4), new Vector2Int(6, 3) }, cells("Plump(Clone)"));
+
+        // Registered, they take turns: the one left alive strikes the hero; the pattern holds while one lives.
+        var plumps = room.GetComponentsInChildren<Monster>().Where(m => m.name == "Plump(Clone)").ToArray();
+        foreach (var minion in plumps.Skip(1))
+            minion.Death(true);
+        Assert.False(creator.Attack());
+        Turn();
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+        Assert.False(creator.Attack());
+        plumps[0].Death(true);
+        Assert.True(creator.Attack());
     }
 }
