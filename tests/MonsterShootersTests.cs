@@ -22,44 +22,6 @@ using Animation = LordAmbermaze.Animations.AnimationManager;
 /// and the explosive cactus; creators and spawners; the bosses.</summary>
 public class MonsterShootersTests : RoomTest
 {
-    private static void Turn()
-    {
-        GameObject.Find("Room/Hero").GetComponent<PlayerBehaviour>().Wait();
-        Settle();
-    }
-
-    /// <summary>A standing unit of the room, its parts added before it wakes.</summary>
-    private static GameObject Stander<TBehaviour>(string name, Transform room, Vector2Int cell, System.Action<GameObject> parts)
-        where TBehaviour : Component => Fill<TBehaviour>(Unit(name, room, cell, Tags.Enemy), parts);
-
-    private static GameObject Fill<TBehaviour>(GameObject unit, System.Action<GameObject> parts) where TBehaviour : Component
-    {
-        unit.SetActive(false);
-        unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
-        unit.AddComponent<AnimColorDamageHandler>();
-        Set(unit.AddComponent<Health>(), "_maxHealth", 2);
-        parts(unit);
-        unit.AddComponent<TBehaviour>();
-        unit.AddComponent<CharacterEngine>();
-        unit.AddComponent<Monster>();
-        unit.SetActive(true);
-        return unit;
-    }
-
-    /// <summary>A monster prefab, as spawners and creators hold one.</summary>
-    private static GameObject Prefab<TBehaviour>(string name, System.Action<GameObject> parts) where TBehaviour : Component
-    {
-        var prefab = Host.CreatePrefab(name);
-        prefab.tag = Tags.Enemy;
-        prefab.AddComponent<SpriteRenderer>();
-        var body = new GameObject("BattleCollider") { tag = Tags.Enemy };
-        body.transform.SetParent(prefab.transform, false);
-        body.AddComponent<BoxCollider2D>().isTrigger = true;
-        body.AddComponent<BattleCollider>();
-        return Fill<TBehaviour>(prefab, parts);
-    }
-
     /// <summary>A trap that prepares a turn, then fires to the given sides, then rests a turn.</summary>
     private static void Trap(GameObject unit, EMoveDirection direction, params EMoveDirection[] sides)
     {
@@ -125,24 +87,24 @@ public class MonsterShootersTests : RoomTest
         System.Func<Vector2Int[]> cells = () => room.GetComponentsInChildren<PooledTempCell>().Select(c => Cell(c.gameObject)).OrderBy(c => c.y).ToArray();
 
         // A turn of preparing, then the shot: the fireball leaves the turret's cell, the trap lays its two cells.
-        Turn();
-        Turn();
+        HeroWaits();
+        HeroWaits();
         var ball = room.GetComponentInChildren<Projectile>();
         Assert.Equal(new Vector2Int(4, 2), Cell(ball.gameObject));
         Assert.Equal(new[] { new Vector2Int(4, 3), new Vector2Int(3, 4) }, cells());
         var laid = room.GetComponentsInChildren<PooledTempCell>();
 
         // It flies one cell a turn and strikes the hero once; spent, it is back in the pool, and the cells are gone.
-        Turn();
+        HeroWaits();
         Assert.Equal(new Vector2Int(3, 2), Cell(ball.gameObject));
-        Turn();
+        HeroWaits();
         Assert.Equal(hp - 1, PlayerState.CurrentHp);
         Assert.False(ball.gameObject.activeSelf);
         Assert.Same(projectiles, ball.transform.parent);
         Assert.Empty(cells());
 
         // The next shot and the next cells come from the pools.
-        Turn();
+        HeroWaits();
         Assert.Same(ball, room.GetComponentInChildren<Projectile>());
         Assert.Equal(new Vector2Int(4, 2), Cell(ball.gameObject));
         Assert.Equal(laid.OrderBy(c => c.GetInstanceID()), room.GetComponentsInChildren<PooledTempCell>().OrderBy(c => c.GetInstanceID()));
@@ -152,7 +114,7 @@ public class MonsterShootersTests : RoomTest
     [Fact]
     public void TheBeeNestCountsDownShowsTheSpawnCellThenLetsOutABeeThatFliesSideThenDown()
     {
-        var bee = Prefab<MoveAttackBehaviour>("Bee", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
+        var bee = MonsterPrefab<MoveAttackBehaviour>("Bee", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
         GameObject preview = null;
         Arena(7, 8, new Vector2Int(1, 1), room => Stander<BeeNestBehaviour>("Nest", room, new Vector2Int(3, 6), unit =>
         {
@@ -166,19 +128,19 @@ public class MonsterShootersTests : RoomTest
 
         // Seven turns of waiting, then the spawn cell two rows below is shown; the bee comes out there the turn after.
         for (int i = 0; i < 8; i++)
-            Turn();
+            HeroWaits();
         Assert.True(preview.activeSelf);
         Assert.Equal(new Vector2Int(3, 4), Cell(preview));
         Assert.Null(room.Find("Bee(Clone)"));
-        Turn();
+        HeroWaits();
         Assert.False(preview.activeSelf);
         var spawned = room.Find("Bee(Clone)").gameObject;
         Assert.Equal(new Vector2Int(3, 4), Cell(spawned));
 
         // Registered with the turns, it flies to its side, then down.
-        Turn();
+        HeroWaits();
         Assert.Equal(new Vector2Int(2, 4), Cell(spawned));
-        Turn();
+        HeroWaits();
         Assert.Equal(new Vector2Int(2, 3), Cell(spawned));
     }
 
@@ -226,7 +188,7 @@ public class MonsterShootersTests : RoomTest
 
         // The turn of the blast counts as its first turn of rest.
         Assert.Equal(Tags.Obstacle, collider.tag);
-        Turn();
+        HeroWaits();
         Assert.Equal(Tags.Enemy, collider.tag);
         Assert.True(ground.IsRegistered(cactus.GetComponent<Monster>()));
         Assert.Equal(hp - 2, PlayerState.CurrentHp);
@@ -235,7 +197,7 @@ public class MonsterShootersTests : RoomTest
     [Fact]
     public void ThePlumpCreatorRingsTheHerosNextCellWithRegisteredMinionsAndIsDoneWhenTheyAllDie()
     {
-        var plump = Prefab<MoveToPlayerBehaviour>("Plump", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<DeathEvent>(); });
+        var plump = MonsterPrefab<MoveToPlayerBehaviour>("Plump", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<DeathEvent>(); });
         var preview = Host.CreatePrefab("PlumpPreview");
         PlumpCreator creator = null;
         Arena(9, 7, new Vector2Int(4, 3), room =>
@@ -266,7 +228,7 @@ public class MonsterShootersTests : RoomTest
         foreach (var minion in plumps.Skip(1))
             minion.Death(true);
         Assert.False(creator.Attack());
-        Turn();
+        HeroWaits();
         Assert.Equal(hp - 1, PlayerState.CurrentHp);
         Assert.False(creator.Attack());
         plumps[0].Death(true);

@@ -115,4 +115,44 @@ public abstract class RoomTest : EngineTest, System.IDisposable
         }
         throw new System.MissingFieldException(target.GetType().Name, field);
     }
+
+    /// <summary>The hero spends his turn standing, and the room plays its turn.</summary>
+    protected static void HeroWaits()
+    {
+        GameObject.Find("Room/Hero").GetComponent<PlayerBehaviour>().Wait();
+        Settle();
+    }
+
+    /// <summary>A standing unit of the room, its parts added before it wakes.</summary>
+    protected static GameObject Stander<TBehaviour>(string name, Transform room, Vector2Int cell, System.Action<GameObject> parts)
+        where TBehaviour : Component => FillUnit<TBehaviour>(Unit(name, room, cell, Tags.Enemy), parts);
+
+    /// <summary>A monster's standard parts around its behaviour, added while it sleeps.</summary>
+    protected static GameObject FillUnit<TBehaviour>(GameObject unit, System.Action<GameObject> parts) where TBehaviour : Component
+    {
+        unit.SetActive(false);
+        unit.AddComponent<Animator>();
+        unit.AddComponent<Animation>();
+        unit.AddComponent<AnimColorDamageHandler>();
+        Set(unit.AddComponent<Health>(), "_maxHealth", 2);
+        parts(unit);
+        unit.AddComponent<TBehaviour>();
+        unit.AddComponent<CharacterEngine>();
+        unit.AddComponent<Monster>();
+        unit.SetActive(true);
+        return unit;
+    }
+
+    /// <summary>A monster prefab, as spawners and creators hold one.</summary>
+    protected static GameObject MonsterPrefab<TBehaviour>(string name, System.Action<GameObject> parts) where TBehaviour : Component
+    {
+        var prefab = Host.CreatePrefab(name);
+        prefab.tag = Tags.Enemy;
+        prefab.AddComponent<SpriteRenderer>();
+        var body = new GameObject("BattleCollider") { tag = Tags.Enemy };
+        body.transform.SetParent(prefab.transform, false);
+        body.AddComponent<BoxCollider2D>().isTrigger = true;
+        body.AddComponent<BattleCollider>();
+        return FillUnit<TBehaviour>(prefab, parts);
+    }
 }
