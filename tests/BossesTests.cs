@@ -5,7 +5,9 @@ using LordAmbermaze.Battle;
 using LordAmbermaze.Behaviour;
 using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
+using LordAmbermaze.Environment;
 using LordAmbermaze.Monsters;
+using LordAmbermaze.Monsters.MoveBehaviour;
 using LordAmbermaze.Player;
 using UnityEngine;
 using WELSANIA.Core;
@@ -60,5 +62,48 @@ public class BossesTests : RoomTest
         HeroWaits();
         Assert.False(wall.Active);
         Assert.False(wall.GetComponentInChildren<BoxCollider2D>().enabled);
+    }
+
+    [Fact]
+    public void TheEyeBossDropsATeethTrailBehindTheHeroAndATrodToothTurnsItsCellIntoAPit()
+    {
+        var tooth = Host.CreatePrefab("Tooth");
+        tooth.AddComponent<BoxCollider2D>().isTrigger = true;
+        Set(tooth.AddComponent<BossEyeTooth>(), "_anim", tooth.AddComponent<Animator>());
+        GameObject placeHolder = null;
+        Arena(7, 5, new Vector2Int(1, 2), room => Stander<BossEyeBehaviour>("Eye", room, new Vector2Int(5, 3), unit =>
+        {
+            placeHolder = Place("ToothPlaceHolder", room, Vector2Int.zero, Tags.Untagged);
+            placeHolder.SetActive(false);
+            unit.AddComponent<BehaviourOneWay>();
+            var eye = unit.AddComponent<BossEyeBehaviour>();
+            eye.minionSpawnAreas = new MinionSpawnArea[0];
+            Set(eye, "_toothPrefab", tooth);
+            Set(eye, "_toothPlaceHolder", placeHolder);
+            Set(eye, "fenceTransform", Place("Fence", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
+            Set(eye, "fenceCollider", Place("FenceCollider", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
+        }));
+        var ground = Object.FindObjectOfType<BattleGround>();
+        var room = ground.transform;
+        System.Func<Vector2Int[]> teeth = () => room.GetComponentsInChildren<BossEyeTooth>().Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ToArray();
+        System.Action<string> step = axis => { Host.Press(axis); Settle(); };
+
+        // At each turn's end the cell the hero goes to is marked; the turn after, a tooth comes up there once he has left it.
+        step("MoveHorizontal+");
+        Assert.True(placeHolder.activeSelf);
+        Assert.Equal(new Vector2Int(2, 2), Cell(placeHolder));
+        Assert.Empty(teeth());
+        step("MoveHorizontal+");
+        Assert.Equal(new[] { new Vector2Int(2, 2) }, teeth());
+        Assert.Equal(new Vector2Int(3, 2), Cell(placeHolder));
+
+        // Stepped on, the tooth arms at the turn's end; it strikes the turn after even with the hero gone, and its cell
+        // is a pit.
+        step("MoveHorizontal-");
+        Assert.Equal(new[] { new Vector2Int(2, 2), new Vector2Int(3, 2) }, teeth());
+        step("MoveVertical-");
+
+        Assert.Equal(SlotType.Pit, ground.GetTileData((Vector2)room.position + new Vector2Int(2, 2).ToPosition()).slotType);
+        Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
     }
 }

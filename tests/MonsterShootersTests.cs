@@ -25,7 +25,7 @@ public class MonsterShootersTests : RoomTest
     /// <summary>A trap that prepares a turn, then fires to the given sides, then rests a turn.</summary>
     private static void Trap(GameObject unit, EMoveDirection direction, params EMoveDirection[] sides)
     {
-        var trap = unit.GetComponent<StayPrepareFireBehaviour>() ?? unit.AddComponent<StayPrepareFireBehaviour>();
+        var trap = unit.AddComponent<StayPrepareFireBehaviour>();
         Set(trap, "_direction", direction);
         Set(trap, "_fireDirections", sides);
         Set(trap, "targetSlots", new[] { SlotType.Empty, SlotType.Player });
@@ -70,14 +70,16 @@ public class MonsterShootersTests : RoomTest
         {
             Pool<ProjectilesManager>(room, "_projectiles", new[] { new ProjectilePool { Type = ProjectileType.fireball, Obj = fireball } });
             Pool<TempCellsManager>(room, "_tempCells", new[] { new TempCellsPool { Obj = slime } });
-            Stander<ProjectileFactory>("Turret", room, new Vector2Int(5, 2), unit =>
+            Stander<StayPrepareFireBehaviour>("Turret", room, new Vector2Int(5, 2), unit =>
             {
                 Trap(unit, EMoveDirection.Left, EMoveDirection.Left);
+                unit.AddComponent<ProjectileFactory>();
                 Set(unit.AddComponent<AnimFireAttackerMulti>(), "_fireDirections", new[] { EMoveDirection.Left });
             });
-            Stander<TempCellFactory>("Spreader", room, new Vector2Int(4, 4), unit =>
+            Stander<StayPrepareFireBehaviour>("Spreader", room, new Vector2Int(4, 4), unit =>
             {
                 Trap(unit, EMoveDirection.Left, EMoveDirection.Left, EMoveDirection.Down);
+                unit.AddComponent<TempCellFactory>();
                 Set(unit.AddComponent<MultiCellCreator>(), "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Down });
             });
         });

@@ -127,7 +127,8 @@ public abstract class RoomTest : EngineTest, System.IDisposable
     protected static GameObject Stander<TBehaviour>(string name, Transform room, Vector2Int cell, System.Action<GameObject> parts)
         where TBehaviour : Component => FillUnit<TBehaviour>(Unit(name, room, cell, Tags.Enemy), parts);
 
-    /// <summary>A monster's standard parts around its behaviour, added while it sleeps.</summary>
+    /// <summary>A monster's standard parts around its behaviour (which parts may add, to set it up), added while it
+    /// sleeps.</summary>
     protected static GameObject FillUnit<TBehaviour>(GameObject unit, System.Action<GameObject> parts) where TBehaviour : Component
     {
         unit.SetActive(false);
@@ -136,7 +137,8 @@ public abstract class RoomTest : EngineTest, System.IDisposable
         unit.AddComponent<AnimColorDamageHandler>();
         Set(unit.AddComponent<Health>(), "_maxHealth", 2);
         parts(unit);
-        unit.AddComponent<TBehaviour>();
+        if (unit.GetComponent<TBehaviour>() == null)
+            unit.AddComponent<TBehaviour>();
         unit.AddComponent<CharacterEngine>();
         unit.AddComponent<Monster>();
         unit.SetActive(true);
