@@ -106,4 +106,53 @@ public class BossesTests : RoomTest
         Assert.Equal(SlotType.Pit, ground.GetTileData((Vector2)room.position + new Vector2Int(2, 2).ToPosition()).slotType);
         Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
     }
+
+    [Fact]
+    public void ASpikyBeetleWaitsParkedOffTheBoardUntilShownAndGoesWithAnAroundStrikeAfterItsSecondHit()
+    {
+        GameObject beetle = null;
+        Arena(7, 5, new Vector2Int(2, 3), room => beetle = Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, new Vector2Int(3, 3), unit =>
+        {
+            // Asleep in the room until the beetle boss's second phase wakes it.
+            unit.SetActive(false);
+            Set(unit.GetComponent<Health>(), "_maxHealth", 5);
+            Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+            Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
+            var beams = unit.AddComponent<MultiBeamAttacker>();
+            Set(beams, "_attackersObjs", new GameObject[0]);
+            var around = unit.AddComponent<JuckAroundAttack>();
+            Set(around, "_attackGroup", Group.Enemy);
+            var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
+            Set(spiky, "beamAttacker", beams);
+            Set(spiky, "octopusAttacker", around);
+        }));
+        var manager = Object.FindObjectOfType<BattleManager>();
+        var monster = beetle.GetComponent<Monster>();
+        float hp = PlayerState.CurrentHp;
+
+        // Woken and registered as the boss does it, it stays parked far off the board; shown, it stands on its cell.
+        beetle.SetActive(true);
+        manager.Register(monster);
+        Assert.True(beetle.transform.position.x > 1000);
+        beetle.GetComponent<SpikyBeetleBehaviour>().Show();
+        Assert.Equal(new Vector2Int(3, 3), Cell(beetle));
+        Assert.True(Object.FindObjectOfType<BattleGround>().IsRegistered(monster));
+
+        // A hit shields it for four turns; the second hit after that makes it mark its ring in the same turn, then strike
+        // it and go.
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(4f, beetle.GetComponent<Health>().CurrentHealth);
+        for (int i = 0; i < 4; i++)
+            HeroWaits();
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(3f, beetle.GetComponent<Health>().CurrentHealth);
+        Assert.False(monster.IsDead);
+        Assert.Equal(hp, PlayerState.CurrentHp);
+        HeroWaits();
+        Assert.True(monster.IsDead);
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+    }
 }
