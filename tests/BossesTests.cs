@@ -6,6 +6,7 @@ using LordAmbermaze.Behaviour;
 using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
 using LordAmbermaze.Environment;
+using LordAmbermaze.Interactions;
 using LordAmbermaze.Monsters;
 using LordAmbermaze.Monsters.MoveBehaviour;
 using LordAmbermaze.Player;
@@ -154,5 +155,61 @@ public class BossesTests : RoomTest
         HeroWaits();
         Assert.True(monster.IsDead);
         Assert.Equal(hp - 1, PlayerState.CurrentHp);
+    }
+
+    /// <summary>Moves what the room holds so far by shift, so that its cells lie around the room's origin, as in the
+    /// rooms the bosses were made for.</summary>
+    private static void Centre(Transform room, Vector2Int shift)
+    {
+        foreach (Transform child in room)
+            child.localPosition -= (Vector3)(Vector2)shift;
+    }
+
+    [Fact]
+    public void TheOctopusRunsItsScriptShowingFourSpawnCellsThenRaisingCactiThereThenJumpingAtTheHero()
+    {
+        var cactus = Host.CreatePrefab("CorruptedCactus");
+        cactus.AddComponent<Animator>();
+        cactus.AddComponent<SimpleAttacker>();
+        cactus.AddComponent<CorruptedCactus>();
+        var preview = Host.CreatePrefab("CactusPreview");
+        GameObject octopus = null;
+        Arena(17, 10, new Vector2Int(2, 2), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            octopus = Stander<OctopusBehaviour>("Octopus", room, new Vector2Int(4, 1), unit =>
+            {
+                Set(unit.GetComponent<Health>(), "_maxHealth", 8);
+                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+                unit.AddComponent<BehaviourOneWay>();
+                var around = unit.AddComponent<OctopusAttacker>();
+                Set(around, "_attackGroup", Group.Enemy);
+                var boss = unit.AddComponent<OctopusBehaviour>();
+                boss._minionPrefab = cactus;
+                boss._minionPreviewPrefab = preview;
+                Set(boss, "octopusAttacker", around);
+            });
+        });
+        System.Func<string, Vector2Int[]> cells = name => octopus.transform.root.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+
+        // First four spawn cells are shown, apart from each other and away from the hero and the boss.
+        HeroWaits();
+        var spawnCells = cells("CactusPreview(Clone)");
+        Assert.Equal(4, spawnCells.Length);
+        Assert.All(spawnCells, c => { Assert.InRange(c.x, -5, 6); Assert.InRange(c.y, -2, 2); });
+        Assert.All(spawnCells, c => Assert.True(Mathf.Abs(c.x + 6) > 1 || Mathf.Abs(c.y + 3) > 1));
+        Assert.Equal(4, spawnCells.SelectMany(a => spawnCells.Where(b => Mathf.Abs(a.x - b.x) <= 1 && Mathf.Abs(a.y - b.y) <= 1)).Count());
+
+        // Then the cacti come up on them, and after a turn of marking its landing cells the boss jumps a knight's move
+        // toward the hero.
+        HeroWaits();
+        Assert.Empty(cells("CactusPreview(Clone)"));
+        Assert.Equal(spawnCells, cells("CorruptedCactus(Clone)"));
+        HeroWaits();
+        Assert.Equal(new Vector2Int(4, 1), Cell(octopus));
+        HeroWaits();
+        Assert.Equal(new Vector2Int(2, 0), Cell(octopus));
     }
 }
