@@ -114,6 +114,41 @@ public class MonsterShootersTests : RoomTest
     }
 
     [Fact]
+    public void TheBlueBombersSecondAttackDropsPooledFireballsOnCellsFourStepsFromTheHero()
+    {
+        var fireball = Fireball();
+        var bomb = MonsterPrefab<StayBehaviour>("Bomb", unit => unit.AddComponent<SimpleAttacker>());
+        Arena(9, 7, new Vector2Int(4, 3), room =>
+        {
+            Pool<ProjectilesManager>(room, "_projectiles", new[] { new ProjectilePool { Type = ProjectileType.fireball, Obj = fireball } });
+            Stander<StayPrepareFireBehaviour>("BlueBomber", room, new Vector2Int(7, 5), unit =>
+            {
+                Trap(unit, EMoveDirection.Left, EMoveDirection.Left);
+                unit.AddComponent<ProjectileFactory>();
+                System.Func<string, GameObject[]> droppers = name => Enumerable.Range(0, 3).Select(i =>
+                {
+                    var dropper = Place(name, unit.transform, Vector2Int.zero, Tags.Untagged);
+                    dropper.SetActive(false);
+                    return dropper;
+                }).ToArray();
+                var bomber = unit.AddComponent<BlueBomberAttacker>();
+                Set(bomber, "_bombPrefab", bomb);
+                Set(bomber, "_bombDroppers", droppers("BombDropper"));
+                Set(bomber, "_fireDroppers", droppers("FireDropper"));
+            });
+        });
+        var room = GameObject.Find("Room").transform;
+
+        // The first attack drops bombs two steps from the hero; the second drops fireballs four steps from him.
+        for (int i = 0; i < 5; i++)
+            HeroWaits();
+        Assert.Equal(3, room.GetComponentsInChildren<Monster>().Count(m => m.name == "Bomb(Clone)"));
+        var balls = room.GetComponentsInChildren<Projectile>().Select(b => Cell(b.gameObject)).ToArray();
+        Assert.Equal(3, balls.Length);
+        Assert.All(balls, c => Assert.Equal(4, Mathf.Abs(c.x - 4) + Mathf.Abs(c.y - 3)));
+    }
+
+    [Fact]
     public void TheBeeNestCountsDownShowsTheSpawnCellThenLetsOutABeeThatFliesSideThenDown()
     {
         var bee = MonsterPrefab<MoveAttackBehaviour>("Bee", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<BeeMoveBehaviour>(); });
