@@ -16,10 +16,9 @@ using LordAmbermaze.Projectiles;
 using UnityEngine;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 
-/// <summary>Issue 7: shooters, fire traps and turrets with their pooled projectiles and temporary cells; the bee nest
-/// and the explosive cactus; creators and spawners; the bosses.</summary>
+/// <summary>Issue 7: shooters, fire traps and turrets with their pooled projectiles and temporary cells, the blue
+/// bomber; the bee nest and the explosive cactus; a monster creator.</summary>
 public class MonsterShootersTests : RoomTest
 {
     /// <summary>A trap that prepares a turn, then fires to the given sides, then rests a turn.</summary>
