@@ -212,4 +212,66 @@ public class BossesTests : RoomTest
         HeroWaits();
         Assert.Equal(new Vector2Int(2, 0), Cell(octopus));
     }
+
+    [Fact]
+    public void TheBeetleBossSpiderPhaseRaisesSpiderPairsByEachCornerThenTeleportsToTheFarCorner()
+    {
+        var spider = MonsterPrefab<StayBehaviour>("Spider", unit => unit.AddComponent<DeathEvent>());
+        var preview = Host.CreatePrefab("SpiderPreview");
+        GameObject juk = null;
+        Arena(17, 10, new Vector2Int(9, 2), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            var corners = new[] { new Vector2Int(-6, 3), new Vector2Int(6, 3) }
+                .Select(c => Place("Corner", room, c, Tags.Untagged).transform).ToArray();
+            juk = Stander<JukBossBehaviour>("Juk", room, new Vector2Int(0, 1), unit =>
+            {
+                Set(unit.GetComponent<Health>(), "_maxHealth", 12);
+                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+                unit.AddComponent<BehaviourOneWay>();
+                unit.AddComponent<CornerPointCalculator>().transforms = corners;
+                unit.AddComponent<LightingWaveManager>();
+                var beams = unit.AddComponent<MultiBeamAttacker>();
+                Set(beams, "_attackersObjs", new GameObject[0]);
+                var around = unit.AddComponent<JuckAroundAttack>();
+                Set(around, "_attackGroup", Group.Enemy);
+                var boss = unit.AddComponent<JukBossBehaviour>();
+                boss._minionPrefab = spider;
+                boss._minionSpiderPrefab = spider;
+                boss._minionPreviewPrefab = preview;
+                Set(boss, "multiBeamAttacker", beams);
+                Set(boss, "octopusAttacker", around);
+                Set(boss, "electricAttack", unit.AddComponent<JukElectricAttackerMulti>());
+                Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
+                Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
+                Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
+                Set(boss, "bosses2", new GameObject[0]);
+                Set(boss, "alterBosses2", new GameObject[0]);
+            });
+        });
+        var room = juk.transform.root;
+        System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+        float hp = PlayerState.CurrentHp;
+
+        // Its spider phase, entered from its cutscene: by each corner in turn, two cells are shown, then spiders come
+        // up on them.
+        juk.GetComponent<JukBossBehaviour>().ChangeToIntermediate2Phase();
+        HeroWaits();
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-4, -2) }.OrderBy(c => c.x), cells("SpiderPreview(Clone)"));
+        HeroWaits();
+        Assert.Empty(cells("SpiderPreview(Clone)"));
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-4, -2) }.OrderBy(c => c.x), cells("Spider(Clone)"));
+        for (int i = 0; i < 6; i++)
+            HeroWaits();
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-5, 1), new Vector2Int(-4, -2), new Vector2Int(-4, 2),
+            new Vector2Int(5, -2), new Vector2Int(5, 2), new Vector2Int(6, -1), new Vector2Int(6, 1) }, cells("Spider(Clone)"));
+        Assert.Equal(new Vector2Int(0, 1), Cell(juk));
+
+        // With the four waves out it teleports to the free corner farthest from the hero.
+        HeroWaits();
+        Assert.Equal(new Vector2Int(-6, 3), Cell(juk));
+        Assert.Equal(hp, PlayerState.CurrentHp);
+    }
 }
