@@ -1,0 +1,277 @@
+using System.Linq;
+using LordAmbermaze;
+using LordAmbermaze.Attackers;
+using LordAmbermaze.Battle;
+using LordAmbermaze.Behaviour;
+using LordAmbermaze.Behaviour.BehaviourConditions;
+using LordAmbermaze.Core;
+using LordAmbermaze.Environment;
+using LordAmbermaze.Interactions;
+using LordAmbermaze.Monsters;
+using LordAmbermaze.Monsters.MoveBehaviour;
+using LordAmbermaze.Player;
+using UnityEngine;
+using WELSANIA.Core;
+using Xunit;
+
+/// <summary>Issue 7: the bosses, each in a room built as the start builds its room, taking their turns.</summary>
+public class BossesTests : RoomTest
+{
+    private static Monster[] Alive(string name) =>
+        Object.FindObjectsOfType<Monster>().Where(m => m.name == name && !m.IsDead).ToArray();
+
+    [Fact]
+    public void TheCactusBossHitRaisesItsWallAndSendsAMinionAndTheWallFallsWhenTheMinionDies()
+    {
+        var flower = MonsterPrefab<StayBehaviour>("Flower", unit => { unit.AddComponent<SimpleAttacker>(); unit.AddComponent<DeathEvent>(); });
+        GameObject boss = null;
+        Arena(9, 8, new Vector2Int(2, 2), room => boss = Stander<MTP_T_Cactus>("CactusBoss", room, new Vector2Int(3, 2), unit =>
+        {
+            Set(unit.GetComponent<Health>(), "_maxHealth", 6);
+            unit.AddComponent<SimpleAttacker>();
+            unit.AddComponent<MaxHpCondition>();
+            var wall = Place("CactusWall", unit.transform, new Vector2Int(2, 3), Tags.Untagged).AddComponent<CactusWall>();
+            var shield = Place("Shield", wall.transform, Vector2Int.zero, Tags.Wall);
+            shield.AddComponent<BoxCollider2D>();
+            shield.AddComponent<Animator>();
+            shield.AddComponent<CactusShield>();
+            var spawn = Place("Spawn", room, new Vector2Int(1, 6), Tags.Untagged);
+            var cactus = unit.AddComponent<MTP_T_Cactus>();
+            Set(cactus, "_minFlowerPrefab", flower);
+            Set(cactus, "_horizontalGuns", new CarrotsGun[0]);
+            Set(cactus, "_verticalGuns", new CarrotsGun[0]);
+            Set(cactus, "_corners", new Transform[0]);
+            Set(cactus, "_spawnPoses", new[] { spawn.transform });
+        }));
+        var wall = boss.GetComponentInChildren<CactusWall>();
+
+        // Struck, the boss raises its wall at the end of the turn and a mini flower comes in its spawn area.
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.True(wall.Active);
+        Assert.True(wall.GetComponentInChildren<BoxCollider2D>().enabled);
+        var minion = Assert.Single(Alive("Flower(Clone)"));
+        var cell = Cell(minion.gameObject);
+        Assert.InRange(cell.x, 1, 4);
+        Assert.InRange(cell.y, 2, 6);
+        Assert.True(Object.FindObjectOfType<BattleGround>().IsRegistered(minion));
+
+        // The wall stands while the minion lives and falls at the end of the turn it dies in.
+        HeroWaits();
+        Assert.True(wall.Active);
+        minion.Death(true);
+        HeroWaits();
+        Assert.False(wall.Active);
+        Assert.False(wall.GetComponentInChildren<BoxCollider2D>().enabled);
+    }
+
+    [Fact]
+    public void TheEyeBossDropsATeethTrailBehindTheHeroAndATrodToothTurnsItsCellIntoAPit()
+    {
+        var tooth = Host.CreatePrefab("Tooth");
+        tooth.AddComponent<BoxCollider2D>().isTrigger = true;
+        Set(tooth.AddComponent<BossEyeTooth>(), "_anim", tooth.AddComponent<Animator>());
+        GameObject placeHolder = null;
+        Arena(7, 5, new Vector2Int(1, 2), room => Stander<BossEyeBehaviour>("Eye", room, new Vector2Int(5, 3), unit =>
+        {
+            placeHolder = Place("ToothPlaceHolder", room, Vector2Int.zero, Tags.Untagged);
+            placeHolder.SetActive(false);
+            unit.AddComponent<BehaviourOneWay>();
+            var eye = unit.AddComponent<BossEyeBehaviour>();
+            eye.minionSpawnAreas = new MinionSpawnArea[0];
+            Set(eye, "_toothPrefab", tooth);
+            Set(eye, "_toothPlaceHolder", placeHolder);
+            Set(eye, "fenceTransform", Place("Fence", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
+            Set(eye, "fenceCollider", Place("FenceCollider", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
+        }));
+        var ground = Object.FindObjectOfType<BattleGround>();
+        var room = ground.transform;
+        System.Func<Vector2Int[]> teeth = () => room.GetComponentsInChildren<BossEyeTooth>().Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ToArray();
+        System.Action<string> step = axis => { Host.Press(axis); Settle(); };
+
+        // At each turn's end the cell the hero goes to is marked; the turn after, a tooth comes up there once he has left it.
+        step("MoveHorizontal+");
+        Assert.True(placeHolder.activeSelf);
+        Assert.Equal(new Vector2Int(2, 2), Cell(placeHolder));
+        Assert.Empty(teeth());
+        step("MoveHorizontal+");
+        Assert.Equal(new[] { new Vector2Int(2, 2) }, teeth());
+        Assert.Equal(new Vector2Int(3, 2), Cell(placeHolder));
+
+        // Stepped on, the tooth arms at the turn's end; it strikes the turn after even with the hero gone, and its cell
+        // is a pit.
+        step("MoveHorizontal-");
+        Assert.Equal(new[] { new Vector2Int(2, 2), new Vector2Int(3, 2) }, teeth());
+        step("MoveVertical-");
+
+        Assert.Equal(SlotType.Pit, ground.GetTileData((Vector2)room.position + new Vector2Int(2, 2).ToPosition()).slotType);
+        Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
+    }
+
+    [Fact]
+    public void ASpikyBeetleWaitsParkedOffTheBoardUntilShownAndGoesWithAnAroundStrikeAfterItsSecondHit()
+    {
+        GameObject beetle = null;
+        Arena(7, 5, new Vector2Int(2, 3), room => beetle = Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, new Vector2Int(3, 3), unit =>
+        {
+            // Asleep in the room until the beetle boss's second phase wakes it.
+            unit.SetActive(false);
+            Set(unit.GetComponent<Health>(), "_maxHealth", 5);
+            Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+            Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
+            var beams = unit.AddComponent<MultiBeamAttacker>();
+            Set(beams, "_attackersObjs", new GameObject[0]);
+            var around = unit.AddComponent<JuckAroundAttack>();
+            Set(around, "_attackGroup", Group.Enemy);
+            var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
+            Set(spiky, "beamAttacker", beams);
+            Set(spiky, "octopusAttacker", around);
+        }));
+        var manager = Object.FindObjectOfType<BattleManager>();
+        var monster = beetle.GetComponent<Monster>();
+        float hp = PlayerState.CurrentHp;
+
+        // Woken and registered as the boss does it, it stays parked far off the board; shown, it stands on its cell.
+        beetle.SetActive(true);
+        manager.Register(monster);
+        Assert.True(beetle.transform.position.x > 1000);
+        beetle.GetComponent<SpikyBeetleBehaviour>().Show();
+        Assert.Equal(new Vector2Int(3, 3), Cell(beetle));
+        Assert.True(Object.FindObjectOfType<BattleGround>().IsRegistered(monster));
+
+        // A hit shields it for four turns; the second hit after that makes it mark its ring in the same turn, then strike
+        // it and go.
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(4f, beetle.GetComponent<Health>().CurrentHealth);
+        for (int i = 0; i < 4; i++)
+            HeroWaits();
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(3f, beetle.GetComponent<Health>().CurrentHealth);
+        Assert.False(monster.IsDead);
+        Assert.Equal(hp, PlayerState.CurrentHp);
+        HeroWaits();
+        Assert.True(monster.IsDead);
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
+    }
+
+    /// <summary>Moves what the room holds so far by shift, so that its cells lie around the room's origin, as in the
+    /// rooms the bosses were made for.</summary>
+    private static void Centre(Transform room, Vector2Int shift)
+    {
+        foreach (Transform child in room)
+            child.localPosition -= (Vector3)(Vector2)shift;
+    }
+
+    [Fact]
+    public void TheOctopusRunsItsScriptShowingFourSpawnCellsThenRaisingCactiThereThenJumpingAtTheHero()
+    {
+        var cactus = Host.CreatePrefab("CorruptedCactus");
+        cactus.AddComponent<Animator>();
+        cactus.AddComponent<SimpleAttacker>();
+        cactus.AddComponent<CorruptedCactus>();
+        var preview = Host.CreatePrefab("CactusPreview");
+        GameObject octopus = null;
+        Arena(17, 10, new Vector2Int(2, 2), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            octopus = Stander<OctopusBehaviour>("Octopus", room, new Vector2Int(4, 1), unit =>
+            {
+                Set(unit.GetComponent<Health>(), "_maxHealth", 8);
+                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+                unit.AddComponent<BehaviourOneWay>();
+                var around = unit.AddComponent<OctopusAttacker>();
+                Set(around, "_attackGroup", Group.Enemy);
+                var boss = unit.AddComponent<OctopusBehaviour>();
+                boss._minionPrefab = cactus;
+                boss._minionPreviewPrefab = preview;
+                Set(boss, "octopusAttacker", around);
+            });
+        });
+        System.Func<string, Vector2Int[]> cells = name => octopus.transform.root.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+
+        // First four spawn cells are shown, apart from each other and away from the hero and the boss.
+        HeroWaits();
+        var spawnCells = cells("CactusPreview(Clone)");
+        Assert.Equal(4, spawnCells.Length);
+        Assert.All(spawnCells, c => { Assert.InRange(c.x, -5, 6); Assert.InRange(c.y, -2, 2); });
+        Assert.All(spawnCells, c => Assert.True(Mathf.Abs(c.x + 6) > 1 || Mathf.Abs(c.y + 3) > 1));
+        Assert.Equal(4, spawnCells.SelectMany(a => spawnCells.Where(b => Mathf.Abs(a.x - b.x) <= 1 && Mathf.Abs(a.y - b.y) <= 1)).Count());
+
+        // Then the cacti come up on them, and after a turn of marking its landing cells the boss jumps a knight's move
+        // toward the hero.
+        HeroWaits();
+        Assert.Empty(cells("CactusPreview(Clone)"));
+        Assert.Equal(spawnCells, cells("CorruptedCactus(Clone)"));
+        HeroWaits();
+        Assert.Equal(new Vector2Int(4, 1), Cell(octopus));
+        HeroWaits();
+        Assert.Equal(new Vector2Int(2, 0), Cell(octopus));
+    }
+
+    [Fact]
+    public void TheBeetleBossSpiderPhaseRaisesSpiderPairsByEachCornerThenTeleportsToTheFarCorner()
+    {
+        var spider = MonsterPrefab<StayBehaviour>("Spider", unit => unit.AddComponent<DeathEvent>());
+        var preview = Host.CreatePrefab("SpiderPreview");
+        GameObject juk = null;
+        Arena(17, 10, new Vector2Int(9, 2), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            var corners = new[] { new Vector2Int(-6, 3), new Vector2Int(6, 3) }
+                .Select(c => Place("Corner", room, c, Tags.Untagged).transform).ToArray();
+            juk = Stander<JukBossBehaviour>("Juk", room, new Vector2Int(0, 1), unit =>
+            {
+                Set(unit.GetComponent<Health>(), "_maxHealth", 12);
+                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+                unit.AddComponent<BehaviourOneWay>();
+                unit.AddComponent<CornerPointCalculator>().transforms = corners;
+                unit.AddComponent<LightingWaveManager>();
+                var beams = unit.AddComponent<MultiBeamAttacker>();
+                Set(beams, "_attackersObjs", new GameObject[0]);
+                var around = unit.AddComponent<JuckAroundAttack>();
+                Set(around, "_attackGroup", Group.Enemy);
+                var boss = unit.AddComponent<JukBossBehaviour>();
+                boss._minionPrefab = spider;
+                boss._minionSpiderPrefab = spider;
+                boss._minionPreviewPrefab = preview;
+                Set(boss, "multiBeamAttacker", beams);
+                Set(boss, "octopusAttacker", around);
+                Set(boss, "electricAttack", unit.AddComponent<JukElectricAttackerMulti>());
+                Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
+                Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
+                Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
+                Set(boss, "bosses2", new GameObject[0]);
+                Set(boss, "alterBosses2", new GameObject[0]);
+            });
+        });
+        var room = juk.transform.root;
+        System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+        float hp = PlayerState.CurrentHp;
+
+        // Its spider phase, entered from its cutscene: by each corner in turn, two cells are shown, then spiders come
+        // up on them.
+        juk.GetComponent<JukBossBehaviour>().ChangeToIntermediate2Phase();
+        HeroWaits();
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-4, -2) }.OrderBy(c => c.x), cells("SpiderPreview(Clone)"));
+        HeroWaits();
+        Assert.Empty(cells("SpiderPreview(Clone)"));
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-4, -2) }.OrderBy(c => c.x), cells("Spider(Clone)"));
+        for (int i = 0; i < 6; i++)
+            HeroWaits();
+        Assert.Equal(new[] { new Vector2Int(-5, -1), new Vector2Int(-5, 1), new Vector2Int(-4, -2), new Vector2Int(-4, 2),
+            new Vector2Int(5, -2), new Vector2Int(5, 2), new Vector2Int(6, -1), new Vector2Int(6, 1) }, cells("Spider(Clone)"));
+        Assert.Equal(new Vector2Int(0, 1), Cell(juk));
+
+        // With the four waves out it teleports to the free corner farthest from the hero.
+        HeroWaits();
+        Assert.Equal(new Vector2Int(-6, 3), Cell(juk));
+        Assert.Equal(hp, PlayerState.CurrentHp);
+    }
+}
