@@ -20,7 +20,7 @@ namespace LordAmbermaze.Player
     /// takes, its health (kept in PlayerState) and its death. PlayerBehaviour drives it.
     /// </summary>
     public class MainCharacter : MonoBehaviour, IBattlePlayer, IMoveConnector, IPushable, IDamageable, IHealable,
-        IEffectInflunced
+        IManaRestorable, IEffectInflunced
     {
         protected IDamageHandler _damageHandler;
 
@@ -189,6 +189,19 @@ namespace LordAmbermaze.Player
         }
 
         public bool IsDamaged() => !PlayerState.FullHp;
+
+        public void RestoreMana(int amount)
+        {
+            if (IsDead || amount <= 0)
+            {
+                return;
+            }
+
+            PlayerState.CurrentMana += amount;
+            _damageHandler?.RestoreMana();
+        }
+
+        public bool IsNotFullMana() => PlayerState.CurrentMana < PlayerState.MaxMana;
 
         /// <summary>
         /// Dies whatever its health.
