@@ -27,6 +27,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
 
         public void Create(Vector2 position, Vector2[] dropDirections = null)
         {
+            TryInit();
             // Claiming takes one from the piece's stock and records it before anything is placed.
             // Null means nothing could be chosen even after a refill, so nothing drops.
             var armorConf = ArmorDropsState.ClaimArmor();

@@ -78,7 +78,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
 
             var sum = availableArmorDrops.Sum(a => a.Weight);
             // The upper bound is exclusive, so rndScore lies in 0..sum-1. With weights 3 and 2
-            // (sum 5), scores 0–3 pick the first piece and 4 picks the second. With no available
+            // (sum 5), scores 0–2 pick the first piece and 3–4 the second. With no available
             // pieces the loop never runs and null is returned.
             var rndScore = U13.Random.Range(0, sum);
 
@@ -86,7 +86,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
             foreach (var item in availableArmorDrops)
             {
                 result += item.Weight;
-                if (result >= rndScore)
+                if (result > rndScore)
                 {
                     return item;
                 }

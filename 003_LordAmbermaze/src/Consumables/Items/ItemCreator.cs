@@ -14,9 +14,11 @@ namespace LordAmbermaze.Consumables.Items
 
         public void Create(Item item, Vector2 position)
         {
-            // A prefab without ItemObject is spawned without an item set.
-            Instantiate(_itemPrefab, position, Quaternion.identity)
-                .GetComponent<ItemObject>()?.Init(item);
+            // A prefab without ItemObject is spawned without an item set. Each copy gets an id of
+            // its own, so a copy taken before does not hide the next one.
+            var itemObject = Instantiate(_itemPrefab, position, Quaternion.identity).GetComponent<ItemObject>();
+            itemObject?.force_registrate();
+            itemObject?.Init(item);
         }
     }
 }
