@@ -292,4 +292,29 @@ public class PickupsDropsTests : RoomTest
         Hero.ItemsManager.UseItem(() => done++);
         Assert.Equal((2f, 1, null), (PlayerState.CurrentHp, done, Hero.ItemsManager.CurItem));
     }
+
+    [Fact]
+    public void DropsLyingInARoomComeBackWhenTheHeroReturnsAndATakenOneIsForgotten()
+    {
+        StartLevel();
+        Press(Right, Right, Right);
+        DropsManager.Instance.CreateDrop(DropType.mana, At(3, 3));
+        DropsManager.Instance.CreateDrop(DropType.apple, At(5, 5));
+        Settle();
+        var room = LevelManager.Instance.CurRoomPosition;
+        Assert.Equal(2, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Count);
+        // The mana taken leaves the save.
+        PlayerState.TrySpendMana(1);
+        Press(Up);
+        Assert.Equal((2, DropType.apple), (PlayerState.CurrentMana, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Single().Type));
+
+        // Out through the gate into room 2 and back (the hero comes in on its first cell): the room recreates what lay in it.
+        Press(Right, Right, Right);
+        Host.Run(1f);
+        Assert.True(SceneManager.GetSceneByName("Room2").isLoaded && Lying("apple").Count == 0);
+        Press(Up, Left, Left);
+        Host.Run(1f);
+        Settle();
+        Assert.Equal((0, new Vector2Int(5, 5)), (Lying("mana").Count, Lying("apple").Single()));
+    }
 }
