@@ -317,4 +317,62 @@ public class PickupsDropsTests : RoomTest
         Settle();
         Assert.Equal((0, new Vector2Int(5, 5)), (Lying("mana").Count, Lying("apple").Single()));
     }
+
+    [Fact]
+    public void ADeathScattersItsDropsOverFreeCellsAndMoneyOverflowsIntoABagAndDropsOnOneTileFanOut()
+    {
+        GameObject box = null;
+        Room(room =>
+        {
+            box = Box(room, new Vector2Int(3, 2), typeof(MultiDropReward));
+            Set(box.GetComponent<MultiDropReward>(), "_drops", new[] { new SimpleDrop { _dropType = DropType.apple, _amount = 1 },
+                new SimpleDrop { _dropType = DropType.mana, _amount = 2 }, new SimpleDrop { _dropType = DropType.gold, _amount = 5, _dropChance = 0f } });
+            foreach (var cell in new[] { new Vector2Int(4, 1), new Vector2Int(4, 2), new Vector2Int(4, 3), new Vector2Int(2, 4), new Vector2Int(2, 5) })
+                Place("Rock", room, cell, Tags.Wall).AddComponent<BoxCollider2D>();
+        });
+
+        // The box's death drops an apple and two mana, each on its own free cell around it; the gold's chance fails.
+        Press(Right);
+        Assert.Null(GameObject.Find("Room/Box"));
+        var cells = Lying("apple").Concat(Lying("mana")).ToList();
+        Assert.Equal((1, 2, 0, 3), (Lying("apple").Count, Lying("mana").Count, Lying("gold").Count, cells.Distinct().Count()));
+        Assert.All(cells, cell => Assert.Contains(cell, new[] { new Vector2Int(2, 1), new Vector2Int(3, 1), new Vector2Int(2, 2), new Vector2Int(2, 3), new Vector2Int(3, 3) }));
+
+        // Money from the corner pays at most four coins a cell; the rest comes as a bag. Four drops on one tile fan
+        // out round its centre, the fifth stays where it landed; the hero takes them all.
+        DropsManager.Instance.CreateDropsMoney(30, At(1, 5));
+        Settle();
+        var tile = Object.FindObjectsOfType<CoinReward>().Where(coin => coin.name.EndsWith("(Clone)"))
+            .Select(coin => (Vector2)coin.transform.position - At(1, 4)).ToList();
+        Assert.Equal(new[] { new Vector2(-0.25f, -0.25f), new Vector2(0.25f, -0.25f), new Vector2(-0.25f, 0.25f), new Vector2(0.25f, 0.25f), Vector2.zero }, tile);
+        Assert.Equal(4, Lying("gold").Count);
+        Press(Left, Up, Up);
+        Assert.Equal(30f, Gold);
+    }
+
+    [Fact]
+    public void TheStartRoomsCoinAndAppleAreTakenAndItsKickedChestOpensOnceAndScattersItsCoins()
+    {
+        StartLevel();
+        var room = LevelManager.Instance.CurRoomPosition;
+        var chest = GameObject.Find("Room/Chest");
+        Press(Right, Right, Right);
+        Assert.Equal((2f, 0f), (PlayerState.CurrentHp, Gold));
+        Press(Left, Left, Up);
+        Assert.Equal((1f, 3f), (Gold, PlayerState.CurrentHp));
+        Assert.True(GameObject.Find("Room/Coin") == null && GameObject.Find("Room/Apple") == null);
+
+        // Kicked from below, the chest opens and pays its kind's price (3 gold here) in coins over the free cells round it,
+        // each saved where it lies; a taken coin leaves the save.
+        Press(Right, Right, Up);
+        Assert.True(chest.GetComponent<Animator>().IsTriggerSet("open") && chest.GetComponent<Chest>().used_id() && !chest.GetComponent<Chest>().Available);
+        Assert.Equal(new[] { new Vector2Int(2, 5), new Vector2Int(3, 5), new Vector2Int(4, 4) }, Lying("bronze"));
+        Assert.Equal(3, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Count);
+        Press(Right, Up);
+        Assert.Equal((2f, 2), (Gold, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Count));
+
+        // An open chest takes no more kicks.
+        Press(Down, Left, Up);
+        Assert.Equal((new Vector2Int(3, 3), 2), (Cell(GameObject.Find("Room/Hero")), Lying("bronze").Count));
+    }
 }

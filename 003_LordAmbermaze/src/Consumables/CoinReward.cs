@@ -72,7 +72,7 @@ namespace LordAmbermaze.Consumables {
 					_reward.AddMultiplier(multiply);
 			}
 			_reward.Claim();
-			Singleton<DropsManager>.Instance.OnDropTake(DropType.gold, collider.transform.position.Normalized());
+			Singleton<DropsManager>.Instance.OnDropTake(DropType.gold, transform.position.Normalized());
 			gameObject.SetActive(false);
 		}
 	}
