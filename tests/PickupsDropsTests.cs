@@ -375,4 +375,128 @@ public class PickupsDropsTests : RoomTest
         Press(Down, Left, Up);
         Assert.Equal((new Vector2Int(3, 3), 2), (Cell(GameObject.Find("Room/Hero")), Lying("bronze").Count));
     }
+
+    [Fact]
+    public void BoxesDropACoinOnTheirThirdMissAndMonstersDropApplesAndManaByTheHerosNeedAndTheirStreak()
+    {
+        Room(room => Box(room, new Vector2Int(3, 2), typeof(CentralizedDropReward)).GetComponent<CentralizedDropReward>()._dropSource = DropSource.box);
+        Set(Handler<BoxDropsHandler>(), "_dropChance", 0f);
+        Set(Handler<MonsterAppleHandler>(), "_commonDropChance", 0f);
+        Set(Handler<MonsterAppleHandler>(), "_enchancedDropChance", 1f);
+        Set(Handler<MonsterManaHandler>(), "_commonDropChance", 1f);
+        void Drop(DropSource source, int times)
+        {
+            for (int i = 0; i < times; i++)
+                Hero.CentralizedDropsManager.Drop(source, At(4, 4), null);
+            Settle();
+        }
+
+        // The box broken is a first miss; the third in a row drops a bronze coin and starts the count again.
+        Press(Right);
+        Assert.Empty(Lying("bronze"));
+        Drop(DropSource.box, 2);
+        Assert.Single(Lying("bronze"));
+        Drop(DropSource.box, 3);
+        Assert.Equal(2, Lying("bronze").Count);
+
+        // Apples: the base chance (none here) at full HP; the raised one once while HP is at 1, again once HP rose and fell.
+        // Two drops in a row hold the next five calls at the base chance.
+        Drop(DropSource.monsterApple, 1);
+        PlayerState.CurrentHp = 1;
+        Drop(DropSource.monsterApple, 2);
+        Assert.Single(Lying("apple"));
+        for (int i = 0; i < 3; i++)
+        {
+            (PlayerState.CurrentHp, PlayerState.CurrentHp) = (2, 1);
+            Drop(DropSource.monsterApple, i < 2 ? 1 : 5);
+        }
+        Assert.Equal(3, Lying("apple").Count);
+        Drop(DropSource.monsterApple, 1);
+        Assert.Equal(4, Lying("apple").Count);
+
+        // Mana drops only while the effect lets monsters drop it.
+        Drop(DropSource.monsterMana, 1);
+        Assert.Empty(Lying("mana"));
+        Hero.ActiveEffectsManager.AddEffect(new LordAmbermaze.Player.ActiveEffects.ActiveEffect(Effect(ActiveEffectType.MonstersDropMana, 1)));
+        Drop(DropSource.monsterMana, 1);
+        Assert.Single(Lying("mana"));
+    }
+
+    [Fact]
+    public void TheManaBushDropsManaRoundItselfOnEachOfItsFourKicks()
+    {
+        GameObject[] fruits = null;
+        Room(room =>
+        {
+            var bush = Place("Bush", room, new Vector2Int(2, 3), Tags.Obstacle);
+            bush.SetActive(false);
+            bush.AddComponent<BoxCollider2D>();
+            bush.AddComponent<Animator>();
+            bush.AddComponent<ManaBush>();
+            var crown = new GameObject("Crown");
+            crown.transform.SetParent(bush.transform, false);
+            fruits = Enumerable.Range(0, 4).Select(i =>
+            {
+                var fruit = new GameObject("Fruit" + i, typeof(SpriteRenderer), typeof(ManaDropReward));
+                fruit.transform.SetParent(crown.transform, false);
+                fruit.transform.localPosition = new Vector3(i % 2 - 0.5f, i / 2 - 0.5f) / 2f;
+                return fruit;
+            }).ToArray();
+            Set(crown.AddComponent<ManaBushDrop>(), "_manaDrops", fruits.Select(fruit => fruit.GetComponent<ManaDropReward>()).ToArray());
+            bush.SetActive(true);
+        });
+
+        // Each kick takes a fruit, the last first, and drops its mana on a cell round the bush.
+        Press(Up);
+        Assert.Equal((1, false, true), (Lying("mana").Count, fruits[3].activeSelf, fruits[2].activeSelf));
+        Press(Up, Up, Up, Up);
+        var cells = Lying("mana");
+        Assert.Equal(4, cells.Count);
+        Assert.All(cells, cell => Assert.True(Mathf.Abs(cell.x - 2) <= 1 && Mathf.Abs(cell.y - 3) <= 1 && cell != new Vector2Int(2, 3)));
+        Assert.False(fruits.Any(fruit => fruit.activeSelf) || Object.FindObjectOfType<ManaBush>().Available);
+    }
+
+    [Fact]
+    public void ArmourDropsPickByWeightFromTheLevelsTableByItsConditionsWithoutRepeats()
+    {
+        StartLevel();
+        var configs = Inactive("ArmorConfigs");
+        configs.AddComponent<ArmorConfigs>()._armorConfigs = new[] { (1, 0, 3, (Condition)null), (2, 1, 1, null), (3, 1, 1, new Condition("unlock")) }
+            .Select(a => Asset<ArmorConfig>(c => (c.Id, c.Weight, c.AmountPerLevel, c.condition, c.ArmorType, c.Durability, c.EffectConfig)
+                = (a.Item1, a.Item2, a.Item3, a.Item4 == null ? new Condition[0] : new[] { a.Item4 }, ArmorType.ring, 2, Effect(ActiveEffectType.SwordDamage, 1)))).ToArray();
+        configs.SetActive(true);
+        var label = Host.CreatePrefab("Label");
+        label.AddComponent<LordAmbermaze.Detectors.PlayerColliderDetector>();
+        label.AddComponent<ObjectDescription>();
+        var pickup = Host.CreatePrefab("Armour");
+        pickup.AddComponent<SpriteRenderer>();
+        pickup.AddComponent<BoxCollider2D>().isTrigger = true;
+        pickup.AddComponent<ConsumableAppear>();
+        Set(pickup.AddComponent<ArmorObject>(), "_descriptionPrefab", label);
+        var manager = Inactive("ArmorDrops");
+        Set(manager.AddComponent<ArmorDropsManager>(), "_itemPrefab", pickup);
+        manager.SetActive(true);
+        var source = Place("Source", GameObject.Find("Room").transform, new Vector2Int(1, 5), Tags.Untagged).AddComponent<ArmorDropReward>();
+        Set(source, "randomChancePercent", 100);
+        List<int> Dropped()
+        {
+            source.CreateReward();
+            Settle();
+            return Object.FindObjectsOfType<ArmorObject>().Select(armour => armour.Armor.Id).OrderBy(id => id).ToList();
+        }
+
+        // The weightless piece never drops, the locked one is not in the table: the first drop is piece 2, saved where it lies.
+        Assert.Equal(new[] { 2 }, Dropped());
+        var state = Storage.Instance.DataS.armors.DropsState;
+        Assert.Equal((0, 0, 0), (state._biomId, state._levelId, state.armorDrops.Single(a => a.Id == 2).Amount));
+        Assert.Equal(1, Storage.Instance.DataS.armors.DroppedArmors._armorsDict[LevelManager.Instance.CurRoomPosition].Count);
+        // Piece 2 is used up and, refilled, still too recent: nothing drops.
+        Assert.Equal(new[] { 2 }, Dropped());
+
+        // A table kept from another level is built anew for this one, with the piece now unlocked.
+        Storage.Instance.Assign(StorageType.Counters, "unlock", 1);
+        state._levelId = 5;
+        Assert.Equal(new[] { 2, 3 }, Dropped());
+        Assert.Equal(0, state._levelId);
+    }
 }
