@@ -371,9 +371,16 @@ public class PickupsDropsTests : RoomTest
         Press(Right, Up);
         Assert.Equal((2f, 2), (Gold, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Count));
 
-        // An open chest takes no more kicks.
+        // An open chest takes no more kicks; back in the room after room 2, it stands open with the coins left lying.
         Press(Down, Left, Up);
         Assert.Equal((new Vector2Int(3, 3), 2), (Cell(GameObject.Find("Room/Hero")), Lying("bronze").Count));
+        Press(Right, Right, Right);
+        Host.Run(1f);
+        Press(Up, Left, Left);
+        Host.Run(1f);
+        Settle();
+        Assert.Equal((false, 2f), (GameObject.Find("Room/Chest").GetComponent<Chest>().Available, Gold));
+        Assert.Equal(new[] { new Vector2Int(2, 5), new Vector2Int(3, 5) }, Lying("bronze"));
     }
 
     [Fact]
