@@ -1,8 +1,7 @@
 // The room's lever and shop, built in code from the game's own components: a lever at (1, 1) that lowers the spike wall
 // at (5, 4), the only way to the merchant's shelf at (5, 5), which sells a temporary heart for a coin.
-// The hero gets its kick and poke actions. Inspector values are set here as a scene would hold them; art is blank.
+// Inspector values are set here as a scene would hold them; art is blank.
 using System;
-using System.Reflection;
 using LordAmbermaze.BattleColliders;
 using LordAmbermaze.Core;
 using LordAmbermaze.Detectors;
@@ -14,6 +13,7 @@ using LordAmbermaze.Prices;
 using TMPro;
 using UnityEngine;
 using WELSANIA.Core;
+using static GameScenes;
 
 public static class ShopScene
 {
@@ -23,7 +23,6 @@ public static class ShopScene
 
     public static void Build(Transform room)
     {
-        HeroInteractions(room.Find("Hero"));
         var spikes = Cell("Spikes", room, SpikesCell);
         spikes.AddComponent<BoxCollider2D>();
         var wall = spikes.AddComponent<SwitchableWall>();
@@ -32,17 +31,6 @@ public static class ShopScene
         Set(wall, "spikesHidden", new[] { Child("Down", spikes.transform).AddComponent<SpriteRenderer>() });
         Switch(room, wall);
         Shelf(room);
-    }
-
-    /// <summary>The hero's kick and poke, as its prefab holds them.</summary>
-    private static void HeroInteractions(Transform hero)
-    {
-        if (hero.GetComponentInChildren<InteractionsManager>() != null)
-            return;
-        var interactions = new GameObject("Interactions", typeof(InteractionsManager));
-        interactions.transform.SetParent(hero, false);
-        new GameObject("Kick", typeof(KickInteractionAction)).transform.SetParent(interactions.transform, false);
-        new GameObject("Poke", typeof(PokeInteractionAction)).transform.SetParent(interactions.transform, false);
     }
 
     /// <summary>A lever, up, with its mark showing until it is used; the hero pokes its battle collider, which hands on to it.</summary>
@@ -116,28 +104,5 @@ public static class ShopScene
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
         return go;
-    }
-
-    private static GameObject Cell(string name, Transform parent, Vector2Int cell)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = cell.ToPosition();
-        return go;
-    }
-
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 }

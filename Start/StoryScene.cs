@@ -26,7 +26,7 @@ public static partial class GameScenes
     private static readonly Vector2Int ConeCell = new Vector2Int(4, 3);
     private static readonly Vector2Int SlotCell = new Vector2Int(5, 3);
     private static readonly Vector2Int RefreshCell = new Vector2Int(5, 1);
-    private static readonly Vector2Int ChestCell = new Vector2Int(5, 5);
+    private static readonly Vector2Int PuzzleChestCell = new Vector2Int(5, 5);
 
     /// <summary>The hero pokes the NPC (a step towards it) and the dialog opens; Use goes on. A hit pushes the cone onto its slot.</summary>
     private static void Story(Transform room)
@@ -62,7 +62,7 @@ public static partial class GameScenes
         refresh.AddComponent<BoxCollider2D>().isTrigger = true;
         refresh.AddComponent<SokobanRefreshButton>();
         refresh.AddComponent<TileButton>();
-        var chest = Cell("Chest", puzzle.transform, ChestCell);
+        var chest = Cell("Chest", puzzle.transform, PuzzleChestCell);
         Blank(chest);
         chest.AddComponent<Animator>();
         chest.AddComponent<ChallengeChest>();

@@ -103,8 +103,8 @@ public class SoundTextAchievementsTests : EngineTest
             new LordAmbermaze.Sounds.SoundEl { eventType = LordAmbermaze.Sounds.EventType.Hit, soundType = SoundType.objectHit },
             new LordAmbermaze.Sounds.SoundEl { eventType = LordAmbermaze.Sounds.EventType.Death, soundType = SoundType.stone_destroy },
         });
-        // A dropped first aid kit lies at (1, 3); the hero's collider takes heals as the hero's prefab does.
-        GameObject.Find("Room/Hero/BattleCollider").AddComponent<HealAdapter>();
+        // A dropped first aid kit lies at (1, 3), in the apple's place.
+        GameObject.Find("Room/Apple").SetActive(false);
         new GameObject("Drops").AddComponent<DropsPositioner>().transform.SetParent(room, false);
         var drop = new GameObject("Drop", typeof(ConsumableAppear));
         drop.transform.SetParent(room, false);
