@@ -12,7 +12,7 @@ namespace LordAmbermaze.Consumables
         /// <summary>
         /// Defaults to 1 gold until SetType sets the chest cost.
         /// </summary>
-        public Reward _reward = new Reward(StorageType.Game, ResType.Gold, 1);
+        public Reward _reward = new Reward(StorageType.Session, ResType.Gold, 1);
 
         [SerializeField]
         private bool _inPuzzle;
