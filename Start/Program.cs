@@ -113,6 +113,9 @@ public static class Program
         var slider = t.GetComponent<Slider>();
         if (slider != null)
             line += $" [{slider.value:0.000}]";
+        var image = t.GetComponent<Image>();
+        if (image != null && (!image.enabled || image.fillAmount < 1f))
+            line += image.enabled ? $" (fill {image.fillAmount:0.##})" : " (off)";
         Console.WriteLine(line);
         foreach (Transform child in t)
             Show(child, path + "/");

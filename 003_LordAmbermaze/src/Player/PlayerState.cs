@@ -14,7 +14,7 @@ namespace LordAmbermaze.Player
     /// </summary>
     public static class PlayerState
     {
-        private const float MaxHp = 3f;
+        public const float MaxHp = 3f;
         private const int DefaultMaxMana = 2;
         private const int DefaultMaxEstus = 1;
         private const int MaxArrows = 2;
