@@ -7,6 +7,12 @@ using LordAmbermaze.Depot;
 using LordAmbermaze.Player;
 using LordAmbermaze.Player.Skills;
 using LordAmbermaze.Player.State;
+using LordAmbermaze.Stats;
+using LordAmbermaze.UI.FinishStat;
+using LordAmbermaze.UI.FinishStat.MedalCalculator;
+using LordAmbermaze.UI.FinishStat.MedalStats;
+using LordAmbermaze.UI.FinishStat.Summary;
+using LordAmbermaze.UI.Level;
 using LordAmbermaze.UI.Skills;
 using TMPro;
 using UnityEngine;
@@ -179,5 +185,83 @@ public class ScreensHudTests : EngineTest, IDisposable
         PlayerState.DisableMana();
         Assert.True(shield.transform.Find("Disabled").gameObject.activeSelf);
         PlayerState.EnableMana();
+    }
+
+    /// <summary>A stat line: icon, name, the number and the medal that reads the line's medal calculator.</summary>
+    private static StatLineUi StatLine(string name, Transform parent, MedalImage[] medals)
+    {
+        var line = Ui(name, parent).AddComponent<StatLineUi>();
+        line.Icon = Ui("Icon", line.transform).AddComponent<Image>();
+        line.Name = Text("Name", line.transform);
+        line.Stat = Text("Stat", line.transform);
+        var medal = Ui("Medal", line.transform, false);
+        line.Medal = medal.AddComponent<Image>();
+        medal.AddComponent<Animator>();
+        Set(medal.AddComponent<MedalStat>(), ("_medal", line.Medal), ("_medals", medals));
+        medal.SetActive(true);
+        return line;
+    }
+
+    [Fact]
+    public void LevelStatisticsCountUpTheGoldAndPayItOnClose()
+    {
+        new GameObject("Input").AddComponent<Rewired.InputManager>();
+        var particles = Inactive("FinishParticles");
+        particles.AddComponent<ParticleSystem>();
+        particles.AddComponent<LordAmbermaze.FinishParticles>();
+        particles.SetActive(true);
+        var medals = new[] { MedalType.Bronze, MedalType.Silver, MedalType.Gold }.Select(m => new MedalImage { MedalType = m, Sprite = Blank() }).ToArray();
+        var screen = Ui("LevelFinish", null, false);
+        screen.AddComponent<Animator>();
+        var lines = new[] { "deathsLine", "killsLine", "treasuresLine", "challengeLine", "puzzleLine", "dangeLine" }
+            .Select(field => (field, (object)StatLine(field, screen.transform, medals))).ToList();
+        var noDamage = Ui("NoDamage", screen.transform).AddComponent<StatLineUi2>();
+        (noDamage.textActive, noDamage.textInActive) = (Text("Success", noDamage.transform), Text("Fail", noDamage.transform));
+        (noDamage.crossBar, noDamage.diamond1, noDamage.diamond2) = (Ui("Cross", noDamage.transform).AddComponent<Image>(),
+            Ui("Diamond1", noDamage.transform).AddComponent<Image>(), Ui("Diamond2", noDamage.transform).AddComponent<Image>());
+        var summary = Ui("Summary", screen.transform).AddComponent<SummaryLineUi>();
+        summary.GoldReward = Text("Gold", summary.transform);
+        lines.AddRange(new (string, object)[] { ("noDamageLine", noDamage), ("_summaryLine", summary), ("_pressButton", Ui("Press", screen.transform)) });
+        Set(screen.AddComponent<LevelFinishStat>(), lines.ToArray());
+        screen.SetActive(true);
+        Settle();
+
+        // Limits 1, 2, 3 (fewer deaths are better: 3, 2, 1); 80 gold makes 10 a line, 20 for no damage.
+        var config = ScriptableObject.CreateInstance<LevelStatConfig>();
+        config.maxGold = 80;
+        config.Stats = ((StatType[])Enum.GetValues(typeof(StatType))).Select(type => type == StatType.Death
+            ? new StatOption { StatType = type, BronzeLimit = 3, SilverLimit = 2, GoldLimit = 1 }
+            : new StatOption { StatType = type, BronzeLimit = 1, SilverLimit = 2, GoldLimit = 3 }).ToArray();
+        config.Stats.First(o => o.StatType == StatType.NoDamage).BronzeLimit = config.Stats.First(o => o.StatType == StatType.NoDamage).SilverLimit =
+            config.Stats.First(o => o.StatType == StatType.NoDamage).GoldLimit = 0;
+        Storage.Instance.Assign(StorageType.Counters, CommonCounters.LevelKills, 3);
+        Storage.Instance.Assign(StorageType.Counters, CommonCounters.LevelSecretFound, 1);
+        Storage.Instance.Assign(StorageType.Counters, CommonCounters.LevelChallengePass, 2);
+        var closed = 0;
+        LevelFinishStat.OpenS(() => closed++, config);
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
+        // The screen's opening animation ends in its event, which starts the reveal, a line every 2.5 s.
+        screen.GetComponent<LevelFinishStat>().OnOpened();
+        Host.Run(2.6f);
+        Assert.Equal("0", screen.transform.Find("deathsLine/Stat").GetComponent<TMP_Text>().text);
+        Assert.Same(medals[2].Sprite, screen.transform.Find("deathsLine/Medal").GetComponent<Image>().sprite);
+        Assert.Equal("+10", summary.GoldReward.text);
+        Host.Run(2.5f);
+        Assert.Equal("3", screen.transform.Find("killsLine/Stat").GetComponent<TMP_Text>().text);
+        Assert.Equal("+20", summary.GoldReward.text);
+
+        // Use shows the rest at once: 1 secret (bronze, ceil(10/3)), 2 challenges (silver, ceil(20/3)), no damage (20); then Use closes.
+        Host.Press("Use");
+        Settle();
+        Assert.Same(medals[0].Sprite, screen.transform.Find("treasuresLine/Medal").GetComponent<Image>().sprite);
+        Assert.Same(medals[1].Sprite, screen.transform.Find("challengeLine/Medal").GetComponent<Image>().sprite);
+        Assert.False(screen.transform.Find("puzzleLine/Medal").gameObject.activeSelf);
+        Assert.Equal((1f, 0f), (noDamage.diamond1.color.a, noDamage.textInActive.color.a));
+        Assert.Equal("51", summary.GoldReward.text);
+        Assert.Equal(0, closed);
+        Host.Press("Use");
+        Settle();
+        Assert.Equal((1, 51f), (closed, Storage.Instance.get(StorageType.Session, ResType.Gold)));
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
     }
 }
