@@ -271,74 +271,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
     }
 
-    private static Animator Tab(GameObject tab, MonoBehaviour window)
-    {
-        Set(window, ("moveTransform", tab.transform), ("highlight", Ui("Highlight", tab.transform)));
-        return tab.AddComponent<Animator>();
-    }
-
-    /// <summary>The armour tab: one panel for rings, its page dots made from a prefab.</summary>
-    private static Animator ArmourTab(Transform window)
-    {
-        var tab = Ui("Armor", window);
-        var panel = Ui("Rings", tab.transform);
-        var page = Host.CreatePrefab("Page");
-        Set(page.AddComponent<LordAmbermaze.PaginationElement>(), ("activeObj", Ui("On", page.transform)), ("inactiveObj", Ui("Off", page.transform)));
-        Ui("Pages", panel.transform).AddComponent<LordAmbermaze.Pagination>().pagePrefab = page;
-        var icons = Ui("Icon", panel.transform);
-        Set(panel.AddComponent<ArmorPanel>(), ("dummyContainer", Ui("Dummy", panel.transform)), ("iconContainer", icons),
-            ("icon", Ui("Image", icons.transform).AddComponent<Image>()), ("ArmorType", ArmorType.ring),
-            ("_textMesh", Text("Description", panel.transform)), ("frame", Ui("Frame", panel.transform)));
-        return Tab(tab, tab.AddComponent<ArmorWindow>());
-    }
-
-    /// <summary>The romance tab: one character who was given one present of the two found, and one not met yet.</summary>
-    private static Animator RomanceTab(Transform parent)
-    {
-        var tab = Ui("Romance", parent);
-        RomancingElement Person(string name, int found, int given)
-        {
-            Storage.Instance.Assign(StorageType.Counters, name + ":found", found);
-            Storage.Instance.Assign(StorageType.Counters, name + ":given", given);
-            var person = Ui(name, tab.transform, false).AddComponent<RomancingElement>();
-            (person.charImage, person.questionImage, person.border, person.exclamination) =
-                (Ui("Char", person.transform), Ui("Question", person.transform), Ui("Border", person.transform), Ui("Exclamation", person.transform));
-            person.hearts = new[] { Ui("Heart0", person.transform), Ui("Heart1", person.transform) };
-            person.highlights = new GameObject[0];
-            (person.conditionVar, person.conditionPresentedVar, person.PersonName) = (name + ":found", name + ":given", name);
-            person.romancingCondition = new Condition(StorageType.Counters, name + ":met");
-            (person.sprite, person.charSprite) = (Blank(), Blank());
-            person.gameObject.SetActive(true);
-            return person;
-        }
-        var window = tab.AddComponent<RomancingWindow>();
-        Set(window, ("romancingElements", new[] { Person("Blum", 2, 1), Person("Varion", 0, 0) }));
-        window.charItemsImages = Enumerable.Range(0, 3).Select(i =>
-        {
-            var item = Ui("Item" + i, tab.transform, false);
-            item.AddComponent<LordAmbermaze.CellHighlight.BlinkUIElement>().enabled = false;
-            return item.AddComponent<Image>();
-        }).ToArray();
-        foreach (var item in window.charItemsImages)
-            item.gameObject.SetActive(true);
-        (window.charImage, window.questionChar, window.question) = (Ui("CharImage", tab.transform).AddComponent<Image>(), Ui("QuestionChar", tab.transform), Blank());
-        (window._textMesh, window._nameTextMesh) = (Text("Present", tab.transform), Text("Name", tab.transform));
-        return Tab(tab, window);
-    }
-
-    /// <summary>The map tab: a legend hint for portals and one for chests; arrows that light with the move axes.</summary>
-    private static Animator MapTab(Transform window)
-    {
-        var tab = Ui("Map", window);
-        foreach (var mark in new[] { MarkType.Portal, MarkType.Chest })
-            Ui(mark + "Hint", tab.transform).AddComponent<HintElement>().markType = mark;
-        tab.AddComponent<MapHintsManager>();
-        Set(tab.AddComponent<MapWindow>(), ("surfaceTab", Ui("Surface", tab.transform)), ("cavesTab", Ui("Caves", tab.transform)),
-            ("leftHighlight", Ui("Left", tab.transform)), ("rightHighlight", Ui("Right", tab.transform)),
-            ("upHighlight", Ui("Up", tab.transform)), ("downHighlight", Ui("Down", tab.transform)));
-        return Tab(tab, tab.GetComponent<MapWindow>());
-    }
-
     private static Armor Ring(int id) => new Armor(Asset<ArmorConfig>(c => (c.Id, c.Name, c.ArmorType, c.Durability, c.Sprite, c.Description, c.EffectConfig) =
         (id, "ring" + id, ArmorType.ring, 3, Blank(), "ring" + id, Asset<LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig>(e => e.EffectType = ActiveEffectType.SwordDamage))));
 
@@ -360,37 +292,30 @@ public class ScreensHudTests : EngineTest, IDisposable
     {
         LoadRoom();
         // Room 1 (the portal room) is open on the map; room 2 (a chest) is not.
-        var level = (LevelConfig)Get(LevelManager.Instance, "_levelConfig");
-        level.MarksConfig = Asset<MarksConfig>(m => m.Data = new[]
+        ((LevelConfig)Get(LevelManager.Instance, "_levelConfig")).MarksConfig = Asset<MarksConfig>(m => m.Data = new[]
         {
             new RoomMark(1, new[] { new MarkInfo(MarkType.Portal) }, new RoomLock[0], new Condition[0]),
             new RoomMark(2, new[] { new MarkInfo(MarkType.Chest) }, new RoomLock[0], new Condition[0]),
         });
         Storage.Instance.Assign(StorageType.Prefs, "P::biom-0level-0-pos-(0, 0)", 1);
-        var map = Ui("MapManager", null, false);
-        foreach (var id in new[] { 1, 2 })
-            Set(Ui("Room" + id, map.transform).AddComponent<LordAmbermaze.UI.Map.Room>(), ("_sceneId", id));
-        map.AddComponent<MapManager>();
-        map.SetActive(true);
         var rings = GameMaster.PlayerSystem.ArmorManager;
         rings.TakeArmor(Ring(1), Vector2.zero);
         rings.TakeArmor(Ring(2), Vector2.zero);
-
-        var window = Ui("Window", null, false);
-        var (armour, romance, mapTab) = (ArmourTab(window.transform), RomanceTab(window.transform), MapTab(window.transform));
-        window.AddComponent<AZ.ComplexWindow>();
-        window.SetActive(true);
-        Settle();
+        // Blum was given one present of the two found; Varion is not met yet.
+        foreach (var (key, value) in new[] { ("Blum:found", 2), ("Blum:given", 1) })
+            Storage.Instance.Assign(StorageType.Counters, key, value);
+        Animator Tab(string name) => GameObject.Find("Canvas/Window").transform.Find(name).GetComponent<Animator>();
+        var (armour, romance, mapTab) = (Tab("Armor"), Tab("Romance"), Tab("Map"));
 
         Press("UseItem");
         Assert.Equal((0f, true, true), (Time.timeScale, armour.GetBool("show") && armour.GetBool("open"), CommonBlocker.IsBlocked(CommonBlocks.Player)));
         Assert.True(armour.transform.Find("Highlight").gameObject.activeSelf);
-        Assert.EndsWith("\nring1", armour.transform.Find("Rings/Description").GetComponent<TMP_Text>().text);
+        Assert.EndsWith("\nring1", armour.transform.Find("ring/Description").GetComponent<TMP_Text>().text);
         // Selecting the next ring wears it.
         Press("MoveHorizontal+");
         Assert.Equal(2, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
-        Assert.EndsWith("\nring2", armour.transform.Find("Rings/Description").GetComponent<TMP_Text>().text);
-        Assert.Equal(new[] { false, true }, armour.transform.Find("Rings/Pages").Cast<Transform>().Select(p => p.Find("On").gameObject.activeSelf));
+        Assert.EndsWith("\nring2", armour.transform.Find("ring/Description").GetComponent<TMP_Text>().text);
+        Assert.Equal(new[] { false, true }, armour.transform.Find("ring/Pages").Cast<Transform>().Select(p => p.Find("On").gameObject.activeSelf));
 
         Press("TabRight");
         Assert.Equal((false, true), (armour.GetBool("show"), romance.GetBool("show")));
