@@ -18,6 +18,7 @@ using LordAmbermaze.UI.FinishStat.MedalCalculator;
 using LordAmbermaze.UI.FinishStat.MedalStats;
 using LordAmbermaze.UI.FinishStat.Summary;
 using LordAmbermaze.UI.Level;
+using LordAmbermaze.UI.Indicators;
 using LordAmbermaze.UI.Skills;
 using TMPro;
 using UnityEngine;
@@ -338,5 +339,128 @@ public class ScreensHudTests : EngineTest, IDisposable
         // Map opens the window on its map tab.
         Press("Map");
         Assert.True(mapTab.GetBool("show") && !armour.GetBool("show"));
+    }
+
+    private static SkillConfig SkillConfig(int id, SkillType type, params SkillUpgradeConfig[] upgrades)
+    {
+        var config = ScriptableObject.CreateInstance<SkillConfig>();
+        (config.Id, config.SkillType, config.SkillObtainType, config.Sprite) = (id, type, SkillObtainType.Bought, Blank());
+        config.Price = new Price(StorageType.Coins, ResType.Gold, 5);
+        config.SkillCooldownConfig = new SkillCooldownConfig { MaxUsesInRoom = 1 };
+        config.Upgrades = upgrades;
+        return config;
+    }
+
+    /// <summary>A skill card as the shop's prefab holds it: the card's image and selection, its borders, mana pips, three upgrade
+    /// diamonds and the red flash of a refused buy.</summary>
+    private static GameObject SkillCard(Transform parent)
+    {
+        var card = Ui("Card", parent, false);
+        card.AddComponent<Image>();
+        Set(card.AddComponent<SelectionActive>(), ("_gameObj", Ui("Selected", card.transform, false)));
+        var flash = Ui("Flash", card.transform);
+        Set(flash.AddComponent<ColorIndicator>(), ("_image", card.GetComponent<Image>()), ("_indicatorColor", Color.red), ("_transitionDuration", 0.1f));
+        var upgrades = Enumerable.Range(0, 3).Select(i =>
+        {
+            var upgrade = Ui("Upgrade" + i, card.transform);
+            upgrade.AddComponent<LordAmbermaze.UpgradeUi>().romb = Ui("Romb", upgrade.transform, false);
+            return upgrade;
+        }).ToArray();
+        Set(card.AddComponent<SkillSetupEl>(), ("_selectedBorder", Ui("Border", card.transform)), ("_lockedSprite", Blank()),
+            ("_highlightImage", Ui("Highlight", card.transform).AddComponent<Image>()), ("_wrongOperationIndicatorObj", flash),
+            ("_redBorder", Ui("Red", card.transform, false)), ("_greenBorder", Ui("Green", card.transform, false)), ("arrow", Ui("Arrow", card.transform, false)),
+            ("manas", new[] { Ui("Mana0", card.transform), Ui("Mana1", card.transform) }), ("upgradesAllObjs", upgrades), ("buyEffects", new Animator[0]));
+        card.SetActive(true);
+        return card;
+    }
+
+    /// <summary>A card's buttons and description windows (buy: price; upgrade: its text and price; look), each shown in its states.</summary>
+    private static GameObject SkillButtons(Transform parent)
+    {
+        var buttons = Ui("Buttons", parent, false);
+        Set(buttons.AddComponent<SelectionActive>(), ("_gameObj", Ui("Selected", buttons.transform, false)));
+        SkillButton Button(string name, params SkillWindowState[] states) => new SkillButton { GameObject = Ui(name, buttons.transform), SkillButtonStates = states };
+        Set(buttons.AddComponent<SkillButtons>(), ("_skillButtons", new[] { Button("BuyButton", SkillWindowState.Buy), Button("UpgradeButton", SkillWindowState.Upgrade, SkillWindowState.UpgradeRemove) }));
+        (string, object)[] Texts(Transform window, params string[] fields) => fields.Select(f => (f, (object)Text(f, window))).ToArray();
+        var buy = Ui("Buy", buttons.transform).AddComponent<SkillBuyDescriptionWindow>();
+        Set(buy, Texts(buy.transform, "_priceText", "_skillDescription", "_skillSecondDescription", "_price").Append(("_window", buy.transform)).Append(("disableOnClicks", new GameObject[0])).ToArray());
+        var upgrade = Ui("Upgrade", buttons.transform).AddComponent<SkillUpgradeDescriptionWindow>();
+        Set(upgrade, Texts(upgrade.transform, "_priceText", "_skillDescription", "_skillSecondDescription", "_upgradeText").Append(("_window", upgrade.transform)).Append(("disableOnClicks", new GameObject[0])).ToArray());
+        var look = Ui("Look", buttons.transform).AddComponent<SkillDescriptionWindow>();
+        Set(look, Texts(look.transform, "_textMesh", "_skillSecondDescription").Append(("_window", look.transform)).ToArray());
+        Set(buttons.AddComponent<SkillWindow>(), ("_skillBuyDescriptionWindow", buy), ("_skillUpgradeDescriptionWindow", upgrade), ("_skillDescriptionWindow", look));
+        buttons.SetActive(true);
+        return buttons;
+    }
+
+    [Fact]
+    public void SkillShopBuysAndUpgradesAfterAConfirm()
+    {
+        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        var upgrade = new SkillUpgradeConfig { Id = 1, Price = new Price(StorageType.Coins, ResType.Gold, 3), UpgradeDescription = "ShieldUpgrade", Reward = new Reward("P::shield_upgraded"), PermanentEffectReward = new PermanentEffectReward(),
+            SkillUpgradeEffect = new SkillUpgradeEffect { AddCharges = 1 } };
+        var configs = Inactive("SkillConfigs");
+        Set(configs.AddComponent<SkillConfigs>(), ("_skillConfig", new[] { SkillConfig(16, SkillType.Sword), SkillConfig(11, SkillType.Bow), SkillConfig(9, SkillType.Common, upgrade) }));
+        configs.SetActive(true);
+        Storage.Instance.DataS.SkillsState.OnBought(16);
+        Storage.Instance.DataS.SkillsState.OnBought(11);
+        var shop = Ui("SkillsShop", null, false);
+        shop.AddComponent<Animator>();
+        var cardPrefab = Host.CreatePrefab("Skill");
+        cardPrefab.AddComponent<RectTransform>();
+        SkillCard(cardPrefab.transform);
+        var buttonsPrefab = Host.CreatePrefab("SkillButtons");
+        buttonsPrefab.AddComponent<RectTransform>();
+        SkillButtons(buttonsPrefab.transform);
+        var approve = SkillCard(shop.transform);
+        var approveObj = Ui("Approve", shop.transform, false);
+        Set(shop.AddComponent<SkillsSetup2>(), ("_skillPrefab", cardPrefab), ("_skillButtonsPrefab", buttonsPrefab.transform.GetChild(0).gameObject),
+            ("_swordSection", Ui("Sword", shop.transform).transform), ("_bowSection", Ui("Bow", shop.transform).transform), ("_commonSection", Ui("Common", shop.transform).transform),
+            ("_slotsGroup", new SkillSlotGroup[0]), ("butonTransform", Ui("ButtonsPanel", shop.transform).transform), ("approveObjs", new[] { approveObj }),
+            ("approveCardTransform", approve.transform), ("approveSkillSetupEl", approve.GetComponent<SkillSetupEl>()),
+            ("approvedButtons", SkillButtons(shop.transform)), ("monologText", Text("Monolog", shop.transform)));
+        shop.SetActive(true);
+        Settle();
+
+        // The merchant's event opens the shop; its animation ends in OnOpened, which hands it the input.
+        EventManager.TriggerEvent(EventList.OpenSkillsShop);
+        shop.GetComponent<SkillsSetup2>().OnOpened();
+        Settle();
+        Assert.Equal(0f, Time.timeScale);
+        var shield = shop.transform.Find("Common").GetChild(0).Find("Card");
+        Press("MoveHorizontal+");
+        Press("MoveHorizontal+");
+        Assert.True(shield.Find("Selected").gameObject.activeSelf);
+        Assert.Contains(shop.transform.Find("ButtonsPanel").Cast<Transform>(), b => b.Find("BuyButton").gameObject.activeSelf);
+
+        // Without the gold the confirmed buy is refused (a wrong operation); Back drops the confirm.
+        var refused = 0;
+        EventManager.StartListening(EventList.WrongOperation, () => refused++);
+        Press("Use");
+        Assert.True(approveObj.activeSelf);
+        Press("Use");
+        Assert.False(approveObj.activeSelf || GameMaster.PlayerSystem.SkillsManager.GetSkill(9).IsUnlocked);
+        Assert.Equal(1, refused);
+        Storage.Instance.Assign(StorageType.Coins, ResType.Gold, 10);
+        Press("Use");
+        Press("Back");
+        Assert.False(approveObj.activeSelf || GameMaster.PlayerSystem.SkillsManager.GetSkill(9).IsUnlocked);
+
+        Press("Use");
+        Press("Use");
+        Assert.True(GameMaster.PlayerSystem.SkillsManager.GetSkill(9).IsUnlocked);
+        Assert.Equal(5f, Storage.Instance.get(StorageType.Coins, ResType.Gold));
+        Assert.Equal(new[] { true, false, false }, Enumerable.Range(0, 3).Select(i => shield.Find("Upgrade" + i).gameObject.activeSelf));
+        Assert.False(shield.Find("Upgrade0/Romb").gameObject.activeSelf);
+        Press("Use");
+        Press("Use");
+        Assert.Equal((2f, 2), (Storage.Instance.get(StorageType.Coins, ResType.Gold), GameMaster.PlayerSystem.SkillsManager.GetSkill(9).Cooldown.ChargesInRoom));
+        Assert.True(shield.Find("Upgrade0/Romb").gameObject.activeSelf);
+        // Nothing left to buy: Use asks no confirm; Back closes the shop.
+        Press("Use");
+        Assert.False(approveObj.activeSelf);
+        Press("Back");
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Player));
     }
 }
