@@ -1,11 +1,13 @@
 // The HUD over the rooms, in "Gameplay": the hero's hearts, mana pips, arrow and estus counters and gold,
-// and the tabbed window (UseItem, Map) with its armour, romance and map tabs, built from the game's own widgets; art is blank.
+// and the tabbed window (UseItem, Map) with its armour, romance, map and skills tabs, built from the game's own widgets; art is blank.
 using System.Linq;
 using LordAmbermaze;
 using LordAmbermaze.Core;
 using LordAmbermaze.Level;
 using LordAmbermaze.UI;
 using LordAmbermaze.UI.Armors;
+using LordAmbermaze.UI.Indicators;
+using LordAmbermaze.UI.Skills;
 using LordAmbermaze.UI.Map;
 using LordAmbermaze.UI.Resources;
 using TMPro;
@@ -74,6 +76,7 @@ public static partial class GameScenes
         ArmourTab(window);
         RomanceTab(window);
         MapTab(window);
+        SkillsTab(window);
         window.gameObject.AddComponent<AZ.ComplexWindow>();
         window.gameObject.SetActive(true);
     }
@@ -169,6 +172,91 @@ public static partial class GameScenes
             Set(mapWindow, field, part);
         }
         TabParts(mapWindow);
+    }
+
+    /// <summary>The skills tab: the owned skills' cards by kind, each with its buttons and descriptions.</summary>
+    private static void SkillsTab(Transform window)
+    {
+        var tab = Tab("Skills", window);
+        var card = Host.CreatePrefab("Skill");
+        card.AddComponent<RectTransform>();
+        SkillCard<SkillSetupEl3>(card.transform);
+        var skills = tab.AddComponent<SkillsSetup3>();
+        Set(skills, "_skillPrefab", card);
+        Set(skills, "_skillButtonsPrefab", SkillButtons(Host.CreatePrefab("SkillButtons").AddComponent<RectTransform>()));
+        Set(skills, "_slotsGroup", new SkillSlotGroup[0]);
+        foreach (var (field, name) in new[] { ("_swordSection", "Sword"), ("_bowSection", "Bow"), ("_commonSection", "Common"), ("butonTransform", "Buttons") })
+            Set(skills, field, UiNode(name, tab.transform));
+        TabParts(skills);
+    }
+
+    /// <summary>A skill card as the shops' prefabs hold it: the card's image and selection, its borders, mana pips, three upgrade
+    /// diamonds and the red flash of a refused buy.</summary>
+    public static GameObject SkillCard<T>(Transform parent) where T : SkillSetupEl
+    {
+        var card = UiNode("Card", parent).gameObject;
+        card.SetActive(false);
+        card.AddComponent<Image>();
+        var selected = UiNode("Selected", card.transform).gameObject;
+        selected.SetActive(false);
+        Set(card.AddComponent<SelectionActive>(), "_gameObj", selected);
+        var flash = UiNode("Flash", card.transform).gameObject;
+        var indicator = flash.AddComponent<ColorIndicator>();
+        Set(indicator, "_image", card.GetComponent<Image>());
+        Set(indicator, "_indicatorColor", Color.red);
+        Set(indicator, "_transitionDuration", 0.1f);
+        var el = card.AddComponent<T>();
+        Set(el, "_lockedSprite", BlankSprite());
+        Set(el, "_highlightImage", UiNode("Highlight", card.transform).gameObject.AddComponent<Image>());
+        Set(el, "_wrongOperationIndicatorObj", flash);
+        foreach (var field in new[] { "_selectedBorder", "_redBorder", "_greenBorder", "arrow" })
+        {
+            var part = UiNode(field.TrimStart('_'), card.transform).gameObject;
+            part.SetActive(field == "_selectedBorder");
+            Set(el, field, part);
+        }
+        Set(el, "manas", new[] { UiNode("Mana0", card.transform).gameObject, UiNode("Mana1", card.transform).gameObject });
+        Set(el, "upgradesAllObjs", Enumerable.Range(0, 3).Select(i =>
+        {
+            var upgrade = UiNode("Upgrade" + i, card.transform).gameObject;
+            upgrade.AddComponent<UpgradeUi>().romb = UiNode("Romb", upgrade.transform).gameObject;
+            upgrade.GetComponent<UpgradeUi>().romb.SetActive(false);
+            return upgrade;
+        }).ToArray());
+        Set(el, "buyEffects", new Animator[0]);
+        card.SetActive(true);
+        return card;
+    }
+
+    /// <summary>A card's buttons and description windows (buy: price; upgrade: its text and price; look), each shown in its states.</summary>
+    public static GameObject SkillButtons(Transform parent)
+    {
+        var buttons = UiNode("Buttons", parent).gameObject;
+        buttons.SetActive(false);
+        var selected = UiNode("Selected", buttons.transform).gameObject;
+        selected.SetActive(false);
+        Set(buttons.AddComponent<SelectionActive>(), "_gameObj", selected);
+        SkillButton Button(string name, params SkillWindowState[] states) => new SkillButton { GameObject = UiNode(name, buttons.transform).gameObject, SkillButtonStates = states };
+        Set(buttons.AddComponent<SkillButtons>(), "_skillButtons", new[] { Button("BuyButton", SkillWindowState.Buy), Button("UpgradeButton", SkillWindowState.Upgrade, SkillWindowState.UpgradeRemove) });
+        T Window<T>(string name, params string[] texts) where T : MonoBehaviour
+        {
+            var window = UiNode(name, buttons.transform).gameObject.AddComponent<T>();
+            foreach (var text in texts)
+                Set(window, text, UiNode(text.TrimStart('_'), window.transform).gameObject.AddComponent<TextMeshProUGUI>());
+            Set(window, "_window", window.transform);
+            // Hidden until the card's state shows it.
+            window.gameObject.SetActive(false);
+            return window;
+        }
+        var buy = Window<SkillBuyDescriptionWindow>("Buy", "_priceText", "_skillDescription", "_skillSecondDescription", "_price");
+        var upgrade = Window<SkillUpgradeDescriptionWindow>("Upgrade", "_priceText", "_skillDescription", "_skillSecondDescription", "_upgradeText");
+        var look = Window<SkillDescriptionWindow>("Look", "_textMesh", "_skillSecondDescription");
+        var window = buttons.AddComponent<SkillWindow>();
+        Set(window, "_skillBuyDescriptionWindow", buy);
+        Set(window, "_skillUpgradeDescriptionWindow", upgrade);
+        Set(window, "_skillDescriptionWindow", look);
+        buttons.SetActive(true);
+        return buttons;
     }
 
     private static Transform UiNode(string name, Transform parent)

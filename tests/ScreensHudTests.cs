@@ -331,6 +331,14 @@ public class ScreensHudTests : EngineTest, IDisposable
         Press("TabRight");
         Assert.True(mapTab.GetBool("show"));
         Assert.Equal((true, false), (mapTab.transform.Find("PortalHint").gameObject.activeSelf, mapTab.transform.Find("ChestHint").gameObject.activeSelf));
+        // The skills tab: the owned skills' cards by kind, each showing its skill.
+        Press("TabRight");
+        var skills = Tab("Skills");
+        Assert.True(skills.GetBool("show") && !mapTab.GetBool("show"));
+        Assert.Equal((1, 1, 2), (skills.transform.Find("Sword").childCount, skills.transform.Find("Bow").childCount, skills.transform.Find("Common").childCount));
+        var wide = skills.transform.Find("Sword").GetChild(0).Find("Card");
+        Assert.Same(GameMaster.PlayerSystem.SkillsManager.GetSkill(16).Sprite, wide.GetComponent<Image>().sprite);
+        Assert.True(wide.Find("Selected").gameObject.activeSelf);
         Press("TabRight");
         Assert.True(armour.GetBool("show"));
 
@@ -351,48 +359,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         return config;
     }
 
-    /// <summary>A skill card as the shop's prefab holds it: the card's image and selection, its borders, mana pips, three upgrade
-    /// diamonds and the red flash of a refused buy.</summary>
-    private static GameObject SkillCard(Transform parent)
-    {
-        var card = Ui("Card", parent, false);
-        card.AddComponent<Image>();
-        Set(card.AddComponent<SelectionActive>(), ("_gameObj", Ui("Selected", card.transform, false)));
-        var flash = Ui("Flash", card.transform);
-        Set(flash.AddComponent<ColorIndicator>(), ("_image", card.GetComponent<Image>()), ("_indicatorColor", Color.red), ("_transitionDuration", 0.1f));
-        var upgrades = Enumerable.Range(0, 3).Select(i =>
-        {
-            var upgrade = Ui("Upgrade" + i, card.transform);
-            upgrade.AddComponent<LordAmbermaze.UpgradeUi>().romb = Ui("Romb", upgrade.transform, false);
-            return upgrade;
-        }).ToArray();
-        Set(card.AddComponent<SkillSetupEl>(), ("_selectedBorder", Ui("Border", card.transform)), ("_lockedSprite", Blank()),
-            ("_highlightImage", Ui("Highlight", card.transform).AddComponent<Image>()), ("_wrongOperationIndicatorObj", flash),
-            ("_redBorder", Ui("Red", card.transform, false)), ("_greenBorder", Ui("Green", card.transform, false)), ("arrow", Ui("Arrow", card.transform, false)),
-            ("manas", new[] { Ui("Mana0", card.transform), Ui("Mana1", card.transform) }), ("upgradesAllObjs", upgrades), ("buyEffects", new Animator[0]));
-        card.SetActive(true);
-        return card;
-    }
-
-    /// <summary>A card's buttons and description windows (buy: price; upgrade: its text and price; look), each shown in its states.</summary>
-    private static GameObject SkillButtons(Transform parent)
-    {
-        var buttons = Ui("Buttons", parent, false);
-        Set(buttons.AddComponent<SelectionActive>(), ("_gameObj", Ui("Selected", buttons.transform, false)));
-        SkillButton Button(string name, params SkillWindowState[] states) => new SkillButton { GameObject = Ui(name, buttons.transform), SkillButtonStates = states };
-        Set(buttons.AddComponent<SkillButtons>(), ("_skillButtons", new[] { Button("BuyButton", SkillWindowState.Buy), Button("UpgradeButton", SkillWindowState.Upgrade, SkillWindowState.UpgradeRemove) }));
-        (string, object)[] Texts(Transform window, params string[] fields) => fields.Select(f => (f, (object)Text(f, window))).ToArray();
-        var buy = Ui("Buy", buttons.transform).AddComponent<SkillBuyDescriptionWindow>();
-        Set(buy, Texts(buy.transform, "_priceText", "_skillDescription", "_skillSecondDescription", "_price").Append(("_window", buy.transform)).Append(("disableOnClicks", new GameObject[0])).ToArray());
-        var upgrade = Ui("Upgrade", buttons.transform).AddComponent<SkillUpgradeDescriptionWindow>();
-        Set(upgrade, Texts(upgrade.transform, "_priceText", "_skillDescription", "_skillSecondDescription", "_upgradeText").Append(("_window", upgrade.transform)).Append(("disableOnClicks", new GameObject[0])).ToArray());
-        var look = Ui("Look", buttons.transform).AddComponent<SkillDescriptionWindow>();
-        Set(look, Texts(look.transform, "_textMesh", "_skillSecondDescription").Append(("_window", look.transform)).ToArray());
-        Set(buttons.AddComponent<SkillWindow>(), ("_skillBuyDescriptionWindow", buy), ("_skillUpgradeDescriptionWindow", upgrade), ("_skillDescriptionWindow", look));
-        buttons.SetActive(true);
-        return buttons;
-    }
-
     [Fact]
     public void SkillShopBuysAndUpgradesAfterAConfirm()
     {
@@ -408,17 +374,17 @@ public class ScreensHudTests : EngineTest, IDisposable
         shop.AddComponent<Animator>();
         var cardPrefab = Host.CreatePrefab("Skill");
         cardPrefab.AddComponent<RectTransform>();
-        SkillCard(cardPrefab.transform);
+        GameScenes.SkillCard<SkillSetupEl>(cardPrefab.transform);
         var buttonsPrefab = Host.CreatePrefab("SkillButtons");
         buttonsPrefab.AddComponent<RectTransform>();
-        SkillButtons(buttonsPrefab.transform);
-        var approve = SkillCard(shop.transform);
+        GameScenes.SkillButtons(buttonsPrefab.transform);
+        var approve = GameScenes.SkillCard<SkillSetupEl>(shop.transform);
         var approveObj = Ui("Approve", shop.transform, false);
         Set(shop.AddComponent<SkillsSetup2>(), ("_skillPrefab", cardPrefab), ("_skillButtonsPrefab", buttonsPrefab.transform.GetChild(0).gameObject),
             ("_swordSection", Ui("Sword", shop.transform).transform), ("_bowSection", Ui("Bow", shop.transform).transform), ("_commonSection", Ui("Common", shop.transform).transform),
             ("_slotsGroup", new SkillSlotGroup[0]), ("butonTransform", Ui("ButtonsPanel", shop.transform).transform), ("approveObjs", new[] { approveObj }),
             ("approveCardTransform", approve.transform), ("approveSkillSetupEl", approve.GetComponent<SkillSetupEl>()),
-            ("approvedButtons", SkillButtons(shop.transform)), ("monologText", Text("Monolog", shop.transform)));
+            ("approvedButtons", GameScenes.SkillButtons(shop.transform)), ("monologText", Text("Monolog", shop.transform)));
         shop.SetActive(true);
         Settle();
 
