@@ -20,6 +20,8 @@ using LordAmbermaze.UI.FinishStat.Summary;
 using LordAmbermaze.UI.Level;
 using LordAmbermaze.UI.Indicators;
 using LordAmbermaze.UI.Skills;
+using LordAmbermaze.UI.Statues;
+using LordAmbermaze.Player.Statues;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -428,5 +430,92 @@ public class ScreensHudTests : EngineTest, IDisposable
         Press("Back");
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Player));
+    }
+
+    /// <summary>The statue cards' panel as the shop and the tab hold it: five cards in a row, the approve card, the page dots and the
+    /// carousel's sliding strip.</summary>
+    private static StatueCardsPanel StatuePanel(Transform window)
+    {
+        var card = Host.CreatePrefab("StatueCard");
+        card.AddComponent<RectTransform>();
+        var statueCard = card.AddComponent<StatueCard>();
+        Set(statueCard, new[] { "highlight", "_actionButton", "_actionButtonActive", "_actionButtonBuilded", "_approveObj", "_boughtObj", "_blockedObj" }
+            .Select(f => (f, (object)Ui(f.TrimStart('_'), card.transform))).Append(("_defaultSrpite", Blank())).ToArray());
+        (statueCard.Description, statueCard.Image) = (Text("Description", card.transform), Ui("Image", card.transform).AddComponent<Image>());
+        var panel = Ui("Cards", window, false);
+        var approve = Object.Instantiate(card, panel.transform).GetComponent<StatueCard>();
+        var page = Host.CreatePrefab("Page");
+        Set(page.AddComponent<LordAmbermaze.PaginationElement>(), ("activeObj", Ui("On", page.transform)), ("inactiveObj", Ui("Off", page.transform)));
+        var pages = Ui("Pages", panel.transform).AddComponent<LordAmbermaze.Pagination>();
+        pages.pagePrefab = page;
+        var strip = Ui("Transition", panel.transform);
+        Set(strip.AddComponent<StatuesTransition>(), ("panel", Ui("Strip", strip.transform).transform));
+        var cards = panel.AddComponent<StatueCardsPanel>();
+        cards.cardPrefab = card;
+        Set(cards, ("approveObjs", new[] { approve.gameObject }), ("approveCard", approve), ("pagination", pages), ("_panel", Ui("Row", panel.transform).transform),
+            ("_statuesTransition", strip.GetComponent<StatuesTransition>()));
+        panel.SetActive(true);
+        return cards;
+    }
+
+    [Fact]
+    public void StatueCarouselLoopsAndBuyingSpendsThePriceAndClaimsTheReward()
+    {
+        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        var configs = Inactive("StatuesConfigs");
+        Set(configs.AddComponent<StatuesConfig>(), ("StatuesConfigs", Enumerable.Range(1, 6).Select(id => Asset<StatueConfig>(c =>
+            (c.Id, c.Sprite, c.Description, c.Prices, c.Rewards, c.BlockCondition) = (id, Blank(), "statue" + id, new[] { new Price(StorageType.Coins, ResType.Gold, 2) },
+                new[] { new Reward(StorageType.Counters, "statue-reward-" + id, 1) }, new Condition[0]))).ToArray()));
+        configs.SetActive(true);
+        var shop = Ui("StatuesShop", null, false);
+        shop.AddComponent<Animator>();
+        var panel = StatuePanel(shop.transform);
+        shop.AddComponent<StatuesWindowShop>();
+        shop.SetActive(true);
+        Settle();
+        string[] Shown() => panel.transform.Find("Row").Cast<Transform>().Select(c => c.Find("Description").GetComponent<TMP_Text>().text).ToArray();
+        Transform Selected() => panel.transform.Find("Row").Cast<Transform>().Single(c => c.Find("highlight").gameObject.activeSelf);
+
+        // The merchant's event opens the shop on the first statue, between the last and the second; the animation's end hands it the input.
+        EventManager.TriggerEvent(EventList.OpenStatuesShop);
+        shop.GetComponent<StatuesWindowShop>().OnShow();
+        Assert.Equal((0f, true), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.HUD)));
+        Assert.Equal(new[] { "statue6", "statue1", "statue2", "statue3", "statue4" }, Shown());
+        Assert.Equal("statue1", Selected().Find("Description").GetComponent<TMP_Text>().text);
+        Assert.Equal(new[] { true, true, true, false, false, false }, panel.transform.Find("Pages").Cast<Transform>().Select(p => p.Find("On").gameObject.activeSelf));
+        // Left of the first slides the strip round to the end: the last statue is selected.
+        Press("MoveHorizontal-");
+        Assert.Equal(new[] { "statue3", "statue4", "statue5", "statue6", "statue1" }, Shown());
+        Assert.Equal("statue6", Selected().Find("Description").GetComponent<TMP_Text>().text);
+
+        // A confirmed buy without the gold is refused; with it the price is spent, the statue owned, its reward claimed.
+        var refused = 0;
+        EventManager.StartListening(EventList.WrongOperation, () => refused++);
+        Press("Use");
+        Press("Use");
+        Assert.Equal((1, false), (refused, GameMaster.PlayerSystem.StatuesManager.HaveStatue(6)));
+        Storage.Instance.Assign(StorageType.Coins, ResType.Gold, 5);
+        Press("Use");
+        Assert.True(panel.transform.Find("StatueCard(Clone)").gameObject.activeSelf);
+        Press("Use");
+        Assert.Equal((3f, true, 1f), (Storage.Instance.get(StorageType.Coins, ResType.Gold), GameMaster.PlayerSystem.StatuesManager.HaveStatue(6), Storage.Instance.get("statue-reward-6")));
+        Assert.True(Selected().Find("boughtObj").gameObject.activeSelf);
+        Press("Use");
+        Assert.False(panel.transform.Find("StatueCard(Clone)").gameObject.activeSelf);
+        Press("Back");
+        Assert.Equal((1f, false), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.HUD)));
+
+        // The tab shows the same cards in the tabbed window.
+        var window = Ui("Window", null, false);
+        var tab = Ui("Statues", window.transform);
+        tab.AddComponent<Animator>();
+        var tabPanel = StatuePanel(tab.transform);
+        Set(tab.AddComponent<StatuesWindow>(), ("moveTransform", tab.transform), ("highlight", Ui("Highlight", tab.transform)));
+        window.AddComponent<AZ.ComplexWindow>();
+        window.SetActive(true);
+        Settle();
+        Press("UseItem");
+        Assert.True(tab.GetComponent<Animator>().GetBool("show"));
+        Assert.Contains(tabPanel.transform.Find("Row").Cast<Transform>(), c => c.Find("Description").GetComponent<TMP_Text>().text == "statue6" && c.Find("boughtObj").gameObject.activeSelf);
     }
 }
