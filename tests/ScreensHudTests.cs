@@ -518,4 +518,34 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.True(tab.GetComponent<Animator>().GetBool("show"));
         Assert.Contains(tabPanel.transform.Find("Row").Cast<Transform>(), c => c.Find("Description").GetComponent<TMP_Text>().text == "statue6" && c.Find("boughtObj").gameObject.activeSelf);
     }
+
+    [Fact]
+    public void DangerBannerShowsOnceOnEnteringADangerRoom()
+    {
+        LoadRoom();
+        ((LevelConfig)Get(LevelManager.Instance, "_levelConfig")).MarksConfig = Asset<MarksConfig>(m => m.Data = new[]
+            { new RoomMark(1, new[] { new MarkInfo(MarkType.Danger) }, new RoomLock[0], new Condition[0]) });
+        var queue = new GameObject("StartCutscenes").AddComponent<LordAmbermaze.UI.Tutor.StartCutscenesManager>();
+        Object.DontDestroyOnLoad(queue.gameObject);
+        var header = Ui("LevelHeader", null, false);
+        var text = Text("Danger", header.transform);
+        Set(header.AddComponent<LordAmbermaze.UI.LevelHeaders.LevelHeader>(), ("_textMeshDanger", text));
+        Object.DontDestroyOnLoad(header);
+        header.SetActive(true);
+        Settle();
+        Assert.False(text.gameObject.activeSelf);
+
+        // Entering room 1 (a danger room) queues the banner: it pops in holding the screen, then fades and is marked as met.
+        LevelManager.Instance.InstantTeleport(Vector2Int.zero);
+        Host.Run(0.8f);
+        Assert.True(text.gameObject.activeSelf && text.color.a > 0.9f);
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
+        Host.Run(3f);
+        Settle();
+        Assert.Equal((0f, false), (text.color.a, CommonBlocker.IsBlocked(CommonBlocks.ScreenFade)));
+        Assert.Equal(1f, Storage.Instance.get(StorageType.Shared, LevelManager.Instance.RoomRewardStr + "danger"));
+        LevelManager.Instance.InstantTeleport(Vector2Int.zero);
+        Host.Run(0.8f);
+        Assert.Equal((0f, false), (text.color.a, CommonBlocker.IsBlocked(CommonBlocks.ScreenFade)));
+    }
 }
