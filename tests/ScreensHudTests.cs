@@ -6,6 +6,7 @@ using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Level;
 using LordAmbermaze.Player.Armors;
 using LordAmbermaze.Player.Armors.ArmorList;
+using LordAmbermaze.UI.Admin;
 using LordAmbermaze.UI.Armors;
 using LordAmbermaze.UI.Map;
 using LordAmbermaze.Depot;
@@ -40,6 +41,8 @@ public class ScreensHudTests : EngineTest, IDisposable
     void IDisposable.Dispose()
     {
         Time.timeScale = 1f;
+        (AdminSettings.IS_FOR_TESTERS, AdminSettings.LoadCustomLevel, AdminSettings.SkipStartComics) = (false, false, false);
+        (AdminSettings.BiomNum, AdminSettings.LevelNum, AdminSettings.RoomScene) = (0, 0, 0);
         Dispose();
     }
 
@@ -547,5 +550,67 @@ public class ScreensHudTests : EngineTest, IDisposable
         LevelManager.Instance.InstantTeleport(Vector2Int.zero);
         Host.Run(0.8f);
         Assert.Equal((0f, false), (text.color.a, CommonBlocker.IsBlocked(CommonBlocks.ScreenFade)));
+    }
+
+    [Fact]
+    public void AdminPanelOpensForTestersAndItsDropdownsSetTheAdminSettings()
+    {
+        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        AdminSettings.IS_FOR_TESTERS = true;
+        var armours = Inactive("ArmorConfigs");
+        armours.AddComponent<ArmorConfigs>()._armorConfigs = new[] { 1, 2 }.Select(id => Asset<ArmorConfig>(c =>
+            (c.Id, c.Name, c.ArmorType, c.Durability, c.Sprite, c.Description, c.EffectConfig) = (id, "ring" + id, ArmorType.ring, 3, Blank(), "ring" + id,
+                Asset<LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig>(e => e.EffectType = ActiveEffectType.SwordDamage)))).ToArray();
+        Object.DontDestroyOnLoad(armours);
+        armours.SetActive(true);
+        var admin = Ui("Admin", null, false);
+        Object.DontDestroyOnLoad(admin);
+        var panel = Ui("Panel", admin.transform);
+        Set(admin.AddComponent<AdminWindow>(), ("panel", panel));
+        var levels = Ui("Levels", panel.transform, false);
+        var dropdown = levels.AddComponent<TMP_Dropdown>();
+        var presets = levels.AddComponent<BiomDropdown>();
+        presets.dropdownOptions = new[]
+        {
+            new DropdownOption { Name = "New game", LoadCustomLevel = false },
+            new DropdownOption { Name = "Room 2", Biom = 0, Level = 0, Room = 2, LoadCustomLevel = true, LoadCustomRoom2 = true },
+        };
+        presets.customRoomInputs = Ui("CustomRoom", levels.transform, false);
+        dropdown.onValueChanged.AddListener(_ => presets.OnChange());
+        levels.SetActive(true);
+        var artifacts = Ui("Artifacts", panel.transform, false);
+        artifacts.AddComponent<TMP_Dropdown>();
+        artifacts.AddComponent<ArtifactDropdown>();
+        artifacts.SetActive(true);
+        admin.SetActive(true);
+        Settle();
+        Assert.Equal((false, CursorLockMode.Locked, false), (panel.activeSelf, Cursor.lockState, AdminSettings.LoadCustomLevel));
+
+        // The panel's lists fill when it first opens.
+        Press("OpenAdmin");
+        Assert.Equal((true, CursorLockMode.None, true), (panel.activeSelf, Cursor.lockState, Cursor.visible));
+        Assert.Equal(new[] { "ring1", "ring2" }, artifacts.GetComponent<TMP_Dropdown>().options.Select(o => o.text));
+        dropdown.value = 1;
+        Assert.Equal((0, 0, 2, true, true, true), (AdminSettings.BiomNum, AdminSettings.LevelNum, AdminSettings.RoomScene, AdminSettings.LoadCustomLevel,
+            AdminSettings.SkipStartComics, presets.customRoomInputs.activeSelf));
+
+        // A new game starts in the chosen room.
+        GameScenes.Register();
+        SceneManager.LoadScene("Init");
+        Host.Run(1f);
+        Assert.Equal(2, LevelManager.Instance.CurRoom);
+        Assert.NotNull(GameObject.Find("Room/Checkpoint"));
+
+        artifacts.GetComponent<TMP_Dropdown>().value = 1;
+        artifacts.GetComponent<ArtifactDropdown>().ClaimArmor();
+        Assert.Equal(2, GameMaster.PlayerSystem.ArmorManager.GetCategory(ArmorType.ring).WearedArmor.Id);
+        var window = admin.GetComponent<AdminWindow>();
+        window.AddGold(4);
+        window.ActivateEstus();
+        Assert.Equal((4f, true), (Storage.Instance.get(StorageType.Session, ResType.Gold), PlayerState.IsEstusActive()));
+        var shops = 0;
+        EventManager.StartListening(EventList.OpenSkillsShop, () => shops++);
+        window.SetSkillsShop();
+        Assert.Equal((1, false, CursorLockMode.Locked), (shops, panel.activeSelf, Cursor.lockState));
     }
 }
