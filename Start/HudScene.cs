@@ -1,4 +1,5 @@
-// The HUD over the rooms, in "Gameplay": the hero's hearts, mana pips, arrow and estus counters and gold,
+// The HUD over the rooms, in "Gameplay": the hero's hearts, mana pips, arrow and estus counters, gold, worn armour with its
+// durability bars and the held item,
 // and the tabbed window (UseItem, Map) with its armour, romance, map and skills tabs, built from the game's own widgets; art is blank.
 using System.Linq;
 using LordAmbermaze;
@@ -9,6 +10,8 @@ using LordAmbermaze.UI.Armors;
 using LordAmbermaze.UI.Indicators;
 using LordAmbermaze.UI.Skills;
 using LordAmbermaze.UI.Map;
+using LordAmbermaze.UI.ProgressBar;
+using LordAmbermaze.UI.Toggles;
 using LordAmbermaze.UI.Resources;
 using TMPro;
 using UnityEngine;
@@ -59,7 +62,63 @@ public static partial class GameScenes
         Set(gold.AddComponent<GoldUI>(), "_textMesh", gold.AddComponent<TextMeshProUGUI>());
         gold.SetActive(true);
 
+        Gear(hud);
         TabbedWindow(canvas);
+    }
+
+    /// <summary>A durability bar: its fill, a critical colour at one use left, and a delimiter between uses.</summary>
+    private static void DurabilityBar(Transform parent)
+    {
+        var bar = UiNode("Durability", parent).gameObject;
+        bar.SetActive(false);
+        var container = UiNode("Bar", bar.transform);
+        var fill = UiNode("Fill", container).gameObject.AddComponent<Image>();
+        var progress = bar.AddComponent<ProgressBar>();
+        Set(progress, "_image", fill);
+        Set(progress, "_container", container);
+        var color = bar.AddComponent<ProgressBarColor>();
+        Set(color, "_image", fill);
+        Set(color, "_criticalColor", Color.red);
+        var delimiter = bar.AddComponent<ProgressBarDelimiter>();
+        Set(delimiter, "_delimiters", Enumerable.Range(0, 8).Select(i => UiNode("Delimiter" + i, container).gameObject).ToArray());
+        Set(delimiter, "_group", container.gameObject.AddComponent<HorizontalLayoutGroup>());
+        bar.SetActive(true);
+    }
+
+    /// <summary>The worn armour: an icon with its durability bar per kind, the list of worn pieces, and the held item's icon.</summary>
+    private static void Gear(Transform hud)
+    {
+        foreach (ArmorType type in System.Enum.GetValues(typeof(ArmorType)))
+        {
+            var icon = Inactive(type + "Icon", hud);
+            icon.AddComponent<RectTransform>();
+            icon.AddComponent<Image>().enabled = false;
+            Set(icon.AddComponent<ActiveArmor>(), "_armorType", type);
+            DurabilityBar(icon.transform);
+            icon.SetActive(true);
+        }
+
+        var element = Host.CreatePrefab("Armor");
+        element.AddComponent<RectTransform>();
+        var card = element.AddComponent<ArmorUiElement>();
+        Set(card, "_highlightImage", UiNode("Highlight", element.transform).gameObject.AddComponent<Image>());
+        Set(card, "_armorTransform", UiNode("Piece", element.transform));
+        Set(card, "_button", UiNode("Button", element.transform).gameObject);
+        Set(card, "_image", UiNode("Image", element.transform.Find("Piece")).gameObject.AddComponent<Image>());
+        Set(card, "_textMesh", UiNode("Description", element.transform).gameObject.AddComponent<TextMeshProUGUI>());
+        Set(element.AddComponent<ImageToggle>(), "_image", UiNode("Selected", element.transform).gameObject.AddComponent<Image>());
+        DurabilityBar(element.transform);
+        var worn = Inactive("Armors", hud);
+        worn.AddComponent<RectTransform>();
+        Set(worn.AddComponent<ArmorManagerUI>(), "_armorUiElementPrefab", element);
+        Set(worn.GetComponent<ArmorManagerUI>(), "_armorsContainer", worn.transform);
+        worn.SetActive(true);
+
+        var item = Inactive("Item", hud);
+        item.AddComponent<RectTransform>();
+        item.AddComponent<Image>().enabled = false;
+        item.AddComponent<LordAmbermaze.UI.Inventory.ActiveItem>();
+        item.SetActive(true);
     }
 
     /// <summary>The tabbed window and the map's rooms. The tabs wait inactive until the window opens them.</summary>

@@ -613,4 +613,38 @@ public class ScreensHudTests : EngineTest, IDisposable
         window.SetSkillsShop();
         Assert.Equal((1, false, CursorLockMode.Locked), (shops, panel.activeSelf, Cursor.lockState));
     }
+
+    [Fact]
+    public void HudShowsTheWornArmourWithItsDurabilityAndTheHeldItem()
+    {
+        LoadRoom();
+        var icon = GameObject.Find("Canvas/HUD/ringIcon");
+        Assert.False(icon.GetComponent<Image>().enabled || icon.transform.Find("Durability/Bar").gameObject.activeSelf);
+
+        var ring = Ring(1);
+        GameMaster.PlayerSystem.ArmorManager.TakeArmor(ring, Vector2.zero);
+        Assert.True(icon.GetComponent<Image>().enabled && icon.transform.Find("Durability/Bar").gameObject.activeSelf);
+        Assert.Same(ring.Sprite, icon.GetComponent<Image>().sprite);
+        var card = GameObject.Find("Canvas/HUD/Armors/Created Armor - 1").transform;
+        Assert.Same(ring.Sprite, card.Find("Piece/Image").GetComponent<Image>().sprite);
+        Assert.True(card.Find("Button").gameObject.activeSelf);
+        // Three uses: two delimiters, the bar full; each use shakes the card and shortens both bars; the last use turns them red.
+        var bars = new[] { icon.transform, card }.Select(t => t.Find("Durability/Bar/Fill").GetComponent<Image>()).ToArray();
+        Assert.Equal(2, icon.transform.Find("Durability/Bar").Cast<Transform>().Count(t => t.name.StartsWith("Delimiter") && t.gameObject.activeSelf));
+        Assert.All(bars, bar => Assert.Equal(1f, bar.fillAmount));
+        ring.OnUse();
+        Settle();
+        Assert.All(bars, bar => Assert.Equal(2f / 3f, bar.fillAmount, 3));
+        Assert.All(bars, bar => Assert.Equal(Color.white, bar.color));
+        ring.OnUse();
+        Assert.All(bars, bar => Assert.Equal(Color.red, bar.color));
+
+        // The held item's icon follows the item in hand.
+        var item = GameObject.Find("Canvas/HUD/Item").GetComponent<Image>();
+        Assert.False(item.enabled);
+        var config = Asset<LordAmbermaze.Consumables.Items.ItemsList.ItemConfig>(c => (c.Id, c.Sprite, c.Effect) = (1, Blank(), Host.CreatePrefab("Effect")));
+        GameMaster.PlayerSystem.ItemsManager.TakeItem(new LordAmbermaze.Consumables.Items.Item(config), Vector2.zero);
+        Assert.True(item.enabled);
+        Assert.Same(config.Sprite, item.sprite);
+    }
 }
