@@ -647,4 +647,63 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.True(item.enabled);
         Assert.Same(config.Sprite, item.sprite);
     }
+
+    private static T Indicator<T>(string name, params (string, object)[] fields) where T : MonoBehaviour
+    {
+        var go = Inactive(name);
+        var indicator = Set(go.AddComponent<T>(), fields);
+        go.SetActive(true);
+        return indicator;
+    }
+
+    [Fact]
+    public void FloatingTextsAndFlashesShowOnTheirEvents()
+    {
+        var label = Host.CreatePrefab("Label");
+        label.AddComponent<TextMeshPro>();
+        label.AddComponent<SpriteRenderer>();
+        var texts = Indicator<PlayerTextIndicator>("PlayerText", ("_textMeshObj", label));
+        var fullHp = Indicator<FullHpIndicator>("FullHp", ("_textMesh", new GameObject("Text").AddComponent<TextMeshPro>()));
+        var estus = Indicator<EstusRestoreIndicator>("Estus", ("_textMesh", new GameObject("Text").AddComponent<TextMeshPro>()));
+        var goldText = Text("Gold", null);
+        var gold = Indicator<GoldColorIndicator>("GoldFlash", ("_image", Ui("Icon").AddComponent<Image>()), ("_textMesh", goldText),
+            ("_indicatorColor", Color.red), ("_transitionDuration", 0.2f));
+        Settle();
+        TextMeshPro Shown(MonoBehaviour indicator) => (TextMeshPro)Get(indicator, "_textMesh");
+
+        // A hero's event lifts its word over the hero from the pool, which takes it back when it has faded.
+        EventManager.TriggerEvent(EventList.Miss);
+        Host.Run(0.4f);
+        var word = texts.transform.GetChild(0);
+        Assert.Equal(("Miss", 1f), (word.GetComponent<TextMeshPro>().text, word.GetComponent<TextMeshPro>().color.a));
+        Settle();
+        Assert.False(word.gameObject.activeSelf);
+        EventManager.TriggerEvent(EventList.Vulnerable);
+        Host.Run(0.4f);
+        Assert.Equal("Vulnerable", word.GetComponent<TextMeshPro>().text);
+        Assert.Equal(1, texts.transform.childCount);
+
+        EventManager.TriggerEvent(EventList.FullHp);
+        Host.Run(0.4f);
+        Assert.Equal(1f, Shown(fullHp).color.a);
+        Settle();
+        Assert.Equal(0f, Shown(fullHp).color.a);
+        // The estus flask's text shows only once the flasks are unlocked.
+        EventManager.TriggerEvent(EventList.EstusRestored);
+        Host.Run(0.4f);
+        Assert.Equal(0f, Shown(estus).color.a);
+        new Reward(StorageType.Global, "P::estus_active", 1f).Claim();
+        EventManager.TriggerEvent(EventList.EstusRestored);
+        Host.Run(0.4f);
+        Assert.Equal(1f, Shown(estus).color.a);
+
+        // A refused purchase flashes the gold counter twice, also while the game is paused.
+        Time.timeScale = 0f;
+        EventManager.TriggerEvent(EventList.WrongOperation);
+        foreach (var red in new[] { true, false, true })
+        {
+            Host.Run(0.2f);
+            Assert.Equal(red, goldText.color.g < 0.05f && goldText.color.r > 0.95f);
+        }
+    }
 }
