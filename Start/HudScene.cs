@@ -247,6 +247,8 @@ public static partial class GameScenes
         foreach (var (field, name) in new[] { ("_swordSection", "Sword"), ("_bowSection", "Bow"), ("_commonSection", "Common"), ("butonTransform", "Buttons") })
             Set(skills, field, UiNode(name, tab.transform));
         TabParts(skills);
+        // Active from the start: the tab builds its cards in its Start, a moment after the scene loads.
+        tab.SetActive(true);
     }
 
     /// <summary>A skill card as the shops' prefabs hold it: the card's image and selection, its borders, mana pips, three upgrade

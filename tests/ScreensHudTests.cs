@@ -706,4 +706,40 @@ public class ScreensHudTests : EngineTest, IDisposable
             Assert.Equal(red, goldText.color.g < 0.05f && goldText.color.r > 0.95f);
         }
     }
+
+    [Fact]
+    public void ArmourTabSelectorsPagesAndEmptyPanelsFollowTheWornArmour()
+    {
+        LoadRoom();
+        var rings = GameMaster.PlayerSystem.ArmorManager;
+        rings.TakeArmor(Ring(1), Vector2.zero);
+        var tab = GameObject.Find("Canvas/Window").transform.Find("Armor");
+        bool[] Dots() => tab.Find("ring/Pages").Cast<Transform>().Where(p => p.gameObject.activeSelf).Select(p => p.Find("On").gameObject.activeSelf).ToArray();
+        string Framed() => string.Join(",", tab.Cast<Transform>().Where(p => p.Find("Frame")?.gameObject.activeSelf == true).Select(p => p.name));
+
+        Press("UseItem");
+        Assert.Equal(new[] { true }, Dots());
+        Assert.Equal("ring", Framed());
+        // A kind with nothing worn shows its empty panel.
+        Assert.Equal((true, false), (tab.Find("amulet/Dummy").gameObject.activeSelf, tab.Find("amulet/Icon").gameObject.activeSelf));
+        Press("MoveHorizontal+");
+        Assert.Equal(1, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
+        Press("MoveVertical-");
+        Assert.Equal("amulet", Framed());
+        Press("MoveVertical+");
+        Press("MoveVertical+");
+        Assert.Equal("potion", Framed());
+        Press("Back");
+
+        // Two more rings: three page dots on the next opening; left of the first goes round to the last, which is worn.
+        rings.TakeArmor(Ring(2), Vector2.zero);
+        rings.TakeArmor(Ring(3), Vector2.zero);
+        Press("UseItem");
+        Assert.Equal(new[] { true, false, false }, Dots());
+        Press("MoveVertical-");
+        Assert.Equal("ring", Framed());
+        Press("MoveHorizontal-");
+        Assert.Equal(3, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
+        Assert.Equal(new[] { false, false, true }, Dots());
+    }
 }
