@@ -1,5 +1,5 @@
 // The HUD over the rooms, in "Gameplay": the hero's hearts, mana pips, arrow and estus counters, gold, worn armour with its
-// durability bars and the held item,
+// durability bar and the held item,
 // and the tabbed window (UseItem, Map) with its armour, romance, map and skills tabs, built from the game's own widgets; art is blank.
 using System.Linq;
 using LordAmbermaze;
@@ -11,7 +11,6 @@ using LordAmbermaze.UI.Indicators;
 using LordAmbermaze.UI.Skills;
 using LordAmbermaze.UI.Map;
 using LordAmbermaze.UI.ProgressBar;
-using LordAmbermaze.UI.Toggles;
 using LordAmbermaze.UI.Resources;
 using TMPro;
 using UnityEngine;
@@ -67,7 +66,7 @@ public static partial class GameScenes
     }
 
     /// <summary>A durability bar: its fill, a critical colour at one use left, and a delimiter between uses.</summary>
-    private static void DurabilityBar(Transform parent)
+    public static void DurabilityBar(Transform parent)
     {
         var bar = UiNode("Durability", parent).gameObject;
         bar.SetActive(false);
@@ -85,7 +84,7 @@ public static partial class GameScenes
         bar.SetActive(true);
     }
 
-    /// <summary>The worn armour: an icon with its durability bar per kind, the list of worn pieces, and the held item's icon.</summary>
+    /// <summary>The worn armour: an icon with its durability bar per kind, and the held item's icon.</summary>
     private static void Gear(Transform hud)
     {
         foreach (ArmorType type in System.Enum.GetValues(typeof(ArmorType)))
@@ -97,22 +96,6 @@ public static partial class GameScenes
             DurabilityBar(icon.transform);
             icon.SetActive(true);
         }
-
-        var element = Host.CreatePrefab("Armor");
-        element.AddComponent<RectTransform>();
-        var card = element.AddComponent<ArmorUiElement>();
-        Set(card, "_highlightImage", UiNode("Highlight", element.transform).gameObject.AddComponent<Image>());
-        Set(card, "_armorTransform", UiNode("Piece", element.transform));
-        Set(card, "_button", UiNode("Button", element.transform).gameObject);
-        Set(card, "_image", UiNode("Image", element.transform.Find("Piece")).gameObject.AddComponent<Image>());
-        Set(card, "_textMesh", UiNode("Description", element.transform).gameObject.AddComponent<TextMeshProUGUI>());
-        Set(element.AddComponent<ImageToggle>(), "_image", UiNode("Selected", element.transform).gameObject.AddComponent<Image>());
-        DurabilityBar(element.transform);
-        var worn = Inactive("Armors", hud);
-        worn.AddComponent<RectTransform>();
-        Set(worn.AddComponent<ArmorManagerUI>(), "_armorUiElementPrefab", element);
-        Set(worn.GetComponent<ArmorManagerUI>(), "_armorsContainer", worn.transform);
-        worn.SetActive(true);
 
         var item = Inactive("Item", hud);
         item.AddComponent<RectTransform>();

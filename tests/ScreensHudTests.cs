@@ -618,6 +618,18 @@ public class ScreensHudTests : EngineTest, IDisposable
     public void HudShowsTheWornArmourWithItsDurabilityAndTheHeldItem()
     {
         LoadRoom();
+        // The list of worn pieces: a card per piece with its durability bar.
+        var element = Host.CreatePrefab("Armor");
+        element.AddComponent<RectTransform>();
+        var piece = Ui("Piece", element.transform);
+        Set(element.AddComponent<ArmorUiElement>(), ("_highlightImage", Ui("Highlight", element.transform).AddComponent<Image>()), ("_armorTransform", piece.transform),
+            ("_button", Ui("Button", element.transform)), ("_image", Ui("Image", piece.transform).AddComponent<Image>()), ("_textMesh", Text("Description", element.transform)));
+        Set(element.AddComponent<LordAmbermaze.UI.Toggles.ImageToggle>(), ("_image", Ui("Selected", element.transform).AddComponent<Image>()));
+        GameScenes.DurabilityBar(element.transform);
+        var worn = Ui("Armors", GameObject.Find("Canvas/HUD").transform, false);
+        Set(worn.AddComponent<ArmorManagerUI>(), ("_armorUiElementPrefab", element), ("_armorsContainer", worn.transform));
+        worn.SetActive(true);
+        Settle();
         var icon = GameObject.Find("Canvas/HUD/ringIcon");
         Assert.False(icon.GetComponent<Image>().enabled || icon.transform.Find("Durability/Bar").gameObject.activeSelf);
 
