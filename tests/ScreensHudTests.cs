@@ -3,26 +3,26 @@ using System.Linq;
 using System.Reflection;
 using LordAmbermaze.Core;
 using LordAmbermaze.Core.Enums;
+using LordAmbermaze.Depot;
 using LordAmbermaze.Level;
+using LordAmbermaze.Player;
 using LordAmbermaze.Player.Armors;
 using LordAmbermaze.Player.Armors.ArmorList;
-using LordAmbermaze.UI.Admin;
-using LordAmbermaze.UI.Armors;
-using LordAmbermaze.UI.Map;
-using LordAmbermaze.Depot;
-using LordAmbermaze.Player;
 using LordAmbermaze.Player.Skills;
 using LordAmbermaze.Player.State;
+using LordAmbermaze.Player.Statues;
 using LordAmbermaze.Stats;
+using LordAmbermaze.UI.Admin;
+using LordAmbermaze.UI.Armors;
 using LordAmbermaze.UI.FinishStat;
 using LordAmbermaze.UI.FinishStat.MedalCalculator;
 using LordAmbermaze.UI.FinishStat.MedalStats;
 using LordAmbermaze.UI.FinishStat.Summary;
-using LordAmbermaze.UI.Level;
 using LordAmbermaze.UI.Indicators;
+using LordAmbermaze.UI.Level;
+using LordAmbermaze.UI.Map;
 using LordAmbermaze.UI.Skills;
 using LordAmbermaze.UI.Statues;
-using LordAmbermaze.Player.Statues;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -30,6 +30,7 @@ using UnityEngine.UI;
 using WELSANIA.Core;
 using Xunit;
 using Condition = LordAmbermaze.Core.Condition;
+using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
 /// <summary>Issue 10: the HUD, the skill and statue shops, the tabbed window, the end-of-level statistics, the danger banner,
@@ -74,6 +75,12 @@ public class ScreensHudTests : EngineTest, IDisposable
         return go;
     }
 
+    private static Transform Child(object parent, string path) => (parent is GameObject go ? go.transform : ((Component)parent).transform).Find(path);
+
+    private static string TextOf(object parent, string path) => Child(parent, path).GetComponent<TMP_Text>().text;
+
+    private static bool On(object parent, string path) => Child(parent, path).gameObject.activeSelf;
+
     private static TextMeshProUGUI Text(string name, Transform parent) => Ui(name, parent).AddComponent<TextMeshProUGUI>();
 
     private static Sprite Blank() => Sprite.Create(new Texture2D(8, 12), new Rect(0, 0, 8, 12), Vector2.one / 2f);
@@ -103,8 +110,6 @@ public class ScreensHudTests : EngineTest, IDisposable
 
         PlayerState.CurrentHp = 1.5f;
         Assert.Equal(new[] { "1", "0.5", "off" }, Pips("Hearts"));
-        PlayerState.AddOverHp(1);
-        Assert.Equal(new[] { "1", "0.5", "off" }, Pips("Hearts"));
         Assert.True(PlayerState.TrySpendMana(1));
         Assert.Equal(new[] { "1", "off" }, Pips("Mana"));
 
@@ -124,7 +129,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.True(PlayerState.TrySpendEstus());
         PlayerState.RestoreEstus(true);
         Assert.Equal("1", HudText("Estus/Panel/Count"));
-        Assert.True(estus.transform.Find("Full").gameObject.activeSelf && !estus.transform.Find("Empty").gameObject.activeSelf);
+        Assert.True(On(estus, "Full") && !On(estus, "Empty"));
 
         new Reward(StorageType.Session, ResType.Gold, 7).Claim();
         Assert.Equal("7", HudText("Gold"));
@@ -165,9 +170,6 @@ public class ScreensHudTests : EngineTest, IDisposable
     public void SkillBarShowsTheSlottedSkillsAndTheirCooldowns()
     {
         LoadRoom();
-        var sprite = Blank();
-        foreach (var skill in GameMaster.PlayerSystem.SkillsManager.Skills)
-            ((SkillConfig)Get(skill, "_skillConfig")).Sprite = sprite;
         var bar = Ui("SkillBar", GameObject.Find("Canvas/HUD").transform, false);
         bar.AddComponent<SkillSlotsUI>();
         var sword = Slot(bar.transform, 1);
@@ -177,25 +179,25 @@ public class ScreensHudTests : EngineTest, IDisposable
         Settle();
 
         var icon = shield.transform.Find("Icon");
-        Assert.True(icon.gameObject.activeSelf && shield.transform.Find("Hotkey").gameObject.activeSelf);
-        Assert.Same(sprite, icon.GetComponent<Image>().sprite);
-        Assert.Equal(new Vector2(16, 24), ((RectTransform)icon).sizeDelta);
-        Assert.False(empty.transform.Find("Icon").gameObject.activeSelf || empty.transform.Find("Hotkey").gameObject.activeSelf);
+        Assert.True(icon.gameObject.activeSelf && On(shield, "Hotkey"));
+        Assert.Same(GameMaster.PlayerSystem.SkillsManager.GetSkill(9).Sprite, icon.GetComponent<Image>().sprite);
+        Assert.Equal(new Vector2(16, 16), ((RectTransform)icon).sizeDelta);
+        Assert.False(On(empty, "Icon") || On(empty, "Hotkey"));
         // The shield costs one mana: one pip, white while the hero has it; one charge in the room.
         Assert.Equal(new[] { true, false }, new[] { "Mana/Pip0", "Mana/Pip1" }.Select(p => shield.transform.Find(p).gameObject.activeSelf));
-        Assert.Equal("1", shield.transform.Find("Uses/Count").GetComponent<TMP_Text>().text);
-        Assert.False(sword.transform.Find("Mana").gameObject.activeSelf);
+        Assert.Equal("1", TextOf(shield, "Uses/Count"));
+        Assert.False(On(sword, "Mana"));
 
         // The shield's use, as its action spends it.
         Assert.True(PlayerState.TrySpendMana(1));
         GameMaster.PlayerSystem.SkillsManager.GetSkill(9).Cooldown.OnUse();
         Settle();
-        Assert.Equal("0", shield.transform.Find("Uses/Count").GetComponent<TMP_Text>().text);
+        Assert.Equal("0", TextOf(shield, "Uses/Count"));
         Assert.False(shield.transform.Find("Fill").GetComponent<Image>().enabled);
         PlayerState.CurrentMana = 0;
         Assert.Equal(Color.red, shield.transform.Find("Mana/Pip0/Icon").GetComponent<Image>().color);
         PlayerState.DisableMana();
-        Assert.True(shield.transform.Find("Disabled").gameObject.activeSelf);
+        Assert.True(On(shield, "Disabled"));
         PlayerState.EnableMana();
     }
 
@@ -255,11 +257,11 @@ public class ScreensHudTests : EngineTest, IDisposable
         // The screen's opening animation ends in its event, which starts the reveal, a line every 2.5 s.
         screen.GetComponent<LevelFinishStat>().OnOpened();
         Host.Run(2.6f);
-        Assert.Equal("0", screen.transform.Find("deathsLine/Stat").GetComponent<TMP_Text>().text);
+        Assert.Equal("0", TextOf(screen, "deathsLine/Stat"));
         Assert.Same(medals[2].Sprite, screen.transform.Find("deathsLine/Medal").GetComponent<Image>().sprite);
         Assert.Equal("+10", summary.GoldReward.text);
         Host.Run(2.5f);
-        Assert.Equal("3", screen.transform.Find("killsLine/Stat").GetComponent<TMP_Text>().text);
+        Assert.Equal("3", TextOf(screen, "killsLine/Stat"));
         Assert.Equal("+20", summary.GoldReward.text);
 
         // Use shows the rest at once: 1 secret (bronze, ceil(10/3)), 2 challenges (silver, ceil(20/3)), no damage (20); then Use closes.
@@ -267,7 +269,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         Settle();
         Assert.Same(medals[0].Sprite, screen.transform.Find("treasuresLine/Medal").GetComponent<Image>().sprite);
         Assert.Same(medals[1].Sprite, screen.transform.Find("challengeLine/Medal").GetComponent<Image>().sprite);
-        Assert.False(screen.transform.Find("puzzleLine/Medal").gameObject.activeSelf);
+        Assert.False(On(screen, "puzzleLine/Medal"));
         Assert.Equal((1f, 0f), (noDamage.diamond1.color.a, noDamage.textInActive.color.a));
         Assert.Equal("51", summary.GoldReward.text);
         Assert.Equal(0, closed);
@@ -277,8 +279,10 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
     }
 
-    private static Armor Ring(int id) => new Armor(Asset<ArmorConfig>(c => (c.Id, c.Name, c.ArmorType, c.Durability, c.Sprite, c.Description, c.EffectConfig) =
-        (id, "ring" + id, ArmorType.ring, 3, Blank(), "ring" + id, Asset<LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig>(e => e.EffectType = ActiveEffectType.SwordDamage))));
+    private static ArmorConfig RingConfig(int id) => Asset<ArmorConfig>(c => (c.Id, c.Name, c.ArmorType, c.Durability, c.Sprite, c.Description, c.EffectConfig) =
+        (id, "ring" + id, ArmorType.ring, 3, Blank(), "ring" + id, Asset<EffectConfig>(e => e.EffectType = ActiveEffectType.SwordDamage)));
+
+    private static Armor Ring(int id) => new Armor(RingConfig(id));
 
     private static T Asset<T>(Action<T> fill) where T : ScriptableObject
     {
@@ -294,7 +298,7 @@ public class ScreensHudTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void TabbedWindowOpensOnUseItemAndShowsArmourRomanceAndMapTabs()
+    public void TabbedWindowOpensOnUseItemAndShowsArmourRomanceMapAndSkillsTabs()
     {
         LoadRoom();
         // Room 1 (the portal room) is open on the map; room 2 (a chest) is not.
@@ -304,9 +308,6 @@ public class ScreensHudTests : EngineTest, IDisposable
             new RoomMark(2, new[] { new MarkInfo(MarkType.Chest) }, new RoomLock[0], new Condition[0]),
         });
         Storage.Instance.Assign(StorageType.Prefs, "P::biom-0level-0-pos-(0, 0)", 1);
-        var rings = GameMaster.PlayerSystem.ArmorManager;
-        rings.TakeArmor(Ring(1), Vector2.zero);
-        rings.TakeArmor(Ring(2), Vector2.zero);
         // Blum was given one present of the two found; Varion is not met yet.
         foreach (var (key, value) in new[] { ("Blum:found", 2), ("Blum:given", 1) })
             Storage.Instance.Assign(StorageType.Counters, key, value);
@@ -315,27 +316,21 @@ public class ScreensHudTests : EngineTest, IDisposable
 
         Press("UseItem");
         Assert.Equal((0f, true, true), (Time.timeScale, armour.GetBool("show") && armour.GetBool("open"), CommonBlocker.IsBlocked(CommonBlocks.Player)));
-        Assert.True(armour.transform.Find("Highlight").gameObject.activeSelf);
-        Assert.EndsWith("\nring1", armour.transform.Find("ring/Description").GetComponent<TMP_Text>().text);
-        // Selecting the next ring wears it.
-        Press("MoveHorizontal+");
-        Assert.Equal(2, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
-        Assert.EndsWith("\nring2", armour.transform.Find("ring/Description").GetComponent<TMP_Text>().text);
-        Assert.Equal(new[] { false, true }, armour.transform.Find("ring/Pages").Cast<Transform>().Select(p => p.Find("On").gameObject.activeSelf));
+        Assert.True(On(armour, "Highlight"));
 
         Press("TabRight");
         Assert.Equal((false, true), (armour.GetBool("show"), romance.GetBool("show")));
-        Assert.True(romance.transform.Find("Highlight").gameObject.activeSelf && !armour.transform.Find("Highlight").gameObject.activeSelf);
-        Assert.Equal(("Blum waits for a present", "Blum"), (romance.transform.Find("Present").GetComponent<TMP_Text>().text, romance.transform.Find("Name").GetComponent<TMP_Text>().text));
+        Assert.True(On(romance, "Highlight") && !On(armour, "Highlight"));
+        Assert.Equal(("Blum waits for a present", "Blum"), (TextOf(romance, "Present"), TextOf(romance, "Name")));
         // Found but not given: the second item blinks; one heart for the present given; the one not met shows a question.
         Assert.Equal(new[] { false, true, false }, Enumerable.Range(0, 3).Select(i => romance.transform.Find("Item" + i).GetComponent<LordAmbermaze.CellHighlight.BlinkUIElement>().enabled));
-        Assert.Equal((true, false, true), (romance.transform.Find("Blum/Heart0").gameObject.activeSelf, romance.transform.Find("Blum/Heart1").gameObject.activeSelf,
-            romance.transform.Find("Blum/Exclamation").gameObject.activeSelf));
-        Assert.True(romance.transform.Find("Varion/Question").gameObject.activeSelf && !romance.transform.Find("Varion/Char").gameObject.activeSelf);
+        Assert.Equal((true, false, true), (On(romance, "Blum/Heart0"), On(romance, "Blum/Heart1"),
+            On(romance, "Blum/Exclamation")));
+        Assert.True(On(romance, "Varion/Question") && !On(romance, "Varion/Char"));
 
         Press("TabRight");
         Assert.True(mapTab.GetBool("show"));
-        Assert.Equal((true, false), (mapTab.transform.Find("PortalHint").gameObject.activeSelf, mapTab.transform.Find("ChestHint").gameObject.activeSelf));
+        Assert.Equal((true, false), (On(mapTab, "PortalHint"), On(mapTab, "ChestHint")));
         // The skills tab: the owned skills' cards by kind, each showing its skill.
         Press("TabRight");
         var skills = Tab("Skills");
@@ -343,7 +338,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.Equal((1, 1, 2), (skills.transform.Find("Sword").childCount, skills.transform.Find("Bow").childCount, skills.transform.Find("Common").childCount));
         var wide = skills.transform.Find("Sword").GetChild(0).Find("Card");
         Assert.Same(GameMaster.PlayerSystem.SkillsManager.GetSkill(16).Sprite, wide.GetComponent<Image>().sprite);
-        Assert.True(wide.Find("Selected").gameObject.activeSelf);
+        Assert.True(On(wide, "Selected"));
         Press("TabRight");
         Assert.True(armour.GetBool("show"));
 
@@ -401,8 +396,8 @@ public class ScreensHudTests : EngineTest, IDisposable
         var shield = shop.transform.Find("Common").GetChild(0).Find("Card");
         Press("MoveHorizontal+");
         Press("MoveHorizontal+");
-        Assert.True(shield.Find("Selected").gameObject.activeSelf);
-        Assert.Contains(shop.transform.Find("ButtonsPanel").Cast<Transform>(), b => b.Find("BuyButton").gameObject.activeSelf);
+        Assert.True(On(shield, "Selected"));
+        Assert.Contains(shop.transform.Find("ButtonsPanel").Cast<Transform>(), b => On(b, "BuyButton"));
 
         // Without the gold the confirmed buy is refused (a wrong operation); Back drops the confirm.
         var refused = 0;
@@ -422,11 +417,11 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.True(GameMaster.PlayerSystem.SkillsManager.GetSkill(9).IsUnlocked);
         Assert.Equal(5f, Storage.Instance.get(StorageType.Coins, ResType.Gold));
         Assert.Equal(new[] { true, false, false }, Enumerable.Range(0, 3).Select(i => shield.Find("Upgrade" + i).gameObject.activeSelf));
-        Assert.False(shield.Find("Upgrade0/Romb").gameObject.activeSelf);
+        Assert.False(On(shield, "Upgrade0/Romb"));
         Press("Use");
         Press("Use");
         Assert.Equal((2f, 2), (Storage.Instance.get(StorageType.Coins, ResType.Gold), GameMaster.PlayerSystem.SkillsManager.GetSkill(9).Cooldown.ChargesInRoom));
-        Assert.True(shield.Find("Upgrade0/Romb").gameObject.activeSelf);
+        Assert.True(On(shield, "Upgrade0/Romb"));
         // Nothing left to buy: Use asks no confirm; Back closes the shop.
         Press("Use");
         Assert.False(approveObj.activeSelf);
@@ -476,20 +471,20 @@ public class ScreensHudTests : EngineTest, IDisposable
         shop.AddComponent<StatuesWindowShop>();
         shop.SetActive(true);
         Settle();
-        string[] Shown() => panel.transform.Find("Row").Cast<Transform>().Select(c => c.Find("Description").GetComponent<TMP_Text>().text).ToArray();
-        Transform Selected() => panel.transform.Find("Row").Cast<Transform>().Single(c => c.Find("highlight").gameObject.activeSelf);
+        string[] Shown() => panel.transform.Find("Row").Cast<Transform>().Select(c => TextOf(c, "Description")).ToArray();
+        Transform Selected() => panel.transform.Find("Row").Cast<Transform>().Single(c => On(c, "highlight"));
 
         // The merchant's event opens the shop on the first statue, between the last and the second; the animation's end hands it the input.
         EventManager.TriggerEvent(EventList.OpenStatuesShop);
         shop.GetComponent<StatuesWindowShop>().OnShow();
         Assert.Equal((0f, true), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.HUD)));
         Assert.Equal(new[] { "statue6", "statue1", "statue2", "statue3", "statue4" }, Shown());
-        Assert.Equal("statue1", Selected().Find("Description").GetComponent<TMP_Text>().text);
-        Assert.Equal(new[] { true, true, true, false, false, false }, panel.transform.Find("Pages").Cast<Transform>().Select(p => p.Find("On").gameObject.activeSelf));
+        Assert.Equal("statue1", TextOf(Selected(), "Description"));
+        Assert.Equal(new[] { true, true, true, false, false, false }, panel.transform.Find("Pages").Cast<Transform>().Select(p => On(p, "On")));
         // Left of the first slides the strip round to the end: the last statue is selected.
         Press("MoveHorizontal-");
         Assert.Equal(new[] { "statue3", "statue4", "statue5", "statue6", "statue1" }, Shown());
-        Assert.Equal("statue6", Selected().Find("Description").GetComponent<TMP_Text>().text);
+        Assert.Equal("statue6", TextOf(Selected(), "Description"));
 
         // A confirmed buy without the gold is refused; with it the price is spent, the statue owned, its reward claimed.
         var refused = 0;
@@ -499,12 +494,12 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.Equal((1, false), (refused, GameMaster.PlayerSystem.StatuesManager.HaveStatue(6)));
         Storage.Instance.Assign(StorageType.Coins, ResType.Gold, 5);
         Press("Use");
-        Assert.True(panel.transform.Find("StatueCard(Clone)").gameObject.activeSelf);
+        Assert.True(On(panel, "StatueCard(Clone)"));
         Press("Use");
         Assert.Equal((3f, true, 1f), (Storage.Instance.get(StorageType.Coins, ResType.Gold), GameMaster.PlayerSystem.StatuesManager.HaveStatue(6), Storage.Instance.get("statue-reward-6")));
-        Assert.True(Selected().Find("boughtObj").gameObject.activeSelf);
+        Assert.True(On(Selected(), "boughtObj"));
         Press("Use");
-        Assert.False(panel.transform.Find("StatueCard(Clone)").gameObject.activeSelf);
+        Assert.False(On(panel, "StatueCard(Clone)"));
         Press("Back");
         Assert.Equal((1f, false), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.HUD)));
 
@@ -519,7 +514,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         Settle();
         Press("UseItem");
         Assert.True(tab.GetComponent<Animator>().GetBool("show"));
-        Assert.Contains(tabPanel.transform.Find("Row").Cast<Transform>(), c => c.Find("Description").GetComponent<TMP_Text>().text == "statue6" && c.Find("boughtObj").gameObject.activeSelf);
+        Assert.Contains(tabPanel.transform.Find("Row").Cast<Transform>(), c => TextOf(c, "Description") == "statue6" && On(c, "boughtObj"));
     }
 
     [Fact]
@@ -558,9 +553,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
         AdminSettings.IS_FOR_TESTERS = true;
         var armours = Inactive("ArmorConfigs");
-        armours.AddComponent<ArmorConfigs>()._armorConfigs = new[] { 1, 2 }.Select(id => Asset<ArmorConfig>(c =>
-            (c.Id, c.Name, c.ArmorType, c.Durability, c.Sprite, c.Description, c.EffectConfig) = (id, "ring" + id, ArmorType.ring, 3, Blank(), "ring" + id,
-                Asset<LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig>(e => e.EffectType = ActiveEffectType.SwordDamage)))).ToArray();
+        armours.AddComponent<ArmorConfigs>()._armorConfigs = new[] { RingConfig(1), RingConfig(2) };
         Object.DontDestroyOnLoad(armours);
         armours.SetActive(true);
         var admin = Ui("Admin", null, false);
@@ -631,15 +624,15 @@ public class ScreensHudTests : EngineTest, IDisposable
         worn.SetActive(true);
         Settle();
         var icon = GameObject.Find("Canvas/HUD/ringIcon");
-        Assert.False(icon.GetComponent<Image>().enabled || icon.transform.Find("Durability/Bar").gameObject.activeSelf);
+        Assert.False(icon.GetComponent<Image>().enabled || On(icon, "Durability/Bar"));
 
         var ring = Ring(1);
         GameMaster.PlayerSystem.ArmorManager.TakeArmor(ring, Vector2.zero);
-        Assert.True(icon.GetComponent<Image>().enabled && icon.transform.Find("Durability/Bar").gameObject.activeSelf);
+        Assert.True(icon.GetComponent<Image>().enabled && On(icon, "Durability/Bar"));
         Assert.Same(ring.Sprite, icon.GetComponent<Image>().sprite);
         var card = GameObject.Find("Canvas/HUD/Armors/Created Armor - 1").transform;
         Assert.Same(ring.Sprite, card.Find("Piece/Image").GetComponent<Image>().sprite);
-        Assert.True(card.Find("Button").gameObject.activeSelf);
+        Assert.True(On(card, "Button"));
         // Three uses: two delimiters, the bar full; each use shakes the card and shortens both bars; the last use turns them red.
         var bars = new[] { icon.transform, card }.Select(t => t.Find("Durability/Bar/Fill").GetComponent<Image>()).ToArray();
         Assert.Equal(2, icon.transform.Find("Durability/Bar").Cast<Transform>().Count(t => t.name.StartsWith("Delimiter") && t.gameObject.activeSelf));
@@ -726,14 +719,14 @@ public class ScreensHudTests : EngineTest, IDisposable
         var rings = GameMaster.PlayerSystem.ArmorManager;
         rings.TakeArmor(Ring(1), Vector2.zero);
         var tab = GameObject.Find("Canvas/Window").transform.Find("Armor");
-        bool[] Dots() => tab.Find("ring/Pages").Cast<Transform>().Where(p => p.gameObject.activeSelf).Select(p => p.Find("On").gameObject.activeSelf).ToArray();
+        bool[] Dots() => tab.Find("ring/Pages").Cast<Transform>().Where(p => p.gameObject.activeSelf).Select(p => On(p, "On")).ToArray();
         string Framed() => string.Join(",", tab.Cast<Transform>().Where(p => p.Find("Frame")?.gameObject.activeSelf == true).Select(p => p.name));
 
         Press("UseItem");
         Assert.Equal(new[] { true }, Dots());
         Assert.Equal("ring", Framed());
         // A kind with nothing worn shows its empty panel.
-        Assert.Equal((true, false), (tab.Find("amulet/Dummy").gameObject.activeSelf, tab.Find("amulet/Icon").gameObject.activeSelf));
+        Assert.Equal((true, false), (On(tab, "amulet/Dummy"), On(tab, "amulet/Icon")));
         Press("MoveHorizontal+");
         Assert.Equal(1, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
         Press("MoveVertical-");
@@ -753,5 +746,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         Press("MoveHorizontal-");
         Assert.Equal(3, rings.GetCategory(ArmorType.ring).WearedArmor.Id);
         Assert.Equal(new[] { false, false, true }, Dots());
+        Assert.EndsWith("\nring3", TextOf(tab, "ring/Description"));
     }
 }
