@@ -235,7 +235,9 @@ public class ScreensHudTests : EngineTest, IDisposable
             Ui("Diamond1", noDamage.transform).AddComponent<Image>(), Ui("Diamond2", noDamage.transform).AddComponent<Image>());
         var summary = Ui("Summary", screen.transform).AddComponent<SummaryLineUi>();
         summary.GoldReward = Text("Gold", summary.transform);
-        lines.AddRange(new (string, object)[] { ("noDamageLine", noDamage), ("_summaryLine", summary), ("_pressButton", Ui("Press", screen.transform)) });
+        var time = Ui("Time", screen.transform).AddComponent<TimeResult>();
+        Set(time, ("_text", Text("Text", time.transform)));
+        lines.AddRange(new (string, object)[] { ("noDamageLine", noDamage), ("_summaryLine", summary), ("_pressButton", Ui("Press", screen.transform)), ("_timeResult", time) });
         Set(screen.AddComponent<LevelFinishStat>(), lines.ToArray());
         screen.SetActive(true);
         Settle();
@@ -264,9 +266,11 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.Equal("3", TextOf(screen, "killsLine/Stat"));
         Assert.Equal("+20", summary.GoldReward.text);
 
-        // Use shows the rest at once: 1 secret (bronze, ceil(10/3)), 2 challenges (silver, ceil(20/3)), no damage (20); then Use closes.
+        // Use shows the rest and the level's time at once: 1 secret (bronze, ceil(10/3)), 2 challenges (silver, ceil(20/3)), no damage (20); then Use closes.
+        LevelTimer.RestartTimer(3725);
         Host.Press("Use");
         Settle();
+        Assert.Equal("1h 02m 05s", TextOf(time, "Text"));
         Assert.Same(medals[0].Sprite, screen.transform.Find("treasuresLine/Medal").GetComponent<Image>().sprite);
         Assert.Same(medals[1].Sprite, screen.transform.Find("challengeLine/Medal").GetComponent<Image>().sprite);
         Assert.False(On(screen, "puzzleLine/Medal"));
