@@ -752,4 +752,30 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.Equal(new[] { false, false, true }, Dots());
         Assert.EndsWith("\nring3", TextOf(tab, "ring/Description"));
     }
+    [Fact]
+    public void RoomTwosMerchantOpensTheSkillShopAndItsExitTheStatisticsScreen()
+    {
+        LoadRoom();
+        LevelManager.Instance.InstantTeleport(Vector2Int.right);
+        Host.Run(1f);
+        var shop = GameObject.Find("Canvas/SkillsShop");
+        var finish = GameObject.Find("Canvas/LevelFinish");
+
+        // Poking the merchant below the hero opens the shop; its animation's end hands it the input, and Back closes it.
+        Press("MoveVertical-");
+        Assert.Equal((true, 0f, true), (shop.GetComponent<Animator>().IsTriggerSet("show"), Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.Player)));
+        shop.GetComponent<SkillsSetup2>().OnOpened();
+        Press("Back");
+        Assert.Equal((1f, false), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.Player)));
+
+        // The way out on the left: the departure, then the statistics; when they close, the session gold is paid and the level starts again.
+        Press("MoveHorizontal-");
+        Host.Run(1.2f);
+        Assert.True(finish.GetComponent<Animator>().GetBool("show") && CommonBlocker.IsBlocked(CommonBlocks.ScreenFade) && !On(finish, "Press"));
+        finish.GetComponent<LevelFinishStat>().OnOpened();
+        Press("Use");
+        Press("Use");
+        Host.Run(2f);
+        Assert.Equal((1, 30f), (LevelManager.Instance.CurRoom, Storage.Instance.get(StorageType.Session, ResType.Gold)));
+    }
 }
