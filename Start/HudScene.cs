@@ -1,6 +1,6 @@
 // The HUD over the rooms, in "Gameplay": the hero's hearts, mana pips, arrow and estus counters, gold, worn armour with its
 // durability bar and the held item,
-// the tabbed window (UseItem, Map) with its armour, romance, map and skills tabs, the skill shop and the end-of-level statistics,
+// the tabbed window (UseItem, Map) with its armour, romance, map and skills tabs, and the skill shop,
 // built from the game's own widgets; art is blank.
 using System.Linq;
 using LordAmbermaze;
@@ -8,12 +8,7 @@ using LordAmbermaze.Core;
 using LordAmbermaze.Level;
 using LordAmbermaze.UI;
 using LordAmbermaze.UI.Armors;
-using LordAmbermaze.UI.FinishStat;
-using LordAmbermaze.UI.FinishStat.MedalCalculator;
-using LordAmbermaze.UI.FinishStat.MedalStats;
-using LordAmbermaze.UI.FinishStat.Summary;
 using LordAmbermaze.UI.Indicators;
-using LordAmbermaze.UI.Level;
 using LordAmbermaze.UI.Skills;
 using LordAmbermaze.UI.Map;
 using LordAmbermaze.UI.ProgressBar;
@@ -70,7 +65,6 @@ public static partial class GameScenes
         Gear(hud);
         TabbedWindow(canvas);
         SkillsShop(canvas);
-        Statistics(canvas);
     }
 
     /// <summary>The skill shop the merchant opens: the skills' cards by kind, their buttons, and the confirm card with its monolog.</summary>
@@ -97,50 +91,6 @@ public static partial class GameScenes
         Set(skills, "approvedButtons", SkillButtons(shop.transform));
         Set(skills, "monologText", UiNode("Monolog", shop.transform).gameObject.AddComponent<TextMeshProUGUI>());
         shop.SetActive(true);
-    }
-
-    /// <summary>The end-of-level statistics: a line per stat with its number and medal, the no-damage line, the counted-up gold,
-    /// the level's time and the press mark; the particles that play over it.</summary>
-    private static void Statistics(Transform canvas)
-    {
-        var particles = Inactive("FinishParticles", canvas);
-        particles.AddComponent<ParticleSystem>();
-        particles.AddComponent<FinishParticles>();
-        particles.SetActive(true);
-
-        var screen = UiNode("LevelFinish", canvas).gameObject;
-        screen.SetActive(false);
-        screen.AddComponent<Animator>();
-        TextMeshProUGUI Text(string name, Transform parent) => UiNode(name, parent).gameObject.AddComponent<TextMeshProUGUI>();
-        var medals = new[] { MedalType.Bronze, MedalType.Silver, MedalType.Gold }.Select(m => new MedalImage { MedalType = m, Sprite = BlankSprite() }).ToArray();
-        var finish = screen.AddComponent<LevelFinishStat>();
-        foreach (var field in new[] { "deathsLine", "killsLine", "treasuresLine", "challengeLine", "puzzleLine", "dangeLine" })
-        {
-            var line = UiNode(field, screen.transform).gameObject.AddComponent<StatLineUi>();
-            line.Icon = UiNode("Icon", line.transform).gameObject.AddComponent<Image>();
-            (line.Name, line.Stat) = (Text("Name", line.transform), Text("Stat", line.transform));
-            var medal = UiNode("Medal", line.transform).gameObject;
-            medal.SetActive(false);
-            line.Medal = medal.AddComponent<Image>();
-            medal.AddComponent<Animator>();
-            Set(medal.AddComponent<MedalStat>(), "_medal", line.Medal);
-            Set(medal.GetComponent<MedalStat>(), "_medals", medals);
-            medal.SetActive(true);
-            Set(finish, field, line);
-        }
-        var noDamage = UiNode("noDamageLine", screen.transform).gameObject.AddComponent<StatLineUi2>();
-        (noDamage.textActive, noDamage.textInActive) = (Text("Success", noDamage.transform), Text("Fail", noDamage.transform));
-        (noDamage.crossBar, noDamage.diamond1, noDamage.diamond2) = (UiNode("Cross", noDamage.transform).gameObject.AddComponent<Image>(),
-            UiNode("Diamond1", noDamage.transform).gameObject.AddComponent<Image>(), UiNode("Diamond2", noDamage.transform).gameObject.AddComponent<Image>());
-        Set(finish, "noDamageLine", noDamage);
-        var summary = UiNode("Summary", screen.transform).gameObject.AddComponent<SummaryLineUi>();
-        summary.GoldReward = Text("Gold", summary.transform);
-        Set(finish, "_summaryLine", summary);
-        var time = UiNode("Time", screen.transform).gameObject.AddComponent<TimeResult>();
-        Set(time, "_text", Text("Text", time.transform));
-        Set(finish, "_timeResult", time);
-        Set(finish, "_pressButton", UiNode("Press", screen.transform).gameObject);
-        screen.SetActive(true);
     }
 
     /// <summary>A durability bar: its fill, a critical colour at one use left, and a delimiter between uses.</summary>

@@ -759,7 +759,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         LevelManager.Instance.InstantTeleport(Vector2Int.right);
         Host.Run(1f);
         var shop = GameObject.Find("Canvas/SkillsShop");
-        var finish = GameObject.Find("Canvas/LevelFinish");
+        var finish = GameObject.Find("Room/StatisticsCanvas/LevelFinish");
 
         // Poking the merchant below the hero opens the shop; its animation's end hands it the input, and Back closes it.
         Press("MoveVertical-");
