@@ -65,6 +65,9 @@ public static partial class GameScenes
         var screen = UiNode("LevelFinish", canvas).gameObject;
         screen.SetActive(false);
         screen.AddComponent<Animator>();
+        var clips = screen.AddComponent<WindowClips>();
+        clips.opened = "OnOpened";
+        clips.hidden = null;
         TextMeshProUGUI Text(string name, Transform parent) => UiNode(name, parent).gameObject.AddComponent<TextMeshProUGUI>();
         var medals = new[] { MedalType.Bronze, MedalType.Silver, MedalType.Gold }.Select(m => new MedalImage { MedalType = m, Sprite = BlankSprite() }).ToArray();
         var finish = screen.AddComponent<LevelFinishStat>();

@@ -73,6 +73,9 @@ public static partial class GameScenes
         var shop = UiNode("SkillsShop", canvas).gameObject;
         shop.SetActive(false);
         shop.AddComponent<Animator>();
+        var clips = shop.AddComponent<WindowClips>();
+        clips.opened = "OnOpened";
+        clips.hidden = null;
         var card = Host.CreatePrefab("Skill");
         card.AddComponent<RectTransform>();
         SkillCard<SkillSetupEl>(card.transform);

@@ -94,7 +94,7 @@ public static partial class GameScenes
         canvas.AddComponent<Canvas>();
         var window = Ui("Dialog", canvas.transform);
         window.AddComponent<Animator>();
-        window.AddComponent<DialogWindowClips>();
+        window.AddComponent<WindowClips>();
         var press = window.AddComponent<PressButton>();
         Set(press, "progressHighlights", new Image[0]);
         var content = Ui("Content", window.transform);
@@ -122,9 +122,11 @@ public static partial class GameScenes
         return go;
     }
 
-    /// <summary>The dialog window's animation clips: showing ends with OnDialogOpenEvent, hiding with OnHide.</summary>
-    private class DialogWindowClips : MonoBehaviour
+    /// <summary>A window's animation clips, as its animator would play them: the show clip ends with the message
+    /// <c>opened</c>, the hide clip with <c>hidden</c>; "show" is a bool, or a trigger where the window sets one.</summary>
+    internal class WindowClips : MonoBehaviour
     {
+        public string opened = "OnDialogOpenEvent", hidden = "OnHide";
         private Animator _anim;
         private bool _shown;
 
@@ -132,10 +134,16 @@ public static partial class GameScenes
 
         private void LateUpdate()
         {
+            if (_anim.IsTriggerSet("show"))
+            {
+                _anim.ResetTrigger("show");
+                SendMessage(opened);
+            }
             if (_anim.GetBool("show") == _shown)
                 return;
             _shown = !_shown;
-            SendMessage(_shown ? "OnDialogOpenEvent" : "OnHide");
+            if (_shown || hidden != null)
+                SendMessage(_shown ? opened : hidden);
         }
     }
 }

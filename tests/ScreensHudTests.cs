@@ -761,18 +761,16 @@ public class ScreensHudTests : EngineTest, IDisposable
         var shop = GameObject.Find("Canvas/SkillsShop");
         var finish = GameObject.Find("Room/StatisticsCanvas/LevelFinish");
 
-        // Poking the merchant below the hero opens the shop; its animation's end hands it the input, and Back closes it.
+        // Poking the merchant below the hero opens the shop; its show clip's end hands it the input, and Back closes it.
         Press("MoveVertical-");
-        Assert.Equal((true, 0f, true), (shop.GetComponent<Animator>().IsTriggerSet("show"), Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.Player)));
-        shop.GetComponent<SkillsSetup2>().OnOpened();
+        Assert.Equal((0f, true), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.Player)));
         Press("Back");
         Assert.Equal((1f, false), (Time.timeScale, CommonBlocker.IsBlocked(CommonBlocks.Player)));
 
         // The way out on the left: the departure, then the statistics; when they close, the session gold is paid and the level starts again.
         Press("MoveHorizontal-");
         Host.Run(1.2f);
-        Assert.True(finish.GetComponent<Animator>().GetBool("show") && CommonBlocker.IsBlocked(CommonBlocks.ScreenFade) && !On(finish, "Press"));
-        finish.GetComponent<LevelFinishStat>().OnOpened();
+        Assert.True(finish.GetComponent<Animator>().GetBool("show") && CommonBlocker.IsBlocked(CommonBlocks.ScreenFade));
         Press("Use");
         Press("Use");
         Host.Run(2f);
