@@ -5,6 +5,7 @@ using LordAmbermaze.Battle;
 using LordAmbermaze.Behaviour;
 using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
+using LordAmbermaze.DropRewards;
 using LordAmbermaze.Environment;
 using LordAmbermaze.Interactions;
 using LordAmbermaze.Monsters;
@@ -273,5 +274,85 @@ public class BossesTests : RoomTest
         HeroWaits();
         Assert.Equal(new Vector2Int(-6, 3), Cell(juk));
         Assert.Equal(hp, PlayerState.CurrentHp);
+    }
+
+    [Fact]
+    public void TheFinalBossRunsAShuffledPatternAfterThreeTurnsTheNextOnceItsMinionsDieAndItsKillReadsTheRomanceCounters()
+    {
+        var plump = MonsterPrefab<StayBehaviour>("Plump", unit => unit.AddComponent<DeathEvent>());
+        var bat = MonsterPrefab<StayBehaviour>("Bat", unit => unit.AddComponent<DeathEvent>());
+        var plumpPreview = Host.CreatePrefab("PlumpPreview");
+        GameObject lord = null, quiver = null, bush = null;
+        Arena(17, 10, new Vector2Int(8, 5), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            var batPreviews = new[] { 0, 1 }.Select(_ => Place("BatPreview", room, Vector2Int.zero, Tags.Untagged)).ToArray();
+            foreach (var preview in batPreviews)
+                preview.SetActive(false);
+            quiver = Place("Quiver", room, new Vector2Int(-3, 3), Tags.Untagged);
+            bush = Place("ManaBush", room, new Vector2Int(3, 3), Tags.Untagged);
+            Set(bush.AddComponent<ManaBushDrop>(), "_manaDrops", new ManaDropReward[0]);
+            // The order of the nine patterns comes from the engine's random numbers.
+            Random.InitState(140);
+            lord = Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
+            {
+                foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
+                             typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
+                    unit.AddComponent(creator);
+                Set(unit.GetComponent<PlumpCreator>(), "plumpPrefab", plump);
+                Set(unit.GetComponent<PlumpCreator>(), "plumpPreviewPrefab", plumpPreview);
+                Set(unit.GetComponent<BatCreator>(), "batPrefab", bat);
+                Set(unit.GetComponent<BatCreator>(), "batPreviews", batPreviews);
+                var boss = unit.AddComponent<FinalBossBehaviour>();
+                boss.quiver = quiver;
+                boss.manaBush = bush;
+            });
+        });
+        var room = lord.transform.root;
+        System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+        // It waits three turns, then runs the first pattern of its shuffled pass: bats (two at the medium difficulty of the
+        // first pass) are shown by two of the field's corners, then come up there.
+        var corners = new[] { new Vector2Int(-5, -2), new Vector2Int(-5, 2), new Vector2Int(6, -2), new Vector2Int(6, 2) };
+        HeroWaits();
+        HeroWaits();
+        Assert.Empty(cells("BatPreview"));
+        HeroWaits();
+        var batCells = cells("BatPreview");
+        Assert.Equal(2, batCells.Length);
+        Assert.Subset(corners.ToHashSet(), batCells.ToHashSet());
+        HeroWaits();
+        Assert.Empty(cells("BatPreview"));
+        Assert.Equal(batCells, cells("Bat(Clone)"));
+
+        // The pattern holds while a bat lives; once they are dead it ends, the quiver and the mana bush swap cells, and
+        // three turns on the next pattern rings the hero with plumps.
+        foreach (var minion in Alive("Bat(Clone)"))
+            minion.Death(true);
+        HeroWaits();
+        Assert.Equal(new Vector2Int(3, 3), Cell(quiver));
+        Assert.Equal(new Vector2Int(-3, 3), Cell(bush));
+        HeroWaits();
+        HeroWaits();
+        Assert.Empty(cells("PlumpPreview(Clone)"));
+        HeroWaits();
+        var ring = new[] { new Vector2Int(-1, 0), new Vector2Int(0, -1), new Vector2Int(0, 1), new Vector2Int(1, 0) };
+        Assert.Equal(ring, cells("PlumpPreview(Clone)"));
+        HeroWaits();
+        Assert.Empty(cells("PlumpPreview(Clone)"));
+        Assert.Equal(ring, cells("Plump(Clone)"));
+        Assert.Empty(cells("Bat(Clone)"));
+
+        // Killed, it claims its reward and the endings' achievements by the seven romance counters: a mix of them earns
+        // neither "all" nor "no one"; all seven at 3 earn "all". The unhurt hero earns the perfect run.
+        var storage = LordAmbermaze.Depot.Storage.Instance;
+        System.Func<string, float> saved = key => storage.get(StorageType.GameSave, key);
+        foreach (var who in new[] { "warion", "sculptor", "witch", "miner", "icy", "fisher" })
+            storage.Assign(StorageType.GameSave, who + "_romancing_give", 3);
+        lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
+        Assert.Equal((1f, 0f, 0f, 1f), (saved("final_boss_killed"), saved("all_romanced_ach"), saved("no_one_romanced_ach"), saved("perfect_ach")));
+        storage.Assign(StorageType.GameSave, "merch_romancing_give", 3);
+        lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
+        Assert.Equal((1f, 0f), (saved("all_romanced_ach"), saved("no_one_romanced_ach")));
     }
 }

@@ -13,6 +13,14 @@ namespace WELSANIA.Core
             return Utils.RandPop(list);
         }
 
+        /// <summary>
+        /// Shuffles the list in place.
+        /// </summary>
+        public static void Shuffle<T>(this IList<T> list)
+        {
+            Utils.Shuffle(list);
+        }
+
         public static Vector2 DirectionToVector(this EMoveDirection direction)
         {
             return Utils.DirectionToVector(direction);
