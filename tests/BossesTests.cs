@@ -3,6 +3,7 @@ using LordAmbermaze;
 using LordAmbermaze.Attackers;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Behaviour;
+using LordAmbermaze.Behaviour.BehaviourAttackTarget;
 using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
 using LordAmbermaze.DropRewards;
@@ -109,26 +110,32 @@ public class BossesTests : RoomTest
         Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
     }
 
+    /// <summary>A spiky beetle, as the beetle boss's second phase wakes it.</summary>
+    private static GameObject SpikyBeetle(Transform room, Vector2Int cell) => Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, cell, unit =>
+    {
+        Set(unit.GetComponent<Health>(), "_maxHealth", 5);
+        Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+            unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+        Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
+        var beams = unit.AddComponent<MultiBeamAttacker>();
+        Set(beams, "_attackersObjs", new GameObject[0]);
+        var around = unit.AddComponent<JuckAroundAttack>();
+        Set(around, "_attackGroup", Group.Enemy);
+        var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
+        Set(spiky, "beamAttacker", beams);
+        Set(spiky, "octopusAttacker", around);
+    });
+
     [Fact]
     public void ASpikyBeetleWaitsParkedOffTheBoardUntilShownAndGoesWithAnAroundStrikeAfterItsSecondHit()
     {
         GameObject beetle = null;
-        Arena(7, 5, new Vector2Int(2, 3), room => beetle = Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, new Vector2Int(3, 3), unit =>
+        Arena(7, 5, new Vector2Int(2, 3), room =>
         {
             // Asleep in the room until the beetle boss's second phase wakes it.
-            unit.SetActive(false);
-            Set(unit.GetComponent<Health>(), "_maxHealth", 5);
-            Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
-                unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
-            Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
-            var beams = unit.AddComponent<MultiBeamAttacker>();
-            Set(beams, "_attackersObjs", new GameObject[0]);
-            var around = unit.AddComponent<JuckAroundAttack>();
-            Set(around, "_attackGroup", Group.Enemy);
-            var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
-            Set(spiky, "beamAttacker", beams);
-            Set(spiky, "octopusAttacker", around);
-        }));
+            beetle = SpikyBeetle(room, new Vector2Int(3, 3));
+            beetle.SetActive(false);
+        });
         var manager = Object.FindObjectOfType<BattleManager>();
         var monster = beetle.GetComponent<Monster>();
         float hp = PlayerState.CurrentHp;
@@ -214,6 +221,35 @@ public class BossesTests : RoomTest
         Assert.Equal(new Vector2Int(2, 0), Cell(octopus));
     }
 
+    /// <summary>The beetle boss with its attackers, the corners it picks from and the spiky beetles of its second phase;
+    /// prefabs set the rest.</summary>
+    private static GameObject Juk(Transform room, Vector2Int cell, Transform[] corners, GameObject[] beetles,
+        System.Action<JukBossBehaviour> prefabs) => Stander<JukBossBehaviour>("Juk", room, cell, unit =>
+    {
+        Set(unit.GetComponent<Health>(), "_maxHealth", 12);
+        Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+            unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+        unit.AddComponent<BehaviourOneWay>();
+        unit.AddComponent<CornerPointCalculator>().transforms = corners;
+        unit.AddComponent<LightingWaveManager>();
+        var beams = unit.AddComponent<MultiBeamAttacker>();
+        Set(beams, "_attackersObjs", new GameObject[0]);
+        var around = unit.AddComponent<JuckAroundAttack>();
+        Set(around, "_attackGroup", Group.Enemy);
+        var electric = unit.AddComponent<JukElectricAttackerMulti>();
+        Set(electric, "targetSlots", new[] { SlotType.Empty, SlotType.Player });
+        var boss = unit.AddComponent<JukBossBehaviour>();
+        Set(boss, "multiBeamAttacker", beams);
+        Set(boss, "octopusAttacker", around);
+        Set(boss, "electricAttack", electric);
+        Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
+        Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
+        Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
+        Set(boss, "bosses2", beetles);
+        Set(boss, "alterBosses2", new GameObject[0]);
+        prefabs(boss);
+    });
+
     [Fact]
     public void TheBeetleBossSpiderPhaseRaisesSpiderPairsByEachCornerThenTeleportsToTheFarCorner()
     {
@@ -225,30 +261,11 @@ public class BossesTests : RoomTest
             Centre(room, new Vector2Int(8, 5));
             var corners = new[] { new Vector2Int(-6, 3), new Vector2Int(6, 3) }
                 .Select(c => Place("Corner", room, c, Tags.Untagged).transform).ToArray();
-            juk = Stander<JukBossBehaviour>("Juk", room, new Vector2Int(0, 1), unit =>
+            juk = Juk(room, new Vector2Int(0, 1), corners, new GameObject[0], boss =>
             {
-                Set(unit.GetComponent<Health>(), "_maxHealth", 12);
-                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
-                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
-                unit.AddComponent<BehaviourOneWay>();
-                unit.AddComponent<CornerPointCalculator>().transforms = corners;
-                unit.AddComponent<LightingWaveManager>();
-                var beams = unit.AddComponent<MultiBeamAttacker>();
-                Set(beams, "_attackersObjs", new GameObject[0]);
-                var around = unit.AddComponent<JuckAroundAttack>();
-                Set(around, "_attackGroup", Group.Enemy);
-                var boss = unit.AddComponent<JukBossBehaviour>();
                 boss._minionPrefab = spider;
                 boss._minionSpiderPrefab = spider;
                 boss._minionPreviewPrefab = preview;
-                Set(boss, "multiBeamAttacker", beams);
-                Set(boss, "octopusAttacker", around);
-                Set(boss, "electricAttack", unit.AddComponent<JukElectricAttackerMulti>());
-                Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
-                Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
-                Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
-                Set(boss, "bosses2", new GameObject[0]);
-                Set(boss, "alterBosses2", new GameObject[0]);
             });
         });
         var room = juk.transform.root;
@@ -292,7 +309,7 @@ public class BossesTests : RoomTest
             quiver = Place("Quiver", room, new Vector2Int(-3, 3), Tags.Untagged);
             bush = Place("ManaBush", room, new Vector2Int(3, 3), Tags.Untagged);
             Set(bush.AddComponent<ManaBushDrop>(), "_manaDrops", new ManaDropReward[0]);
-            // The order of the nine patterns comes from the engine's random numbers.
+            // The order of the nine patterns comes from the engine's random numbers: from this seed, bats, then plumps.
             Random.InitState(140);
             lord = Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
             {
@@ -311,6 +328,7 @@ public class BossesTests : RoomTest
         var room = lord.transform.root;
         System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
             .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+
         // It waits three turns, then runs the first pattern of its shuffled pass: bats (two at the medium difficulty of the
         // first pass) are shown by two of the field's corners, then come up there.
         var corners = new[] { new Vector2Int(-5, -2), new Vector2Int(-5, 2), new Vector2Int(6, -2), new Vector2Int(6, 2) };
@@ -354,5 +372,58 @@ public class BossesTests : RoomTest
         storage.Assign(StorageType.GameSave, "merch_romancing_give", 3);
         lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
         Assert.Equal((1f, 0f), (saved("all_romanced_ach"), saved("no_one_romanced_ach")));
+    }
+
+    [Fact]
+    public void TheBeetleBossSecondHitWakesTheSpikyBeetlesParkedOffTheBoardThenShowsThemAsItTeleportsOut()
+    {
+        var cactus = MonsterPrefab<ExplosiveCactusBehaviour>("Cactus", unit =>
+        {
+            var around = unit.AddComponent<AroundAttacker>();
+            Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
+            Set(around, "_attackGroup", Group.Enemy);
+            unit.AddComponent<MaxHpCondition>();
+            unit.AddComponent<Monster_UUID>();
+            Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
+        });
+        var cactusPreview = Host.CreatePrefab("CactusPreview");
+        GameObject juk = null;
+        GameObject[] beetles = null;
+        Arena(17, 10, new Vector2Int(14, 7), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            // Asleep in the room until the boss's second phase wakes them.
+            beetles = new[] { new Vector2Int(-5, -2), new Vector2Int(-2, -2) }.Select(cell => SpikyBeetle(room, cell)).ToArray();
+            foreach (var beetle in beetles)
+                beetle.SetActive(false);
+            juk = Juk(room, new Vector2Int(5, 2), new Transform[0], beetles, boss =>
+            {
+                boss._cactusPrefab = cactus;
+                boss._cactusPreviewPrefab = cactusPreview;
+            });
+        });
+        var ground = Object.FindObjectOfType<BattleGround>();
+        float hp = PlayerState.CurrentHp;
+
+        // The first hit shields it; it marks its ring and teleports to a corner (which one the engine's random numbers
+        // pick), the shield falling as it lands.
+        Random.InitState(3);
+        Host.Press("MoveHorizontal-");
+        Settle();
+        HeroWaits();
+        Assert.Equal(new Vector2Int(6, 3), Cell(juk));
+        Assert.All(beetles, b => Assert.False(b.activeSelf));
+
+        // The second hit wakes the spiky beetles, registered but parked off the board, while it readies its lightning.
+        Host.Press("MoveVertical+");
+        Settle();
+        Assert.Equal(10f, juk.GetComponent<Health>().CurrentHealth);
+        Assert.All(beetles, b => Assert.True(b.activeSelf && ground.IsRegistered(b.GetComponent<Monster>()) && b.transform.position.x > 1000));
+
+        // The turn after, it strikes and teleports off the board, and the beetles stand on their cells.
+        HeroWaits();
+        Assert.True(juk.transform.position.x < -900);
+        Assert.Equal(new[] { new Vector2Int(-5, -2), new Vector2Int(-2, -2) }, beetles.Select(Cell));
+        Assert.Equal(hp, PlayerState.CurrentHp);
     }
 }
