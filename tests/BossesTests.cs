@@ -3,8 +3,10 @@ using LordAmbermaze;
 using LordAmbermaze.Attackers;
 using LordAmbermaze.Battle;
 using LordAmbermaze.Behaviour;
+using LordAmbermaze.Behaviour.BehaviourAttackTarget;
 using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
+using LordAmbermaze.DropRewards;
 using LordAmbermaze.Environment;
 using LordAmbermaze.Interactions;
 using LordAmbermaze.Monsters;
@@ -108,26 +110,32 @@ public class BossesTests : RoomTest
         Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
     }
 
+    /// <summary>A spiky beetle, as the beetle boss's second phase wakes it.</summary>
+    private static GameObject SpikyBeetle(Transform room, Vector2Int cell) => Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, cell, unit =>
+    {
+        Set(unit.GetComponent<Health>(), "_maxHealth", 5);
+        Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+            unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+        Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
+        var beams = unit.AddComponent<MultiBeamAttacker>();
+        Set(beams, "_attackersObjs", new GameObject[0]);
+        var around = unit.AddComponent<JuckAroundAttack>();
+        Set(around, "_attackGroup", Group.Enemy);
+        var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
+        Set(spiky, "beamAttacker", beams);
+        Set(spiky, "octopusAttacker", around);
+    });
+
     [Fact]
     public void ASpikyBeetleWaitsParkedOffTheBoardUntilShownAndGoesWithAnAroundStrikeAfterItsSecondHit()
     {
         GameObject beetle = null;
-        Arena(7, 5, new Vector2Int(2, 3), room => beetle = Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, new Vector2Int(3, 3), unit =>
+        Arena(7, 5, new Vector2Int(2, 3), room =>
         {
             // Asleep in the room until the beetle boss's second phase wakes it.
-            unit.SetActive(false);
-            Set(unit.GetComponent<Health>(), "_maxHealth", 5);
-            Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
-                unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
-            Set(unit.AddComponent<BehaviourOneWay>(), "_direction", EMoveDirection.Up);
-            var beams = unit.AddComponent<MultiBeamAttacker>();
-            Set(beams, "_attackersObjs", new GameObject[0]);
-            var around = unit.AddComponent<JuckAroundAttack>();
-            Set(around, "_attackGroup", Group.Enemy);
-            var spiky = unit.AddComponent<SpikyBeetleBehaviour>();
-            Set(spiky, "beamAttacker", beams);
-            Set(spiky, "octopusAttacker", around);
-        }));
+            beetle = SpikyBeetle(room, new Vector2Int(3, 3));
+            beetle.SetActive(false);
+        });
         var manager = Object.FindObjectOfType<BattleManager>();
         var monster = beetle.GetComponent<Monster>();
         float hp = PlayerState.CurrentHp;
@@ -213,6 +221,35 @@ public class BossesTests : RoomTest
         Assert.Equal(new Vector2Int(2, 0), Cell(octopus));
     }
 
+    /// <summary>The beetle boss with its attackers, the corners it picks from and the spiky beetles of its second phase;
+    /// prefabs set the rest.</summary>
+    private static GameObject Juk(Transform room, Vector2Int cell, Transform[] corners, GameObject[] beetles,
+        System.Action<JukBossBehaviour> prefabs) => Stander<JukBossBehaviour>("Juk", room, cell, unit =>
+    {
+        Set(unit.GetComponent<Health>(), "_maxHealth", 12);
+        Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
+            unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
+        unit.AddComponent<BehaviourOneWay>();
+        unit.AddComponent<CornerPointCalculator>().transforms = corners;
+        unit.AddComponent<LightingWaveManager>();
+        var beams = unit.AddComponent<MultiBeamAttacker>();
+        Set(beams, "_attackersObjs", new GameObject[0]);
+        var around = unit.AddComponent<JuckAroundAttack>();
+        Set(around, "_attackGroup", Group.Enemy);
+        var electric = unit.AddComponent<JukElectricAttackerMulti>();
+        Set(electric, "targetSlots", new[] { SlotType.Empty, SlotType.Player });
+        var boss = unit.AddComponent<JukBossBehaviour>();
+        Set(boss, "multiBeamAttacker", beams);
+        Set(boss, "octopusAttacker", around);
+        Set(boss, "electricAttack", electric);
+        Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
+        Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
+        Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
+        Set(boss, "bosses2", beetles);
+        Set(boss, "alterBosses2", new GameObject[0]);
+        prefabs(boss);
+    });
+
     [Fact]
     public void TheBeetleBossSpiderPhaseRaisesSpiderPairsByEachCornerThenTeleportsToTheFarCorner()
     {
@@ -224,30 +261,11 @@ public class BossesTests : RoomTest
             Centre(room, new Vector2Int(8, 5));
             var corners = new[] { new Vector2Int(-6, 3), new Vector2Int(6, 3) }
                 .Select(c => Place("Corner", room, c, Tags.Untagged).transform).ToArray();
-            juk = Stander<JukBossBehaviour>("Juk", room, new Vector2Int(0, 1), unit =>
+            juk = Juk(room, new Vector2Int(0, 1), corners, new GameObject[0], boss =>
             {
-                Set(unit.GetComponent<Health>(), "_maxHealth", 12);
-                Set(unit.transform.Find("BattleCollider").gameObject.AddComponent<ColliderBodyTile>(), "_collider",
-                    unit.transform.Find("BattleCollider").GetComponent<BoxCollider2D>());
-                unit.AddComponent<BehaviourOneWay>();
-                unit.AddComponent<CornerPointCalculator>().transforms = corners;
-                unit.AddComponent<LightingWaveManager>();
-                var beams = unit.AddComponent<MultiBeamAttacker>();
-                Set(beams, "_attackersObjs", new GameObject[0]);
-                var around = unit.AddComponent<JuckAroundAttack>();
-                Set(around, "_attackGroup", Group.Enemy);
-                var boss = unit.AddComponent<JukBossBehaviour>();
                 boss._minionPrefab = spider;
                 boss._minionSpiderPrefab = spider;
                 boss._minionPreviewPrefab = preview;
-                Set(boss, "multiBeamAttacker", beams);
-                Set(boss, "octopusAttacker", around);
-                Set(boss, "electricAttack", unit.AddComponent<JukElectricAttackerMulti>());
-                Set(boss, "electricWaveAttack", unit.AddComponent<JukElectricWaveAttacker>());
-                Set(boss, "electricDiagWaveAttack", unit.AddComponent<JukElectricDiagWaveAttacker>());
-                Set(boss, "jukSpikesAttack", unit.AddComponent<JukSpikesAttack>());
-                Set(boss, "bosses2", new GameObject[0]);
-                Set(boss, "alterBosses2", new GameObject[0]);
             });
         });
         var room = juk.transform.root;
@@ -272,6 +290,140 @@ public class BossesTests : RoomTest
         // With the four waves out it teleports to the free corner farthest from the hero.
         HeroWaits();
         Assert.Equal(new Vector2Int(-6, 3), Cell(juk));
+        Assert.Equal(hp, PlayerState.CurrentHp);
+    }
+
+    [Fact]
+    public void TheFinalBossRunsAShuffledPatternAfterThreeTurnsTheNextOnceItsMinionsDieAndItsKillReadsTheRomanceCounters()
+    {
+        var plump = MonsterPrefab<StayBehaviour>("Plump", unit => unit.AddComponent<DeathEvent>());
+        var bat = MonsterPrefab<StayBehaviour>("Bat", unit => unit.AddComponent<DeathEvent>());
+        var plumpPreview = Host.CreatePrefab("PlumpPreview");
+        GameObject lord = null, quiver = null, bush = null;
+        Arena(17, 10, new Vector2Int(8, 5), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            var batPreviews = new[] { 0, 1 }.Select(_ => Place("BatPreview", room, Vector2Int.zero, Tags.Untagged)).ToArray();
+            foreach (var preview in batPreviews)
+                preview.SetActive(false);
+            quiver = Place("Quiver", room, new Vector2Int(-3, 3), Tags.Untagged);
+            bush = Place("ManaBush", room, new Vector2Int(3, 3), Tags.Untagged);
+            Set(bush.AddComponent<ManaBushDrop>(), "_manaDrops", new ManaDropReward[0]);
+            // The order of the nine patterns comes from the engine's random numbers: from this seed, bats, then plumps.
+            Random.InitState(140);
+            lord = Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
+            {
+                foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
+                             typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
+                    unit.AddComponent(creator);
+                Set(unit.GetComponent<PlumpCreator>(), "plumpPrefab", plump);
+                Set(unit.GetComponent<PlumpCreator>(), "plumpPreviewPrefab", plumpPreview);
+                Set(unit.GetComponent<BatCreator>(), "batPrefab", bat);
+                Set(unit.GetComponent<BatCreator>(), "batPreviews", batPreviews);
+                var boss = unit.AddComponent<FinalBossBehaviour>();
+                boss.quiver = quiver;
+                boss.manaBush = bush;
+            });
+        });
+        var room = lord.transform.root;
+        System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == name).Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+
+        // It waits three turns, then runs the first pattern of its shuffled pass: bats (two at the medium difficulty of the
+        // first pass) are shown by two of the field's corners, then come up there.
+        var corners = new[] { new Vector2Int(-5, -2), new Vector2Int(-5, 2), new Vector2Int(6, -2), new Vector2Int(6, 2) };
+        HeroWaits();
+        HeroWaits();
+        Assert.Empty(cells("BatPreview"));
+        HeroWaits();
+        var batCells = cells("BatPreview");
+        Assert.Equal(2, batCells.Length);
+        Assert.Subset(corners.ToHashSet(), batCells.ToHashSet());
+        HeroWaits();
+        Assert.Empty(cells("BatPreview"));
+        Assert.Equal(batCells, cells("Bat(Clone)"));
+
+        // The pattern holds while a bat lives; once they are dead it ends, the quiver and the mana bush swap cells, and
+        // three turns on the next pattern rings the hero with plumps.
+        foreach (var minion in Alive("Bat(Clone)"))
+            minion.Death(true);
+        HeroWaits();
+        Assert.Equal(new Vector2Int(3, 3), Cell(quiver));
+        Assert.Equal(new Vector2Int(-3, 3), Cell(bush));
+        HeroWaits();
+        HeroWaits();
+        Assert.Empty(cells("PlumpPreview(Clone)"));
+        HeroWaits();
+        var ring = new[] { new Vector2Int(-1, 0), new Vector2Int(0, -1), new Vector2Int(0, 1), new Vector2Int(1, 0) };
+        Assert.Equal(ring, cells("PlumpPreview(Clone)"));
+        HeroWaits();
+        Assert.Empty(cells("PlumpPreview(Clone)"));
+        Assert.Equal(ring, cells("Plump(Clone)"));
+        Assert.Empty(cells("Bat(Clone)"));
+
+        // Killed, it claims its reward and the endings' achievements by the seven romance counters: a mix of them earns
+        // neither "all" nor "no one"; all seven at 3 earn "all". The unhurt hero earns the perfect run.
+        var storage = LordAmbermaze.Depot.Storage.Instance;
+        System.Func<string, float> saved = key => storage.get(StorageType.GameSave, key);
+        foreach (var who in new[] { "warion", "sculptor", "witch", "miner", "icy", "fisher" })
+            storage.Assign(StorageType.GameSave, who + "_romancing_give", 3);
+        lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
+        Assert.Equal((1f, 0f, 0f, 1f), (saved("final_boss_killed"), saved("all_romanced_ach"), saved("no_one_romanced_ach"), saved("perfect_ach")));
+        storage.Assign(StorageType.GameSave, "merch_romancing_give", 3);
+        lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
+        Assert.Equal((1f, 0f), (saved("all_romanced_ach"), saved("no_one_romanced_ach")));
+    }
+
+    [Fact]
+    public void TheBeetleBossSecondHitWakesTheSpikyBeetlesParkedOffTheBoardThenShowsThemAsItTeleportsOut()
+    {
+        var cactus = MonsterPrefab<ExplosiveCactusBehaviour>("Cactus", unit =>
+        {
+            var around = unit.AddComponent<AroundAttacker>();
+            Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
+            Set(around, "_attackGroup", Group.Enemy);
+            unit.AddComponent<MaxHpCondition>();
+            unit.AddComponent<Monster_UUID>();
+            Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
+        });
+        var cactusPreview = Host.CreatePrefab("CactusPreview");
+        GameObject juk = null;
+        GameObject[] beetles = null;
+        Arena(17, 10, new Vector2Int(14, 7), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            // Asleep in the room until the boss's second phase wakes them.
+            beetles = new[] { new Vector2Int(-5, -2), new Vector2Int(-2, -2) }.Select(cell => SpikyBeetle(room, cell)).ToArray();
+            foreach (var beetle in beetles)
+                beetle.SetActive(false);
+            juk = Juk(room, new Vector2Int(5, 2), new Transform[0], beetles, boss =>
+            {
+                boss._cactusPrefab = cactus;
+                boss._cactusPreviewPrefab = cactusPreview;
+            });
+        });
+        var ground = Object.FindObjectOfType<BattleGround>();
+        float hp = PlayerState.CurrentHp;
+
+        // The first hit shields it; it marks its ring and teleports to a corner (which one the engine's random numbers
+        // pick), the shield falling as it lands.
+        Random.InitState(3);
+        Host.Press("MoveHorizontal-");
+        Settle();
+        HeroWaits();
+        Assert.Equal(new Vector2Int(6, 3), Cell(juk));
+        Assert.All(beetles, b => Assert.False(b.activeSelf));
+
+        // The second hit wakes the spiky beetles, registered but parked off the board, while it readies its lightning.
+        Host.Press("MoveVertical+");
+        Settle();
+        Assert.Equal(10f, juk.GetComponent<Health>().CurrentHealth);
+        Assert.All(beetles, b => Assert.True(b.activeSelf && ground.IsRegistered(b.GetComponent<Monster>()) && b.transform.position.x > 1000));
+
+        // The turn after, it strikes and teleports off the board, and the beetles stand on their cells.
+        HeroWaits();
+        Assert.True(juk.transform.position.x < -900);
+        Assert.Equal(new[] { new Vector2Int(-5, -2), new Vector2Int(-2, -2) }, beetles.Select(Cell));
         Assert.Equal(hp, PlayerState.CurrentHp);
     }
 }
