@@ -550,30 +550,45 @@ public class DialogsPuzzlesTests : RoomTest
         return sprite;
     }
 
-    [Fact]
-    public void AWrongShellOrBagCostsTheHeroAndTheMerchantLeavesWithHisGameSaved()
+    /// <summary>A shell game: three chests a step apart from the first cell, each paying as a simple chest, the coins' and
+    /// the bomb's looks, and the merchant.</summary>
+    private static Naperstki ShellGame(Transform room, string name, MonologAction remark, Vector2Int first, Vector2Int step, Vector2Int merchant)
     {
-        Naperstki shells = null;
+        var shells = Part<Naperstki>(room, name);
+        shells.difficulty = FishingDifficulty.Easy;
+        shells.merchant = Leaver(shells.transform, "Merchant", merchant);
+        shells.chests = Enumerable.Range(0, 3).Select(i =>
+        {
+            var chest = Leaver(shells.transform, "Chest" + (i + 1), first + step * i);
+            Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>().chestType = LordAmbermaze.DropRewards.ChestType.simple;
+            return chest.transform;
+        }).ToArray();
+        shells.coins = shells.chests.Select(c => Look(c, "Coins")).ToArray();
+        shells.bombs = shells.chests.Select(c => Look(c, "Bomb")).ToArray();
+        shells.dropper = Look(shells.transform, "Dropper", false);
+        shells.action = remark;
+        return On(shells);
+    }
+
+    /// <summary>The gold the hero holds and the coins lying in the room.</summary>
+    private static float Paid => Gold + Object.FindObjectsOfType<LordAmbermaze.Consumables.CoinReward>().Where(c => c.name.EndsWith("(Clone)")).Sum(c => c._reward.value);
+
+    [Fact]
+    public void AShellOrBagGamePaysTheRightPickBombsTheWrongOneAndTheMerchantLeavesWithHisGameSaved()
+    {
+        Naperstki shells = null, prize = null;
         LordAmbermaze.Battle.GuessWhichOne bags = null;
         Arena(7, 7, new Vector2Int(2, 2), room =>
         {
             new GameObject("LevelManager").AddComponent<LordAmbermaze.Level.LevelManager>().transform.SetParent(room, false);
             new GameObject("Drops").AddComponent<LordAmbermaze.DropRewards.DropsPositioner>().transform.SetParent(room, false);
+            var coins = Part<LordAmbermaze.DropRewards.DropsManager>(room, "Coins");
+            Set(coins, "_drops", new[] { DropType.bronze, DropType.silver, DropType.gold, DropType.custom_bag }
+                .Select(type => new LordAmbermaze.DropRewards.DropElement { _dropType = type, _prefab = GameScenes.Pickup(Host.CreatePrefab(type.ToString()), type) }).ToArray());
+            On(coins);
             var monolog = Monolog(room);
-            shells = Part<Naperstki>(room, "Shells");
-            shells.difficulty = FishingDifficulty.Easy;
-            shells.merchant = Leaver(shells.transform, "Merchant", new Vector2Int(5, 5));
-            shells.chests = Enumerable.Range(1, 3).Select(x =>
-            {
-                var chest = Leaver(shells.transform, "Chest" + x, new Vector2Int(x, 5));
-                Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>();
-                return chest.transform;
-            }).ToArray();
-            shells.coins = shells.chests.Select(c => Look(c, "Coins")).ToArray();
-            shells.bombs = shells.chests.Select(c => Look(c, "Bomb")).ToArray();
-            shells.dropper = Look(shells.transform, "Dropper", false);
-            shells.action = Remark(shells.transform, monolog);
-            On(shells);
+            shells = ShellGame(room, "Shells", Remark(room, monolog), new Vector2Int(1, 5), Vector2Int.right, new Vector2Int(5, 5));
+            prize = ShellGame(room, "Prize", Remark(room, monolog), new Vector2Int(4, 3), Vector2Int.up, new Vector2Int(5, 3));
 
             bags = Part<LordAmbermaze.Battle.GuessWhichOne>(room, "Bags");
             bags.merchant = Leaver(bags.transform, "Merchant", new Vector2Int(5, 1));
@@ -592,33 +607,52 @@ public class DialogsPuzzlesTests : RoomTest
         });
         var steps = Listen(EventList.CutsceneStepFinished);
 
-        // The shell game: the merchant shows the coins under one shell, shuffles (each step's end told to the cutscene),
-        // and the hero opens a shell without them: a bomb flies at the hero.
+        // Two shell games: each merchant shows the coins under one chest and bombs under the others, then shuffles (each
+        // step's end told to the cutscene).
+        prize.ShowSelectedChest();
         shells.ShowSelectedChest();
         Host.Run(0.8f);
         int won = Array.FindIndex(shells.coins, c => c.color.a > 0);
         Assert.True(won >= 0 && shells.bombs.Where((b, i) => i != won).All(b => b.color.a > 0));
+        var chests = prize.chests.ToArray();
+        var watched = chests[Array.FindIndex(prize.coins, c => c.color.a > 0)];
         Host.Run(2.5f);
-        Assert.Equal(1, steps[0]);
-        shells.StartShuffle();
-        Host.Run(8f);
+        var (start, was) = (watched.position, chests.Select(c => c.position).ToArray());
+        var seen = start;
         Assert.Equal(2, steps[0]);
+
+        // The hero keeps an eye on the prize's chest through the swaps: each frame, the chest that stood where the coins
+        // were and moved but a little.
+        prize.StartShuffle();
+        shells.StartShuffle();
+        for (int frame = 0; frame < 8 * 60; frame++, was = chests.Select(c => c.position).ToArray(), Host.Frames(1))
+        {
+            int k = Array.IndexOf(was, seen);
+            if (k >= 0 && (chests[k].position - seen).magnitude < 0.5f)
+                seen = chests[k].position;
+        }
+        Assert.Equal(4, steps[0]);
+        Assert.NotEqual(start, seen);
         Assert.True(shells.chests.Select(c => c.position).Distinct().Count() == 3);
+
+        // A chest without the coins throws a bomb at the hero; the one standing where the coins went pays a simple chest's.
         PlayerState.CurrentHp = 3;
         shells.chests[(won + 1) % 3].GetComponentInChildren<LordAmbermaze.DropRewards.ChestDropReward>().CreateReward();
+        chests.Single(c => c.position == seen).GetComponentInChildren<LordAmbermaze.DropRewards.ChestDropReward>().CreateReward();
         Host.Run(1f);
-        Assert.Equal(1f, PlayerState.CurrentHp);
+        Assert.Equal((1f, 3f), (PlayerState.CurrentHp, Paid));
         Host.Run(3f);
-        Assert.True(shells.used_id());
+        Assert.True(shells.used_id() && prize.used_id());
         Assert.False(shells.merchant.activeSelf || shells.chests.Any(c => c.gameObject.activeSelf));
 
-        // The bag game: of two bags the one paying a single coin holds the prize; the hero walks onto the other.
+        // The bag game: of two bags the one paying a single coin holds the prize, and a challenge chest's coins with it.
         var rewards = bags.bags.Select(b => b.GetComponentInChildren<LordAmbermaze.Consumables.CoinRewardGuess>(true)).ToArray();
         Assert.Equal(new[] { 1f, 3f }, rewards.Select(r => r._reward.value).OrderBy(v => v));
-        var taken = rewards[0]._reward.value > 1f ? 0 : 1;
+        var taken = rewards[0]._reward.value > 1f ? 1 : 0;
         Press(taken == 0 ? Left : Right);
         Assert.False(rewards[taken].gameObject.activeSelf);
         Assert.True(rewards.All(r => r.used_id()));
+        Assert.Equal(3f + 1f + 19f, Paid);
         Assert.True(bags.anims.All(a => a.IsTriggerSet("hide")) && bags.used_id());
         Host.Run(4f);
         Assert.False(bags.merchant.activeSelf || bags.bags.Any(b => b.gameObject.activeSelf));
