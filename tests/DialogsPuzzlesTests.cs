@@ -221,7 +221,7 @@ public class DialogsPuzzlesTests : RoomTest
     {
         DialogManager dialogs = null;
         MonologManager monolog = null;
-        GameObject walker = null, portal = null;
+        GameObject walker = null, portal = null, boss = null, crystal = null;
         WaitAndDo timer = null;
         Arena(7, 7, new Vector2Int(2, 2), room =>
         {
@@ -247,10 +247,29 @@ public class DialogsPuzzlesTests : RoomTest
             portal = Child("PortalCollider", show.transform);
             show.gameObject.AddComponent<Animator>();
             Set(show, "_portalCollider", portal);
+            var strike = Part<AttackDirection>(steps);
+            Set(strike, "_vector", new Vector2(0, -3));
+            Set(strike, "_moveableObj", walker);
+            var skill = Part<SkillReward>(steps);
+            Set(skill, "_reward", new Reward("cut:skill"));
+            Set(skill, "cutsceneDialog", true);
+            var shower = Part<LordAmbermaze.DropRewards.LightRewardSprite>(room, "LightReward");
+            crystal = Look(shower.transform, "Sprite", false).gameObject;
+            Set(shower, "random_sprite", crystal);
+            Set(shower, "crystal_anim", Child("Crystal", shower.transform));
+            On(shower);
+            boss = Place("Boss", room, new Vector2Int(2, 4), Tags.Untagged);
+            boss.AddComponent<TeleportBoss>();
+            var minions = Part<MonsterAroundCreator>(steps);
+            Set(minions, "_monsterPrefab", MonsterPrefab<MoveToPlayerBehaviour>("Minion", _ => { }));
+            Set(minions, "_targetTransform", boss.transform);
+            var trigger = cutscene.gameObject.AddComponent<EventTrigger>();
             cutscene.events = new[]
             {
                 Calls(reward.Execute, cutscene.next_step), Calls(() => cutscene.wait_time(0.5f)), Calls(say.Execute), Calls(talk.Execute),
-                Calls(move.Execute), Calls(show.Show, cutscene.next_step),
+                Calls(move.Execute), Calls(strike.Execute, cutscene.next_step), Calls(skill.Execute),
+                Calls(() => trigger.TriggerEvent("CreateMinionsBossCutscene"), () => trigger.TriggerEvent("BossHideCutscene"), cutscene.next_step),
+                Calls(show.Show, cutscene.next_step),
             }.Select(e => new CustomUnityEvent { event_ = e }).ToList();
             cutscene.FinishBaseReward = new BaseReward[] { new Reward("cut:finish") };
             cutscene.FinishAfterBaseReward = new BaseReward[] { new Reward("cut:after") };
@@ -290,13 +309,26 @@ public class DialogsPuzzlesTests : RoomTest
         ShowClipEnds(dialogs);
         Press("Use", 2f);
         Press("Use", 2f);
-        Press("Use", 2f);
+        Press("Use", 0.1f);
         Assert.Equal(5f, Gold);
         Assert.False(dialogs.Anim.GetBool("show"));
 
-        // The walker goes down two cells, a step each 0.4 s; the portal shows; the last step ends the cutscene.
-        Host.Run(2f);
-        Assert.Equal(new Vector2Int(4, 3), Cell(walker));
+        // The walker goes down two cells, a step each 0.4 s, and strikes down: a cell, whatever the vector's length. The
+        // hero holds the skill's crystal up, and its end pays.
+        Host.Run(1.2f);
+        Assert.Equal(new Vector2Int(4, 2), Cell(walker));
+        Assert.True(crystal.activeSelf && Counter("cut:skill") == 0f);
+        Host.Run(1f);
+        Assert.False(crystal.activeSelf);
+        Assert.Equal(1f, Counter("cut:skill"));
+
+        // The boss calls a minion to each side of him, fighters of the room, and teleports away; the portal shows; the last
+        // step ends the cutscene.
+        var called = Object.FindObjectsOfType<Monster>().Select(m => Cell(m.gameObject)).OrderBy(c => c.x * 10 + c.y);
+        Assert.Equal(new[] { new Vector2Int(1, 4), new Vector2Int(2, 3), new Vector2Int(2, 5), new Vector2Int(3, 4) }, called);
+        Assert.False(GameObject.Find("Room").GetComponent<LordAmbermaze.Battle.IBattleManager>().IsSave());
+        Host.Run(1.5f);
+        Assert.True(!boss.activeSelf && boss.GetComponent<TeleportBoss>().used_id());
         Assert.True(portal.activeSelf && portal.transform.parent.GetComponent<Animator>().GetBool("show"));
         Assert.False(cut.active || blocker.IsBlocked(Blocks.Cutscene) || CommonBlocker.IsBlocked(CommonBlocks.Puzzle));
         Assert.Equal((1f, 1f, 1), (Counter("cut:finish"), Counter("cut:after"), finished[0]));
