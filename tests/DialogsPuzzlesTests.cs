@@ -344,6 +344,7 @@ public class DialogsPuzzlesTests : RoomTest
         text.AddComponent<ChallengeDescriptor>();
         var chest = Child("Chest", challenge.transform);
         chest.AddComponent<Animator>();
+        Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>();
         chest.AddComponent<ChallengeChest>();
         Set(challenge, "_challengeType", type);
         Set(challenge, "_descriptorObj", text);
@@ -356,6 +357,7 @@ public class DialogsPuzzlesTests : RoomTest
 
     private static string Sign(string challenge) => GameObject.Find($"Room/{challenge}/Sign/Text")?.GetComponent<TextMeshProUGUI>().text;
     private static Animator Chest(string challenge) => GameObject.Find($"Room/{challenge}/Chest").GetComponent<Animator>();
+    private static void Opened(string challenge) => Chest(challenge).GetComponent<ChallengeChest>().OnOpened();
 
     /// <summary>A monster that stands still and falls to two hits.</summary>
     private static GameObject Target(Transform room, Vector2Int cell)
@@ -405,10 +407,21 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
         Assert.Null(Sign("NoDamage"));
 
+        // The open clip's end gives the crystal once, play held while the hero holds it up.
+        Opened("NoDamage");
+        Opened("NoDamage");
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.OpeningChest));
+        Host.Run(2f);
+        Assert.Equal(1f, Counter(ResType.Crystal));
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.OpeningChest));
+
         // Back in the room, each challenge shows how it ended and listens no more.
         Room();
         Assert.True(Chest("NoAttack").GetBool("failed") && Chest("Steps").GetBool("failed"));
         Assert.True(Chest("NoDamage").GetBool("open") && Chest("Attacks").GetBool("open"));
+        Opened("Attacks");
+        Host.Run(2f);
+        Assert.Equal(1f, Counter(ResType.Crystal));
         Press(Up);
         Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
         Assert.False(Chest("NoDamage").IsTriggerSet("fail"));
