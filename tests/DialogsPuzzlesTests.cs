@@ -171,6 +171,16 @@ public class DialogsPuzzlesTests : RoomTest
         Host.Run(1f);
         Assert.Equal((2, 2), (opened[0], closed[0]));
         Assert.Equal(5f, Gold);
+
+        // Use held for a second skips a dialog to its end along the first choices, claiming the replicas' rewards.
+        manager.StartDialogByName(new TextAsset(@"{ ""dialog"": [ { ""id"": 1, ""choices"": [ { ""link"": 2 } ] },
+            { ""id"": 2, ""reward"": [ { ""storage"": 0, ""key"": ""skipped"", ""value"": 1 } ], ""choices"": [ { ""link"": 0 } ] } ] }"));
+        ShowClipEnds(manager);
+        Host.Hold("Use", 1.5f);
+        Host.Run(0.8f);
+        Assert.Equal((2, 0f), (closed[0], Counter("skipped")));
+        Host.Run(1f);
+        Assert.Equal((3, 1f), (closed[0], Counter("skipped")));
     }
 
     /// <summary>The monolog's animation: showing a part ends with onShowNext; "show_next" hides the part (onHidePrev) and

@@ -1,5 +1,5 @@
 // Stand-in for the Rewired input plug-in: one player whose actions the start (and tests) press through
-// Host.Press. Rewired is ready while an InputManager component is alive, as in the game's scenes.
+// Host.Press and hold through Host.Hold. Rewired is ready while an InputManager component is alive, as in the game's scenes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,6 +53,7 @@ namespace Rewired
         private static readonly List<string> Queued = new List<string>();
         private static readonly List<string> Released = new List<string>();
         private static readonly List<string> Tilted = new List<string>();
+        private static readonly Dictionary<string, int> Holding = new Dictionary<string, int>();
         private static readonly PlayerHelper Helper = new PlayerHelper();
         private static bool _hooked;
 
@@ -70,6 +71,13 @@ namespace Rewired
             Queued.Add(action);
         }
 
+        /// <summary>Queues a press held for that many frames: down in the first, held through them, up in the frame after.</summary>
+        internal static void Hold(string action, int frames)
+        {
+            Press(action);
+            Holding[action] = frames;
+        }
+
         private static void NextFrame()
         {
             var p = Helper.GetPlayer(0);
@@ -78,12 +86,18 @@ namespace Rewired
             foreach (var a in Tilted)
                 p.axes.Remove(a);
             Tilted.Clear();
-            foreach (var a in Released)
+            foreach (var a in Released.ToArray())
             {
+                if (Holding.TryGetValue(a, out var left) && --left > 0)
+                {
+                    Holding[a] = left;
+                    continue;
+                }
+                Holding.Remove(a);
+                Released.Remove(a);
                 p.held.Remove(a);
                 p.up.Add(a);
             }
-            Released.Clear();
             foreach (var a in Queued)
             {
                 if (a.EndsWith("+") || a.EndsWith("-"))
@@ -105,6 +119,7 @@ namespace Rewired
             Queued.Clear();
             Released.Clear();
             Tilted.Clear();
+            Holding.Clear();
             Helper.Clear();
             managers = 0;
         }

@@ -111,6 +111,9 @@ namespace UnityEngine
         /// <summary>Presses a Rewired action for one frame. "Name+" / "Name-" tilt an axis for one frame.</summary>
         public static void Press(string action) => Rewired.ReInput.Press(action);
 
+        /// <summary>Holds a Rewired action down for that much game time, then lets it go.</summary>
+        public static void Hold(string action, float seconds) => Rewired.ReInput.Hold(action, Mathf.Max(1, Mathf.CeilToInt(seconds / FrameStep - 0.001f)));
+
         public static void Frame()
         {
             _inFrame = true;
