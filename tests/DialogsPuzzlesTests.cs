@@ -677,7 +677,7 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(2, steps[0]);
 
         // The hero keeps an eye on the prize's chest through the swaps: each frame, the chest that stood where the coins
-        // were and moved but a little.
+        // were and moved but a little. The coins end up away from where they were shown.
         prize.StartShuffle();
         shells.StartShuffle();
         for (int frame = 0; frame < 8 * 60; frame++, was = chests.Select(c => c.position).ToArray(), Host.Frames(1))
