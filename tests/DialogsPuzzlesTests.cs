@@ -171,6 +171,16 @@ public class DialogsPuzzlesTests : RoomTest
         Host.Run(1f);
         Assert.Equal((2, 2), (opened[0], closed[0]));
         Assert.Equal(5f, Gold);
+
+        // Use held for a second skips a dialog to its end along the first choices, claiming the replicas' rewards.
+        manager.StartDialogByName(new TextAsset(@"{ ""dialog"": [ { ""id"": 1, ""choices"": [ { ""link"": 2 } ] },
+            { ""id"": 2, ""reward"": [ { ""storage"": 0, ""key"": ""skipped"", ""value"": 1 } ], ""choices"": [ { ""link"": 0 } ] } ] }"));
+        ShowClipEnds(manager);
+        Host.Hold("Use", 1.5f);
+        Host.Run(0.8f);
+        Assert.Equal((2, 0f), (closed[0], Counter("skipped")));
+        Host.Run(1f);
+        Assert.Equal((3, 1f), (closed[0], Counter("skipped")));
     }
 
     /// <summary>The monolog's animation: showing a part ends with onShowNext; "show_next" hides the part (onHidePrev) and
@@ -221,7 +231,7 @@ public class DialogsPuzzlesTests : RoomTest
     {
         DialogManager dialogs = null;
         MonologManager monolog = null;
-        GameObject walker = null, portal = null;
+        GameObject walker = null, portal = null, boss = null, crystal = null;
         WaitAndDo timer = null;
         Arena(7, 7, new Vector2Int(2, 2), room =>
         {
@@ -247,10 +257,29 @@ public class DialogsPuzzlesTests : RoomTest
             portal = Child("PortalCollider", show.transform);
             show.gameObject.AddComponent<Animator>();
             Set(show, "_portalCollider", portal);
+            var strike = Part<AttackDirection>(steps);
+            Set(strike, "_vector", new Vector2(0, -3));
+            Set(strike, "_moveableObj", walker);
+            var skill = Part<SkillReward>(steps);
+            Set(skill, "_reward", new Reward("cut:skill"));
+            Set(skill, "cutsceneDialog", true);
+            var shower = Part<LordAmbermaze.DropRewards.LightRewardSprite>(room, "LightReward");
+            crystal = Look(shower.transform, "Sprite", false).gameObject;
+            Set(shower, "random_sprite", crystal);
+            Set(shower, "crystal_anim", Child("Crystal", shower.transform));
+            On(shower);
+            boss = Place("Boss", room, new Vector2Int(2, 4), Tags.Untagged);
+            boss.AddComponent<TeleportBoss>();
+            var minions = Part<MonsterAroundCreator>(steps);
+            Set(minions, "_monsterPrefab", MonsterPrefab<MoveToPlayerBehaviour>("Minion", _ => { }));
+            Set(minions, "_targetTransform", boss.transform);
+            var trigger = cutscene.gameObject.AddComponent<EventTrigger>();
             cutscene.events = new[]
             {
                 Calls(reward.Execute, cutscene.next_step), Calls(() => cutscene.wait_time(0.5f)), Calls(say.Execute), Calls(talk.Execute),
-                Calls(move.Execute), Calls(show.Show, cutscene.next_step),
+                Calls(move.Execute), Calls(strike.Execute, cutscene.next_step), Calls(skill.Execute),
+                Calls(() => trigger.TriggerEvent("CreateMinionsBossCutscene"), () => trigger.TriggerEvent("BossHideCutscene"), cutscene.next_step),
+                Calls(show.Show, cutscene.next_step),
             }.Select(e => new CustomUnityEvent { event_ = e }).ToList();
             cutscene.FinishBaseReward = new BaseReward[] { new Reward("cut:finish") };
             cutscene.FinishAfterBaseReward = new BaseReward[] { new Reward("cut:after") };
@@ -290,13 +319,26 @@ public class DialogsPuzzlesTests : RoomTest
         ShowClipEnds(dialogs);
         Press("Use", 2f);
         Press("Use", 2f);
-        Press("Use", 2f);
+        Press("Use", 0.1f);
         Assert.Equal(5f, Gold);
         Assert.False(dialogs.Anim.GetBool("show"));
 
-        // The walker goes down two cells, a step each 0.4 s; the portal shows; the last step ends the cutscene.
-        Host.Run(2f);
-        Assert.Equal(new Vector2Int(4, 3), Cell(walker));
+        // The walker goes down two cells, a step each 0.4 s, and strikes down: a cell, whatever the vector's length. The
+        // hero holds the skill's crystal up, and its end pays.
+        Host.Run(1.2f);
+        Assert.Equal(new Vector2Int(4, 2), Cell(walker));
+        Assert.True(crystal.activeSelf && Counter("cut:skill") == 0f);
+        Host.Run(1f);
+        Assert.False(crystal.activeSelf);
+        Assert.Equal(1f, Counter("cut:skill"));
+
+        // The boss calls a minion to each side of him, fighters of the room, and teleports away; the portal shows; the last
+        // step ends the cutscene.
+        var called = Object.FindObjectsOfType<Monster>().Select(m => Cell(m.gameObject)).OrderBy(c => c.x * 10 + c.y);
+        Assert.Equal(new[] { new Vector2Int(1, 4), new Vector2Int(2, 3), new Vector2Int(2, 5), new Vector2Int(3, 4) }, called);
+        Assert.False(GameObject.Find("Room").GetComponent<LordAmbermaze.Battle.IBattleManager>().IsSave());
+        Host.Run(1.5f);
+        Assert.True(!boss.activeSelf && boss.GetComponent<TeleportBoss>().used_id());
         Assert.True(portal.activeSelf && portal.transform.parent.GetComponent<Animator>().GetBool("show"));
         Assert.False(cut.active || blocker.IsBlocked(Blocks.Cutscene) || CommonBlocker.IsBlocked(CommonBlocks.Puzzle));
         Assert.Equal((1f, 1f, 1), (Counter("cut:finish"), Counter("cut:after"), finished[0]));
@@ -312,6 +354,7 @@ public class DialogsPuzzlesTests : RoomTest
         text.AddComponent<ChallengeDescriptor>();
         var chest = Child("Chest", challenge.transform);
         chest.AddComponent<Animator>();
+        Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>();
         chest.AddComponent<ChallengeChest>();
         Set(challenge, "_challengeType", type);
         Set(challenge, "_descriptorObj", text);
@@ -324,6 +367,7 @@ public class DialogsPuzzlesTests : RoomTest
 
     private static string Sign(string challenge) => GameObject.Find($"Room/{challenge}/Sign/Text")?.GetComponent<TextMeshProUGUI>().text;
     private static Animator Chest(string challenge) => GameObject.Find($"Room/{challenge}/Chest").GetComponent<Animator>();
+    private static void Opened(string challenge) => Chest(challenge).GetComponent<ChallengeChest>().OnOpened();
 
     /// <summary>A monster that stands still and falls to two hits.</summary>
     private static GameObject Target(Transform room, Vector2Int cell)
@@ -373,10 +417,21 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
         Assert.Null(Sign("NoDamage"));
 
+        // The open clip's end gives the crystal once, play held while the hero holds it up.
+        Opened("NoDamage");
+        Opened("NoDamage");
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.OpeningChest));
+        Host.Run(2f);
+        Assert.Equal(1f, Counter(ResType.Crystal));
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.OpeningChest));
+
         // Back in the room, each challenge shows how it ended and listens no more.
         Room();
         Assert.True(Chest("NoAttack").GetBool("failed") && Chest("Steps").GetBool("failed"));
         Assert.True(Chest("NoDamage").GetBool("open") && Chest("Attacks").GetBool("open"));
+        Opened("Attacks");
+        Host.Run(2f);
+        Assert.Equal(1f, Counter(ResType.Crystal));
         Press(Up);
         Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
         Assert.False(Chest("NoDamage").IsTriggerSet("fail"));
@@ -550,30 +605,45 @@ public class DialogsPuzzlesTests : RoomTest
         return sprite;
     }
 
-    [Fact]
-    public void AWrongShellOrBagCostsTheHeroAndTheMerchantLeavesWithHisGameSaved()
+    /// <summary>A shell game: three chests a step apart from the first cell, each paying as a simple chest, the coins' and
+    /// the bomb's looks, and the merchant.</summary>
+    private static Naperstki ShellGame(Transform room, string name, MonologAction remark, Vector2Int first, Vector2Int step, Vector2Int merchant)
     {
-        Naperstki shells = null;
+        var shells = Part<Naperstki>(room, name);
+        shells.difficulty = FishingDifficulty.Easy;
+        shells.merchant = Leaver(shells.transform, "Merchant", merchant);
+        shells.chests = Enumerable.Range(0, 3).Select(i =>
+        {
+            var chest = Leaver(shells.transform, "Chest" + (i + 1), first + step * i);
+            Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>().chestType = LordAmbermaze.DropRewards.ChestType.simple;
+            return chest.transform;
+        }).ToArray();
+        shells.coins = shells.chests.Select(c => Look(c, "Coins")).ToArray();
+        shells.bombs = shells.chests.Select(c => Look(c, "Bomb")).ToArray();
+        shells.dropper = Look(shells.transform, "Dropper", false);
+        shells.action = remark;
+        return On(shells);
+    }
+
+    /// <summary>The gold the hero holds and the coins lying in the room.</summary>
+    private static float Paid => Gold + Object.FindObjectsOfType<LordAmbermaze.Consumables.CoinReward>().Where(c => c.name.EndsWith("(Clone)")).Sum(c => c._reward.value);
+
+    [Fact]
+    public void AShellOrBagGamePaysTheRightPickBombsTheWrongOneAndTheMerchantLeavesWithHisGameSaved()
+    {
+        Naperstki shells = null, prize = null;
         LordAmbermaze.Battle.GuessWhichOne bags = null;
         Arena(7, 7, new Vector2Int(2, 2), room =>
         {
             new GameObject("LevelManager").AddComponent<LordAmbermaze.Level.LevelManager>().transform.SetParent(room, false);
             new GameObject("Drops").AddComponent<LordAmbermaze.DropRewards.DropsPositioner>().transform.SetParent(room, false);
+            var coins = Part<LordAmbermaze.DropRewards.DropsManager>(room, "Coins");
+            Set(coins, "_drops", new[] { DropType.bronze, DropType.silver, DropType.gold, DropType.custom_bag }
+                .Select(type => new LordAmbermaze.DropRewards.DropElement { _dropType = type, _prefab = GameScenes.Pickup(Host.CreatePrefab(type.ToString()), type) }).ToArray());
+            On(coins);
             var monolog = Monolog(room);
-            shells = Part<Naperstki>(room, "Shells");
-            shells.difficulty = FishingDifficulty.Easy;
-            shells.merchant = Leaver(shells.transform, "Merchant", new Vector2Int(5, 5));
-            shells.chests = Enumerable.Range(1, 3).Select(x =>
-            {
-                var chest = Leaver(shells.transform, "Chest" + x, new Vector2Int(x, 5));
-                Child("Drop", chest.transform).AddComponent<LordAmbermaze.DropRewards.ChestDropReward>();
-                return chest.transform;
-            }).ToArray();
-            shells.coins = shells.chests.Select(c => Look(c, "Coins")).ToArray();
-            shells.bombs = shells.chests.Select(c => Look(c, "Bomb")).ToArray();
-            shells.dropper = Look(shells.transform, "Dropper", false);
-            shells.action = Remark(shells.transform, monolog);
-            On(shells);
+            shells = ShellGame(room, "Shells", Remark(room, monolog), new Vector2Int(1, 5), Vector2Int.right, new Vector2Int(5, 5));
+            prize = ShellGame(room, "Prize", Remark(room, monolog), new Vector2Int(4, 3), Vector2Int.up, new Vector2Int(5, 3));
 
             bags = Part<LordAmbermaze.Battle.GuessWhichOne>(room, "Bags");
             bags.merchant = Leaver(bags.transform, "Merchant", new Vector2Int(5, 1));
@@ -592,33 +662,52 @@ public class DialogsPuzzlesTests : RoomTest
         });
         var steps = Listen(EventList.CutsceneStepFinished);
 
-        // The shell game: the merchant shows the coins under one shell, shuffles (each step's end told to the cutscene),
-        // and the hero opens a shell without them: a bomb flies at the hero.
+        // Two shell games: each merchant shows the coins under one chest and bombs under the others, then shuffles (each
+        // step's end told to the cutscene).
+        prize.ShowSelectedChest();
         shells.ShowSelectedChest();
         Host.Run(0.8f);
         int won = Array.FindIndex(shells.coins, c => c.color.a > 0);
         Assert.True(won >= 0 && shells.bombs.Where((b, i) => i != won).All(b => b.color.a > 0));
+        var chests = prize.chests.ToArray();
+        var watched = chests[Array.FindIndex(prize.coins, c => c.color.a > 0)];
         Host.Run(2.5f);
-        Assert.Equal(1, steps[0]);
-        shells.StartShuffle();
-        Host.Run(8f);
+        var (start, was) = (watched.position, chests.Select(c => c.position).ToArray());
+        var seen = start;
         Assert.Equal(2, steps[0]);
+
+        // The hero keeps an eye on the prize's chest through the swaps: each frame, the chest that stood where the coins
+        // were and moved but a little. The coins end up away from where they were shown.
+        prize.StartShuffle();
+        shells.StartShuffle();
+        for (int frame = 0; frame < 8 * 60; frame++, was = chests.Select(c => c.position).ToArray(), Host.Frames(1))
+        {
+            int k = Array.IndexOf(was, seen);
+            if (k >= 0 && (chests[k].position - seen).magnitude < 0.5f)
+                seen = chests[k].position;
+        }
+        Assert.Equal(4, steps[0]);
+        Assert.NotEqual(start, seen);
         Assert.True(shells.chests.Select(c => c.position).Distinct().Count() == 3);
+
+        // A chest without the coins throws a bomb at the hero; the one standing where the coins went pays a simple chest's.
         PlayerState.CurrentHp = 3;
         shells.chests[(won + 1) % 3].GetComponentInChildren<LordAmbermaze.DropRewards.ChestDropReward>().CreateReward();
+        chests.Single(c => c.position == seen).GetComponentInChildren<LordAmbermaze.DropRewards.ChestDropReward>().CreateReward();
         Host.Run(1f);
-        Assert.Equal(1f, PlayerState.CurrentHp);
+        Assert.Equal((1f, 3f), (PlayerState.CurrentHp, Paid));
         Host.Run(3f);
-        Assert.True(shells.used_id());
+        Assert.True(shells.used_id() && prize.used_id());
         Assert.False(shells.merchant.activeSelf || shells.chests.Any(c => c.gameObject.activeSelf));
 
-        // The bag game: of two bags the one paying a single coin holds the prize; the hero walks onto the other.
+        // The bag game: of two bags the one paying a single coin holds the prize, and a challenge chest's coins with it.
         var rewards = bags.bags.Select(b => b.GetComponentInChildren<LordAmbermaze.Consumables.CoinRewardGuess>(true)).ToArray();
         Assert.Equal(new[] { 1f, 3f }, rewards.Select(r => r._reward.value).OrderBy(v => v));
-        var taken = rewards[0]._reward.value > 1f ? 0 : 1;
+        var taken = rewards[0]._reward.value > 1f ? 1 : 0;
         Press(taken == 0 ? Left : Right);
         Assert.False(rewards[taken].gameObject.activeSelf);
         Assert.True(rewards.All(r => r.used_id()));
+        Assert.Equal(3f + 1f + 19f, Paid);
         Assert.True(bags.anims.All(a => a.IsTriggerSet("hide")) && bags.used_id());
         Host.Run(4f);
         Assert.False(bags.merchant.activeSelf || bags.bags.Any(b => b.gameObject.activeSelf));
