@@ -65,6 +65,7 @@ public static partial class GameScenes
         Gear(hud);
         TabbedWindow(canvas);
         SkillsShop(canvas);
+        StatuesShop(canvas);
     }
 
     /// <summary>The skill shop the merchant opens: the skills' cards by kind, their buttons, and the confirm card with its monolog.</summary>
