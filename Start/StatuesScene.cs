@@ -1,5 +1,5 @@
 // The statue shop: the statues' config (three statues, each a passive effect for gold), the shop window in "Gameplay" (the
-// looping card carousel with its page dots, slide strip and confirm card) and room 2's statues merchant at (1, 3), who opens it.
+// looping card carousel with its page dots, slide strip and confirm card) and room 2's statues merchant at (3, 4), who opens it.
 // Inspector values are set here as a scene would hold them; art is blank.
 using System.Linq;
 using LordAmbermaze;
@@ -16,7 +16,7 @@ using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Arm
 
 public static partial class GameScenes
 {
-    private static readonly Vector2Int StatuesMerchantCell = new Vector2Int(1, 3);
+    private static readonly Vector2Int StatuesMerchantCell = new Vector2Int(3, 4);
 
     /// <summary>The statues merchant: poked, he opens the statue shop.</summary>
     private static void StatuesMerchant(Transform room)
