@@ -78,7 +78,8 @@ public static partial class GameScenes
         cone.AddComponent<MoveOnHit>();
         cone.AddComponent<MoveAttackBehaviour>();
         cone.AddComponent<CharacterEngine>();
-        cone.AddComponent<ConeBall>();
+        // A puzzle piece: the room is safe (its checkpoint saves) with the cone still standing.
+        Set(cone.AddComponent<ConeBall>(), "_needBeKilled", false);
         Collider(cone, Tags.Enemy).AddComponent<ConeCollider>();
     }
 
