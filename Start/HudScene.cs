@@ -136,13 +136,34 @@ public static partial class GameScenes
         item.SetActive(true);
     }
 
-    /// <summary>The tabbed window and the map's rooms. The tabs wait inactive until the window opens them.</summary>
+    /// <summary>The level's map marks: room 2's checkpoint is its portal.</summary>
+    private static MarksConfig PortalMarks()
+    {
+        var marks = ScriptableObject.CreateInstance<MarksConfig>();
+        marks.Data = new[] { new RoomMark(2, new[] { new MarkInfo(MarkType.Portal) }, new RoomLock[0], new Condition[0]) };
+        return marks;
+    }
+
+    /// <summary>The tabbed window and the map's rooms, the mini-map and the portal list (a name per portal room).
+    /// The tabs wait inactive until the window opens them.</summary>
     private static void TabbedWindow(Transform canvas)
     {
         var map = Inactive("MapManager", canvas);
         foreach (var room in _bioms.Bioms[0].Levels[0].Data)
             Set(Inactive("Room" + room.SceneId, map.transform).AddComponent<LordAmbermaze.UI.Map.Room>(), "_sceneId", room.SceneId);
-        map.AddComponent<MapManager>();
+        var mapManager = map.AddComponent<MapManager>();
+        var miniMap = UiNode("MiniMap", map.transform);
+        Set(mapManager, "_miniMapAnim", miniMap);
+        Set(mapManager, "_miniMapTransform", UiNode("Map", miniMap));
+        var entry = Host.CreatePrefab("MapListElement");
+        entry.AddComponent<RectTransform>();
+        entry.AddComponent<TextMeshProUGUI>();
+        Set(entry.AddComponent<SelectionActive>(), "_gameObj", UiNode("Selected", entry.transform).gameObject);
+        entry.AddComponent<MapListElement>();
+        var list = UiNode("MapList", map.transform).gameObject.AddComponent<MapList>();
+        Set(list, "_mapListElementPrefab", entry);
+        Set(list, "_panel", UiNode("Panel", list.transform));
+        Set(mapManager, "_mapList", list);
         map.SetActive(true);
 
         var window = UiNode("Window", canvas);

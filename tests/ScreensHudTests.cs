@@ -776,4 +776,39 @@ public class ScreensHudTests : EngineTest, IDisposable
         Host.Run(2f);
         Assert.Equal((1, 30f), (LevelManager.Instance.CurRoom, Storage.Instance.get(StorageType.Session, ResType.Gold)));
     }
+
+    [Fact]
+    public void MiniMapFollowsTheRoomAndTheMapsPortalListTravelsToACompletedPortalRoom()
+    {
+        // The start's level, with room 1 a portal room too.
+        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        GameScenes.Register();
+        var level = ((GameBiomsConfig)typeof(GameScenes).GetField("_bioms", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Bioms[0].Levels[0];
+        level.MarksConfig.Data = level.MarksConfig.Data.Prepend(new RoomMark(1, new[] { new MarkInfo(MarkType.Portal) }, new RoomLock[0], new Condition[0])).ToArray();
+        SceneManager.LoadScene("Init");
+        Host.Run(1f);
+        var map = GameObject.Find("Canvas/MapManager").transform;
+        var (miniMap, slide, panel) = (map.Find("MiniMap/Map"), map.Find("MiniMap"), map.Find("MapList/Panel"));
+        (float, float) MiniMap() => ((float)Math.Round(miniMap.localPosition.x - level.MiniMapStartPos.x, 2), (float)Math.Round(miniMap.localPosition.y - level.MiniMapStartPos.y, 2));
+        Assert.Equal((0f, 0f), MiniMap());
+
+        // Room 2 at grid (1, 0): the map moves a room step left; the hero stands on its checkpoint portal.
+        LevelManager.Instance.InstantTeleport(Vector2Int.right);
+        Host.Run(1f);
+        Assert.Equal((-147.05f, 0f), MiniMap());
+        Storage.Instance.Assign(StorageType.Save, "biom-0level-0-pos-(0, 0)-complete", 1);
+        Press("Map");
+        Host.Run(0.5f);
+        // The mini-map slides away; the list shows room 1 (completed), not room 2.
+        Assert.Equal(1055f, slide.localPosition.x, 1);
+        Assert.Equal((true, true, false), (panel.gameObject.activeSelf, panel.GetChild(0).gameObject.activeSelf, panel.GetChild(1).gameObject.activeSelf));
+
+        // Use picks room 1: the hero leaves by the portal, and arrives once the window is closed.
+        Press("Use");
+        Press("Back");
+        Host.Run(2f);
+        Assert.Equal((1, SceneTransitionType.Teleport, false), (LevelManager.Instance.CurRoom, GameMaster.LastTransitionType, panel.gameObject.activeSelf));
+        Assert.Equal((0f, 0f), MiniMap());
+        Assert.Equal(786.7f, slide.localPosition.x, 1);
+    }
 }

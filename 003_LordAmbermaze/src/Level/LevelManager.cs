@@ -47,6 +47,8 @@ namespace LordAmbermaze.Level
 
         public MarksConfig MarksConfig => _levelConfig?.MarksConfig;
 
+        public LevelConfig LevelConfig => _levelConfig;
+
         private void Awake()
         {
             Instance = this;
