@@ -393,12 +393,12 @@ public class DialogsPuzzlesTests : RoomTest
             RoomChallenge(room, "NoAttack", ChallengeType.NoAttack);
             RoomChallenge(room, "NoDamage", ChallengeType.NoTakeDamage);
             RoomChallenge(room, "Steps", ChallengeType.KillWithSteps, 2);
-            RoomChallenge(room, "Attacks", ChallengeType.LimitedAttacks, 2);
+            RoomChallenge(room, "Attacks", ChallengeType.LimitedAttacks, 1);
         });
         Room();
         Assert.Equal("Don't attack", Sign("NoAttack"));
         Assert.Equal("Kill them all in time\nMoves left: 2", Sign("Steps"));
-        Assert.Equal("Kill them all with few strikes\nAttacks left: 2", Sign("Attacks"));
+        Assert.Equal("Kill them all with few strikes\nAttacks left: 1", Sign("Attacks"));
 
         // Each finished turn is a move spent: the second one fails the step challenge, its sign struck through.
         Press(Up);
@@ -407,14 +407,15 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.True(Chest("Steps").IsTriggerSet("fail"));
         Assert.Equal("<s>Kill them all in time</s>", Sign("Steps"));
 
-        // The strike fails the no-attack challenge; the second one kills and clears the room: the others pay.
+        // The strike fails the no-attack challenge; the second one kills and clears the room, yet counts first: one
+        // strike too many fails the attack limit, and the no-damage challenge pays.
         Press(Right);
-        Assert.Equal("Kill them all with few strikes\nAttacks left: 1", Sign("Attacks"));
+        Assert.Equal("Kill them all with few strikes\nAttacks left: 0", Sign("Attacks"));
         Press(Right);
-        Assert.True(Chest("NoAttack").IsTriggerSet("fail") && !Chest("NoAttack").IsTriggerSet("open"));
-        foreach (var won in new[] { "NoDamage", "Attacks" })
-            Assert.True(Chest(won).IsTriggerSet("open") && !Chest(won).IsTriggerSet("fail"));
-        Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
+        foreach (var lost in new[] { "NoAttack", "Attacks" })
+            Assert.True(Chest(lost).IsTriggerSet("fail") && !Chest(lost).IsTriggerSet("open"));
+        Assert.True(Chest("NoDamage").IsTriggerSet("open") && !Chest("NoDamage").IsTriggerSet("fail"));
+        Assert.Equal(1f, Counter(CommonCounters.LevelChallengePass));
         Assert.Null(Sign("NoDamage"));
 
         // The open clip's end gives the crystal once, play held while the hero holds it up.
@@ -427,13 +428,13 @@ public class DialogsPuzzlesTests : RoomTest
 
         // Back in the room, each challenge shows how it ended and listens no more.
         Room();
-        Assert.True(Chest("NoAttack").GetBool("failed") && Chest("Steps").GetBool("failed"));
-        Assert.True(Chest("NoDamage").GetBool("open") && Chest("Attacks").GetBool("open"));
-        Opened("Attacks");
+        Assert.True(Chest("NoAttack").GetBool("failed") && Chest("Steps").GetBool("failed") && Chest("Attacks").GetBool("failed"));
+        Assert.True(Chest("NoDamage").GetBool("open"));
+        Opened("NoDamage");
         Host.Run(2f);
         Assert.Equal(1f, Counter(ResType.Crystal));
         Press(Up);
-        Assert.Equal(2f, Counter(CommonCounters.LevelChallengePass));
+        Assert.Equal(1f, Counter(CommonCounters.LevelChallengePass));
         Assert.False(Chest("NoDamage").IsTriggerSet("fail"));
     }
 

@@ -176,8 +176,9 @@ namespace LordAmbermaze.Player
             else if (tileChecker.CouldAttack())
             {
                 EventManager.TriggerEvent(EventList.BeforeMovementStart);
-                _character.Attack(direction);
+                // Raised before the strike: a killing blow clears the room at once, and the attack has to count first.
                 EventManager.TriggerEvent(EventList.PlayerAttack);
+                _character.Attack(direction);
                 _battleManager.MakeTurn();
             }
             else if (tileChecker.CouldMove())
