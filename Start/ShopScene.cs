@@ -45,7 +45,7 @@ public static class ShopScene
         Set(component, "_walls", new[] { wall });
         Set(component, "exclamination", Child("Exclamation", lever.transform));
         Set(component, "Prefix", "");
-        BattleCollider(lever).AddComponent<SwitchConnector>();
+        Collider(lever, Tags.Wall).AddComponent<SwitchConnector>();
     }
 
     /// <summary>The merchant's shelf: one temporary heart for one gold coin, sold once.</summary>
@@ -54,7 +54,7 @@ public static class ShopScene
         var shelf = Cell("Shelf", room, ShelfCell);
         shelf.SetActive(false);
         shelf.AddComponent<MarketManagerItemsRewards>();
-        BattleCollider(shelf);
+        Collider(shelf, Tags.Wall);
 
         var goods = Child("Goods", shelf.transform);
         goods.AddComponent<Animator>();
@@ -87,16 +87,6 @@ public static class ShopScene
         shelf.AddComponent<MarketManager>()._items = new[] { new MarketItem { ItemData = data, MarketItemContainer = container, Quantity = 1 } };
         Set(shelf.GetComponent<MarketManager>(), "_bombMonolog", new UnityEngine.Events.UnityEvent());
         shelf.SetActive(true);
-    }
-
-    /// <summary>A battle collider over the owner's cell, standing as a wall.</summary>
-    private static GameObject BattleCollider(GameObject owner)
-    {
-        var go = Child("BattleCollider", owner.transform);
-        go.tag = Tags.Wall;
-        go.AddComponent<BoxCollider2D>().isTrigger = true;
-        go.AddComponent<BattleCollider>();
-        return go;
     }
 
     private static GameObject Child(string name, Transform parent)

@@ -93,19 +93,19 @@ public static partial class GameScenes
         var canvas = new GameObject("DialogCanvas", typeof(RectTransform));
         canvas.transform.SetParent(room, false);
         canvas.AddComponent<Canvas>();
-        var window = Ui("Dialog", canvas.transform);
+        var window = UiNode("Dialog", canvas.transform).gameObject;
         window.AddComponent<Animator>();
         window.AddComponent<WindowClips>();
         var press = window.AddComponent<PressButton>();
         Set(press, "progressHighlights", new Image[0]);
-        var content = Ui("Content", window.transform);
-        var character = Ui("Character", content.transform);
+        var content = UiNode("Content", window.transform).gameObject;
+        var character = UiNode("Character", content.transform).gameObject;
         character.AddComponent<Image>().sprite = portrait;
-        var text = Ui("Text", content.transform);
+        var text = UiNode("Text", content.transform).gameObject;
         var mesh = text.AddComponent<TextMeshProUGUI>();
         text.AddComponent<TextAnimator_TMP>();
         var typewriter = text.AddComponent<TypewriterByCharacter>();
-        var next = Ui("Continue", content.transform);
+        var next = UiNode("Continue", content.transform).gameObject;
 
         var manager = window.AddComponent<DialogManager>();
         manager.TextMesh = mesh;
@@ -114,13 +114,6 @@ public static partial class GameScenes
         Set(manager, "CharSpriteObject", character);
         Set(manager, "ContinueObj", next);
         typewriter.onTextShowed.AddListener(manager.OnTextShowed);
-    }
-
-    private static GameObject Ui(string name, Transform parent)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go;
     }
 
     /// <summary>A window's animation clips, as its animator would play them: the show clip ends with the message
