@@ -379,12 +379,7 @@ public class BossesTests : RoomTest
     {
         var cactus = MonsterPrefab<ExplosiveCactusBehaviour>("Cactus", unit =>
         {
-            var around = unit.AddComponent<AroundAttacker>();
-            Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
-            Set(around, "_attackGroup", Group.Enemy);
-            unit.AddComponent<MaxHpCondition>();
-            unit.AddComponent<Monster_UUID>();
-            Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
+            CactusParts(unit);
         });
         var cactusPreview = Host.CreatePrefab("CactusPreview");
         GameObject juk = null;

@@ -185,12 +185,7 @@ public class MonsterShootersTests : RoomTest
         Stander<TBehaviour>(typeof(TBehaviour).Name, room, cell, unit =>
         {
             Set(unit.GetComponent<Health>(), "_maxHealth", 5);
-            var around = unit.AddComponent<AroundAttacker>();
-            Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
-            Set(around, "_attackGroup", Group.Enemy);
-            unit.AddComponent<MaxHpCondition>();
-            unit.AddComponent<Monster_UUID>();
-            Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
+            CactusParts(unit);
         });
 
     [Fact]

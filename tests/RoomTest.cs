@@ -5,6 +5,8 @@ using LordAmbermaze.Attackers;
 using LordAmbermaze.Battle;
 using LordAmbermaze.BattleColliders;
 using LordAmbermaze.Behaviour;
+using LordAmbermaze.Behaviour.BehaviourAttackTarget;
+using LordAmbermaze.Behaviour.BehaviourConditions;
 using LordAmbermaze.Core;
 using LordAmbermaze.DamageHandler;
 using LordAmbermaze.Effects;
@@ -156,5 +158,16 @@ public abstract class RoomTest : EngineTest, System.IDisposable
         body.AddComponent<BoxCollider2D>().isTrigger = true;
         body.AddComponent<BattleCollider>();
         return FillUnit<TBehaviour>(prefab, parts);
+    }
+
+    /// <summary>What makes a unit an explosive cactus: the blast on the four cells around it, woken by a hit.</summary>
+    protected static void CactusParts(GameObject unit)
+    {
+        var around = unit.AddComponent<AroundAttacker>();
+        Set(around, "_fireDirections", new[] { EMoveDirection.Left, EMoveDirection.Right, EMoveDirection.Up, EMoveDirection.Down });
+        Set(around, "_attackGroup", Group.Enemy);
+        unit.AddComponent<MaxHpCondition>();
+        unit.AddComponent<Monster_UUID>();
+        Set(unit.AddComponent<AttackTarget>(), "_colliderTransform", unit.transform.Find("BattleCollider"));
     }
 }
