@@ -37,16 +37,6 @@ public class CombatHitTests : EngineTest, IDisposable
         Assert.True(_exceptions.Count == 0, string.Join("\n", _exceptions));
     }
 
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static void Set(object target, string field, object value)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var type = target.GetType();
-        while (type.GetField(field, flags) == null)
-            type = type.BaseType;
-        type.GetField(field, flags).SetValue(target, value);
-    }
-
     private static GameObject Child(string name, Transform parent, Vector2Int? cell = null, string tag = null)
     {
         var go = new GameObject(name);

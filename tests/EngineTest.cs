@@ -56,4 +56,19 @@ public abstract class EngineTest : IDisposable
         go.SetActive(false);
         return go;
     }
+
+    /// <summary>Sets a serialized field as the scene file would.</summary>
+    protected static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, field);
+    }
 }

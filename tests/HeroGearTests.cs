@@ -69,15 +69,6 @@ public class HeroGearTests : EngineTest, IDisposable
     private static StatueConfig Statue(int id, EffectConfig effect, bool needFind = false) =>
         Asset<StatueConfig>(c => (c.Id, c.PassiveEffect, c.NeedFind) = (id, effect, needFind));
 
-    private static void Set(object target, string field, object value)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var type = target.GetType();
-        while (type.GetField(field, flags) == null)
-            type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-        type.GetField(field, flags).SetValue(target, value);
-    }
-
     /// <summary>A scene object filled before it wakes; kept over room restarts when asked.</summary>
     private static T Scene<T>(bool keep, params (string field, object value)[] fields) where T : Component
     {

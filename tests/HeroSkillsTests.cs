@@ -44,8 +44,6 @@ public class HeroSkillsTests : EngineTest, IDisposable
         Dispose();
     }
 
-    private static void Set(object target, string field, object value) => target.GetType().GetField(field, Any).SetValue(target, value);
-
     private static SkillConfig Config(int id, SkillType type, int mana = 0, int arrows = 0, int charges = 1, int cooldown = 0)
     {
         var config = ScriptableObject.CreateInstance<SkillConfig>();

@@ -299,11 +299,4 @@ public class RoomSystemsTests : EngineTest
         Host.Run(1f);
     }
 
-    private static void Set(object target, string field, object value)
-    {
-        var t = target.GetType();
-        while (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null)
-            t = t.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-        t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).SetValue(target, value);
-    }
 }

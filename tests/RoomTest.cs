@@ -104,20 +104,6 @@ public abstract class RoomTest : EngineTest, System.IDisposable
         return unit;
     }
 
-    protected static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
-    }
-
     /// <summary>The hero spends his turn standing, and the room plays its turn.</summary>
     protected static void HeroWaits()
     {
