@@ -35,6 +35,7 @@ public static partial class GameScenes
 
         var hearts = Inactive("Hearts", hud);
         Set(hearts.AddComponent<HpSystem>(), "_heartPrefab", Pip("Heart", typeof(HpHeart)));
+        Set(hearts.GetComponent<HpSystem>(), "_overHpHeartPrefab", Pip("OverHpHeart", typeof(HpHeart)));
         Set(hearts.GetComponent<HpSystem>(), "_heartsContainer", hearts.transform);
         hearts.SetActive(true);
 

@@ -93,7 +93,7 @@ public static class Program
                 Show(root.transform, "");
         }
         if (UnityEngine.Object.FindObjectOfType<LordAmbermaze.Player.MainCharacter>() != null)
-            Console.WriteLine($"hero hp {LordAmbermaze.Player.PlayerState.CurrentHp} mana {LordAmbermaze.Player.PlayerState.CurrentMana} arrows {LordAmbermaze.Player.PlayerState.CurrentArrows} gold {LordAmbermaze.Depot.Storage.Instance.get(StorageType.Coins, ResType.Gold)}");
+            Console.WriteLine($"hero hp {LordAmbermaze.Player.PlayerState.CurrentHp} mana {LordAmbermaze.Player.PlayerState.CurrentMana} arrows {LordAmbermaze.Player.PlayerState.CurrentArrows} gold {LordAmbermaze.Depot.Storage.Instance.get(StorageType.Coins, ResType.Gold)} over {LordAmbermaze.Player.PlayerState.OverHp}");
         Console.WriteLine("scene DontDestroyOnLoad");
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.scene.name == "DontDestroyOnLoad"))
             Show(t, "");

@@ -161,7 +161,10 @@ namespace LordAmbermaze.Player
                 return;
             }
 
-            PlayerState.CurrentHp -= damage.Amount;
+            // Over-hp (the temporary hearts) takes the hit first; the rest comes off the hp.
+            float overHpDamage = Mathf.Min(PlayerState.OverHp, damage.Amount);
+            PlayerState.AddOverHp(-overHpDamage);
+            PlayerState.CurrentHp -= damage.Amount - overHpDamage;
             Stat.PlayerDamaged();
             EventManager.TriggerEvent(EventList.PlayerDamaged);
 
@@ -171,7 +174,7 @@ namespace LordAmbermaze.Player
             }
             else if (_damageHandler is IPlayerDamageHandler playerDamageHandler)
             {
-                playerDamageHandler.GetHit(HpType.main);
+                playerDamageHandler.GetHit(overHpDamage > 0 ? HpType.blue_heart : HpType.main);
             }
             else
             {

@@ -46,6 +46,8 @@ namespace LordAmbermaze.Player
 
         public static bool FullHp => CurrentHp >= MaxHp;
 
+        public static float OverHp => Data.OverHp;
+
         public static int CurrentMana
         {
             get => Data.CurMana;

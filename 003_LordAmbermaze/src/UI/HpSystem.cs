@@ -7,9 +7,13 @@ namespace LordAmbermaze.UI {
         GameObject _heartPrefab;
 
         [SerializeField]
+        GameObject _overHpHeartPrefab;
+
+        [SerializeField]
         Transform _heartsContainer;
 
         private readonly List<HpHeart> _hearts = new List<HpHeart>();
+        private readonly List<HpHeart> _overHpHearts = new List<HpHeart>();
 
         private void OnEnable() {
             Player.PlayerState.OnHpChange += UpdateHearts;
@@ -41,6 +45,16 @@ namespace LordAmbermaze.UI {
 
                 _hearts[i].SetActive(curHp > i);
                 _hearts[i].SetAmount(amount);
+            }
+
+            // The over-hp hearts follow the hp hearts, one more for each started point of over-hp.
+            var overHp = Player.PlayerState.OverHp;
+            while (_overHpHearts.Count < overHp) {
+                _overHpHearts.Add(Instantiate(_overHpHeartPrefab, _heartsContainer).GetComponent<HpHeart>());
+            }
+            for (int i = 0; i < _overHpHearts.Count; i++) {
+                _overHpHearts[i].SetActive(overHp > i);
+                _overHpHearts[i].SetAmount(Mathf.Clamp01(overHp - i));
             }
         }
     }
