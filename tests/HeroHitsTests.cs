@@ -40,4 +40,17 @@ public class HeroHitsTests : RoomTest
         Assert.Equal((3f, 0f, true), (PlayerState.CurrentHp, PlayerState.OverHp, blue.isPlaying));
         Assert.Equal(new[] { "1", "1", "1", "off" }, Hearts());
     }
+
+    [Fact]
+    public void TheShieldSkillBlocksTheMonstersHit()
+    {
+        var hero = StartLevel();
+        HeroWaits();
+        HeroWaits();
+        Host.Press("Skill2");
+        Settle();
+        HeroWaits();
+        Assert.Equal((3f, 1), (PlayerState.CurrentHp, PlayerState.CurrentMana));
+        Assert.True(hero.transform.Find("ShieldEffect").GetComponent<Animator>().IsTriggerSet("show"));
+    }
 }

@@ -31,6 +31,7 @@ namespace LordAmbermaze.BattleColliders
         IProtection _protection;
         ResistanceManager _resistanceManager;
         CharacterDebuffManager _characterDebuffManager;
+        IDamageHandler _damageHandler;
         Core.Group _group;
 
         public bool IsInvincible() => _resistanceManager.Have(ShieldType.TurnsFullResistance);
@@ -70,6 +71,7 @@ namespace LordAmbermaze.BattleColliders
             // Needs a parent transform, since the debuff manager is looked up among the parent's
             // children.
             _characterDebuffManager = transform.parent.GetComponentInChildren<CharacterDebuffManager>();
+            _damageHandler = transform.parent.GetComponentInChildren<IDamageHandler>();
         }
 
         public IMoveConnector GetMoveable() => _battleUnitConnector;
@@ -106,8 +108,12 @@ namespace LordAmbermaze.BattleColliders
             if (IsFriendlyFire(damageDetails)) return;
             if (IsNotTarget(damageDetails)) return;
             // Resistances run before debuffs, so a fully absorbed hit never triggers debuff
-            // reactions.
-            if (_resistanceManager.OnGetHit(ref damageDetails)) return;
+            // reactions; the unit shows the block instead of the hit.
+            if (_resistanceManager.OnGetHit(ref damageDetails))
+            {
+                _damageHandler?.Block();
+                return;
+            }
             _characterDebuffManager?.OnGetHit(ref damageDetails);
             if (_ignoreCritDamage)
             {
