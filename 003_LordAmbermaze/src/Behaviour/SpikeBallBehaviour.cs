@@ -64,7 +64,10 @@ namespace LordAmbermaze.Behaviour {
                 return true;
             }
             
-            Attack();
+            if (CouldAttack())
+            {
+                Attack();
+            }
             return false;
         }
 

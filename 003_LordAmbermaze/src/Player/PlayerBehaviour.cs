@@ -119,8 +119,8 @@ namespace LordAmbermaze.Player
         }
 
         /// <summary>
-        /// Input is held while the game is paused, a window, dialog or cutscene is open, the hero
-        /// is moved by a script or a skill is being aimed or played.
+        /// Input is held while the game is paused, a window, dialog, pop-up or cutscene is open, the
+        /// camera blends, the hero is moved by a script or a skill is being aimed or played.
         /// </summary>
         protected virtual bool IsBlocked()
         {
@@ -137,6 +137,9 @@ namespace LordAmbermaze.Player
                 || CommonBlocker.IsBlocked(CommonBlocks.All)
                 || CommonBlocker.IsBlocked(CommonBlocks.ChangeActiveFloor)
                 || CommonBlocker.IsBlocked(CommonBlocks.CatalogOpened)
+                || CommonBlocker.IsBlocked(CommonBlocks.Cutscene)
+                || CommonBlocker.IsBlocked(CommonBlocks.InputUI)
+                || CommonBlocker.IsBlocked(CommonBlocks.CamBlend)
                 || _blocker.IsBlocked(Blocks.Movement)
                 || _blocker.IsBlocked(Blocks.Input)
                 || _blocker.IsBlocked(Blocks.Skill)

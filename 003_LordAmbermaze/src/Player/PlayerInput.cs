@@ -30,14 +30,15 @@ namespace LordAmbermaze.Player
         public event Action SkillUsed;
 
         /// <summary>
-        /// Pause, windows, dialogs, cutscenes and scripted moves hold the hero's input; the blocks
-        /// the skills themselves take are not among them.
+        /// Pause, windows, dialogs, pop-ups, cutscenes, camera blends and scripted moves hold the
+        /// hero's input; the blocks the skills themselves take are not among them.
         /// </summary>
         private static readonly CommonBlocks[] WindowCommonBlocks =
         {
             CommonBlocks.Pause, CommonBlocks.Player, CommonBlocks.InGameInput, CommonBlocks.Main,
             CommonBlocks.ScriptedMove, CommonBlocks.Transition, CommonBlocks.SCREEN, CommonBlocks.Stop,
-            CommonBlocks.ChangeActiveFloor, CommonBlocks.CatalogOpened, CommonBlocks.Tutor, CommonBlocks.Map
+            CommonBlocks.ChangeActiveFloor, CommonBlocks.CatalogOpened, CommonBlocks.Tutor, CommonBlocks.Map,
+            CommonBlocks.Cutscene, CommonBlocks.InputUI, CommonBlocks.CamBlend
         };
         private static readonly Blocks[] WindowBlocks =
         {

@@ -184,9 +184,7 @@ namespace WELSANIA.Core
         Ambush,
         BasePaused,
         BigChest,
-        BlockedByPause,
         Boss,
-        BussyByCutscene,
         BussyByManyTutors,
         CamBlend,
         CatalogOpened,
@@ -234,6 +232,8 @@ namespace WELSANIA.Core
         UI,
         CutScene = Cutscene,
         cutscene = Cutscene,
+        BussyByCutscene = Cutscene,
+        BlockedByPause = BasePaused,
     }
 
 

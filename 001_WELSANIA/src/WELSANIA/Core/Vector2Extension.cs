@@ -31,12 +31,14 @@ namespace WELSANIA.Core
                 { EMoveDirection.Right, -90f },
                 { EMoveDirection.Up, 0f },
                 { EMoveDirection.Down, 0f },
+                { EMoveDirection.Clockwise, -90f },
+                { EMoveDirection.Counterclockwise, 90f },
             };
         }
 
         /// <summary>
-        /// Left and Right turn the vector by 90 degrees; Up and Down leave it unchanged. Rounding
-        /// removes float error, e.g. (1, 0) turned Left gives (0, 1).
+        /// Left and Right, like Counterclockwise and Clockwise, turn the vector by 90 degrees; Up and
+        /// Down leave it unchanged. Rounding removes float error, e.g. (1, 0) turned Left gives (0, 1).
         /// </summary>
         public static Vector2 RotateInt(this Vector2 v, EMoveDirection direction)
         {
