@@ -6,6 +6,7 @@ using System.Linq;
 using LordAmbermaze;
 using LordAmbermaze.Core;
 using LordAmbermaze.Level;
+using LordAmbermaze.Player.Skills;
 using LordAmbermaze.UI;
 using LordAmbermaze.UI.Armors;
 using LordAmbermaze.UI.Indicators;
@@ -68,7 +69,8 @@ public static partial class GameScenes
         StatuesShop(canvas);
     }
 
-    /// <summary>The skill shop the merchant opens: the skills' cards by kind, their buttons, and the confirm card with its monolog.</summary>
+    /// <summary>The skill shop the merchant opens: the skills' cards by kind, their buttons, the confirm card with its monolog, and the
+    /// hero's slots by kind.</summary>
     private static void SkillsShop(Transform canvas)
     {
         var shop = UiNode("SkillsShop", canvas).gameObject;
@@ -86,7 +88,7 @@ public static partial class GameScenes
         var skills = shop.AddComponent<SkillsSetup2>();
         Set(skills, "_skillPrefab", card);
         Set(skills, "_skillButtonsPrefab", SkillButtons(Host.CreatePrefab("SkillButtons").AddComponent<RectTransform>()));
-        Set(skills, "_slotsGroup", new SkillSlotGroup[0]);
+        Set(skills, "_slotsGroup", SlotGroups(UiNode("Slots", shop.transform)));
         foreach (var (field, name) in new[] { ("_swordSection", "Sword"), ("_bowSection", "Bow"), ("_commonSection", "Common"), ("butonTransform", "Buttons") })
             Set(skills, field, UiNode(name, shop.transform));
         Set(skills, "approveObjs", new[] { approveObj });
@@ -96,6 +98,32 @@ public static partial class GameScenes
         Set(skills, "monologText", UiNode("Monolog", shop.transform).gameObject.AddComponent<TextMeshProUGUI>());
         shop.SetActive(true);
     }
+
+    /// <summary>The hero's skill slots by kind (the slot ids of SkillSlotsManager), each showing its skill's image; a kind's group
+    /// lights while one of its cards is selected.</summary>
+    private static SkillSlotGroup[] SlotGroups(Transform parent) => new[]
+    {
+        (SkillType.Sword, new[] { 0 }),
+        (SkillType.Bow, new[] { 1 }),
+        (SkillType.Common, new[] { 2, 3, 4 }),
+    }.Select(kind =>
+    {
+        var group = UiNode(kind.Item1.ToString(), parent).gameObject;
+        var lit = UiNode("Selected", group.transform).gameObject;
+        lit.SetActive(false);
+        var selection = group.AddComponent<SelectionMultiActive>();
+        Set(selection, "_gameObjs", new[] { lit });
+        return new SkillSlotGroup { SkillType = kind.Item1, selection = selection, SkillSlots = kind.Item2.Select(id =>
+        {
+            var slot = UiNode("Slot" + id, group.transform).gameObject.AddComponent<SkillSlotSetupUI>();
+            slot.SkillType = kind.Item1;
+            Set(slot, "_slotId", id);
+            var image = UiNode("Image", slot.transform).gameObject.AddComponent<Image>();
+            image.gameObject.SetActive(false);
+            Set(slot, "_image", image);
+            return slot;
+        }).ToArray() };
+    }).ToArray();
 
     /// <summary>A durability bar: its fill, a critical colour at one use left, and a delimiter between uses.</summary>
     public static void DurabilityBar(Transform parent)
@@ -269,7 +297,7 @@ public static partial class GameScenes
         TabParts(mapWindow);
     }
 
-    /// <summary>The skills tab: the owned skills' cards by kind, each with its buttons and descriptions.</summary>
+    /// <summary>The skills tab: the skills' cards by kind (locked while not owned), each with its buttons and descriptions.</summary>
     private static void SkillsTab(Transform window)
     {
         var tab = Tab("Skills", window);

@@ -86,7 +86,7 @@ public class ScreensHudTests : EngineTest, IDisposable
     private static Sprite Blank() => Sprite.Create(new Texture2D(8, 12), new Rect(0, 0, 8, 12), Vector2.one / 2f);
 
     /// <summary>The start's level: its managers, the HUD over the rooms and the room with the hero and its skill kit.</summary>
-    private static GameObject LoadRoom()
+    internal static GameObject LoadRoom()
     {
         Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
         GameScenes.Register();
@@ -295,7 +295,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         return asset;
     }
 
-    private static void Press(string action)
+    internal static void Press(string action)
     {
         Host.Press(action);
         Settle();
@@ -335,11 +335,11 @@ public class ScreensHudTests : EngineTest, IDisposable
         Press("TabRight");
         Assert.True(mapTab.GetBool("show"));
         Assert.Equal((true, false), (On(mapTab, "PortalHint"), On(mapTab, "ChestHint")));
-        // The skills tab: the owned skills' cards by kind, each showing its skill.
+        // The skills tab: the skills' cards by kind (the lightning the shop sells among the common ones), each showing its skill.
         Press("TabRight");
         var skills = Tab("Skills");
         Assert.True(skills.GetBool("show") && !mapTab.GetBool("show"));
-        Assert.Equal((1, 1, 2), (skills.transform.Find("Sword").childCount, skills.transform.Find("Bow").childCount, skills.transform.Find("Common").childCount));
+        Assert.Equal((1, 1, 3), (skills.transform.Find("Sword").childCount, skills.transform.Find("Bow").childCount, skills.transform.Find("Common").childCount));
         var wide = skills.transform.Find("Sword").GetChild(0).Find("Card");
         Assert.Same(GameMaster.PlayerSystem.SkillsManager.GetSkill(16).Sprite, wide.GetComponent<Image>().sprite);
         Assert.True(On(wide, "Selected"));
