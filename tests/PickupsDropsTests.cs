@@ -308,11 +308,11 @@ public class PickupsDropsTests : RoomTest
         Press(Up);
         Assert.Equal((2, DropType.apple), (PlayerState.CurrentMana, Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room).Single().Type));
 
-        // Out through the gate into room 2 and back (the hero comes in on its first cell): the room recreates what lay in it.
+        // Out through the gate into room 2 and back (the hero comes in one cell inside the gate): the room recreates what lay in it.
         Press(Right, Right, Right);
         Host.Run(1f);
         Assert.True(SceneManager.GetSceneByName("Room2").isLoaded && Lying("apple").Count == 0);
-        Press(Up, Left, Left);
+        Press(Left);
         Host.Run(1f);
         Settle();
         Assert.Equal((0, new Vector2Int(5, 5)), (Lying("mana").Count, Lying("apple").Single()));
@@ -376,7 +376,7 @@ public class PickupsDropsTests : RoomTest
         Assert.Equal((new Vector2Int(3, 3), 2), (Cell(GameObject.Find("Room/Hero")), Lying("bronze").Count));
         Press(Right, Right, Right);
         Host.Run(1f);
-        Press(Up, Left, Left);
+        Press(Left);
         Host.Run(1f);
         Settle();
         Assert.Equal((false, 2f), (GameObject.Find("Room/Chest").GetComponent<Chest>().Available, Gold));

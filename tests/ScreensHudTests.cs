@@ -792,16 +792,22 @@ public class ScreensHudTests : EngineTest, IDisposable
         (float, float) MiniMap() => ((float)Math.Round(miniMap.localPosition.x - level.MiniMapStartPos.x, 2), (float)Math.Round(miniMap.localPosition.y - level.MiniMapStartPos.y, 2));
         Assert.Equal((0f, 0f), MiniMap());
 
-        // Room 2 at grid (1, 0): the map moves a room step left; the hero stands on its checkpoint portal.
-        LevelManager.Instance.InstantTeleport(Vector2Int.right);
+        // Room 1's right gate saves as the hero leaves through it (Up, Right six times): the game's checkpoint saver
+        // completes room 1. Room 2 at grid (1, 0): the map moves a room step left; Right, Down takes the hero onto its
+        // checkpoint portal, which completes room 2.
+        Set(GameObject.Find("Room/RightGate").GetComponent<LordAmbermaze.ScenesManagement.PortalWithCutscene>(), "_autoSave", true);
+        foreach (var axis in new[] { "MoveVertical+" }.Concat(Enumerable.Repeat("MoveHorizontal+", 6)))
+            Press(axis);
         Host.Run(1f);
         Assert.Equal((-147.05f, 0f), MiniMap());
-        Storage.Instance.Assign(StorageType.Save, "biom-0level-0-pos-(0, 0)-complete", 1);
+        Press("MoveHorizontal+");
+        Press("MoveVertical-");
+        Host.Run(1f);
         Press("Map");
         Host.Run(0.5f);
-        // The mini-map slides away; the list shows room 1 (completed), not room 2.
+        // The mini-map slides away; the list shows both completed rooms.
         Assert.Equal(1055f, slide.localPosition.x, 1);
-        Assert.Equal((true, true, false), (panel.gameObject.activeSelf, panel.GetChild(0).gameObject.activeSelf, panel.GetChild(1).gameObject.activeSelf));
+        Assert.Equal((true, true, true), (panel.gameObject.activeSelf, panel.GetChild(0).gameObject.activeSelf, panel.GetChild(1).gameObject.activeSelf));
 
         // Use picks room 1: the hero leaves by the portal, and arrives once the window is closed.
         Press("Use");

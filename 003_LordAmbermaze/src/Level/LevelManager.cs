@@ -5,6 +5,7 @@ using WELSANIA.Core.Depot;
 using LordAmbermaze.Core;
 using LordAmbermaze.Depot;
 using LordAmbermaze.Music;
+using LordAmbermaze.Player;
 using LordAmbermaze.Player.State;
 using LordAmbermaze.ScenesManagement;
 using LordAmbermaze.UI.Admin;
@@ -135,7 +136,10 @@ namespace LordAmbermaze.Level
             }
 
             EventManager.TriggerEvent(EventList.StartRoomTransition);
-            SwitchRoom(room);
+            // The walk out ends one cell on from the hero's cell, here given as a cell of the next room.
+            var walkEnd = GameMaster.MainCharacter.CurrentPos + delta - Vector2.Scale(room.Pos, GameMaster.ScenesDeltaPos);
+            GameMaster.SetMoveTransition(walkEnd.ToVector2Int(), delta);
+            SwitchRoom(room, PlaceHero);
         }
 
         public void InstantTeleport(Vector2Int pos)
@@ -147,7 +151,7 @@ namespace LordAmbermaze.Level
                 return;
             }
 
-            SwitchRoom(room);
+            SwitchRoom(room, GameMaster.LastTransitionType == SceneTransitionType.Cave ? PlaceHeroAtCave : null);
         }
 
         public void StartComics(string sceneName)
@@ -266,16 +270,40 @@ namespace LordAmbermaze.Level
         /// The full save keeps the room being left, so a death without a checkpoint return goes
         /// back there.
         /// </summary>
-        private void SwitchRoom(RoomData room)
+        private void SwitchRoom(RoomData room, Action onEntered)
         {
             Storage.Instance.Autosave();
             Storage.Instance.DeathBagOnSwitchRoom();
-            EnterRoom(room, null);
+            EnterRoom(room, onEntered);
+        }
+
+        /// <summary>
+        /// Puts the entering hero on the cell LastLocalPosition, one LastTransitionDirection step on:
+        /// after a gate, one cell inside the gate he came through.
+        /// </summary>
+        private static void PlaceHero()
+        {
+            var cell = (GameMaster.LastLocalPosition + GameMaster.LastTransitionDirection).ToInt2();
+            FindObjectOfType<MainCharacter>().transform.localPosition = cell.ToPosition();
+        }
+
+        /// <summary>
+        /// After a fall or rise the hero steps out of the room's cave whose id is exitToId; a room
+        /// without it keeps him at its own spawn.
+        /// </summary>
+        private static void PlaceHeroAtCave()
+        {
+            var cave = FindObjectsOfType<CavePortal>().FirstOrDefault(cell => cell.GetId == GameMaster.exitToId);
+            if (cave == null)
+                return;
+            GameMaster.SetTeleportTransition((cave.GetPos + cave.ExitDirection).ToVector2Int());
+            PlaceHero();
         }
 
         private void EnterRoom(RoomData room, Action onEntered)
         {
             _room = room;
+            new BaseReward(StorageType.Prefs, "P::" + RoomRewardStr).Claim();
             var pos = new Vector2(room.Pos.x, room.Pos.y);
             GameMaster.ScenePos = pos;
             Storage.Instance.SaveRoomPos(pos, CurLevel, CurBiom, room.SceneId);

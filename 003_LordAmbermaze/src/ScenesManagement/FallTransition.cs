@@ -39,7 +39,6 @@ namespace LordAmbermaze.ScenesManagement {
             _teleportPos = teleportPos;
             _teleportationProcess = true;
             GameMaster.LastTransitionType = SceneTransitionType.Cave;
-            GameMaster.SetTeleportTransition(teleportPos);
             CommonBlocker.Block(CommonBlocks.SceneTransition);
             EventManager.TriggerEvent(EventList.TeleportStart);
             EventManager.TriggerEvent(EventList.StartRoomTransition);

@@ -91,6 +91,17 @@ namespace LordAmbermaze.Player.State
             Save();
         }
 
+        /// <summary>
+        /// The hero walks in from a side: the walk out left him on localCell of the next room, and he
+        /// steps on in direction.
+        /// </summary>
+        public static void SetMoveTransition(Vector2Int localCell, Vector2 direction)
+        {
+            LastLocalPosition = localCell;
+            LastTransitionDirection = direction;
+            Save();
+        }
+
         public static void SetPrologueResultTime()
         {
             PrologueResultTime = LevelTimer.CurTime;

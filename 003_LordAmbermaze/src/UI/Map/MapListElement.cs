@@ -38,9 +38,10 @@ namespace LordAmbermaze.UI.Map
             _pos = _roomData.Pos;
             
             // The key combines the current biom, level and room position, so one room entry only
-            // matches its own save value; it counts as complete at 1 or more.
+            // matches its own save value; it counts as complete at 1 or more, once the room's
+            // checkpoint has saved (TeleportSaver's reward under the same key).
             var condition =
-                $"biom-{biom}level-{level}-pos-{_pos}-complete";
+                $"biom-{biom}level-{level}-pos-{_pos}_teleport";
 
             _openBaseCondition = new Condition(
                 StorageType.Save, condition, 1f,
