@@ -303,6 +303,7 @@ namespace LordAmbermaze.Level
         private void EnterRoom(RoomData room, Action onEntered)
         {
             _room = room;
+            // The room counts as opened on the map (UI/Map/Room reads this key).
             new BaseReward(StorageType.Prefs, "P::" + RoomRewardStr).Claim();
             var pos = new Vector2(room.Pos.x, room.Pos.y);
             GameMaster.ScenePos = pos;
