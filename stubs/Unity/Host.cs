@@ -42,8 +42,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>True when no coroutine, timer, scene load, destroy or tween with an end is waiting.</summary>
+        /// <summary>True when no Start, coroutine, timer, scene load, destroy or tween with an end is waiting.</summary>
         public static bool Idle => Coroutines.Count == 0 && Timers.Count == 0 && DestroyQueue.Count == 0 && !SceneManager.HasPending
+            && !Behaviours.Exists(mb => !mb.started && mb.awoken && Runs(mb))
             && (DG.Tweening.DOTween.PlayingTweens()?.TrueForAll(t => t.loops < 0) ?? true);
 
         /// <summary>Makes a prefab: an object outside every scene, never awake, for Instantiate to copy.</summary>
