@@ -1,6 +1,7 @@
 // The scenes the game loads, built in code from the game's own components (engine scenes are not shipped).
 // Inspector values are set here as a scene would hold them; art and sounds are blank.
 using System;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -21,16 +22,19 @@ public static class Scenes
         GameScenes.Register();
     }
 
-    /// <summary>The first scene: the trailer waits for Use or Jump and opens the main menu.</summary>
+    /// <summary>The first scene: the trailer waits for Use or Jump and opens the main menu. The achievements start here with
+    /// the config of Resources/Achievments.json (it stays for the game; the controller goes with the trailer).</summary>
     private static void Trailer()
     {
         Systems();
         new GameObject("Trailer").AddComponent<LordAmbermaze.Trailer>();
+        new GameObject("AchievmentsConf").AddComponent<AchievmentsConf>().asset = Resources.Load<TextAsset>("Achievments");
+        new GameObject("Achievments").AddComponent<AchievmentsController>();
     }
 
     private static readonly AudioMixer Mixer = new AudioMixer { name = "Master" };
 
-    /// <summary>The main menu: its settings menu (pages, sliders, localized labels), sound and music.</summary>
+    /// <summary>The main menu: its settings menu, its buttons with their intro, sound and music.</summary>
     private static void MainMenu()
     {
         Systems();
@@ -42,6 +46,28 @@ public static class Scenes
 
         var canvas = Ui("Canvas", null);
         canvas.gameObject.AddComponent<Canvas>();
+        var manager = SettingsMenu(canvas, true);
+
+        var open = Label(Ui("Menu/SettingsButton", canvas), "Settings").gameObject.AddComponent<Button>();
+        open.onClick.AddListener(manager.Activate);
+        var init = Ui("Menu", canvas).gameObject.AddComponent<LordAmbermaze.ScenesManagement.StartInitScene>();
+        var newGame = Label(Ui("Menu/NewGameButton", canvas), "NewGame").gameObject.AddComponent<Button>();
+        newGame.onClick.AddListener(() => LordAmbermaze.Depot.Storage.Instance.StartNew());
+        newGame.onClick.AddListener(init.Execute);
+        var proceed = Label(Ui("Menu/ContinueButton", canvas), "Continue").gameObject.AddComponent<Button>();
+        proceed.onClick.AddListener(init.Execute);
+        Ui("Version", canvas).gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<LordAmbermaze.Core.Version>();
+        // The intro slides the characters, the flag and the menu's buttons in.
+        var shower = init.gameObject.AddComponent<LordAmbermaze.MainMenuShower>();
+        Set(shower, "characters", Ui("Characters", canvas));
+        Set(shower, "flagTransform", Ui("Flag", canvas));
+        Set(shower, "menuItems", new[] { newGame, proceed, open }.Select(button => (RectTransform)button.transform).ToArray());
+    }
+
+    /// <summary>The settings menu (pages, sliders, localized labels) on the canvas. Outside the main menu it is the pause
+    /// menu: Exit opens it, and its Exit item asks through the confirmer to go back to the main menu.</summary>
+    internal static SettingsMenuManager2 SettingsMenu(Transform canvas, bool mainMenu)
+    {
         var menuGo = Ui("SettingsMenu", canvas);
         var manager = menuGo.gameObject.AddComponent<SettingsMenuManager2>();
         var mix = menuGo.gameObject.AddComponent<MixLevels>();
@@ -63,7 +89,7 @@ public static class Scenes
             Item(mainPage, 0, "Audio", () => manager.select_page((int)SettingsPages.audio)),
             Item(mainPage, 1, "Controls", () => manager.select_page((int)SettingsPages.controls)),
             Item(mainPage, 2, "Language", SoundScene.Languages()),
-            Item(mainPage, 3, "Exit", manager.exit),
+            Item(mainPage, 3, "Exit", mainMenu ? manager.exit : manager.OpenBackMenuCofirmer),
         };
         var musicItem = Item(audioPage, 0, "Music", null);
         var soundItem = Item(audioPage, 1, "Sounds", null);
@@ -84,7 +110,7 @@ public static class Scenes
         manager.items = mainPage.items;
         Set(manager, "settingsObj", settings.gameObject);
         Set(manager, "pages", new[] { mainPage, audioPage, controlsPage });
-        Set(manager, "_mainMenu", true);
+        Set(manager, "_mainMenu", mainMenu);
         Set(manager, "_changedObj", changed.gameObject);
         Set(manager, "_settingsTab", settingsTab.gameObject);
         Set(manager, "_controlsTab", controlsTab.gameObject);
@@ -98,16 +124,10 @@ public static class Scenes
         Set(mix, "musicSlider", musicSlider);
         Set(mix, "soundSlider", soundSlider);
         Set(scroll, "scrollRect", scrollRect);
-
-        var open = Label(Ui("Menu/SettingsButton", canvas), "Settings").gameObject.AddComponent<Button>();
-        open.onClick.AddListener(manager.Activate);
-        var init = Ui("Menu", canvas).gameObject.AddComponent<LordAmbermaze.ScenesManagement.StartInitScene>();
-        var newGame = Label(Ui("Menu/NewGameButton", canvas), "NewGame").gameObject.AddComponent<Button>();
-        newGame.onClick.AddListener(() => LordAmbermaze.Depot.Storage.Instance.StartNew());
-        newGame.onClick.AddListener(init.Execute);
-        var proceed = Label(Ui("Menu/ContinueButton", canvas), "Continue").gameObject.AddComponent<Button>();
-        proceed.onClick.AddListener(init.Execute);
-        Ui("Version", canvas).gameObject.AddComponent<TextMeshProUGUI>().gameObject.AddComponent<LordAmbermaze.Core.Version>();
+        var toMainMenu = new UnityEngine.Events.UnityEvent();
+        toMainMenu.AddListener(LordAmbermaze.ScenesManagement.ScenesManager.FinishGame);
+        Set(manager, "onGoToMainMenu", toMainMenu);
+        return manager;
     }
 
     /// <summary>What the game keeps across scenes: input, sounds, music player, localization preload.</summary>
@@ -126,12 +146,9 @@ public static class Scenes
         sounds.soundsGroup = Group("Sounds");
         sounds.soundsUiGroup = Group("SoundsUI");
         sounds.musicGroup = Group("Music");
-        sounds.sounds = new[]
-        {
-            new SoundEl { SoundType = SoundType.TicTac, Clip = Clip("tic_tac", 0.1f) },
-            new SoundEl { SoundType = SoundType.Shoot, Clip = Clip("shoot", 0.2f) },
-            new SoundEl { SoundType = SoundType.button_click, Clip = Clip("button_click", 0.1f) },
-        };
+        // A blank clip for every sound the game plays.
+        sounds.sounds = ((SoundType[])Enum.GetValues(typeof(SoundType))).Where(type => type != SoundType.none)
+            .Select(type => new SoundEl { SoundType = type, Clip = Clip(type.ToString(), 0.1f) }).ToArray();
         new GameObject("LevelMusicManager").AddComponent<LevelMusicManager>().musicGroup = Group("Music");
     }
 

@@ -1,5 +1,5 @@
-// The start's music and languages: the level's music, which the level manager has the level music starter play for the
-// level it starts, with its volume in the music volume table; and the settings menu's language switch with the font of
+// The start's music and languages: the level's music, which the level music controller plays for the rooms of the level,
+// with its volume in the music volume table; and the settings menu's language switch with the font of
 // each language. Inspector values are set here as a scene would hold them; art and sounds are blank.
 using System;
 using LordAmbermaze.Music;
@@ -9,20 +9,17 @@ using UnityEngine.Localization.Settings;
 
 public static class SoundScene
 {
-    /// <summary>Init: the music of biome 0, level 0, listed at 0.5 in the volume table, and a music player for a level
+    /// <summary>Init: the level music controller with the music of biome 0, level 0, listed at 0.5 in the volume table, and
+    /// the music of cave rooms (the rooms ask it for their music); and a music player for a level
     /// loaded on its own (the one the menu's systems keep wins; the copy removes itself).</summary>
     public static void LevelMusic()
     {
         new GameObject("LevelMusicManager").AddComponent<LevelMusicManager>();
         var clip = AudioClip.Create("level_0_music", 60 * 44100, 1, 44100, false);
-        var go = new GameObject("LevelMusic");
-        go.SetActive(false);
-        var starter = go.AddComponent<LevelMusicStarter>();
-        typeof(LevelMusicStarter).GetField("data", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .SetValue(starter, new[] { new LevelMusicData { BiomId = 0, LevelId = 0, SceneMusic = clip } });
-        starter.defaultMusic = clip;
-        go.AddComponent<MusicVolume>().elements = new[] { new VolumeElement { Clip = clip, Volume = 0.5f } };
-        go.SetActive(true);
+        var controller = new GameObject("LevelMusic").AddComponent<LevelMusicController>();
+        controller.locationConf = new[] { new LevelMusicData { BiomId = 0, LevelId = 0, SceneMusic = clip } };
+        controller.caveMusic = AudioClip.Create("cave_music", 60 * 44100, 1, 44100, false);
+        new GameObject("MusicVolume").AddComponent<MusicVolume>().elements = new[] { new VolumeElement { Clip = clip, Volume = 0.5f } };
     }
 
     /// <summary>The settings menu's Language item: fills the font table of the labels (one font a locale) and gives the

@@ -170,7 +170,6 @@ public class SoundTextAchievementsTests : EngineTest
         Assert.Equal(("level_0_music", 0.5f), Music());
 
         // A level of room 1 and cave room 100 beside it, whose rooms ask the level music controller for the common music.
-        var cave = Clip("cave_music");
         var room = new Func<int, int, LordAmbermaze.Level.RoomData>((id, x) => new LordAmbermaze.Level.RoomData { SceneId = id, Pos = new Vector2Int(x, 0), RoomsLinks = new RoomLink[0] });
         var level = ScriptableObject.CreateInstance<LevelConfig>();
         level.Data = new[] { room(1, 0), room(100, 1) };
@@ -184,10 +183,6 @@ public class SoundTextAchievementsTests : EngineTest
             Set(Set(new GameObject("LevelManager").AddComponent<LevelManager>(), "_gameBiomsConfig", bioms), "_scenesManager", scenes);
             new GameObject("Starter", typeof(LevelStarter), typeof(GameplayLoader));
             SoundScene.LevelMusic();
-            var controller = Inactive("LevelMusicController").AddComponent<LevelMusicController>();
-            controller.locationConf = new[] { new LevelMusicData { SceneMusic = Object.FindObjectOfType<LevelMusicStarter>().defaultMusic } };
-            controller.caveMusic = cave;
-            controller.gameObject.SetActive(true);
         });
         Host.RegisterScene("Room1", () => MusicRoom(1));
         Host.RegisterScene("Room100", () => MusicRoom(100));
@@ -263,7 +258,6 @@ public class SoundTextAchievementsTests : EngineTest
         var logs = new List<string>();
         Application.logMessageReceived += Log;
         void Log(string text, string trace, LogType type) => logs.Add(text);
-        AdminSettings.HAVE_ACHIEVMENTS = true;
         try
         {
             StartLevel();
@@ -291,7 +285,6 @@ public class SoundTextAchievementsTests : EngineTest
         }
         finally
         {
-            AdminSettings.HAVE_ACHIEVMENTS = false;
             Application.logMessageReceived -= Log;
         }
     }

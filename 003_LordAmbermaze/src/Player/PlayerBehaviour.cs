@@ -125,6 +125,7 @@ namespace LordAmbermaze.Player
         protected virtual bool IsBlocked()
         {
             return CommonBlocker.IsBlocked(CommonBlocks.Pause)
+                || CommonBlocker.IsBlocked(CommonBlocks.CommonBlocker)
                 || CommonBlocker.IsBlocked(CommonBlocks.Player)
                 || CommonBlocker.IsBlocked(CommonBlocks.HeroMove)
                 || CommonBlocker.IsBlocked(CommonBlocks.InGameInput)

@@ -35,7 +35,7 @@ namespace LordAmbermaze.Player
         /// </summary>
         private static readonly CommonBlocks[] WindowCommonBlocks =
         {
-            CommonBlocks.Pause, CommonBlocks.Player, CommonBlocks.InGameInput, CommonBlocks.Main,
+            CommonBlocks.Pause, CommonBlocks.CommonBlocker, CommonBlocks.Player, CommonBlocks.InGameInput, CommonBlocks.Main,
             CommonBlocks.ScriptedMove, CommonBlocks.Transition, CommonBlocks.SCREEN, CommonBlocks.Stop,
             CommonBlocks.ChangeActiveFloor, CommonBlocks.CatalogOpened, CommonBlocks.Tutor, CommonBlocks.Map
         };

@@ -8,7 +8,7 @@ namespace LordAmbermaze.UI.Admin
     {
         public static bool IS_DEMO = false;
         public static bool IS_FOR_TESTERS = false;
-        public static bool HAVE_ACHIEVMENTS = false;
+        public static bool HAVE_ACHIEVMENTS = true;
         public static bool IsPrologue = false;
 
         /// <summary>

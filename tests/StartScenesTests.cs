@@ -1,0 +1,49 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using WELSANIA.Core;
+using Xunit;
+
+public class StartScenesTests : EngineTest
+{
+    private static void Press(string action)
+    {
+        Host.Press(action);
+        Settle();
+    }
+
+    private static bool Shown(string path) => GameObject.Find(path) != null;
+
+    [Fact]
+    public void ExitInARoomPausesTheGameAndTheConfirmerGoesBackToTheMainMenu()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("Main menu");
+        Settle();
+        GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<Button>().onClick.Invoke();
+        Settle();
+        const string settings = "Canvas/SettingsMenu/Settings";
+        Assert.False(Shown(settings));
+
+        Press("Exit");
+        Assert.True(Shown(settings + "/Main/Audio/Selection"));
+        Assert.Equal(0f, Time.timeScale);
+        // The hero holds while the menu is open; Up goes round to the menu's last item.
+        Press("MoveHorizontal+");
+        Press("MoveVertical+");
+        Assert.Equal(new Vector2Int(2, 2), ((Vector2)GameObject.Find("Room/Hero").transform.position).ToVector2Int());
+        Assert.True(Shown(settings + "/Main/Exit/Selection"));
+        Press("Use");
+        Assert.True(Shown(settings + "/Confirmer"));
+        Press("Back");
+        Assert.False(Shown(settings + "/Confirmer"));
+        Assert.True(Shown(settings + "/Main"));
+
+        Press("Use");
+        Press("Use");
+        Assert.True(SceneManager.GetSceneByName("Main menu").isLoaded);
+        Assert.False(SceneManager.GetSceneByName("Room1").isLoaded);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.CommonBlocker));
+    }
+}
