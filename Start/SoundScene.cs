@@ -9,8 +9,8 @@ using UnityEngine.Localization.Settings;
 
 public static class SoundScene
 {
-    /// <summary>Init: the level music controller with the music of biome 0, level 0, listed at 0.5 in the volume table, and
-    /// the music of cave rooms (the rooms ask it for their music); and a music player for a level
+    /// <summary>Init: the level music controller, which the rooms ask for their music: that of biome 0, level 0 (listed at 0.5
+    /// in the volume table), or the cave music in a cave room; and a music player for a level
     /// loaded on its own (the one the menu's systems keep wins; the copy removes itself).</summary>
     public static void LevelMusic()
     {
