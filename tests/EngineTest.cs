@@ -49,6 +49,26 @@ public abstract class EngineTest : IDisposable
             Host.Frame();
     }
 
+    /// <summary>Presses each action for one frame and settles, as the start's `press` does.</summary>
+    protected static void Press(params string[] actions)
+    {
+        foreach (var action in actions)
+        {
+            Host.Press(action);
+            Settle();
+        }
+    }
+
+    /// <summary>The start's level: its managers, the HUD over the rooms and room 1 with the hero and its skill kit.</summary>
+    protected static GameObject LoadRoom()
+    {
+        UnityEngine.Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        GameScenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Init");
+        Host.Run(1f);
+        return GameObject.Find("Hero");
+    }
+
     /// <summary>An inactive object to fill in before it wakes, as a scene holds it.</summary>
     protected static GameObject Inactive(string name)
     {

@@ -84,16 +84,6 @@ public class HeroGearTests : EngineTest, IDisposable
 
     private static T Scene<T>(string field, object value) where T : Component => Scene<T>(false, (field, value));
 
-    /// <summary>The start's level: its managers, then its room with the hero at (1.5, 1.5).</summary>
-    private static GameObject LoadRoom()
-    {
-        new GameObject("Input").AddComponent<Rewired.InputManager>();
-        GameScenes.Register();
-        SceneManager.LoadScene("Init");
-        Host.Run(1f);
-        return GameObject.Find("Hero");
-    }
-
     private static void Step(GameObject hero) // its own step, without a turn of the monsters
     {
         hero.GetComponent<MainCharacter>().Move(Vector2.right);

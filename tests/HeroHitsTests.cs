@@ -10,41 +10,28 @@ using Xunit;
 /// shield stops shows the block.</summary>
 public class HeroHitsTests : RoomTest
 {
-    /// <summary>The start's level: its managers, the HUD and room 1 with the hero at (2, 2) and the monster at (4, 3).</summary>
-    private static GameObject StartLevel()
-    {
-        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
-        GameScenes.Register();
-        SceneManager.LoadScene("Init");
-        Host.Run(1f);
-        return GameObject.Find("Room/Hero");
-    }
-
-    private static string[] Hearts() => GameObject.Find("Canvas/HUD/Hearts").GetComponentsInChildren<Image>()
-        .Select(i => i.enabled ? i.fillAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) : "off").ToArray();
-
     [Fact]
     public void TheMonstersHitTakesTheTemporaryHeartBeforeHp()
     {
-        var hero = StartLevel();
+        var hero = LoadRoom();
         var blue = hero.AddComponent<ParticleSystem>();
         Set(hero.GetComponent<PlayerDamageHandler>(), "_blueParticle", blue);
         // The shelf's temporary heart: a fourth heart after the three.
         PlayerState.AddOverHp(1);
-        Assert.Equal(new[] { "1", "1", "1", "1" }, Hearts());
+        Assert.Equal(new[] { "1", "1", "1", "1" }, ScreensHudTests.Pips("Hearts"));
 
         // The monster comes up to the standing hero and strikes.
         HeroWaits();
         HeroWaits();
         HeroWaits();
         Assert.Equal((3f, 0f, true), (PlayerState.CurrentHp, PlayerState.OverHp, blue.isPlaying));
-        Assert.Equal(new[] { "1", "1", "1", "off" }, Hearts());
+        Assert.Equal(new[] { "1", "1", "1", "off" }, ScreensHudTests.Pips("Hearts"));
     }
 
     [Fact]
     public void TheShieldSkillBlocksTheMonstersHit()
     {
-        var hero = StartLevel();
+        var hero = LoadRoom();
         HeroWaits();
         HeroWaits();
         Host.Press("Skill2");

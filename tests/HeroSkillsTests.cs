@@ -109,7 +109,7 @@ public class HeroSkillsTests : EngineTest, IDisposable
             Host.Frame();
     }
 
-    private static void Press(params string[] actions)
+    private new static void Press(params string[] actions)
     {
         foreach (var action in actions)
         {

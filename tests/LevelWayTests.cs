@@ -13,15 +13,6 @@ public class LevelWayTests : RoomTest
 {
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+";
 
-    private static void Press(params string[] axes)
-    {
-        foreach (var axis in axes)
-        {
-            Host.Press(axis);
-            Settle();
-        }
-    }
-
     /// <summary>The start's level, in room 1; roomExtra adds to room 2 as it loads.</summary>
     private static void StartLevel(System.Action<Transform> roomExtra = null)
     {

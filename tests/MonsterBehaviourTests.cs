@@ -25,12 +25,6 @@ public class MonsterBehaviourTests : RoomTest
 {
     private const string Right = "MoveHorizontal+", Up = "MoveVertical+", Down = "MoveVertical-";
 
-    private static void Press(string axis)
-    {
-        Host.Press(axis);
-        Settle();
-    }
-
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
 
     /// <summary>The room as GameScenes.Room builds it: root with the turns, the tile map and the way finder, a wall

@@ -42,15 +42,6 @@ public class PickupsDropsTests : RoomTest
     private static float Gold => Storage.Instance.get(StorageType.Coins, ResType.Gold);
     private static PlayerSystem Hero => GameMaster.PlayerSystem;
 
-    private static void Press(params string[] axes)
-    {
-        foreach (var axis in axes)
-        {
-            Host.Press(axis);
-            Settle();
-        }
-    }
-
     private static Vector2 At(int x, int y) => new Vector2Int(x, y).ToPosition();
 
     /// <summary>The pickups of one drop type lying in the room, by cell.</summary>
@@ -82,10 +73,7 @@ public class PickupsDropsTests : RoomTest
     /// <summary>The start's level: its managers in "Init" and "Gameplay", and room 1 with the hero at (2, 2).</summary>
     private static void StartLevel()
     {
-        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
-        GameScenes.Register();
-        SceneManager.LoadScene("Init");
-        Host.Run(1f);
+        LoadRoom();
         Settle();
     }
 

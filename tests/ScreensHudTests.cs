@@ -85,18 +85,8 @@ public class ScreensHudTests : EngineTest, IDisposable
 
     private static Sprite Blank() => Sprite.Create(new Texture2D(8, 12), new Rect(0, 0, 8, 12), Vector2.one / 2f);
 
-    /// <summary>The start's level: its managers, the HUD over the rooms and the room with the hero and its skill kit.</summary>
-    internal static GameObject LoadRoom()
-    {
-        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
-        GameScenes.Register();
-        SceneManager.LoadScene("Init");
-        Host.Run(1f);
-        return GameObject.Find("Hero");
-    }
-
     /// <summary>How the HUD draws each heart or pip under a row: "1" full, a fill, or "off".</summary>
-    private static string[] Pips(string row) => GameObject.Find("Canvas/HUD/" + row).GetComponentsInChildren<Image>()
+    internal static string[] Pips(string row) => GameObject.Find("Canvas/HUD/" + row).GetComponentsInChildren<Image>()
         .Select(i => i.enabled ? i.fillAmount.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : "off").ToArray();
 
     private static string HudText(string path) => GameObject.Find("Canvas/HUD/" + path).GetComponent<TMP_Text>().text;
@@ -293,12 +283,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         var asset = ScriptableObject.CreateInstance<T>();
         fill(asset);
         return asset;
-    }
-
-    internal static void Press(string action)
-    {
-        Host.Press(action);
-        Settle();
     }
 
     [Fact]

@@ -55,12 +55,6 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
 
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
 
-    private static void Press(string axis)
-    {
-        Host.Press(axis);
-        Settle();
-    }
-
     private static float Gold => Storage.Instance.get(StorageType.Resources, ResType.Gold);
 
     private static string Text(GameObject go) => go.GetComponentInChildren<TextMeshPro>().text;

@@ -14,7 +14,7 @@ public class SkillShopStartTests : EngineTest
     [Fact]
     public void ShopSlotGroupsLightForTheSelectedKindAndShowABoughtSkillInItsSlot()
     {
-        ScreensHudTests.LoadRoom();
+        LoadRoom();
         EventManager.TriggerEvent(EventList.OpenSkillsShop);
         Settle();
         // The first card, the sword's, lights the sword's slots; the shield sits in the first common slot, the next one is free.
@@ -23,11 +23,11 @@ public class SkillShopStartTests : EngineTest
 
         // The lightning, the last common card, is bought: it takes the free common slot, which shows it.
         foreach (var _ in Enumerable.Range(0, 4))
-            ScreensHudTests.Press("MoveHorizontal+");
+            Press("MoveHorizontal+");
         Assert.True(Slots("Common/Selected") != null && Slots("Sword/Selected") == null);
         Storage.Instance.Assign(StorageType.Coins, ResType.Gold, 3);
-        ScreensHudTests.Press("Use");
-        ScreensHudTests.Press("Use");
+        Press("Use");
+        Press("Use");
         Assert.Equal(14, Slots("Common/Slot3").GetComponent<SkillSlotSetupUI>().Skill.Id);
         Assert.NotNull(Slots("Common/Slot3/Image"));
     }

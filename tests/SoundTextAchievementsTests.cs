@@ -47,7 +47,7 @@ public class SoundTextAchievementsTests : EngineTest
 
     private static void Input() => Object.DontDestroyOnLoad(new GameObject("Input", typeof(Rewired.InputManager)));
 
-    private static void Press(params string[] actions)
+    private new static void Press(params string[] actions)
     {
         foreach (var action in actions)
         {

@@ -6,12 +6,6 @@ using Xunit;
 
 public class StartScenesTests : EngineTest
 {
-    private static void Press(string action)
-    {
-        Host.Press(action);
-        Settle();
-    }
-
     private static bool Shown(string path) => GameObject.Find(path) != null;
 
     [Fact]

@@ -45,12 +45,6 @@ public class TurnLoopTests : RoomTest, System.IDisposable
     }
 
     /// <summary>Runs frames until nothing waits any more, as the start does after each command.</summary>
-    private static void Press(string axis)
-    {
-        Host.Press(axis);
-        Settle();
-    }
-
     private static void Load(string scene)
     {
         if (GameObject.Find("Input") == null)
