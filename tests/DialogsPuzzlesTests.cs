@@ -42,13 +42,6 @@ public class DialogsPuzzlesTests : RoomTest
         Host.Run(seconds);
     }
 
-    private static int[] Listen(string eventName)
-    {
-        var count = new int[1];
-        EventManager.StartListening(eventName, () => count[0]++);
-        return count;
-    }
-
     private static UnityEvent Calls(params UnityAction[] actions)
     {
         var e = new UnityEvent();

@@ -69,6 +69,14 @@ public abstract class EngineTest : IDisposable
         return GameObject.Find("Hero");
     }
 
+    /// <summary>Counts the event's triggers (the next test starts with no listeners).</summary>
+    protected static int[] Listen(string eventName)
+    {
+        var count = new int[1];
+        WELSANIA.Core.EventManager.StartListening(eventName, () => count[0]++);
+        return count;
+    }
+
     /// <summary>An inactive object to fill in before it wakes, as a scene holds it.</summary>
     protected static GameObject Inactive(string name)
     {

@@ -42,13 +42,6 @@ public class PartFourTests : EngineTest
         return go.AddComponent<T>();
     }
 
-    private static int[] Listen(string eventName)
-    {
-        var count = new int[1];
-        EventManager.StartListening(eventName, () => count[0]++);
-        return count;
-    }
-
     private static bool Shown(Component popup) => popup.GetComponent<Animator>().GetBool("show");
 
     [Fact]

@@ -17,26 +17,14 @@ using Xunit;
 
 public class ProgressStoreTests : EngineTest, System.IDisposable
 {
-    private readonly List<(string, UnityAction)> _listeners = new List<(string, UnityAction)>();
 
     void System.IDisposable.Dispose()
     {
-        foreach (var (name, listener) in _listeners)
-            EventManager.StopListening(name, listener);
         PlayerState.EnableMana();
         PlayerState.EnableArrowsSkills();
         AdminSettings.IS_DEMO = false;
         AdminSettings.IS_FOR_TESTERS = false;
         Dispose();
-    }
-
-    private int[] Listen(string eventName)
-    {
-        var count = new int[1];
-        UnityAction listener = () => count[0]++;
-        EventManager.StartListening(eventName, listener);
-        _listeners.Add((eventName, listener));
-        return count;
     }
 
     private static ItemPosition At(RoomPosition room, float x, float y) => new ItemPosition(room, new SerializableVector2(x, y));

@@ -34,23 +34,11 @@ using Object = UnityEngine.Object;
 public class ShopsInteractionsTests : RoomTest, System.IDisposable
 {
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";
-    private readonly List<(string, UnityAction)> _listeners = new List<(string, UnityAction)>();
 
     void System.IDisposable.Dispose()
     {
-        foreach (var (name, listener) in _listeners)
-            EventManager.StopListening(name, listener);
         GameObject.Find("Room")?.SetActive(false);
         Dispose();
-    }
-
-    private int[] Listen(string eventName)
-    {
-        var count = new int[1];
-        UnityAction listener = () => count[0]++;
-        EventManager.StartListening(eventName, listener);
-        _listeners.Add((eventName, listener));
-        return count;
     }
 
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
