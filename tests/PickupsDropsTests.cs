@@ -307,6 +307,22 @@ public class PickupsDropsTests : RoomTest
     }
 
     [Fact]
+    public void ACoinTakenOnItsWayInLeavesNoSavedDropAndTheOneFlyingBesideItLandsAndStaysSaved()
+    {
+        StartLevel();
+        var room = LevelManager.Instance.CurRoomPosition;
+        // Two coins fly from above the hero, the first up to (2, 5), the second down through him to (2, 1): he takes the
+        // second on its way, while the first still flies through the same cell.
+        foreach (var direction in new[] { Vector2.up * 2, Vector2.down * 2 })
+            DropsManager.Instance.CreateDrop(DropType.bronze, At(2, 3), 1, true, true, SoundType.dropped, new[] { direction });
+        Host.Run(1f);
+        Settle();
+        Assert.Equal(1f, Gold);
+        Assert.Equal(new[] { new Vector2Int(2, 5) }, Lying("bronze"));
+        Assert.Single(Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(room));
+    }
+
+    [Fact]
     public void ADeathScattersItsDropsOverFreeCellsAndMoneyOverflowsIntoABagAndDropsOnOneTileFanOut()
     {
         GameObject box = null;

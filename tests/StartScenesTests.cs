@@ -40,4 +40,17 @@ public class StartScenesTests : EngineTest
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.CommonBlocker));
     }
+
+    [Fact]
+    public void UseItemAndMapOpenNothingUnderThePauseMenu()
+    {
+        LoadRoom();
+        Settle();
+        Press("Exit", "UseItem", "Map");
+        Assert.True(Shown("Canvas/SettingsMenu/Settings/Main"));
+        Assert.False(Shown("Canvas/Window/Armor") || Shown("Canvas/Window/Map"));
+        Press("Back", "UseItem");
+        Assert.False(Shown("Canvas/SettingsMenu/Settings/Main"));
+        Assert.True(Shown("Canvas/Window/Armor/Highlight"));
+    }
 }

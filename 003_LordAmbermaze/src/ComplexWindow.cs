@@ -67,7 +67,8 @@ namespace AZ
         private static bool IsInputBlocked()
         {
             return CommonBlocker.IsBlocked(CommonBlocks.Player) || CommonBlocker.IsBlocked(CommonBlocks.Pause) ||
-                   CommonBlocker.IsBlocked(CommonBlocks.Menu) || CommonBlocker.IsBlocked(CommonBlocks.InputInGame);
+                   CommonBlocker.IsBlocked(CommonBlocks.Menu) || CommonBlocker.IsBlocked(CommonBlocks.InputInGame) ||
+                   CommonBlocker.IsBlocked(CommonBlocks.CommonBlocker);
         }
 
         private void Open(int index)

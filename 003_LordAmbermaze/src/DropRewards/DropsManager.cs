@@ -49,6 +49,7 @@ namespace LordAmbermaze.DropRewards
         private Vector2[] _customDirections = new Vector2[0];
         private readonly List<Vector2> _commonOrder = new List<Vector2>();
         private readonly List<Vector2> _customOrder = new List<Vector2>();
+        private readonly Dictionary<GameObject, (DropType type, Vector2 target)> _flying = new Dictionary<GameObject, (DropType type, Vector2 target)>();
 
         public IEnumerable<DropElement> Drops => _drops;
 
@@ -177,6 +178,19 @@ namespace LordAmbermaze.DropRewards
         /// </summary>
         public void OnDropTake(DropType dropType, Vector2 position)
         {
+            // A pickup taken on its way in, the one of its cell nearest the player, stops there; its cell is
+            // the one it was flying to.
+            Vector2 player = GameMaster.BattleGround != null ? GameMaster.BattleGround.PlayerCurPos : position;
+            GameObject flying = _flying.Keys
+                .Where(drop => drop != null && drop.transform.position.Normalized() == position && IsTaken(_flying[drop].type, dropType))
+                .OrderBy(drop => Vector2.Distance(drop.transform.position, player)).FirstOrDefault();
+            if (flying != null)
+            {
+                position = _flying[flying].target;
+                _flying.Remove(flying);
+                DOTween.Kill(flying.transform);
+            }
+
             if (DropsPositioner.Instance != null)
                 DropsPositioner.Instance.OnTake(position);
 
@@ -185,10 +199,14 @@ namespace LordAmbermaze.DropRewards
 
             SerializableVector2 cell = ToLocalCell(position);
             var dropped = Storage.Instance.DataS.DroppedConsumables.GetAllConsumables(LevelManager.Instance.CurRoomPosition);
-            var taken = dropped?.FirstOrDefault(drop => drop.ItemPosition.Position == cell
-                && (drop.Type == dropType || dropType == DropType.gold && Coins.Contains(drop.Type)));
+            var taken = dropped?.FirstOrDefault(drop => drop.ItemPosition.Position == cell && IsTaken(drop.Type, dropType));
             if (taken != null)
                 Storage.Instance.Take(taken.Type, taken.ItemPosition);
+        }
+
+        private static bool IsTaken(DropType dropped, DropType taken)
+        {
+            return dropped == taken || taken == DropType.gold && Coins.Contains(dropped);
         }
 
         /// <summary>
@@ -275,12 +293,16 @@ namespace LordAmbermaze.DropRewards
 
             Action onLanded = () =>
             {
+                _flying.Remove(drop);
                 if (autotake && drop != null && GameMaster.BattleGround != null)
                     drop.transform.DOMove(GameMaster.BattleGround.PlayerCurPos, _takeTime / GameMaster.TimeScale).SetLink(drop);
             };
             IConsumableAppear appear = drop.GetComponentInChildren<IConsumableAppear>(true);
             if (appear != null)
+            {
+                _flying[drop] = (dropType, target);
                 appear.Appear(direction, onLanded);
+            }
             else
                 onLanded();
             return drop;
