@@ -85,8 +85,8 @@ public abstract class EngineTest : IDisposable
         return go;
     }
 
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    protected static void Set(object target, string field, object value)
+    /// <summary>Sets a serialized field as the scene file would, and hands the target back.</summary>
+    protected static T Set<T>(T target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
         {
@@ -94,9 +94,17 @@ public abstract class EngineTest : IDisposable
             if (f != null)
             {
                 f.SetValue(target, value);
-                return;
+                return target;
             }
         }
         throw new System.MissingFieldException(target.GetType().Name, field);
+    }
+
+    /// <summary>Sets serialized fields as the scene file would, and hands the target back.</summary>
+    protected static T Set<T>(T target, params (string field, object value)[] values)
+    {
+        foreach (var (field, value) in values)
+            Set(target, field, value);
+        return target;
     }
 }

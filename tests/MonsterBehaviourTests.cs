@@ -27,29 +27,16 @@ public class MonsterBehaviourTests : RoomTest
 
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);
 
-    /// <summary>The room as GameScenes.Room builds it: root with the turns, the tile map and the way finder, a wall
-    /// border of width x height cells, the hero on heroCell, then the monsters fill adds.</summary>
+    /// <summary>The room as the start builds it (RoomTest.Arena), the hero animated, then the monsters fill adds.</summary>
     private static GameObject Room(int width, int height, Vector2Int heroCell, System.Action<Transform> fill)
     {
-        Host.RegisterScene("Arena", () =>
+        Arena(width, height, heroCell, room =>
         {
-            var root = new GameObject("Room", typeof(Blocker), typeof(BattleGround), typeof(BattleManager), typeof(AIManager));
-            for (int x = 0; x < width; x++)
-                for (int y = 0; y < height; y++)
-                    if (x == 0 || y == 0 || x == width - 1 || y == height - 1)
-                        Place("Wall", root.transform, V(x, y), Tags.Wall).AddComponent<BoxCollider2D>();
-            var hero = Place("Hero", root.transform, heroCell, Tags.Player);
-            Body(hero);
-            foreach (var part in new[] { typeof(PlayerDamageHandler), typeof(PlayerDamageCalculator), typeof(PlayerAttackArea),
-                         typeof(PlayerAttacker), typeof(MainCharacter), typeof(PlayerBehaviour) })
-                hero.AddComponent(part);
-            Collider(hero, Tags.Player);
-            fill(root.transform);
+            var hero = room.Find("Hero").gameObject;
+            hero.AddComponent<Animator>();
+            hero.AddComponent<Animation>();
+            fill(room);
         });
-        if (GameObject.Find("Input") == null)
-            Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
-        SceneManager.LoadScene("Arena");
-        Settle();
         return GameObject.Find("Room/Hero");
     }
 

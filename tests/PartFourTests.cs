@@ -20,19 +20,6 @@ using Reward = LordAmbermaze.Core.Reward;
 /// <summary>Issue 12: part 004's components (pop-ups, final comics, camera gate, UI effects, tuning panels, CSV export, Colba, shader demos).</summary>
 public class PartFourTests : EngineTest
 {
-    private static T Set<T>(T target, params (string field, object value)[] values)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        foreach (var (field, value) in values)
-        {
-            var type = target.GetType();
-            while (type.GetField(field, flags) == null)
-                type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-            type.GetField(field, flags).SetValue(target, value);
-        }
-        return target;
-    }
-
     private static Sprite Art(int width, int height) => Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.one / 2f);
 
     private static T Child<T>(GameObject parent, string name) where T : Component

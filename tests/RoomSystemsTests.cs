@@ -25,7 +25,7 @@ using Animation = LordAmbermaze.Animations.AnimationManager;
 using PathType = AI.A_Star.PathType;
 
 /// <summary>Room exits, the player detectors, cell highlights and the AI manager's searches, in rooms built as the start builds them.</summary>
-public class RoomSystemsTests : EngineTest
+public class RoomSystemsTests : RoomTest
 {
     public RoomSystemsTests()
     {
@@ -104,7 +104,7 @@ public class RoomSystemsTests : EngineTest
             var room = Room(7);
             Hero(room, new Vector2Int(2, 2));
             Monster(room, new Vector2Int(3, 2), 1);
-            portal = Cell("Portal", room.transform, new Vector2Int(5, 5));
+            portal = Place("Portal", room.transform, new Vector2Int(5, 5), Tags.Untagged);
             portal.AddComponent<Animator>();
             portal.AddComponent<CavePortal>();
         });
@@ -128,9 +128,9 @@ public class RoomSystemsTests : EngineTest
         {
             var room = Room(7);
             Hero(room, new Vector2Int(2, 2));
-            near = Cell("Near", room.transform, new Vector2Int(4, 3));
+            near = Place("Near", room.transform, new Vector2Int(4, 3), Tags.Untagged);
             near.AddComponent<PlayerDistanceDetector>(); // within 1.5 cells, after each turn
-            touch = Cell("Touch", room.transform, new Vector2Int(4, 3));
+            touch = Place("Touch", room.transform, new Vector2Int(4, 3), Tags.Untagged);
             touch.AddComponent<BoxCollider2D>().size = new Vector2(3, 3); // the cells around (4, 3)
             touch.GetComponent<BoxCollider2D>().isTrigger = true;
             touch.AddComponent<PlayerColliderDetector>();
@@ -261,8 +261,7 @@ public class RoomSystemsTests : EngineTest
     /// <summary>A unit: blank sprite, animator and animation manager, its parts, and its battle collider on a child.</summary>
     private static GameObject Unit(GameObject room, string name, Vector2Int at, string tag, params Type[] parts)
     {
-        var unit = Cell(name, room.transform, at);
-        unit.tag = tag;
+        var unit = Place(name, room.transform, at, tag);
         unit.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
         unit.AddComponent<Animator>();
         unit.AddComponent<Animation>();
@@ -275,19 +274,10 @@ public class RoomSystemsTests : EngineTest
         return unit;
     }
 
-    private static GameObject Cell(string name, Transform parent, Vector2Int cell)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = cell.ToPosition();
-        return go;
-    }
-
     /// <summary>A tagged collider over one cell.</summary>
     private static GameObject Solid(string name, Transform parent, Vector2Int cell, string tag)
     {
-        var go = Cell(name, parent, cell);
-        go.tag = tag;
+        var go = Place(name, parent, cell, tag);
         go.AddComponent<BoxCollider2D>();
         return go;
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using LordAmbermaze;
 using LordAmbermaze.ActiveTiles;
 using LordAmbermaze.AI;
@@ -113,18 +112,6 @@ public class RoomTilesTests : EngineTest
         go.transform.SetParent(parent.transform, false);
         go.SetActive(active);
         return go;
-    }
-
-    /// <summary>Sets a serialized field as the scene file would.</summary>
-    private static T Set<T>(T target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-            {
-                f.SetValue(target, value);
-                return target;
-            }
-        throw new MissingFieldException(target.GetType().Name, field);
     }
 
     /// <summary>Tilts a move axis for a frame and lets the turn run out.</summary>

@@ -47,18 +47,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         Dispose();
     }
 
-    private static T Set<T>(T target, params (string field, object value)[] values)
-    {
-        foreach (var (field, value) in values)
-        {
-            var type = target.GetType();
-            while (type.GetField(field, Fields) == null)
-                type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-            type.GetField(field, Fields).SetValue(target, value);
-        }
-        return target;
-    }
-
     private static object Get(object target, string field)
     {
         var type = target.GetType();

@@ -34,15 +34,6 @@ public class SoundTextAchievementsTests : EngineTest
 
     private static AudioClip Clip(string name) => AudioClip.Create(name, 30 * 44100, 1, 44100, false);
 
-    private static T Set<T>(T target, string field, object value)
-    {
-        var type = target.GetType();
-        while (type.GetField(field, Fields | BindingFlags.DeclaredOnly) == null)
-            type = type.BaseType ?? throw new MissingFieldException(target.GetType().Name, field);
-        type.GetField(field, Fields | BindingFlags.DeclaredOnly).SetValue(target, value);
-        return target;
-    }
-
     private static object Get(object target, string field) => target.GetType().GetField(field, Fields).GetValue(target);
 
     private static void Input() => Object.DontDestroyOnLoad(new GameObject("Input", typeof(Rewired.InputManager)));
