@@ -88,16 +88,8 @@ public abstract class EngineTest : IDisposable
     /// <summary>Sets a serialized field as the scene file would, and hands the target back.</summary>
     protected static T Set<T>(T target, string field, object value)
     {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
+        GameScenes.Set(target, field, value);
+        return target;
     }
 
     /// <summary>Sets serialized fields as the scene file would, and hands the target back.</summary>
