@@ -415,7 +415,7 @@ public class MultiLocalization : MonoBehaviour
     public static bool isChinese()
     {
         string lang = PlayerPrefs.GetString("lang");
-        return lang == "zh-CN" || lang == "zh-TC" || lang == "zh-TC";
+        return lang == "zh-CN" || lang == "zh-TC" || lang == "zh-TW";
 
     }
     public static bool isJapanese()
