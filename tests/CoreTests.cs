@@ -72,7 +72,7 @@ public class CoreTests : EngineTest
         blocker.Unblock(Blocks.Movement);
         Assert.Equal(new[] { "always", "once", "both", "always" }, order);
 
-        // A one-shot listener that re-registers while firing: Blocker keeps it, CommonBlocker loses it.
+        // A one-shot listener that re-registers while firing is kept by Blocker and CommonBlocker alike.
         int blockerCalls = 0, commonCalls = 0;
         void Again() { blockerCalls++; blocker.StartListeningUnblock(Blocks.Push, Again); }
         void CommonAgain() { commonCalls++; CommonBlocker.StartListeningUnblock(CommonBlocks.Menu, CommonAgain); }
@@ -84,7 +84,7 @@ public class CoreTests : EngineTest
             CommonBlocker.BlockedOrFireListeners(CommonBlocks.Menu);
         }
         Assert.Equal(2, blockerCalls);
-        Assert.Equal(1, commonCalls);
+        Assert.Equal(2, commonCalls);
 
         CommonBlocker.Block(CommonBlocks.Dialog);
         CommonBlocker.UnblockAll();

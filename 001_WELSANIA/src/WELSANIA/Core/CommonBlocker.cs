@@ -99,10 +99,11 @@ namespace WELSANIA.Core
 
             if (_unblockCallbacks.ContainsKey(block))
             {
-                // Unlike Blocker, the one-shot list is invoked before it is removed. A listener
-                // that re-registers for this block during the call is therefore discarded with it.
-                _unblockCallbacks[block]?.Invoke();
+                // The one-shot list is removed before it is invoked. A listener that re-registers
+                // for this block during the call is therefore kept for the next unblock.
+                Action actions = _unblockCallbacks[block];
                 _unblockCallbacks.Remove(block);
+                actions?.Invoke();
             }
         }
 
