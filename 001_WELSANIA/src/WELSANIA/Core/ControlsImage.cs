@@ -18,6 +18,11 @@ namespace WELSANIA.Core
             EventManager.StartListening(CommonEventList.InputDeviceChanged, set_sprite);
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(CommonEventList.InputDeviceChanged, set_sprite);
+        }
+
         /// <summary>
         /// The id is cast straight to InputDeviceType, so it must be one of that enum's values.
         /// </summary>
