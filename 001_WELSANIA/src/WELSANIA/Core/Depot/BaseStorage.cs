@@ -144,7 +144,7 @@ namespace WELSANIA.Core.Depot {
         int best_save_slot = 0;
         for (int i = 0; i < 4; ++i) {
           if (LoadMetaData(GetSaveName(i)) != null) {
-            long unix = new DateTimeOffset(DateTime.UtcNow).ToUnixTimeSeconds();
+            long unix = new DateTimeOffset(File.GetLastWriteTimeUtc(Application.persistentDataPath + "/" + GetSaveName(i) + ".meta")).ToUnixTimeSeconds();
             if (unix > best_time) {
               best_time = unix;
               best_save_slot = i;
