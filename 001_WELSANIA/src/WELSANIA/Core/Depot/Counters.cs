@@ -46,7 +46,7 @@ namespace WELSANIA.Core.Depot
             }
             else
             {
-                _counters.Add(key, value);
+                _counters.Add(key, Mathf.Clamp(-value, 0, -value));
             }
         }
 
