@@ -183,7 +183,7 @@ public class Storage : MonoBehaviour
     }
 
 	public void delete() {
-		string savePath = $"{Application.persistentDataPath}/save.file";
+		string savePath = $"{Application.persistentDataPath}/save0.file";
 		if (File.Exists(savePath))
 		{
 			File.Delete(savePath);
