@@ -28,7 +28,7 @@ namespace WELSANIA.Core
 
         public virtual void Awake()
         {
-            if (m_Instance != null)
+            if (m_Instance != null && m_Instance != this)
                 Destroy(this);
         }
     }
