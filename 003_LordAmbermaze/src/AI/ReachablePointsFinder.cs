@@ -107,10 +107,9 @@ public class ReachablePointsFinder
                 }
             }
 
-            // Vector2Int.zero also means nothing was picked. A pick at (0,0) is kept only as the
-            // second point; otherwise selection stops and fewer than pointsAmount points come
-            // back.
-            if (furthestPoint != Vector2Int.zero || selectedPoints.Count == 1)
+            // maxMinDistance keeps its start value when nothing was picked; then selection stops
+            // and fewer than pointsAmount points come back.
+            if (maxMinDistance > float.MinValue)
             {
                 selectedPoints.Add(furthestPoint);
             }
