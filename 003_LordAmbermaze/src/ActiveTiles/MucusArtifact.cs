@@ -26,6 +26,11 @@ namespace LordAmbermaze.ActiveTiles
             _damageDetails = new DamageDetails(_damage, Group.Ally, DamageType.Common);
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(EventList.TurnFinished, Check);
+        }
+
         private void Check()
         {
             if (_activated)
