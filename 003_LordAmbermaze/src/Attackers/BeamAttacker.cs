@@ -169,8 +169,8 @@ namespace LordAmbermaze.Attackers
         protected void CalcHighlightCells(Vector2 direction, Vector2 delta)
         {
             _highlighCells.Clear();
-            Vector2 destination = (Vector2) transform.position + delta;
-            var curTileData = _battleManager.BattleGround.GetTileData(transform.position);
+            Vector2 destination = (Vector2) transform.position + offset + delta;
+            var curTileData = _battleManager.BattleGround.GetTileData((Vector2) transform.position + offset);
             for (int i = 0; i < _maxDistance; i++)
             {
                 destination += direction;
