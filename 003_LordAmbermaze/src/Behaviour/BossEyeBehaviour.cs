@@ -553,13 +553,19 @@ namespace LordAmbermaze.Behaviour
                     CreateMinion(spawnData);
                 }
             }
-            // The boss sleeps and bombs are locked until OnMinionDeath counts the minions back to
-            // zero.
-            _animManager.SetParameter(AnimParam.sleep, true);
+            // When any minion came up, the boss sleeps and bombs are locked until OnMinionDeath
+            // counts the minions back to zero.
+            if (minionsAlive > 0)
+            {
+                _animManager.SetParameter(AnimParam.sleep, true);
+            }
 
             
 
-            PlayerState.DisableBombSkills();
+            if (minionsAlive > 0)
+            {
+                PlayerState.DisableBombSkills();
+            }
 
             _blocker.Unblock(Blocks.Generation);
         }
