@@ -289,7 +289,7 @@ namespace LordAmbermaze.Behaviour
             int minX = Mathf.Clamp(targetX - 1, 0, width - 3);
             int minY = Mathf.Clamp(targetY - 1, 0, height - 3);
 
-            // Centre cell's lower-left corner in world units: origin plus (minX+1, minY+1).
+            // Centre cell's position in world units: origin plus (minX+1, minY+1).
             zoneDelta = origin + new Vector2(minX + 1, minY + 1);
 
             List<Vector2> result = new List<Vector2>();
@@ -450,7 +450,7 @@ namespace LordAmbermaze.Behaviour
         /// </summary>
         private Vector2Int ConvertToCellPos(Vector2 pos)
         {
-            return (pos - (Vector2)_battleManager.BattleGround.BattleTransform.position - zoneDelta - Vector2.one / 2).ToInt2() ;
+            return (pos - zoneDelta).ToInt2() ;
         }
 
         public void SetAttackDifficulty(AttackDifficulty difficulty)
