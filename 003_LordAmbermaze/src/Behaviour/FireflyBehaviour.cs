@@ -142,6 +142,7 @@ namespace LordAmbermaze.Behaviour
 			// After attacking, the weak side is closed again even if CouldAttack skipped the real
 			// attack.
 			vulnerability.WeakSide = Vector2.zero;
+			_prepared = false;
 			if (CouldAttack())
 			{
 				_characterEngine.PrepareAttack(onAttack);
