@@ -612,6 +612,7 @@ namespace LordAmbermaze.Behaviour
             TeleportOut();
             phase = 101;
             busy = false;
+            needSwitchToAlterFirst = false;
         }
 
         void PrepareChangeToAlterFirst()
@@ -855,6 +856,7 @@ namespace LordAmbermaze.Behaviour
             electricWaveAttack.SetHighlight(false);
             electricDiagWaveAttack.SetHighlight(false);
             SelectRandomMove();
+            _nextPhase = 0;
 
             // Arrow damage queues a beam unless one is already pending. Any other damage queues a
             // teleport unless one is already set to happen.
