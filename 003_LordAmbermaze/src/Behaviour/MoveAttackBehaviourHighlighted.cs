@@ -61,6 +61,11 @@ namespace LordAmbermaze.Behaviour
                 // Once inactive, finished moves no longer trigger a new mark.
                 _characterEngine.UnSubscribeOnMoveFinish(OnMoveFinish);
             }
+            else
+            {
+                _characterEngine.UnSubscribeOnMoveFinish(OnMoveFinish);
+                _characterEngine.SubscribeOnMoveFinish(OnMoveFinish);
+            }
         }
 
         public virtual void OnDeathEvent()
