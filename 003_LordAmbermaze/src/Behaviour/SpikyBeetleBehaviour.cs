@@ -275,7 +275,7 @@ namespace LordAmbermaze.Behaviour
             else if (waitAfterAttack)
             {
                 waitAfterAttack = false;
-                needWait = true;
+                needWait = false;
             }
             else
             {
