@@ -52,7 +52,7 @@ namespace LordAmbermaze.Challenges
             // setup.
             if (used_id())
             {
-                _table.gameObject.SetActive(false);
+                _table.gameObject.SetActive(true);
                 if (IsFailed())
                 {
                     _challengeChest.InitFail();
