@@ -34,7 +34,7 @@ namespace LordAmbermaze.Damage
         /// Builds new details whose Amount is a.Amount + damage, e.g. 10 + 2.5 gives 12.5.
         /// </summary>
         public static DamageDetails operator +(DamageDetails a, float damage) =>
-            new DamageDetails(a.Amount + damage, a.Group, a.DamageType, a.TargetGroups, a.AttackerBattleCollider, a.AttackerTransform);
+            new DamageDetails(a.Amount + damage, a.Group, a.DamageType, a.TargetGroups, a.AttackerBattleCollider, a.AttackerTransform, a.IgnoreShield);
 
         /// <summary>
         /// DamageDetails is a struct, so this changes only the copy it is called on.
