@@ -44,6 +44,10 @@ namespace LordAmbermaze.DamageHandler
                     callback?.Invoke();
                 }, _deathTime);
             }
+            else
+            {
+                callback?.Invoke();
+            }
         }
 
         public void Block()
