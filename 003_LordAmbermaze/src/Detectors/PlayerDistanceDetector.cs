@@ -30,11 +30,15 @@ namespace LordAmbermaze.Detectors
             _battleGround = GetComponentInParent<IBattleGround>();
         }
 
-        private void Start()
+        private void OnEnable()
         {
             EventManager.StartListening(LordAmbermaze.Core.EventList.TurnFinished, Check);
             EventManager.StartListening(LordAmbermaze.Core.EventList.PlayerMovedInTransition, Check);
             EventManager.StartListening(LordAmbermaze.Core.EventList.StartRoomTransition, Check);
+        }
+
+        private void Start()
+        {
             // Checks once at start so a player already in range is noticed before the first turn
             // ends.
             Check();
