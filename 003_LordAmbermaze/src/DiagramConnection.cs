@@ -71,13 +71,17 @@ public class DiagramConnection : MonoBehaviour
     private Vector2 WorldToLocal(Vector3 worldPos)
     {
         RectTransform canvasRect = GetComponent<RectTransform>();
-        Vector2 screenPoint = Camera.main.WorldToScreenPoint(worldPos);
-        // A null camera treats the canvas as Screen Space Overlay. Points end up in this object's
-        // own local space.
+        Canvas canvas = GetComponentInParent<Canvas>();
+        Camera cam = null;
+        if (canvas != null && canvas.renderMode != RenderMode.ScreenSpaceOverlay)
+            cam = canvas.worldCamera != null ? canvas.worldCamera : Camera.main;
+        Vector2 screenPoint = RectTransformUtility.WorldToScreenPoint(cam, worldPos);
+        // The same camera is used both ways; a null camera means Screen Space Overlay. Points end
+        // up in this object's own local space.
         RectTransformUtility.ScreenPointToLocalPointInRectangle(
             canvasRect,
             screenPoint,
-            null,
+            cam,
             out Vector2 localPoint
         );
         return localPoint;

@@ -10,9 +10,12 @@ namespace UnityEngine
     {
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
+        public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public sealed class CanvasGroup : Behaviour
     {
@@ -57,6 +60,10 @@ namespace UnityEngine
 
     public static class RectTransformUtility
     {
+        /// <summary>The screen point of a world point; with no camera (an overlay canvas) world units are screen pixels.</summary>
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) =>
+            cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
+
         /// <summary>
         /// The point of the rectangle's plane under a screen point, in the rectangle's local space. With no camera
         /// (an overlay canvas) world units are screen pixels.
