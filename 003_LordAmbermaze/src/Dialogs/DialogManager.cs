@@ -308,18 +308,19 @@ namespace LordAmbermaze.Dialogs
 
         /// <summary>
         /// Skips to the end by following the first choice of each replica and claiming every reward
-        /// on the way, until a link of 0 or an unknown id.
+        /// on the way, until a link of 0, an unknown id, a replica without choices or an id already visited.
         /// </summary>
         private void OnLongPress() 
         {
-            var id = lastActiveReplica.choices[0].link;
+            var id = lastActiveReplica?.choices?.FirstOrDefault()?.link ?? 0f;
+            var visited = new HashSet<float> { lastActiveReplica?.id ?? 0f };
 
             if (lastActiveReplica != null && lastActiveReplica.reward != null) 
             {
                 LordAmbermaze.Core.Reward.Claim(lastActiveReplica.reward);
             }
 
-            do 
+            while (!Mathf.Approximately(id, 0f) && visited.Add(id))
             {
                 var replica = Dialog.getReplica(id);
                 if (replica != null && replica.reward != null)
@@ -331,10 +332,10 @@ namespace LordAmbermaze.Dialogs
                 {
                     break;
                 }
-                id = replica.choices[0].link;
-            } while (!Mathf.Approximately(id, 0f));
+                id = replica.choices?.FirstOrDefault()?.link ?? 0f;
+            }
 
-            Close();
+            Finish();
         }
 
 
