@@ -337,7 +337,8 @@ namespace LordAmbermaze.Dialogs
                     }
                     else
                     {
-                        parts.Add(new DialogSmallPart(result.Trim(), id));
+                        if (result.Length > 0)
+                            parts.Add(new DialogSmallPart(result.Trim(), id));
                         result = m.ToString();
                     }
                 }
