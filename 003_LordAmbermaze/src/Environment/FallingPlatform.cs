@@ -214,8 +214,9 @@ namespace LordAmbermaze.Environment
         {
             if (_platformStage != Stage.Idle)
                 return;
-            _platformStage = Stage.Activated;
-            _anim.SetInteger("stage", (int)AnimStage.Trembling);
+            if (!_couldActivated)
+                StartListening();
+            OnMoveStarted();
         }
 
         public void Hit(Damage.DamageDetails damageDetails)
