@@ -64,6 +64,7 @@ namespace LordAmbermaze.Environment
         private void OnMoveStarted()
         {
             _couldActivated = false;
+            StopListening();
             // Leaving Idle stops the trigger handlers from arming again.
             _platformStage = Stage.Activated;
 
