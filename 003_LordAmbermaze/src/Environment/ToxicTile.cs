@@ -21,6 +21,7 @@ namespace LordAmbermaze.Environment
         /// </summary>
         protected override void DoDamage()
         {
+            if (_battleManager == null) return;
             IBattleCollider battleCollider = _battleManager.BattleGround.GetTileCharCollider(transform.position);
             if (_collidersSet.Count > 0)
             {
