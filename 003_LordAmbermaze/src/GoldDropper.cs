@@ -15,12 +15,16 @@ namespace LordAmbermaze
 		[SerializeField] private DropRewards.SimpleDrop[] drops;
 
 		/// <summary>
-		/// Subscribes in Start with no matching unsubscribe, so the listener stays registered after
-		/// the object is disabled or destroyed.
+		/// Subscribes in Start; the listener is removed when the object is destroyed.
 		/// </summary>
 		void Start()
 		{
 			EventManager.StartListening(EventList.TurnFinished, DropGold);
+		}
+
+		void OnDestroy()
+		{
+			EventManager.StopListening(EventList.TurnFinished, DropGold);
 		}
 
 		private void DropGold()
