@@ -80,6 +80,11 @@ namespace LordAmbermaze.Market
 			EventManager.StopListening($"counters:{_marketItem.ItemData.watchCounter}", UpdatePrice);
 		}
 
+		private void OnDestroy()
+		{
+			EventManager.StopListening("change_lang", Translate);
+		}
+
 		private MarketItem _marketItem;
 
 		public void Init(MarketItem marketItem)
@@ -234,6 +239,11 @@ namespace LordAmbermaze.Market
 		private void UpdatePrice()
 		{
 			var price = GetPrice(_marketItem);
+			var saleEffect = GameMaster.PlayerSystem.ActiveEffectsManager.UseEffect(ActiveEffectType.StoreSale);
+			if (price != null && saleEffect > 0 && _onSale)
+			{
+				price = price.CreateSalePrice(saleEffect);
+			}
 			_price = price;
 			
 			if (price == null)
