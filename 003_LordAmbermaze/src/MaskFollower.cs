@@ -29,12 +29,12 @@ namespace LordAmbermaze
 
         /// <summary>
         /// Clearing the camera stops Update from moving the rect, and the pulse is killed by its
-        /// game-object target.
+        /// rect-transform target.
         /// </summary>
         internal void OnRelease()
         {
             _camera = null;
-            DOTween.Kill(this.gameObject);
+            DOTween.Kill(rect);
         }
 
         void Update()
