@@ -279,7 +279,7 @@ public class MonologManager : MonoBehaviour
         else
         {
             yield return new WaitForSeconds(wait_before_next_replica);
-            if (!Settings.SubAutoSkip)
+            if (Settings.SubAutoSkip)
             {
                 skip_next();
             }
