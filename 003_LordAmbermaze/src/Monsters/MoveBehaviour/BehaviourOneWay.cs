@@ -35,7 +35,7 @@ namespace LordAmbermaze.Monsters.MoveBehaviour
 
 		public int GetMaxMoves()
 		{
-			return _moveDirection.IntLength();
+			return _moveDirection.IntLength() * _moveLength;
 		}
 
 		public void Wait()
