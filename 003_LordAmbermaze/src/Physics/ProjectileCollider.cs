@@ -147,6 +147,7 @@ namespace LordAmbermaze.Physics
         
         public void OnActivateEvent()
         {
+            _dead = false;
             _invincible = true;
             StartCoroutine( StartEvent() );
         }        
