@@ -35,9 +35,9 @@ namespace LordAmbermaze.Player.ActiveEffects
 
         private void CheckIcon()
         {
-            // This goes through HaveEffect, which calls UseEffect with spend true, so refreshing
-            // the icon invokes OnUse on the first AddAttack effect.
-            swordIcon.SetActive( HaveEffect( CharEffectType.AddAttack ) );
+            // This goes through CheckEffect, which calls UseEffect with spend false, so refreshing
+            // the icon does not invoke OnUse on the first AddAttack effect.
+            swordIcon.SetActive( CheckEffect( CharEffectType.AddAttack ) > 0.0f );
         }
 
         private void OnDisable()
