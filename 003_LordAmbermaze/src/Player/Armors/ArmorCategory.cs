@@ -86,7 +86,7 @@ namespace LordAmbermaze.Player.Armors
 
         public Armor GetCurrentArmor()
         {
-            return ArmorsList.FirstOrDefault();
+            return WearedArmor;
         }
 
         public void ClearAll()
@@ -124,7 +124,7 @@ namespace LordAmbermaze.Player.Armors
             ArmorsList.Remove(armor);
             _effectsManager.RemoveEffect(armor.Effect);
             _onDropArmor?.Invoke(armor);
-            if (ArmorsList.Count > 0)
+            if (WearedArmor == null && ArmorsList.Count > 0)
             {
                 WearArmor(ArmorsList.First());
                 _manager.UiGetEvent(WearedArmor);
@@ -142,8 +142,8 @@ namespace LordAmbermaze.Player.Armors
 
             foreach (var armor in ArmorsList)
             {
-                // WearedArmor is dereferenced here without a null check.
-                if (armor.Id != WearedArmor.Id)
+                // The worn piece itself was already written above.
+                if (armor != WearedArmor)
                 {
                     armorsList.Add((ArmorData)armor);
                 }
