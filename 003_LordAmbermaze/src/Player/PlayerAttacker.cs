@@ -54,7 +54,9 @@ namespace LordAmbermaze.Player
         public void Attack(Vector2 attackDirection, Action onAttackMoment=null)
         {
             IEnumerable<IBattleCollider> attackedColliders = _attackArea.GetAttackedColliders(attackDirection);
+            _onAttackMoment = onAttackMoment;
             DoDamage(attackedColliders, new[] {attackDirection});
+            _onAttackMoment = null;
 
             if (GameMaster.PlayerSystem.ActiveEffectsManager.HaveEffect(ActiveEffectType.Expired))
             {
