@@ -115,8 +115,9 @@ namespace LordAmbermaze.Player
 
                         Reward reward = new Reward(StorageType.Permanent, "hitsDealed", 1);
                         reward.Claim();
-                        // This return means Berserk never applies while CritPerHits is active.
-                        return;
+                        // This return means Berserk never applies on an attack where CritPerHits fires.
+                        if (_critDamage >= 100)
+                            return;
                     }
                 #endregion  
                 #region Berserk
