@@ -146,7 +146,7 @@ namespace LordAmbermaze.Player.Skills
                 return;
             }
             // The clamp caps WaitTurns at the current max, which can shrink after an upgrade.
-            WaitTurns = Math.Clamp(WaitTurns - 1, 0, MaxWaitTurns);
+            WaitTurns = Math.Clamp(WaitTurns - 1, 0, Math.Max(MaxWaitTurns, 0));
             OnChange?.Invoke();
         }
 
