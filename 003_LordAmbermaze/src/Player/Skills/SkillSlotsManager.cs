@@ -125,6 +125,10 @@ namespace LordAmbermaze.Player.Skills
                 if(slot.Skill == null) continue;
                 if (slot.Skill.Id == skillId)
                 {
+                   // Emptying the other slot unsets the skill that this slot has just set, so it is set again here.
+                   slot.SetSkill(null);
+                   slotException.Skill.OnUnsetFromSlot();
+                   slotException.Skill.OnSetInSlot();
                    Storage.Instance.DataS.SlotsState.Remove(slot.SlotId);
                    OnSlotChanged?.Invoke(slot.SlotId);
                 }
