@@ -137,6 +137,7 @@ namespace LordAmbermaze.Player.Statues
 			foreach (int id in statuesState.BoughtStatues)
 			{
                 Statue statue = GetStatue(id);
+                if (statue == null) continue;
                 AddStatue(statue);
             }
 
@@ -145,6 +146,7 @@ namespace LordAmbermaze.Player.Statues
             foreach (var id in AdminSettings.GetBoughtStatuesStatues())
             {
                 Statue statue = GetStatue(id);
+                if (statue == null || statue.Bought) continue;
                 AddStatue(statue);
             }
         }
