@@ -49,7 +49,7 @@ namespace LordAmbermaze
 
         internal void HighlightNotEnoughPrice()
         {
-            if (!_price.EnoughAmount())
+            if (_price is not null && !_price.EnoughAmount())
             {
                 ShowIndicator();
             }
