@@ -27,6 +27,13 @@ namespace LordAmbermaze.UI.Armors
         
         private bool _active;
 
+        private void OnEnable()
+        {
+            // On the first enable Start has not run yet and subscribes itself.
+            if (_armorManager != null)
+                StartListening();
+        }
+
         private void OnDisable()
         {
             _armorManager.OnActivate -= Activate;
