@@ -103,7 +103,8 @@ namespace LordAmbermaze.UI.Armors
 
         private void OnDisable()
         {
-            // Assumes Init ran with a non-null armor; otherwise Armor is null here.
+            // Armor is null here if Init has not run or was given a null armor.
+            if (Armor is null) return;
             Armor.OnUseAction -= UpdateProgress;
         }
 
