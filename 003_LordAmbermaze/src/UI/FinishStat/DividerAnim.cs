@@ -30,7 +30,7 @@ namespace LordAmbermaze.UI.FinishStat
         {
             mySequence.Kill();
             // Also kills tweens targeting the image, in case they were started outside mySequence.
-            DOTween.KillAll(image);
+            DOTween.Kill(image);
             image.fillAmount = 1;
         }
 
