@@ -37,6 +37,11 @@ namespace LordAmbermaze.UI.Statues
             EventManager.StartListening(LordAmbermaze.Core.EventList.OpenStatuesShop, Activate);
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(LordAmbermaze.Core.EventList.OpenStatuesShop, Activate);
+        }
+
         private void Init()
         {
             if (_init) return;
