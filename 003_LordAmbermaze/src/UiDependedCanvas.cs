@@ -14,10 +14,10 @@ namespace LordAmbermaze
 
         void Awake()
         {
-            // Cached before Start subscribes the handlers that use it.
+            // Cached before OnEnable subscribes the handlers that use it.
             this.canvas = GetComponent<Canvas>();
         }
-        private void Start()
+        private void OnEnable()
         {
             EventManager.StartListening(EventList.ShowPopupResources, ShowResources);
             EventManager.StartListening(EventList.HidePopupResources, HideResources);
