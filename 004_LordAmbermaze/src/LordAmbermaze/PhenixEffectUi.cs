@@ -8,6 +8,7 @@ namespace LordAmbermaze
     public class PhenixEffectUi : MonoBehaviour
     {
         private Animator _anim; 
+        private bool _started;
         /// <summary>
         /// The Animator must sit on this object and have a "show" trigger.
         /// </summary>
@@ -18,8 +19,15 @@ namespace LordAmbermaze
 
         void Start()
         {
-            // Subscribes once, in Start; unsubscribes in OnDisable.
+            // Subscribes in Start and again on each later enable; unsubscribes in OnDisable.
             EventManager.StartListening(EventList.PhenixEffect, OnEffect);
+            _started = true;
+        }
+
+        private void OnEnable()
+        {
+            if (_started)
+                EventManager.StartListening(EventList.PhenixEffect, OnEffect);
         }
 
         private void OnDisable()
