@@ -10,10 +10,14 @@ namespace LordAmbermaze
 {
     public class PostProcessingManager : MonoBehaviour
     {
-        private PostProcessVolume volume;
         void Start()
         {
             EventManager.StartListening(EventList.BlackAndWhite, BlackAndWhite);
+        }
+
+        void OnDestroy()
+        {
+            EventManager.StopListening(EventList.BlackAndWhite, BlackAndWhite);
         }
 
         /// <summary>
@@ -26,7 +30,7 @@ namespace LordAmbermaze
             var brightness = ScriptableObject.CreateInstance<ColorGrading>();
             brightness.enabled.Override(true);
             brightness.saturation.Override(-100f);
-            volume = PostProcessManager.instance.QuickVolume(gameObject.layer, 100f, brightness);
+            var volume = PostProcessManager.instance.QuickVolume(gameObject.layer, 100f, brightness);
             // Starting at weight 0 keeps the first frame in colour.
             volume.weight = 0;
 
