@@ -405,11 +405,11 @@ public class MultiLocalization : MonoBehaviour
 
     public static bool isEng()
     {
-        return PlayerPrefs.GetString("lang") == "eng";
+        return PlayerPrefs.GetString("lang") == "en";
     }
     public static bool isRus()
     {
-        return PlayerPrefs.GetString("lang") == "rus";
+        return PlayerPrefs.GetString("lang") == "ru";
     }
 
     public static bool isChinese()
