@@ -24,6 +24,11 @@ namespace WELSANIA.Core
             OnDeviceChange();
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(CommonEventList.InputDeviceChanged, OnDeviceChange);
+        }
+
         private void OnDeviceChange()
         {
             var dv = GamepadDetector.getInputDevice();
