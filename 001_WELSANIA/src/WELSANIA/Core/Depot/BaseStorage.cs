@@ -299,8 +299,8 @@ namespace WELSANIA.Core.Depot {
     }
 
     public void delete() {
-      string filename = Path.Combine(Application.persistentDataPath, "save.file");
-      string filename1 = Path.Combine(Application.persistentDataPath, $"m_save.file");
+      string filename = Path.Combine(Application.persistentDataPath, GetSaveName() + ".file");
+      string filename1 = Path.Combine(Application.persistentDataPath, "m_" + GetSaveName() + ".file");
       bool deleted = false;
       if (File.Exists(filename)) {
         File.Delete(filename);
