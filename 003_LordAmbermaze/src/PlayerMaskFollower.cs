@@ -37,7 +37,7 @@ namespace LordAmbermaze
 
         private void OnDisable()
         {
-            DOTween.Kill(rect.gameObject);
+            DOTween.Kill(rect);
         }
 
         void UpdateCharacter()
