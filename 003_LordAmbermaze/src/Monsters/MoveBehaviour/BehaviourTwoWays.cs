@@ -42,7 +42,7 @@ namespace LordAmbermaze.Monsters.MoveBehaviour
 
         public int GetMaxMoves()
         {
-            return _moveDirection.IntLength();
+            return _moveDirection.IntLength() * _moveLength;
         }
 
         /// <summary>
