@@ -95,6 +95,12 @@ namespace LordAmbermaze.UI.Skills
             EventManager.StartListening("Skill:bought:3", RecordTutor);
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(EventList.OpenSkillsShop, Open);
+            EventManager.StopListening("Skill:bought:3", RecordTutor);
+        }
+
         private void RecordTutor()
         {
             needShowSkillTutor = true;
