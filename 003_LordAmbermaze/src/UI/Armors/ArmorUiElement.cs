@@ -101,6 +101,13 @@ namespace LordAmbermaze.UI.Armors
             _progressBar.Init(armor.Durability, armor.MaxDurability);
         }
 
+        private void OnEnable()
+        {
+            // On the first enable Init has not run yet and subscribes itself.
+            if (Armor is null) return;
+            Armor.OnUseAction += UpdateProgress;
+        }
+
         private void OnDisable()
         {
             // Armor is null here if Init has not run or was given a null armor.
