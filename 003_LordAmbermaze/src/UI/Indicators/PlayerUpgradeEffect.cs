@@ -11,11 +11,10 @@ namespace LordAmbermaze.UI.Indicators
     public class PlayerUpgradeEffect : MonoBehaviour
     {
         Animator anim;
-        void Start()
+        void OnEnable()
         {
             anim = GetComponent<Animator>();
-            // Subscribes in Start but unsubscribes in OnDisable. After a disable and re-enable,
-            // the effect stays unsubscribed.
+            // Subscribes on each enable; OnDisable unsubscribes.
             EventManager.StartListening(EventList.SkillUpgrade, OnUpgrade);
         }
         void OnDisable()
