@@ -40,7 +40,7 @@ namespace LordAmbermaze.Player.Skills {
         public int Id => 10;
         public SkillType SkillType => Skills.SkillType.Common;
 
-        private void Start() {
+        private void OnEnable() {
             // The cutscene event plays the attack without mana, sound, skill events or
             // deactivation.
             EventManager.StartListening("CutsceneAroundAttack", Attack);
