@@ -35,7 +35,7 @@ namespace LordAmbermaze.Interactions
             }
         }
 
-        private void Start()
+        private void OnEnable()
         {
             RefreshExclamination();
             EventManager.StartListening("counters:" + rewardCounter, OnCounterChanged);
