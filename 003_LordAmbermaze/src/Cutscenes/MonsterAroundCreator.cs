@@ -31,10 +31,15 @@ namespace LordAmbermaze.Cutscenes
             EventManager.StartListening("CreateMinionsBossCutscene", CreateMinions);
         }
 
+        private void OnEnable()
+        {
+            // On the first enable Start has not run yet and subscribes itself.
+            if (_battleManager != null)
+                EventManager.StartListening("CreateMinionsBossCutscene", CreateMinions);
+        }
+
         private void OnDisable()
         {
-            // Listening starts in Start but stops in OnDisable, so re-enabling the object does not
-            // resubscribe.
             EventManager.StopListening("CreateMinionsBossCutscene", CreateMinions);
         }
 
