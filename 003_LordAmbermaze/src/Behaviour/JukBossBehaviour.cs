@@ -1091,6 +1091,7 @@ namespace LordAmbermaze.Behaviour
         {
             TryCreateCactuses();
             SelectRandomMove();
+            _nextPhase = 0;
             // The shield from OnHit is removed only after the teleport jump lands. The boss stays
             // invulnerable for the whole warn-then-teleport sequence.
             _characterEngine.Jump(() => { DeactivateShield(); CheckEnemyColliders(); _animManager.SetParameter(AnimParam.move, false); });
