@@ -111,6 +111,20 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
+    public void ASingletonReadWhileTheSceneBuildsKeepsItsOnlyCopy()
+    {
+        Lookup only = null;
+        Host.Build(() =>
+        {
+            only = new GameObject("Lookup").AddComponent<Lookup>();
+            Assert.Same(only, Lookup.Instance);
+        });
+        Host.Frame();
+        Assert.True(only != null);
+        Assert.Same(only, Lookup.Instance);
+    }
+
+    [Fact]
     public void GridMathSnapsRotatesAndMeasuresCells()
     {
         Assert.Equal(new Vector2(1.5f, -0.5f), new Vector2(1.2f, -0.3f).Normalized());

@@ -41,6 +41,14 @@ public class SaveStoreTests : EngineTest
     }
 
     [Fact]
+    public void SubtractingFromAnUnsetCounterLeavesItAtZero()
+    {
+        var storage = Storage();
+        storage.Subtract(StorageType.Counters, "door", 2);
+        Assert.Equal(0, storage.get(StorageType.Counters, "door"));
+    }
+
+    [Fact]
     public void RollbackKeepsPersistentCountersAndDropsLevelProgress()
     {
         var storage = Storage();
@@ -80,6 +88,25 @@ public class SaveStoreTests : EngineTest
         storage.DeleteSave(2);
         Assert.False(storage.have_save("save2"));
         Assert.Null(storage.LoadMetaData("save2"));
+    }
+
+    [Fact]
+    public void LoadWithoutACurrentSaveTakesTheSlotSavedLast()
+    {
+        // Slot 1 saves one kill and slot 2 two; slot 1's meta is then made an hour older.
+        var storage = Storage();
+        foreach (var slot in new[] { 1, 2 })
+        {
+            storage.Assign(StorageType.Counters, "kills", 1);
+            storage.Save("save" + slot);
+            storage.WriteMetaSave(new MetaSave(System.DateTime.Now, 1, 1, 0f, "save" + slot));
+        }
+        File.SetLastWriteTimeUtc(Path.Combine(Application.persistentDataPath, "save1.meta"), System.DateTime.UtcNow.AddHours(-1));
+
+        PlayerPrefs.SetInt("CurrentSaveSlot", 3);
+        storage.Data = new BaseDataS();
+        storage.Load<BaseDataS>();
+        Assert.Equal(2, storage.get("kills"));
     }
 
     [Fact]
