@@ -176,6 +176,23 @@ public class DialogsPuzzlesTests : RoomTest
         Assert.Equal((3, 1f), (closed[0], Counter("skipped")));
     }
 
+    [Fact]
+    public void UseHeldOnADialogWhoseFirstChoicesReachAReplicaWithoutChoicesClosesItUnblocksPlayAndPaysOnce()
+    {
+        DialogManager manager = null;
+        Arena(7, 7, new Vector2Int(2, 2), room => manager = DialogWindow(room));
+        var closed = Listen(EventList.DialogClose);
+
+        // Replica 2, the end of the first choices, has no choices at all.
+        manager.StartDialogByName(new TextAsset(@"{ ""dialog"": [ { ""id"": 1, ""choices"": [ { ""link"": 2 } ] },
+            { ""id"": 2, ""reward"": [ { ""storage"": 0, ""key"": ""skipped"", ""value"": 1 } ] } ] }"));
+        ShowClipEnds(manager);
+        Host.Hold("Use", 1.5f);
+        Host.Run(2f);
+        Assert.Equal((1, 1f), (closed[0], Counter("skipped")));
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.LevelPlay) || manager.Anim.GetBool("show"));
+    }
+
     /// <summary>The monolog's animation: showing a part ends with onShowNext; "show_next" hides the part (onHidePrev) and
     /// shows the next.</summary>
     private class MonologClips : MonoBehaviour

@@ -269,6 +269,20 @@ public class PartFourTests : EngineTest
         Assert.True(volume == null && grading == null);
     }
 
+    [Fact]
+    public void TwoBlackAndWhiteEventsHalfASecondApartLeaveNoVolumeOnceBothHaveRunOut()
+    {
+        Inactive("PostProcessing").AddComponent<PostProcessingManager>().gameObject.SetActive(true);
+        Host.Frame();
+
+        EventManager.TriggerEvent(EventList.BlackAndWhite);
+        Host.Run(0.5f);
+        EventManager.TriggerEvent(EventList.BlackAndWhite);
+        Assert.Equal(2, Object.FindObjectsOfType<PostProcessVolume>().Length);
+        Host.Run(3f);
+        Assert.Empty(Object.FindObjectsOfType<PostProcessVolume>());
+    }
+
     private static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
     /// <summary>A tuning panel's row prefab: the component, its input field and its two labels.</summary>

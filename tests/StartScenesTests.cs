@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,6 +40,39 @@ public class StartScenesTests : EngineTest
         Assert.False(SceneManager.GetSceneByName("Room1").isLoaded);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.CommonBlocker));
+    }
+
+    [Fact]
+    public void AfterExitToTheMainMenuANewGamesSkillAndStatueShopsOpenCloseAndLeaveTheHeroFreeToMove()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("Main menu");
+        Settle();
+        void NewGame()
+        {
+            GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<Button>().onClick.Invoke();
+            Settle();
+        }
+        Vector2Int Hero() => ((Vector2)GameObject.Find("Room/Hero").transform.position).ToVector2Int();
+        // The first game's Gameplay, with its shops, is left for the main menu.
+        NewGame();
+        Press("Exit", "MoveVertical+", "Use", "Use");
+        NewGame();
+        // Up, Right seven times and Down: room 2's checkpoint.
+        Press(new[] { "MoveVertical+" }.Concat(Enumerable.Repeat("MoveHorizontal+", 7)).Append("MoveVertical-").ToArray());
+        var checkpoint = Hero();
+
+        // The merchant below opens the skill shop; after Back the hero steps up.
+        Press("MoveVertical-");
+        Assert.Equal(0f, Time.timeScale);
+        Press("Back", "MoveVertical+");
+        Assert.Equal(checkpoint + Vector2Int.up, Hero());
+        // Right and Up poke the statues merchant: his shop opens; after Back the hero steps back left.
+        Press("MoveHorizontal+", "MoveVertical+");
+        Assert.Equal(0f, Time.timeScale);
+        Press("Back", "MoveHorizontal-");
+        Assert.Equal(checkpoint + Vector2Int.up, Hero());
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Pause) || CommonBlocker.IsBlocked(CommonBlocks.HUD));
     }
 
     [Fact]
