@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using LordAmbermaze.ActiveTiles;
 using LordAmbermaze.Core;
 using LordAmbermaze.Core.Enums;
 using LordAmbermaze.Depot;
@@ -149,6 +150,19 @@ public class HeroGearTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void ASkillSetIntoAnotherSlotLeavesItsFirstSlotAndStaysUsedWithItsPassiveEffectCountedOnce()
+    {
+        Scene<SkillConfigs>("_skillConfig", new[] { Asset<SkillConfig>(c => (c.Id, c.SkillType, c.PassiveEffect, c.SkillCooldownConfig) =
+            (9, SkillType.Common, Effect(A.DamageResistance, 1), new SkillCooldownConfig())) });
+        var skill = Hero.SkillsManager.GetSkill(9);
+        // Obtained, it takes the first free common slot (2); then it is set into slot 3.
+        skill.Obtain();
+        Hero.SkillSlotsManager.GetSlot(3).SetSkill(skill);
+        Assert.Equal((null, skill), (Hero.SkillSlotsManager.GetSlot(2).Skill, Hero.SkillSlotsManager.GetSlot(3).Skill));
+        Assert.Equal((true, 1f), (skill.IsUsed, Effects.UseSumEffect(A.DamageResistance)));
+    }
+
+    [Fact]
     public void ArmourIsPickedUpUnderItsLabelWornDownBrokenAndRepaired()
     {
         var hero = LoadRoom();
@@ -178,6 +192,21 @@ public class HeroGearTests : EngineTest, IDisposable
         Assert.Equal((1f, 2), (Effects.UseEffect(A.SwordDamage), rings.WearedArmor.Durability));
         Hero.ArmorManager.RepairAll();
         Assert.Equal(3, rings.WearedArmor.Durability);
+    }
+
+    [Fact]
+    public void ARingPickedInTheArmourTabIsTheCurrentOneAndStaysWornAloneWhenTheStoredRingBreaks()
+    {
+        LoadRoom();
+        var first = new Armor(Armour(1, ArmorType.ring, 1, Effect(A.SwordDamage, 2)));
+        var second = new Armor(Armour(2, ArmorType.ring, 3, Effect(A.SwordDamage, 1)));
+        Hero.ArmorManager.TakeArmor(first, Vector2.zero);
+        Hero.ArmorManager.TakeArmor(second, Vector2.zero);
+        // The tab's ring panel pages to the second ring, which is worn in place of the first.
+        Press("UseItem", "MoveHorizontal+", "Back");
+        Assert.Same(second, Hero.ArmorManager.Get(ArmorType.ring));
+        first.OnUse();
+        Assert.Equal((second, 1f), (Hero.ArmorManager.GetCategory(ArmorType.ring).WearedArmor, Effects.UseSumEffect(A.SwordDamage)));
     }
 
     [Fact]
@@ -381,5 +410,28 @@ public class HeroGearTests : EngineTest, IDisposable
         mucus.OnSlimeDestroy(hero.transform.position);
         Wait();
         Assert.Equal(2, Slimes());
+    }
+
+    [Fact]
+    public void ASlimeHitsTheMonsterThatWalksOntoItOnceAndNoLaterTurnHitsItAgain()
+    {
+        var hero = LoadRoom();
+        var slime = Host.CreatePrefab("Slime");
+        slime.AddComponent<BoxCollider2D>().isTrigger = true;
+        slime.AddComponent<MucusArtifact>();
+        Scene<PrefabsCreator>("items", new[] { new PrefabCreatorItem { Type = PrefabCreatorType.mucus, Prefab = slime } });
+        hero.AddComponent<MucusOnWait>();
+        Hero.ArmorManager.TakeArmor(new Armor(Armour(8, ArmorType.potion, 1, Effect(A.MucusOnWait, 1))), Vector2.zero);
+        var monster = GameObject.Find("Monster").GetComponent<Health>();
+        void Wait() { hero.GetComponent<PlayerBehaviour>().Wait(); Host.Run(1f); }
+        // The hero leaves a slime one cell right and steps back; the monster (2 hp) walks onto it.
+        Step(hero);
+        Wait();
+        hero.GetComponent<MainCharacter>().Move(Vector2.left);
+        Host.Run(0.5f);
+        Wait();
+        Assert.Equal((1f, true), (monster.CurrentHealth, Object.FindObjectOfType<MucusArtifact>() == null));
+        Wait();
+        Assert.Equal(1f, monster.CurrentHealth);
     }
 }
