@@ -265,7 +265,7 @@ namespace LordAmbermaze.Behaviour
             return _interactableSlots.HaveAttackableSlot(slot);
         }
 
-        private Vector2 GetAttackPos(Vector2 delta) => ((Vector2)tz.position) + delta;
+        private Vector2 GetAttackPos(Vector2 delta) => ((Vector2)_characterTransform.position) + delta;
 
         #region Attack Highlight
 
@@ -295,7 +295,7 @@ namespace LordAmbermaze.Behaviour
         /// </summary>
         protected void HighlightAroundCells(Vector2 pushVector)
         {
-            var a = aroundArr.Select(direction => (Vector2)tz.position + (Vector2)direction + pushVector);
+            var a = aroundArr.Select(direction => (Vector2)_characterTransform.position + (Vector2)direction + pushVector);
             CellHighlightManager.Instance.SetCellsColor(GetInstanceID(), a, CellHighlightType.Red);
         }
 
@@ -304,7 +304,7 @@ namespace LordAmbermaze.Behaviour
             if (attackDict.TryGetValue(v.ToInt2(), out var a))
             {
                 CellHighlightManager.Instance.SetCellsColor(GetInstanceID(), a.Select(direction =>
-                    (Vector2)tz.position + direction + pushVector),
+                    (Vector2)_characterTransform.position + direction + pushVector),
                     CellHighlightType.Red);
             }
         }

@@ -38,9 +38,9 @@ namespace LordAmbermaze.Behaviour {
         /// or y outside -6..5.
         /// </summary>
         void OnMoveFinish() {
-            if (Mathf.Abs(tz.localPosition.x) > 10 || tz.localPosition.y > 5 || tz.localPosition.y < -6) {
+            if (Mathf.Abs(_characterTransform.localPosition.x) > 10 || _characterTransform.localPosition.y > 5 || _characterTransform.localPosition.y < -6) {
                 destructible.MakeDestroy();
-                tz.gameObject.SetActive(false);
+                _characterTransform.gameObject.SetActive(false);
             }
         }
     }

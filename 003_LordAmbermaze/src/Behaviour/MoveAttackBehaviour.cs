@@ -18,7 +18,6 @@ namespace LordAmbermaze.Behaviour
         protected IMoveBehaviour _moveBehaviour;
         protected IAnimManager _animManager;
         protected Transform _characterTransform;
-        protected Transform tz;
         protected bool _active;
 
         private int _maxMoves = 1;
@@ -29,7 +28,6 @@ namespace LordAmbermaze.Behaviour
         public virtual void Init(Transform moveTransform, ICharacterEngine characterEngine, ITileChecker tileChecker)
         {
             _characterTransform = moveTransform;
-            tz = moveTransform;
             _characterEngine = characterEngine;
             _tileChecker = tileChecker;
             _animManager = moveTransform.GetComponentInChildren<IAnimManager>();

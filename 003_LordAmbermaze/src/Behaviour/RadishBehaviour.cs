@@ -204,8 +204,8 @@ namespace LordAmbermaze.Behaviour {
         private Vector2[] GetHelightCells(Vector2 delta)
         {
             Vector2 direction = MoveVector.Direction();
-            Vector2[] parentArray = new Vector2[] { (Vector2)tz.position + direction + delta};
-            return _attackCells.Select(attackCell => attackCell + delta + direction + (Vector2)tz.position).Concat(parentArray).ToArray();
+            Vector2[] parentArray = new Vector2[] { (Vector2)_characterTransform.position + direction + delta};
+            return _attackCells.Select(attackCell => attackCell + delta + direction + (Vector2)_characterTransform.position).Concat(parentArray).ToArray();
         }
 
         private void HighlightCells(Vector2 delta)

@@ -429,7 +429,7 @@ namespace LordAmbermaze.Behaviour
             Vector2[] createPoses = isLeft ? minionsCreatePositionsLeft : minionsCreatePositionsRight;
             foreach (Vector2 pos in createPoses)
             {
-                GameObject previewObj = Instantiate(_minionPreviewPrefab, pos + (Vector2) tz.position,
+                GameObject previewObj = Instantiate(_minionPreviewPrefab, pos + (Vector2) _characterTransform.position,
                     Quaternion.identity,
                     _battleGround.BattleTransform);
                 _minionPreviews.Add(previewObj);
