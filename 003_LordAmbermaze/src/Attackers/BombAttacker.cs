@@ -35,8 +35,8 @@ namespace LordAmbermaze.Attackers
         private IBattleManager _battleManager;
         private SlotType[] battleTargetSlots;
 
-        protected IBattleManager sg => _battleManager;
-        protected SlotType[] sh => targetSlots;
+        protected IBattleManager BattleManager => _battleManager;
+        protected SlotType[] TargetSlots => targetSlots;
 
         protected virtual void Awake()
         {

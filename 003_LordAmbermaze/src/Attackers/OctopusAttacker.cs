@@ -36,7 +36,7 @@ namespace LordAmbermaze.Attackers
                                    {
                                        SlotType slotType = _battleManager.BattleGround.GetTileData(pos).slotType;
                                        var collideSlotType = _battleManager.BattleGround.CheckNextMovePos(pos);
-                                       if (!sh.Contains(slotType))
+                                       if (!TargetSlots.Contains(slotType))
                                            return false;
                                        return true;
                                    }).ToList();

@@ -48,7 +48,7 @@ namespace LordAmbermaze.Attackers
             
             // The next position is used, so a player moving this turn is hit at the destination
             // tile.
-            Vector2 playerPos = sg.BattleGround.PlayerNextPos;
+            Vector2 playerPos = BattleManager.BattleGround.PlayerNextPos;
             return attackedColliders.Where(collider =>
                 Vector2.Distance(collider.BattleTransform.position, playerPos) < 0.5f);
         }
