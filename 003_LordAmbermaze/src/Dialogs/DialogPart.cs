@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Globalization;
 using System.Text;
-using U = UnityEngine;
 
 namespace LordAmbermaze.Dialogs
 {

@@ -2,7 +2,7 @@ using LordAmbermaze.Player.Armors;
 using ArmorList = LordAmbermaze.Player.Armors.ArmorList;
 using System.Collections.Generic;
 using System.Linq;
-using U13 = UnityEngine;
+using UnityEngine;
 using WELSANIA.Core;
 
 namespace LordAmbermaze.Assets.ArmorDrops
@@ -59,7 +59,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
             {
                 if (loopTry)
                 {
-                    U13.Debug.LogError("No available armor to claim");
+                    Debug.LogError("No available armor to claim");
                     return null;
                 }
 
@@ -80,7 +80,7 @@ namespace LordAmbermaze.Assets.ArmorDrops
             // The upper bound is exclusive, so rndScore lies in 0..sum-1. With weights 3 and 2
             // (sum 5), scores 0–2 pick the first piece and 3–4 the second. With no available
             // pieces the loop never runs and null is returned.
-            var rndScore = U13.Random.Range(0, sum);
+            var rndScore = Random.Range(0, sum);
 
             var result = 0;
             foreach (var item in availableArmorDrops)
