@@ -21,7 +21,7 @@ using Xunit;
 using Animation = LordAmbermaze.Animations.AnimationManager;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 7: enemy area attacks and beams, projectiles from their pool, the prefab creator's monsters.</summary>
+/// <summary>Enemy area attacks and beams, projectiles from their pool, the prefab creator's monsters.</summary>
 public class AttackerTests : RoomTest
 {
     [Fact]

@@ -16,7 +16,7 @@ using UnityEngine;
 using WELSANIA.Core;
 using Xunit;
 
-/// <summary>Issue 7: the bosses, each in a room built as the start builds its room, taking their turns.</summary>
+/// <summary>The bosses, each in a room built as the start builds its room, taking their turns.</summary>
 public class BossesTests : RoomTest
 {
     private static Monster[] Alive(string name) =>

@@ -20,7 +20,7 @@ using WELSANIA.Core;
 using Xunit;
 using Animation = LordAmbermaze.Animations.AnimationManager;
 
-/// <summary>Issue 5, jobs 1 to 4: the hit gate, damage and its animations, visual and object effects, drowning.</summary>
+/// <summary>The hit gate, damage and its animations, visual and object effects, drowning.</summary>
 public class CombatHitTests : EngineTest, IDisposable
 {
     /// <summary>Exceptions that the host catches in frames, timers and coroutines fail the test.</summary>

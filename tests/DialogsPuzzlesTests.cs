@@ -25,7 +25,7 @@ using WELSANIA.Core;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 9: cutscenes and their steps, dialogs and monologs, room challenges, the puzzles, the merchants' games,
+/// <summary>Cutscenes and their steps, dialogs and monologs, room challenges, the puzzles, the merchants' games,
 /// fishing and the tutorial pop-ups.</summary>
 public class DialogsPuzzlesTests : RoomTest
 {

@@ -29,7 +29,7 @@ using A = LordAmbermaze.Core.ActiveEffectType;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 5: the hero's effects, armour, statues and death; gold counter, input modes, kick and poke, tutor hero, shield pips, mucus.</summary>
+/// <summary>The hero's effects, armour, statues and death; gold counter, input modes, kick and poke, tutor hero, shield pips, mucus.</summary>
 public class HeroGearTests : EngineTest, IDisposable
 {
     private static readonly FieldInfo SystemField = typeof(GameMaster).GetField("_playerSystem", BindingFlags.NonPublic | BindingFlags.Static);

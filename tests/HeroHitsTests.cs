@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 16: the monster's hits on the hero in the start's room 1 take the temporary hearts first, and a hit the
+/// <summary>The monster's hits on the hero in the start's room 1 take the temporary hearts first, and a hit the
 /// shield stops shows the block.</summary>
 public class HeroHitsTests : RoomTest
 {

@@ -14,7 +14,7 @@ using Condition = LordAmbermaze.Core.Condition;
 using Object = UnityEngine.Object;
 using Storage = LordAmbermaze.Depot.Storage;
 
-/// <summary>Issue 17: pop-ups hold the hero, round-zone walkers turn, a blocked spike ball stays off the wall.</summary>
+/// <summary>Pop-ups hold the hero, round-zone walkers turn, a blocked spike ball stays off the wall.</summary>
 public class HoldsWalkersTests : RoomTest
 {
     private static Vector2Int V(int x, int y) => new Vector2Int(x, y);

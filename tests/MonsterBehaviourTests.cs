@@ -19,7 +19,7 @@ using Xunit;
 using Animation = LordAmbermaze.Animations.AnimationManager;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 7: walking and attacking monsters, calm/aggro monsters and their triggers, push mechanics,
+/// <summary>Walking and attacking monsters, calm/aggro monsters and their triggers, push mechanics,
 /// in a room built as the start builds its room.</summary>
 public class MonsterBehaviourTests : RoomTest
 {

@@ -17,7 +17,7 @@ using UnityEngine;
 using WELSANIA.Core;
 using Xunit;
 
-/// <summary>Issue 7: shooters, fire traps and turrets with their pooled projectiles and temporary cells, the blue
+/// <summary>Shooters, fire traps and turrets with their pooled projectiles and temporary cells, the blue
 /// bomber; the bee nest and the explosive cactus; a monster creator.</summary>
 public class MonsterShootersTests : RoomTest
 {

@@ -17,7 +17,7 @@ using EventList = LordAmbermaze.Core.EventList;
 using Object = UnityEngine.Object;
 using Reward = LordAmbermaze.Core.Reward;
 
-/// <summary>Issue 12: part 004's components (pop-ups, final comics, camera gate, UI effects, tuning panels, CSV export, Colba, shader demos).</summary>
+/// <summary>Part 004's components (pop-ups, final comics, camera gate, UI effects, tuning panels, CSV export, Colba, shader demos).</summary>
 public class PartFourTests : EngineTest
 {
     private static Sprite Art(int width, int height) => Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.one / 2f);

@@ -34,7 +34,7 @@ using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Arm
 using Object = UnityEngine.Object;
 using Reward = LordAmbermaze.Core.Reward;
 
-/// <summary>Issue 8: pickups, the carried item, saved drops, death, chest and streak drops, the mana bush, armour drops, chests.</summary>
+/// <summary>Pickups, the carried item, saved drops, death, chest and streak drops, the mana bush, armour drops, chests.</summary>
 public class PickupsDropsTests : RoomTest
 {
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";

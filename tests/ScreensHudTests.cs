@@ -33,7 +33,7 @@ using Condition = LordAmbermaze.Core.Condition;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 10: the HUD, the skill and statue shops, the tabbed window, the end-of-level statistics, the danger banner,
+/// <summary>The HUD, the skill and statue shops, the tabbed window, the end-of-level statistics, the danger banner,
 /// the admin panel and the small UI helpers.</summary>
 public class ScreensHudTests : EngineTest, IDisposable
 {

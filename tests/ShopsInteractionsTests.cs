@@ -29,7 +29,7 @@ using Animation = LordAmbermaze.Animations.AnimationManager;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 8: things the hero kicks and pokes, levers and spike walls, merchants and presents, the shop shelf
+/// <summary>Things the hero kicks and pokes, levers and spike walls, merchants and presents, the shop shelf
 /// and the scroll shop, the key HUD and the slot tables of each kind of unit.</summary>
 public class ShopsInteractionsTests : RoomTest, System.IDisposable
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using WELSANIA.Core;
 using Xunit;
 
-/// <summary>Issue 18: the start's skill shop with its slot groups.</summary>
+/// <summary>The start's skill shop with its slot groups.</summary>
 public class SkillShopStartTests : EngineTest
 {
     private static GameObject Slots(string path) => GameObject.Find("Canvas/SkillsShop/Slots/" + path);

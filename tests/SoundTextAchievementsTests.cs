@@ -22,7 +22,7 @@ using WELSANIA.Core;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 11: sounds and music in play, localized labels and the language switch, achievements, stats and the
+/// <summary>Sounds and music in play, localized labels and the language switch, achievements, stats and the
 /// remaining root helpers.</summary>
 public class SoundTextAchievementsTests : EngineTest
 {

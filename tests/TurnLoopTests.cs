@@ -18,7 +18,7 @@ using WELSANIA.Core;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Issue 4: the turn loop in a room, monsters' move patterns, breakable obstacles and towers.</summary>
+/// <summary>The turn loop in a room, monsters' move patterns, breakable obstacles and towers.</summary>
 public class TurnLoopTests : RoomTest, System.IDisposable
 {
     private const string Right = "MoveHorizontal+", Left = "MoveHorizontal-", Up = "MoveVertical+", Down = "MoveVertical-";
