@@ -9,7 +9,7 @@ public class SaveStoreTests : EngineTest
 {
     private BaseStorage Storage()
     {
-        var storage = new GameObject("Storage").AddComponent<BaseStorage>();
+        new GameObject("Storage").AddComponent<BaseStorage>();
         return BaseStorage.Instance;
     }
 

@@ -647,7 +647,7 @@ public class ScreensHudTests : EngineTest, IDisposable
         var fullHp = Indicator<FullHpIndicator>("FullHp", ("_textMesh", new GameObject("Text").AddComponent<TextMeshPro>()));
         var estus = Indicator<EstusRestoreIndicator>("Estus", ("_textMesh", new GameObject("Text").AddComponent<TextMeshPro>()));
         var goldText = Text("Gold", null);
-        var gold = Indicator<GoldColorIndicator>("GoldFlash", ("_image", Ui("Icon").AddComponent<Image>()), ("_textMesh", goldText),
+        Indicator<GoldColorIndicator>("GoldFlash", ("_image", Ui("Icon").AddComponent<Image>()), ("_textMesh", goldText),
             ("_indicatorColor", Color.red), ("_transitionDuration", 0.2f));
         Settle();
         TextMeshPro Shown(MonoBehaviour indicator) => (TextMeshPro)Get(indicator, "_textMesh");
@@ -730,7 +730,6 @@ public class ScreensHudTests : EngineTest, IDisposable
         LoadRoom();
         LevelManager.Instance.InstantTeleport(Vector2Int.right);
         Host.Run(1f);
-        var shop = GameObject.Find("Canvas/SkillsShop");
         var finish = GameObject.Find("Room/StatisticsCanvas/LevelFinish");
 
         // Poking the merchant below the hero opens the shop; its show clip's end hands it the input, and Back closes it.

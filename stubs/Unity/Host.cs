@@ -611,7 +611,7 @@ namespace UnityEngine
             });
             if (original is GameObject)
                 return clone;
-            return (Object)clone.GetComponent(original.GetType());
+            return clone.GetComponent(original.GetType());
         }
 
         private static GameObject CloneTree(GameObject source, Dictionary<object, object> map)

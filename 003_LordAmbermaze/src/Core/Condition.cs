@@ -1,5 +1,4 @@
 using WELSANIA.Core;
-using WELSANIA.Core.Depot;
 using LordAmbermaze.Depot;
 using System;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace LordAmbermaze.Core
         /// </summary>
         public override bool Test()
         {
-            var v = ((BaseStorage)LordAmbermaze.Depot.Storage.Instance).Test(storageType, key, value, comparator);
+            var v = LordAmbermaze.Depot.Storage.Instance.Test(storageType, key, value, comparator);
 
             if (!v)
             {

@@ -199,7 +199,7 @@ namespace LordAmbermaze.Depot
             }
             else if (storageType == StorageType.PlayerSkill) 
             {
-                var have = DataS.SkillsState.HaveSkill((int)int.Parse(key));
+                var have = DataS.SkillsState.HaveSkill(int.Parse(key));
                 // "eq 0" asks that the skill be missing; every other comparator or value asks that
                 // it be present.
                 if (comparator == comparators.eq && value == 0)

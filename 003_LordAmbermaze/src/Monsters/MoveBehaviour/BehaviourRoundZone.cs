@@ -94,7 +94,6 @@ namespace LordAmbermaze.Monsters.MoveBehaviour
         /// </summary>
         private Vector2 CalcInitMoveVector()
         {
-            var zero = _colliderZone.Tiles;
             
             if (!AccessibleMove(Vector2Int.up))
             {
@@ -206,7 +205,6 @@ namespace LordAmbermaze.Monsters.MoveBehaviour
         
         private Vector2 CalcInitMoveVector3()
         {
-            var zero = _colliderZone.Tiles;
             if (AccessibleMove(Vector2Int.up))
             {
                 if (AccessibleMove(Vector2Int.right))

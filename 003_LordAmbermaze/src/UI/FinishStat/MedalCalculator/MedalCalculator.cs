@@ -83,7 +83,7 @@ namespace LordAmbermaze.UI.FinishStat.MedalCalculator
 
         private bool Compare(int limit)
         {
-            return WELSANIA.Core.Utils.Compare(_comparator, (int) _statProvider.Stat, limit);
+            return WELSANIA.Core.Utils.Compare(_comparator, _statProvider.Stat, limit);
         }
     }
 }
