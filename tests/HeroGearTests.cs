@@ -25,7 +25,6 @@ using UnityEngine.SceneManagement;
 using WELSANIA.Core;
 using WELSANIA.Core.Depot;
 using Xunit;
-using A = LordAmbermaze.Core.ActiveEffectType;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
@@ -61,7 +60,7 @@ public class HeroGearTests : EngineTest, IDisposable
         return asset;
     }
 
-    private static EffectConfig Effect(A type, float amount, bool perRoom = false) =>
+    private static EffectConfig Effect(ActiveEffectType type, float amount, bool perRoom = false) =>
         Asset<EffectConfig>(c => (c.EffectType, c.Amount, c.OncePerRoom) = (type, amount, perRoom));
 
     private static ArmorConfig Armour(int id, ArmorType type, int durability, EffectConfig effect) =>
@@ -117,32 +116,32 @@ public class HeroGearTests : EngineTest, IDisposable
     [Fact]
     public void ArmourStatueAndSkillEffectsMeetInTheHerosRegistryAndUpgradesAddPermanentEffects()
     {
-        var amulet = new Armor(Armour(4, ArmorType.amulet, 3, Effect(A.BlockPerRoom, 1, perRoom: true)));
+        var amulet = new Armor(Armour(4, ArmorType.amulet, 3, Effect(ActiveEffectType.BlockPerRoom, 1, perRoom: true)));
         Hero.ArmorManager.TakeArmor(amulet, Vector2.zero);
-        Assert.Equal((true, -1f, 2), (Effects.HaveEffect(A.BlockPerRoom), Effects.CheckEffect(A.BlockPerRoom), amulet.Durability));
+        Assert.Equal((true, -1f, 2), (Effects.HaveEffect(ActiveEffectType.BlockPerRoom), Effects.CheckEffect(ActiveEffectType.BlockPerRoom), amulet.Durability));
         // Left out (fault): the next room should re-arm it, but nothing calls ActiveEffectsManager.OnRoomChange.
-        var ring = new Armor(Armour(5, ArmorType.ring, 3, Effect(A.SwordDamage, 2)));
+        var ring = new Armor(Armour(5, ArmorType.ring, 3, Effect(ActiveEffectType.SwordDamage, 2)));
         Hero.ArmorManager.TakeArmor(ring, Vector2.zero);
-        Scene<StatuesConfig>("StatuesConfigs", new[] { Statue(1, Effect(A.SwordDamage, 1)) });
+        Scene<StatuesConfig>("StatuesConfigs", new[] { Statue(1, Effect(ActiveEffectType.SwordDamage, 1)) });
         Hero.StatuesManager.AddStatue(Hero.StatuesManager.GetStatue(1));
-        Assert.Equal((2f, 3f, 2), (Effects.CheckEffect(A.SwordDamage), Effects.UseSumEffect(A.SwordDamage), ring.Durability));
+        Assert.Equal((2f, 3f, 2), (Effects.CheckEffect(ActiveEffectType.SwordDamage), Effects.UseSumEffect(ActiveEffectType.SwordDamage), ring.Durability));
 
         // Skill 9 goes to slot 2; its passive effect, raised by its upgrades, counts while it is there.
         var permanent = new PermanentEffectReward();
         Set(permanent, "_effectType", PermanentEffectType.ShieldLength);
         Set(permanent, "_amount", 1f);
         var skillConfig = Asset<SkillConfig>(c => (c.Id, c.SkillType, c.PassiveEffect, c.SkillCooldownConfig, c.Upgrades) = (9, SkillType.Common,
-            Effect(A.DamageResistance, 1), new SkillCooldownConfig(), new[] { 1, 2 }.Select(id => new SkillUpgradeConfig { Id = id,
-                Effect = Effect(A.DamageResistance, 1), Reward = new Reward("upgrade" + id), PermanentEffectReward = permanent, SkillUpgradeEffect = new SkillUpgradeEffect() }).ToArray()));
+            Effect(ActiveEffectType.DamageResistance, 1), new SkillCooldownConfig(), new[] { 1, 2 }.Select(id => new SkillUpgradeConfig { Id = id,
+                Effect = Effect(ActiveEffectType.DamageResistance, 1), Reward = new Reward("upgrade" + id), PermanentEffectReward = permanent, SkillUpgradeEffect = new SkillUpgradeEffect() }).ToArray()));
         Scene<SkillConfigs>("_skillConfig", new[] { skillConfig });
         var skill = Hero.SkillsManager.GetSkill(9);
-        Assert.Equal(-1f, Effects.CheckEffect(A.DamageResistance));
+        Assert.Equal(-1f, Effects.CheckEffect(ActiveEffectType.DamageResistance));
         skill.Obtain();
-        Assert.Equal(1f, Effects.CheckEffect(A.DamageResistance));
+        Assert.Equal(1f, Effects.CheckEffect(ActiveEffectType.DamageResistance));
         skill.AddUpgrade(1);
-        Assert.Equal(2f, Effects.CheckEffect(A.DamageResistance));
+        Assert.Equal(2f, Effects.CheckEffect(ActiveEffectType.DamageResistance));
         Hero.SkillSlotsManager.GetSlot(2).SetSkill(null);
-        Assert.Equal(-1f, Effects.CheckEffect(A.DamageResistance));
+        Assert.Equal(-1f, Effects.CheckEffect(ActiveEffectType.DamageResistance));
         // Left out (fault): an upgrade bought while the skill is out of its slot switches its passive effect on.
         skill.AddUpgrade(2);
         var permanents = Storage.Instance.DataS.PermanentEffectsState;
@@ -153,21 +152,21 @@ public class HeroGearTests : EngineTest, IDisposable
     public void ASkillSetIntoAnotherSlotLeavesItsFirstSlotAndStaysUsedWithItsPassiveEffectCountedOnce()
     {
         Scene<SkillConfigs>("_skillConfig", new[] { Asset<SkillConfig>(c => (c.Id, c.SkillType, c.PassiveEffect, c.SkillCooldownConfig) =
-            (9, SkillType.Common, Effect(A.DamageResistance, 1), new SkillCooldownConfig())) });
+            (9, SkillType.Common, Effect(ActiveEffectType.DamageResistance, 1), new SkillCooldownConfig())) });
         var skill = Hero.SkillsManager.GetSkill(9);
         // Obtained, it takes the first free common slot (2); then it is set into slot 3.
         skill.Obtain();
         Hero.SkillSlotsManager.GetSlot(3).SetSkill(skill);
         Assert.Equal((null, skill), (Hero.SkillSlotsManager.GetSlot(2).Skill, Hero.SkillSlotsManager.GetSlot(3).Skill));
-        Assert.Equal((true, 1f), (skill.IsUsed, Effects.UseSumEffect(A.DamageResistance)));
+        Assert.Equal((true, 1f), (skill.IsUsed, Effects.UseSumEffect(ActiveEffectType.DamageResistance)));
     }
 
     [Fact]
     public void ArmourIsPickedUpUnderItsLabelWornDownBrokenAndRepaired()
     {
         var hero = LoadRoom();
-        var ring = Armour(1, ArmorType.ring, 2, Effect(A.SwordDamage, 2));
-        Wear(hero, ring, Armour(2, ArmorType.ring, 3, Effect(A.SwordDamage, 1)));
+        var ring = Armour(1, ArmorType.ring, 2, Effect(ActiveEffectType.SwordDamage, 2));
+        Wear(hero, ring, Armour(2, ArmorType.ring, 3, Effect(ActiveEffectType.SwordDamage, 1)));
         var canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
         var panel = new GameObject("Panel", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(DescriptionUIPanel));
         panel.transform.SetParent(canvas.transform, false);
@@ -186,10 +185,10 @@ public class HeroGearTests : EngineTest, IDisposable
         var rings = Hero.ArmorManager.GetCategory(ArmorType.ring);
         Hero.ArmorManager.TakeArmor(2);
         Assert.Equal((1, 2), (rings.WearedArmor.Id, rings.ArmorsList.Count));
-        Assert.Equal((2f, 1), (Effects.UseEffect(A.SwordDamage), rings.WearedArmor.Durability));
-        Assert.Equal(2f, Effects.UseEffect(A.SwordDamage));
+        Assert.Equal((2f, 1), (Effects.UseEffect(ActiveEffectType.SwordDamage), rings.WearedArmor.Durability));
+        Assert.Equal(2f, Effects.UseEffect(ActiveEffectType.SwordDamage));
         Assert.Equal((2, 1), (rings.WearedArmor.Id, rings.ArmorsList.Count));
-        Assert.Equal((1f, 2), (Effects.UseEffect(A.SwordDamage), rings.WearedArmor.Durability));
+        Assert.Equal((1f, 2), (Effects.UseEffect(ActiveEffectType.SwordDamage), rings.WearedArmor.Durability));
         Hero.ArmorManager.RepairAll();
         Assert.Equal(3, rings.WearedArmor.Durability);
     }
@@ -198,22 +197,22 @@ public class HeroGearTests : EngineTest, IDisposable
     public void ARingPickedInTheArmourTabIsTheCurrentOneAndStaysWornAloneWhenTheStoredRingBreaks()
     {
         LoadRoom();
-        var first = new Armor(Armour(1, ArmorType.ring, 1, Effect(A.SwordDamage, 2)));
-        var second = new Armor(Armour(2, ArmorType.ring, 3, Effect(A.SwordDamage, 1)));
+        var first = new Armor(Armour(1, ArmorType.ring, 1, Effect(ActiveEffectType.SwordDamage, 2)));
+        var second = new Armor(Armour(2, ArmorType.ring, 3, Effect(ActiveEffectType.SwordDamage, 1)));
         Hero.ArmorManager.TakeArmor(first, Vector2.zero);
         Hero.ArmorManager.TakeArmor(second, Vector2.zero);
         // The tab's ring panel pages to the second ring, which is worn in place of the first.
         Press("UseItem", "MoveHorizontal+", "Back");
         Assert.Same(second, Hero.ArmorManager.Get(ArmorType.ring));
         first.OnUse();
-        Assert.Equal((second, 1f), (Hero.ArmorManager.GetCategory(ArmorType.ring).WearedArmor, Effects.UseSumEffect(A.SwordDamage)));
+        Assert.Equal((second, 1f), (Hero.ArmorManager.GetCategory(ArmorType.ring).WearedArmor, Effects.UseSumEffect(ActiveEffectType.SwordDamage)));
     }
 
     [Fact]
     public void DroppedArmourComesBackInItsRoomUntilTakenAndTheWornPieceIsReloadedAfterDeath()
     {
         var hero = LoadRoom();
-        Wear(hero, Armour(3, ArmorType.boots, 4, Effect(A.Evasion, 1)));
+        Wear(hero, Armour(3, ArmorType.boots, 4, Effect(ActiveEffectType.Evasion, 1)));
         Scene<ArmorCreator>(true, ("_itemPrefab", PickupPrefab(reach: false)));
         var room = LordAmbermaze.Level.LevelManager.Instance.CurRoomPosition;
         Storage.Instance.Drop(new ArmorData(3, 2), new ItemPosition(room, new SerializableVector2(2.5f, 1.5f)));
@@ -225,11 +224,11 @@ public class HeroGearTests : EngineTest, IDisposable
         var boots = Hero.ArmorManager.GetCategory(ArmorType.boots);
         Assert.Equal((2, 0), (boots.WearedArmor.Durability, Storage.Instance.DataS.armors.DroppedArmors.GetAllArmors(room).Count));
         Storage.Instance.Save("save0");
-        Assert.Equal((1f, 1), (Effects.UseEffect(A.Evasion), boots.WearedArmor.Durability));
+        Assert.Equal((1f, 1), (Effects.UseEffect(ActiveEffectType.Evasion), boots.WearedArmor.Durability));
 
         hero.GetComponent<MainCharacter>().InstantDeath();
         Host.Run(2f);
-        Assert.Equal((3, 2, 1f), (boots.WearedArmor.Id, boots.WearedArmor.Durability, Effects.CheckEffect(A.Evasion)));
+        Assert.Equal((3, 2, 1f), (boots.WearedArmor.Id, boots.WearedArmor.Durability, Effects.CheckEffect(ActiveEffectType.Evasion)));
         new GameObject("ArmorRecover").AddComponent<ArmorRecover>();
         Host.Frame();
         Assert.Null(Object.FindObjectOfType<ArmorObject>());
@@ -239,13 +238,13 @@ public class HeroGearTests : EngineTest, IDisposable
     public void StatuesBoughtBeforeOrNowGiveTheirEffectsAndFoundOnesAreListedFirst()
     {
         Storage.Instance.DataS.StatuesState.OnBought(2);
-        Scene<StatuesConfig>("StatuesConfigs", new[] { Statue(1, Effect(A.Evasion, 1), needFind: true), Statue(2, Effect(A.MaxArtifactsDurability, 2)), Statue(3, null) });
+        Scene<StatuesConfig>("StatuesConfigs", new[] { Statue(1, Effect(ActiveEffectType.Evasion, 1), needFind: true), Statue(2, Effect(ActiveEffectType.MaxArtifactsDurability, 2)), Statue(3, null) });
         var statues = Hero.StatuesManager;
         Assert.True(statues.GetStatue(2).Bought && statues.HaveStatue(2) && !statues.GetStatue(1).Bought);
-        Assert.Equal((5, 1), (new Armor(Armour(6, ArmorType.boots, 3, Effect(A.Evasion, 1))).MaxDurability, new Armor(Armour(7, ArmorType.potion, 1, Effect(A.Evasion, 1))).MaxDurability));
-        Assert.Equal(-1f, Effects.CheckEffect(A.Evasion));
+        Assert.Equal((5, 1), (new Armor(Armour(6, ArmorType.boots, 3, Effect(ActiveEffectType.Evasion, 1))).MaxDurability, new Armor(Armour(7, ArmorType.potion, 1, Effect(ActiveEffectType.Evasion, 1))).MaxDurability));
+        Assert.Equal(-1f, Effects.CheckEffect(ActiveEffectType.Evasion));
         statues.AddStatue(statues.GetStatue(1));
-        Assert.Equal((true, true, 1f), (statues.GetStatue(1).Bought, statues.HaveStatue(1), Effects.CheckEffect(A.Evasion)));
+        Assert.Equal((true, true, 1f), (statues.GetStatue(1).Bought, statues.HaveStatue(1), Effects.CheckEffect(ActiveEffectType.Evasion)));
         Assert.False(statues.GetStatue(1).IsStatueOpened());
         Assert.Equal(new[] { 2, 3, 1 }, statues.GetStatues().Select(statue => statue.Id));
         new Reward(StorageType.Locks, "Statue:lock:1").Claim();
@@ -397,7 +396,7 @@ public class HeroGearTests : EngineTest, IDisposable
         Object.Destroy(GameObject.Find("Monster"));
         Scene<PrefabsCreator>("items", new[] { new PrefabCreatorItem { Type = PrefabCreatorType.mucus, Prefab = Host.CreatePrefab("Slime") } });
         var mucus = hero.AddComponent<MucusOnWait>();
-        var flask = new Armor(Armour(8, ArmorType.potion, 2, Effect(A.MucusOnWait, 1)));
+        var flask = new Armor(Armour(8, ArmorType.potion, 2, Effect(ActiveEffectType.MucusOnWait, 1)));
         Hero.ArmorManager.TakeArmor(flask, Vector2.zero);
         int Slimes() => Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("Slime"));
         void Wait() { hero.GetComponent<PlayerBehaviour>().Wait(); Host.Run(1f); }
@@ -421,7 +420,7 @@ public class HeroGearTests : EngineTest, IDisposable
         slime.AddComponent<MucusArtifact>();
         Scene<PrefabsCreator>("items", new[] { new PrefabCreatorItem { Type = PrefabCreatorType.mucus, Prefab = slime } });
         hero.AddComponent<MucusOnWait>();
-        Hero.ArmorManager.TakeArmor(new Armor(Armour(8, ArmorType.potion, 1, Effect(A.MucusOnWait, 1))), Vector2.zero);
+        Hero.ArmorManager.TakeArmor(new Armor(Armour(8, ArmorType.potion, 1, Effect(ActiveEffectType.MucusOnWait, 1))), Vector2.zero);
         var monster = GameObject.Find("Monster").GetComponent<Health>();
         void Wait() { hero.GetComponent<PlayerBehaviour>().Wait(); Host.Run(1f); }
         // The hero leaves a slime one cell right and steps back; the monster (2 hp) walks onto it.
