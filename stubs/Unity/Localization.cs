@@ -263,19 +263,19 @@ namespace UnityEngine.Localization.Settings
         }
     }
 
-    public static class LocalizationSettings
+    public sealed class LocalizationSettings
     {
+        private static readonly LocalizationSettings Instance = new LocalizationSettings();
         private static LocalesProvider _locales;
         private static Locale _selected;
         private static readonly LocalizedStringDatabase Database = new LocalizedStringDatabase();
 
         public static event Action<Locale> SelectedLocaleChanged;
 
-        public static AsyncOperationHandle<LocalizationSettingsInstance> InitializationOperation =>
-            new AsyncOperationHandle<LocalizationSettingsInstance>(LocalizationSettingsInstance.Instance);
+        public static AsyncOperationHandle<LocalizationSettings> InitializationOperation =>
+            new AsyncOperationHandle<LocalizationSettings>(Instance);
 
         public static LocalizedStringDatabase StringDatabase => Database;
-        public static LocalizationSettingsInstance Instance => LocalizationSettingsInstance.Instance;
 
         public static LocalesProvider AvailableLocales
         {
@@ -316,10 +316,5 @@ namespace UnityEngine.Localization.Settings
             SelectedLocaleChanged = null;
             Database.Clear();
         }
-    }
-
-    public sealed class LocalizationSettingsInstance
-    {
-        internal static readonly LocalizationSettingsInstance Instance = new LocalizationSettingsInstance();
     }
 }
