@@ -18,7 +18,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using Object = UnityEngine.Object;
 
 /// <summary>Enemy area attacks and beams, projectiles from their pool, the prefab creator's monsters.</summary>

@@ -18,7 +18,6 @@ using LordAmbermaze.Player;
 using UnityEngine;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 
 /// <summary>The hit gate, damage and its animations, visual and object effects, drowning.</summary>
 public class CombatHitTests : EngineTest, IDisposable
@@ -56,7 +55,7 @@ public class CombatHitTests : EngineTest, IDisposable
         unit.AddComponent<SpriteRenderer>();
         var anim = unit.AddComponent<Animator>();
         foreach (var trigger in new[] { AnimName.Damage, AnimName.Death }) { anim.SetTrigger(trigger); anim.ResetTrigger(trigger); }
-        unit.AddComponent<Animation>();
+        unit.AddComponent<AnimationManager>();
         foreach (var part in parts)
             unit.AddComponent(part);
         var collider = Child("BattleCollider", unit.transform, null, tag);

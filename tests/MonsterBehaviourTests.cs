@@ -16,7 +16,6 @@ using UnityEngine.SceneManagement;
 using WELSANIA.Core;
 using WELSANIA.Core.Conditions;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using Object = UnityEngine.Object;
 
 /// <summary>Walking and attacking monsters, calm/aggro monsters and their triggers, push mechanics,
@@ -34,7 +33,7 @@ public class MonsterBehaviourTests : RoomTest
         {
             var hero = room.Find("Hero").gameObject;
             hero.AddComponent<Animator>();
-            hero.AddComponent<Animation>();
+            hero.AddComponent<LordAmbermaze.Animations.AnimationManager>();
             fill(room);
         });
         return GameObject.Find("Room/Hero");
@@ -64,7 +63,7 @@ public class MonsterBehaviourTests : RoomTest
     {
         unit.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
     }
 
     private static void Collider(GameObject unit, string tag)

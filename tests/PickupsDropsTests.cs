@@ -28,7 +28,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using Condition = LordAmbermaze.Core.Condition;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
@@ -56,7 +55,7 @@ public class PickupsDropsTests : RoomTest
         {
             var hero = room.Find("Hero");
             hero.gameObject.AddComponent<Animator>();
-            hero.gameObject.AddComponent<Animation>();
+            hero.gameObject.AddComponent<LordAmbermaze.Animations.AnimationManager>();
             hero.Find("BattleCollider").gameObject.AddComponent<HealAdapter>();
             new GameObject("Interactions", typeof(InteractionsManager), typeof(KickInteractionAction)).transform.SetParent(hero, false);
             room.gameObject.AddComponent<DropsPositioner>();

@@ -21,7 +21,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using PathType = AI.A_Star.PathType;
 
 /// <summary>Room exits, the player detectors, cell highlights and the AI manager's searches, in rooms built as the start builds them.</summary>
@@ -264,7 +263,7 @@ public class RoomSystemsTests : RoomTest
         var unit = Place(name, room.transform, at, tag);
         unit.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
         foreach (var part in parts)
             unit.AddComponent(part);
         var collider = new GameObject("BattleCollider") { tag = tag };

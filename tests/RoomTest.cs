@@ -20,7 +20,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using Object = UnityEngine.Object;
 
 /// <summary>A test that builds its room the way the start builds its room: the turns, the tile map, the way finder, a wall
@@ -93,7 +92,7 @@ public abstract class RoomTest : EngineTest, System.IDisposable
     {
         unit.SetActive(false);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
         unit.AddComponent<AnimColorDamageHandler>();
         Set(unit.AddComponent<Health>(), "_maxHealth", 2);
         attacker(unit);
@@ -121,7 +120,7 @@ public abstract class RoomTest : EngineTest, System.IDisposable
     {
         unit.SetActive(false);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
         unit.AddComponent<AnimColorDamageHandler>();
         Set(unit.AddComponent<Health>(), "_maxHealth", 2);
         parts(unit);

@@ -21,7 +21,6 @@ using UnityEngine;
 using UnityEngine.Tilemaps;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using SpikeTrap = LordAmbermaze.TurnableObjects.Spikes.Spikes;
 
 /// <summary>The room's active floor: buttons, pits, hazards, secrets, spikes and crystal switches, under the hero's steps.</summary>
@@ -76,7 +75,7 @@ public class RoomTilesTests : EngineTest
     {
         unit.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2f);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
     }
 
     private static GameObject Collider(GameObject unit, string tag)

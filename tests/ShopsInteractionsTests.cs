@@ -25,7 +25,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using WELSANIA.Core;
 using Xunit;
-using Animation = LordAmbermaze.Animations.AnimationManager;
 using EffectConfig = LordAmbermaze.Player.ActiveEffects.LordAmbermaze.Player.Armors.ArmorList.EffectConfig;
 using Object = UnityEngine.Object;
 
@@ -59,7 +58,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
     {
         var hero = room.Find("Hero").gameObject;
         hero.AddComponent<Animator>();
-        hero.AddComponent<Animation>();
+        hero.AddComponent<LordAmbermaze.Animations.AnimationManager>();
         var interactions = Child("Interactions", hero.transform);
         interactions.AddComponent<InteractionsManager>();
         interactions.AddComponent<KickInteractionAction>();
@@ -564,7 +563,7 @@ public class ShopsInteractionsTests : RoomTest, System.IDisposable
         var unit = Unit(name, room, cell, tag);
         unit.SetActive(false);
         unit.AddComponent<Animator>();
-        unit.AddComponent<Animation>();
+        unit.AddComponent<LordAmbermaze.Animations.AnimationManager>();
         unit.AddComponent<AnimColorDamageHandler>();
         Set(unit.AddComponent<Health>(), "_maxHealth", 2);
         unit.AddComponent<SimpleAttacker>();
