@@ -277,7 +277,7 @@ public class Naperstki : UUID
 				// Waits for each swap to finish, so two swaps never move the same chest at once.
 				yield return StartCoroutine(SwapChests(chests[a], chests[b], speeds[s], clockwise));
 
-				// Update the positions in the array
+				// SwapChests puts each chest back where it started; the swap is made here, in the array alone.
 				(chests[a], chests[b]) = (chests[b], chests[a]);
 			}
 
@@ -329,7 +329,7 @@ public class Naperstki : UUID
 			yield return null;
 		}
 
-		// Ensure perfect final positions
+		// Each chest is put back in the place it started from; Shuffle swaps the two in its array.
 		Vector3 temp = chestA.position;
 		chestA.position = chestB.position;
 		chestB.position = temp;
