@@ -165,6 +165,31 @@ public class BossesTests : RoomTest
         Assert.Equal(hp - 1, PlayerState.CurrentHp);
     }
 
+    [Fact]
+    public void AShownSpikyBeetleLeftAloneStepsItsWayOnItsFifthTurnAndThenEveryThirdTurn()
+    {
+        GameObject beetle = null;
+        Arena(9, 9, new Vector2Int(1, 1), room =>
+        {
+            beetle = SpikyBeetle(room, new Vector2Int(5, 2));
+            beetle.SetActive(false);
+        });
+        beetle.SetActive(true);
+        Object.FindObjectOfType<BattleManager>().Register(beetle.GetComponent<Monster>());
+        beetle.GetComponent<SpikyBeetleBehaviour>().Show();
+
+        // Its arrival, waking, strike and rest keep it on its cell for four turns; then it steps up, strikes, rests and
+        // steps again.
+        for (int i = 0; i < 4; i++)
+            HeroWaits();
+        Assert.Equal(new Vector2Int(5, 2), Cell(beetle));
+        HeroWaits();
+        Assert.Equal(new Vector2Int(5, 3), Cell(beetle));
+        for (int i = 0; i < 3; i++)
+            HeroWaits();
+        Assert.Equal(new Vector2Int(5, 4), Cell(beetle));
+    }
+
     /// <summary>Moves what the room holds so far by shift, so that its cells lie around the room's origin, as in the
     /// rooms the bosses were made for.</summary>
     private static void Centre(Transform room, Vector2Int shift)
@@ -372,6 +397,38 @@ public class BossesTests : RoomTest
         storage.Assign(StorageType.GameSave, "merch_romancing_give", 3);
         lord.GetComponent<FinalBossBehaviour>().OnKillBoss();
         Assert.Equal((1f, 0f), (saved("all_romanced_ach"), saved("no_one_romanced_ach")));
+    }
+
+    [Fact]
+    public void TheFinalBossDancingPatternSparesAHeroWhoStepsBesideTheZoneCentreOnHisFirstTurnOffItAndPunishesTheNext()
+    {
+        Arena(17, 10, new Vector2Int(8, 5), room =>
+        {
+            Centre(room, new Vector2Int(8, 5));
+            var previews = Enumerable.Range(0, 16).Select(_ => Place("WallPreview", room, Vector2Int.zero, Tags.Untagged)).ToArray();
+            // From this seed the shuffled pass starts with the dancing pattern.
+            Random.InitState(22);
+            Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
+            {
+                foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
+                             typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
+                    unit.AddComponent(creator);
+                Set(unit.GetComponent<DancingAttack>(), ("wallPrefab", Host.CreatePrefab("DancingWall")), ("wallPreviews", previews));
+                unit.AddComponent<FinalBossBehaviour>();
+            });
+        });
+        float hp = PlayerState.CurrentHp;
+
+        // After three turns of waiting it walls the 3x3 zone round the hero, then marks a pattern by where he goes: a cell
+        // beside the centre is not the centre, so the strike on his first turn off it spares him, and the next one hits.
+        for (int i = 0; i < 4; i++)
+            HeroWaits();
+        Host.Press("MoveHorizontal+");
+        Settle();
+        HeroWaits();
+        Assert.Equal(hp, PlayerState.CurrentHp);
+        HeroWaits();
+        Assert.Equal(hp - 1, PlayerState.CurrentHp);
     }
 
     [Fact]

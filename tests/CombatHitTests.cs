@@ -173,12 +173,21 @@ public class CombatHitTests : EngineTest, IDisposable
     {
         ParticleSystem bleed = null;
         Animator crystalLook = null;
+        GameObject still = null;
         var (hero, monster) = Room(new Vector2Int(4, 4), 2, (unit, _) =>
         {
             bleed = Child("Bleed", unit.transform).AddComponent<ParticleSystem>();
             Set(unit.GetComponent<PlayerDamageHandler>(), "_particle", bleed);
             crystalLook = Unit("Crystal", unit.transform.parent, new Vector2Int(4, 1), Tags.Obstacle,
                 typeof(AnimStateDamageHandler), typeof(LordAmbermaze.Obstacles.CrystalButton)).GetComponent<Animator>();
+            // A monster whose animator has no damage or death state.
+            still = Child("Still", unit.transform.parent, new Vector2Int(1, 4), Tags.Enemy);
+            foreach (var part in new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AnimationManager), typeof(AnimDamageHandler),
+                         typeof(Health), typeof(StayBehaviour), typeof(CharacterEngine), typeof(Monster) })
+                still.AddComponent(part);
+            var stillGate = Child("BattleCollider", still.transform, null, Tags.Enemy);
+            stillGate.AddComponent<BoxCollider2D>().isTrigger = true;
+            stillGate.AddComponent<BattleCollider>();
         });
         var gate = monster.GetComponentInChildren<BattleCollider>();
         var (look, anim) = (monster.GetComponent<SpriteRenderer>(), monster.GetComponent<Animator>());
@@ -195,6 +204,11 @@ public class CombatHitTests : EngineTest, IDisposable
         Assert.True(monster.activeSelf && !gate.gameObject.activeSelf);
         Host.Run(0.35f);
         Assert.False(monster.activeSelf);
+
+        // With no death state to play, a monster killed is hidden at once.
+        still.GetComponentInChildren<BattleCollider>().Hit(Damage(3));
+        Assert.True(still.GetComponent<Monster>().IsDead);
+        Assert.False(still.activeSelf);
 
         // The hero's own health: a hit plays its bleeding particles; its own group cannot hurt it.
         float hp = PlayerState.CurrentHp;
