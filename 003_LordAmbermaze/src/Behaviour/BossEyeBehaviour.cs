@@ -219,6 +219,9 @@ namespace LordAmbermaze.Behaviour
             // The damage source may sit on a child or on the move transform itself, so both places
             // are tried.
             _damageEventHolder = _moveTransform.GetComponentInChildren<IHaveDamageEvent>() ?? _moveTransform.GetComponent<IHaveDamageEvent>();
+            // Subscribes here as well as in OnEnable, because _damageEventHolder is still null on
+            // the first OnEnable.
+            _damageEventHolder.OnHit += OnHit;
             RefreshMoveSteps();
             _obstacleSlots = tileChecker.GetObstacleSlots();
             // The phase two cycle runs one entry per turn: prepare laser, fire laser, prepare
