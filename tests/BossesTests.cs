@@ -67,16 +67,15 @@ public class BossesTests : RoomTest
         Assert.False(wall.GetComponentInChildren<BoxCollider2D>().enabled);
     }
 
-    [Fact]
-    public void TheEyeBossDropsATeethTrailBehindTheHeroAndATrodToothTurnsItsCellIntoAPit()
+    /// <summary>The eye boss on (5, 3) with its tooth, the tooth's hidden place holder and its fence; more sets the rest.</summary>
+    private static GameObject EyeBoss(Transform room, System.Action<GameObject, BossEyeBehaviour> more = null)
     {
         var tooth = Host.CreatePrefab("Tooth");
         tooth.AddComponent<BoxCollider2D>().isTrigger = true;
         Set(tooth.AddComponent<BossEyeTooth>(), "_anim", tooth.AddComponent<Animator>());
-        GameObject placeHolder = null;
-        Arena(7, 5, new Vector2Int(1, 2), room => Stander<BossEyeBehaviour>("Eye", room, new Vector2Int(5, 3), unit =>
+        return Stander<BossEyeBehaviour>("Eye", room, new Vector2Int(5, 3), unit =>
         {
-            placeHolder = Place("ToothPlaceHolder", room, Vector2Int.zero, Tags.Untagged);
+            var placeHolder = Place("ToothPlaceHolder", room, Vector2Int.zero, Tags.Untagged);
             placeHolder.SetActive(false);
             unit.AddComponent<BehaviourOneWay>();
             var eye = unit.AddComponent<BossEyeBehaviour>();
@@ -85,9 +84,17 @@ public class BossesTests : RoomTest
             Set(eye, "_toothPlaceHolder", placeHolder);
             Set(eye, "fenceTransform", Place("Fence", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
             Set(eye, "fenceCollider", Place("FenceCollider", unit.transform, Vector2Int.zero, Tags.Untagged).transform);
-        }));
+            more?.Invoke(unit, eye);
+        });
+    }
+
+    [Fact]
+    public void TheEyeBossDropsATeethTrailBehindTheHeroAndATrodToothTurnsItsCellIntoAPit()
+    {
+        Arena(7, 5, new Vector2Int(1, 2), room => EyeBoss(room));
         var ground = Object.FindObjectOfType<BattleGround>();
         var room = ground.transform;
+        var placeHolder = room.Find("ToothPlaceHolder").gameObject;
         System.Func<Vector2Int[]> teeth = () => room.GetComponentsInChildren<BossEyeTooth>().Select(t => Cell(t.gameObject)).OrderBy(c => c.x).ToArray();
         System.Action<string> step = axis => { Host.Press(axis); Settle(); };
 
@@ -108,6 +115,45 @@ public class BossesTests : RoomTest
 
         Assert.Equal(SlotType.Pit, ground.GetTileData((Vector2)room.position + new Vector2Int(2, 2).ToPosition()).slotType);
         Assert.Equal(SlotType.Empty, ground.GetTileData((Vector2)room.position + new Vector2Int(3, 2).ToPosition()).slotType);
+    }
+
+    [Fact]
+    public void TheEyeBossStaysAwakeAndLeavesTheBombsOnWhenTheHeroStandsOnItsOnlyMinionCellAtTheJump()
+    {
+        var preview = Host.CreatePrefab("EyePreview");
+        GameObject eye = null;
+        Arena(7, 5, new Vector2Int(4, 3), room => eye = EyeBoss(room, (unit, boss) =>
+        {
+            Set(unit.AddComponent<LordAmbermaze.Player.State.Shield>(), "_maxShield", 5);
+            boss.minionSpawnAreas = new[] { new MinionSpawnArea
+            {
+                _collider = Place("SpawnArea", room, new Vector2Int(4, 2), Tags.Untagged).AddComponent<BoxCollider2D>(),
+                directions = new[] { EMoveDirection.Up },
+            } };
+            Set(boss, "_minionPreviewPrefab", preview);
+            Set(boss, "_openBody", Place("OpenBody", unit.transform, Vector2Int.zero, Tags.Untagged));
+            Set(boss, "_closeBody", Place("CloseBody", unit.transform, Vector2Int.zero, Tags.Untagged));
+            Set(boss, "_innerBall", Place("InnerBall", unit.transform, Vector2Int.zero, Tags.Untagged).AddComponent<Animator>());
+            Set(boss, "_blowPositions", new Transform[0]);
+            Set(boss, "explosionPlaces", new Transform[0]);
+        }));
+        System.Func<Vector2Int[]> previews = () => eye.GetComponentsInChildren<Transform>()
+            .Where(t => t.name == "EyePreview(Clone)").Select(t => Cell(t.gameObject)).ToArray();
+
+        // A bomb stuns it, the hero strikes it and its shield takes the hit; the turn after, it shows one minion cell.
+        EventManager.TriggerEvent("BombFall");
+        Host.Press("MoveHorizontal+");
+        Settle();
+        Assert.Equal(4, eye.GetComponent<LordAmbermaze.Player.State.Shield>().CurrentShield);
+        HeroWaits();
+        Assert.Equal(new[] { new Vector2Int(4, 2) }, previews());
+
+        // The hero steps onto it as the boss jumps: no minion comes up, so it does not fall asleep nor lock the bombs.
+        Host.Press("MoveVertical-");
+        Settle();
+        Assert.Empty(previews());
+        Assert.False(eye.GetComponent<Animator>().GetBool("sleep"));
+        Assert.True(PlayerState.CouldUseBombs);
     }
 
     /// <summary>A spiky beetle, as the beetle boss's second phase wakes it.</summary>
