@@ -156,6 +156,23 @@ public class BossesTests : RoomTest
         Assert.True(PlayerState.CouldUseBombs);
     }
 
+    /// <summary>
+    /// The final boss on (0, 3) with its nine pattern creators, which more fills; from the seed the engine's random
+    /// numbers order the patterns.
+    /// </summary>
+    private static GameObject FinalBoss(Transform room, int seed, System.Action<GameObject> more)
+    {
+        Random.InitState(seed);
+        return Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
+        {
+            foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
+                         typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
+                unit.AddComponent(creator);
+            more(unit);
+            unit.AddComponent<FinalBossBehaviour>();
+        });
+    }
+
     /// <summary>A spiky beetle, as the beetle boss's second phase wakes it.</summary>
     private static GameObject SpikyBeetle(Transform room, Vector2Int cell) => Stander<SpikyBeetleBehaviour>("SpikyBeetle", room, cell, unit =>
     {
@@ -381,20 +398,16 @@ public class BossesTests : RoomTest
             bush = Place("ManaBush", room, new Vector2Int(3, 3), Tags.Untagged);
             Set(bush.AddComponent<ManaBushDrop>(), "_manaDrops", new ManaDropReward[0]);
             // The order of the nine patterns comes from the engine's random numbers: from this seed, bats, then plumps.
-            Random.InitState(140);
-            lord = Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
+            lord = FinalBoss(room, 140, unit =>
             {
-                foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
-                             typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
-                    unit.AddComponent(creator);
                 Set(unit.GetComponent<PlumpCreator>(), "plumpPrefab", plump);
                 Set(unit.GetComponent<PlumpCreator>(), "plumpPreviewPrefab", plumpPreview);
                 Set(unit.GetComponent<BatCreator>(), "batPrefab", bat);
                 Set(unit.GetComponent<BatCreator>(), "batPreviews", batPreviews);
-                var boss = unit.AddComponent<FinalBossBehaviour>();
-                boss.quiver = quiver;
-                boss.manaBush = bush;
             });
+            var boss = lord.GetComponent<FinalBossBehaviour>();
+            boss.quiver = quiver;
+            boss.manaBush = bush;
         });
         var room = lord.transform.root;
         System.Func<string, Vector2Int[]> cells = name => room.GetComponentsInChildren<Transform>()
@@ -453,15 +466,8 @@ public class BossesTests : RoomTest
             Centre(room, new Vector2Int(8, 5));
             var previews = Enumerable.Range(0, 16).Select(_ => Place("WallPreview", room, Vector2Int.zero, Tags.Untagged)).ToArray();
             // From this seed the shuffled pass starts with the dancing pattern.
-            Random.InitState(22);
-            Stander<FinalBossBehaviour>("Lord", room, new Vector2Int(0, 3), unit =>
-            {
-                foreach (var creator in new[] { typeof(BallsWaveCreator), typeof(DancingAttack), typeof(CloudsCreator), typeof(BatCreator),
-                             typeof(SuckCreator), typeof(PewCreator), typeof(BomberCreator), typeof(PlumpCreator), typeof(ElectroSpikesCreator) })
-                    unit.AddComponent(creator);
-                Set(unit.GetComponent<DancingAttack>(), ("wallPrefab", Host.CreatePrefab("DancingWall")), ("wallPreviews", previews));
-                unit.AddComponent<FinalBossBehaviour>();
-            });
+            FinalBoss(room, 22, unit =>
+                Set(unit.GetComponent<DancingAttack>(), ("wallPrefab", Host.CreatePrefab("DancingWall")), ("wallPreviews", previews)));
         });
         float hp = PlayerState.CurrentHp;
 

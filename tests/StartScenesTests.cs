@@ -8,6 +8,14 @@ using Xunit;
 public class StartScenesTests : EngineTest
 {
     private static bool Shown(string path) => GameObject.Find(path) != null;
+    private static Vector2Int HeroCell => ((Vector2)GameObject.Find("Room/Hero").transform.position).ToVector2Int();
+
+    /// <summary>The main menu's New game button, pressed.</summary>
+    private static void NewGame()
+    {
+        GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<Button>().onClick.Invoke();
+        Settle();
+    }
 
     [Fact]
     public void ExitInARoomPausesTheGameAndTheConfirmerGoesBackToTheMainMenu()
@@ -15,8 +23,7 @@ public class StartScenesTests : EngineTest
         Scenes.Register();
         SceneManager.LoadScene("Main menu");
         Settle();
-        GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<Button>().onClick.Invoke();
-        Settle();
+        NewGame();
         const string settings = "Canvas/SettingsMenu/Settings";
         Assert.False(Shown(settings));
 
@@ -26,7 +33,7 @@ public class StartScenesTests : EngineTest
         // The hero holds while the menu is open; Up goes round to the menu's last item.
         Press("MoveHorizontal+");
         Press("MoveVertical+");
-        Assert.Equal(new Vector2Int(2, 2), ((Vector2)GameObject.Find("Room/Hero").transform.position).ToVector2Int());
+        Assert.Equal(new Vector2Int(2, 2), HeroCell);
         Assert.True(Shown(settings + "/Main/Exit/Selection"));
         Press("Use");
         Assert.True(Shown(settings + "/Confirmer"));
@@ -48,30 +55,24 @@ public class StartScenesTests : EngineTest
         Scenes.Register();
         SceneManager.LoadScene("Main menu");
         Settle();
-        void NewGame()
-        {
-            GameObject.Find("Canvas/Menu/NewGameButton").GetComponent<Button>().onClick.Invoke();
-            Settle();
-        }
-        Vector2Int Hero() => ((Vector2)GameObject.Find("Room/Hero").transform.position).ToVector2Int();
         // The first game's Gameplay, with its shops, is left for the main menu.
         NewGame();
         Press("Exit", "MoveVertical+", "Use", "Use");
         NewGame();
         // Up, Right seven times and Down: room 2's checkpoint.
         Press(new[] { "MoveVertical+" }.Concat(Enumerable.Repeat("MoveHorizontal+", 7)).Append("MoveVertical-").ToArray());
-        var checkpoint = Hero();
+        var checkpoint = HeroCell;
 
         // The merchant below opens the skill shop; after Back the hero steps up.
         Press("MoveVertical-");
         Assert.Equal(0f, Time.timeScale);
         Press("Back", "MoveVertical+");
-        Assert.Equal(checkpoint + Vector2Int.up, Hero());
+        Assert.Equal(checkpoint + Vector2Int.up, HeroCell);
         // Right and Up poke the statues merchant: his shop opens; after Back the hero steps back left.
         Press("MoveHorizontal+", "MoveVertical+");
         Assert.Equal(0f, Time.timeScale);
         Press("Back", "MoveHorizontal-");
-        Assert.Equal(checkpoint + Vector2Int.up, Hero());
+        Assert.Equal(checkpoint + Vector2Int.up, HeroCell);
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Pause) || CommonBlocker.IsBlocked(CommonBlocks.HUD));
     }
 
