@@ -137,12 +137,14 @@ public class CombatHitTests : EngineTest, IDisposable
         var shield = gate.GetComponentInChildren<OneTimeEffect>().gameObject;
         Assert.True(gate.IsInvincible() && shield.activeSelf);
 
-        // Hits of its own group, hits aimed at other groups and hits while invincible never reach the shield.
+        // Hits of its own group, hits aimed at other groups, hits while invincible and asking whether a hit would land
+        // never reach the shield.
         gate.Hit(Damage(1, Group.Enemy));
         gate.Hit(Damage(1, Group.Ally, Group.Ally));
         gate.invincible = true;
         gate.Hit(Damage(1));
         gate.invincible = false;
+        Assert.False(gate.HitWilDoDamage(Damage(1)));
         Turn(hero);
         Assert.Equal((true, 6f), (gate.IsInvincible(), health.CurrentHealth));
 

@@ -122,8 +122,8 @@ namespace LordAmbermaze.BattleColliders
             _damageable.GetHit(damageDetails);
         }
         /// <summary>
-        /// Same checks as Hit without invincible or debuffs, but OnGetHit still runs, so a
-        /// once-only resistance gets marked used by this query.
+        /// Same checks as Hit without invincible or debuffs; a once-only resistance is not used up
+        /// by this query.
         /// </summary>
         public bool HitWilDoDamage(DamageDetails damageDetails)
         {
@@ -131,7 +131,7 @@ namespace LordAmbermaze.BattleColliders
             if (IsProtected(damageDetails)) return false;
             if (IsFriendlyFire(damageDetails)) return false;
             if (IsNotTarget(damageDetails)) return false;
-            if (_resistanceManager.OnGetHit(ref damageDetails)) return false;
+            if (_resistanceManager.WouldAbsorb(damageDetails)) return false;
             return true;
         }
         public bool IsObject() => _isObject;

@@ -27,6 +27,8 @@ namespace LordAmbermaze.BattleColliders
 			return ignoreFullDamage;
 		}
 
+		public bool WouldAbsorb(DamageDetails damageDetails) => ignoreFullDamage;
+
 		/// <summary>
 		/// Removal happens at the first turn end after any hit, after a 0.05 second delay.
 		/// </summary>

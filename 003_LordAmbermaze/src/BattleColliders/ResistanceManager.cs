@@ -115,5 +115,10 @@ namespace LordAmbermaze.BattleColliders
 			}
 			return ignoreFullDamage;
 		}
+
+		internal bool WouldAbsorb(DamageDetails damageDetails)
+		{
+			return _resistances.Any(resistance => resistance.WouldAbsorb(damageDetails));
+		}
 	}
 }
