@@ -178,8 +178,11 @@ public class HeroSkillsTests : EngineTest, IDisposable
     public void TimeStopAndShieldSpendManaFromTheirSlots()
     {
         Room(2, Config(9, SkillType.Common, mana: 1), Config(15, SkillType.Common, mana: 1));
+        var timeStop = _hero.GetComponentInChildren<TimeStopSkillAction>();
+        Assert.False(timeStop.IsAvailable());
         Skill(9).Obtain();
         Skill(15).Obtain();
+        Assert.True(timeStop.IsAvailable());
         Assert.Equal(new[] { 9, 15 }, new[] { 2, 3 }.Select(Storage.Instance.DataS.SlotsState.GetSkill));
 
         Press("Skill3");

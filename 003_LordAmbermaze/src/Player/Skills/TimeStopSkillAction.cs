@@ -34,7 +34,7 @@ namespace LordAmbermaze.Player.Skills
         private IBlocker _blocker;
         private Transform _transform;
         private Condition _availableBaseCondition =
-            new Condition(StorageType.Currency, CommonCounters.ShieldSkill, 0, comparators.Equal);
+            new Condition(StorageType.PlayerSkill, "15");
         private ResistanceManager _resistanceManager;
         private PermanentEffectsState _premanentEffectsState => Storage.Instance.DataS.PermanentEffectsState;
         private Animator _animator;
