@@ -125,6 +125,10 @@ public class HeroGearTests : EngineTest, IDisposable
         Scene<StatuesConfig>("StatuesConfigs", new[] { Statue(1, Effect(ActiveEffectType.SwordDamage, 1)) });
         Hero.StatuesManager.AddStatue(Hero.StatuesManager.GetStatue(1));
         Assert.Equal((2f, 3f, 2), (Effects.CheckEffect(ActiveEffectType.SwordDamage), Effects.UseSumEffect(ActiveEffectType.SwordDamage), ring.Durability));
+        // Boots that raise the others' durability are not worn down when another piece reads that bonus.
+        var boots = new Armor(Armour(6, ArmorType.boots, 3, Effect(ActiveEffectType.MaxArtifactsDurability, 2)));
+        Hero.ArmorManager.TakeArmor(boots, Vector2.zero);
+        Assert.Equal((5, 3), (new Armor(Armour(7, ArmorType.ring, 3, Effect(ActiveEffectType.SwordDamage, 1))).MaxDurability, boots.Durability));
 
         // Skill 9 goes to slot 2; its passive effect, raised by its upgrades, counts while it is there.
         var permanent = new PermanentEffectReward();

@@ -46,7 +46,7 @@ namespace LordAmbermaze.Player.Armors
 
         private int GetMaxDurability(int durability)
         {
-            float maxDurability = State.GameMaster.PlayerSystem.ActiveEffectsManager.UseEffect(ActiveEffectType.MaxArtifactsDurability);
+            float maxDurability = State.GameMaster.PlayerSystem.ActiveEffectsManager.CheckEffect(ActiveEffectType.MaxArtifactsDurability);
             // The bonus only applies to items whose base durability is above 1. For example, base
             // 3 with bonus 2 gives a max of 5, while base 1 stays at 1.
             if (maxDurability > 0 && durability > 1)
