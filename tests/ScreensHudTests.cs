@@ -406,6 +406,41 @@ public class ScreensHudTests : EngineTest, IDisposable
         Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Player));
     }
 
+    [Fact]
+    public void TheSkillsMenuShowsEachSkillUnderItsKindAndClosesWithBack()
+    {
+        Object.DontDestroyOnLoad(new GameObject("Input").AddComponent<Rewired.InputManager>().gameObject);
+        var configs = Inactive("SkillConfigs");
+        Set(configs.AddComponent<SkillConfigs>(), ("_skillConfig", new[] { SkillConfig(16, SkillType.Sword), SkillConfig(9, SkillType.Common) }));
+        configs.SetActive(true);
+        var prefab = Host.CreatePrefab("Skill");
+        prefab.AddComponent<RectTransform>();
+        var buttons = GameScenes.SkillButtons(prefab.transform);
+        GameScenes.SkillCard<SkillSetupEl>(buttons.transform);
+        var menu = Ui("Skills", null, false);
+        menu.AddComponent<Animator>();
+        var slot = Ui("Slot", menu.transform).AddComponent<SkillSlotSetupUI>();
+        Set(slot, ("_slotId", 2), ("_image", Ui("Image", slot.transform).AddComponent<Image>()));
+        Set(menu.AddComponent<SkillsSetup>(), ("_skillPrefab", buttons), ("_swordSection", Ui("Sword", menu.transform).transform),
+            ("_bowSection", Ui("Bow", menu.transform).transform), ("_commonSection", Ui("Common", menu.transform).transform), ("_skillSlotsUI", new[] { slot }));
+        menu.SetActive(true);
+        Settle();
+
+        // The admin panel's skills button raises OpenSkills.
+        EventManager.TriggerEvent(EventList.OpenSkills);
+        var setup = menu.GetComponent<SkillsSetup>();
+        Assert.Equal((SkillType.Sword, SkillType.Common), (setup.GetSkill(16).SkillType, setup.GetSkill(9).SkillType));
+        Assert.Equal(("Sword", "Common"), (setup.GetSkill(16).transform.parent.parent.name, setup.GetSkill(9).transform.parent.parent.name));
+        Assert.True(CommonBlocker.IsBlocked(CommonBlocks.Player));
+        Press("Back");
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Player));
+        // Once the menu is gone the event blocks nothing.
+        Object.Destroy(menu);
+        Host.Frame();
+        EventManager.TriggerEvent(EventList.OpenSkills);
+        Assert.False(CommonBlocker.IsBlocked(CommonBlocks.Player));
+    }
+
     /// <summary>The statue cards' panel as the shop and the tab hold it: five cards in a row, the approve card, the page dots and the
     /// carousel's sliding strip.</summary>
     private static StatueCardsPanel StatuePanel(Transform window)

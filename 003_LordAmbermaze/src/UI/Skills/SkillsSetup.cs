@@ -66,6 +66,11 @@ namespace LordAmbermaze.UI.Skills
             Init();
         }
 
+        private void OnDestroy()
+        {
+            EventManager.StopListening(EventList.OpenSkills, Open);
+        }
+
         void Update()
         {
             CheckOpen();
@@ -101,6 +106,8 @@ namespace LordAmbermaze.UI.Skills
                 secDic.TryGetValue(skillConfig.SkillType, out var section);
                 var skillObj = Instantiate(_skillPrefab, section);
                 var skillSetup = skillObj.GetComponentInChildren<SkillSetupEl>();
+                // The prefab's root holds the card's buttons and window.
+                skillSetup.Init(Player.State.GameMaster.PlayerSystem.SkillsManager.GetSkill(skillConfig.Id), skillObj);
                 // Add throws if two configs share an id.
                 allSkills.Add(skillConfig.Id, skillSetup);
                 RecordSkill(skillSetup.SkillType, skillSetup);
