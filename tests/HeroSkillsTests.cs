@@ -203,14 +203,23 @@ public class HeroSkillsTests : EngineTest, IDisposable
         Room(3, Config(11, SkillType.Bow, arrows: 1, charges: 3));
         Skill(11).Obtain();
         Effect(ActiveEffectType.BowDamage, 1);
-        PlayerState.TrySpendArrows(1);
 
         Press("Skill5");
         Assert.Equal(Cells((3, 2), (4, 2), (5, 2)), Highlighted());
         Press("Back");
         Assert.Empty(Highlighted());
 
-        Press("MoveHorizontal+", "Skill5", "SkillActivate");
+        // A shot cut short by the bow's object switching off leaves the hero free to move.
+        Press("Skill5");
+        Host.Press("SkillActivate");
+        for (var i = 0; i < 60 && UnityEngine.Object.FindObjectOfType<ProjectileGraphic>() == null; i++)
+            Host.Frame();
+        var bow = _hero.GetComponentInChildren<BowStrikeSkillAction>().gameObject;
+        bow.SetActive(false);
+        bow.SetActive(true);
+        Press("MoveHorizontal+");
+        Assert.Equal(new Vector2Int(3, 2), Cell(_hero));
+        Press("Skill5", "SkillActivate");
         Assert.Equal((2f, 1f, 0), (PlayerState.CurrentHp, MonsterHp, PlayerState.CurrentArrows));
         Press("Skill5");
         Assert.Empty(Highlighted());

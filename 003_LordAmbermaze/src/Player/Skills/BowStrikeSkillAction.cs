@@ -124,8 +124,8 @@ namespace LordAmbermaze.Player.Skills
 						if (_lastArrow == null)
 							return;
 
-						// Unblocks the Skill block taken at launch; every other step here is
-						// skipped when the early return above fires.
+						// Unblocks the Skill block taken at launch; after the early return above,
+						// OnDisable has released it.
 						_blocker.Unblock(Blocks.Skill);
 
 						DoDamage(opponentCollider);
@@ -162,6 +162,10 @@ namespace LordAmbermaze.Player.Skills
 			{
 				_lastArrow.GetComponent<PooledProjectile>().OnFinish();
 				_lastArrow = null;
+				// The tween's completion no longer runs, so what it would release is released here.
+				_blocker.Unblock(Blocks.Skill);
+				_skillUseAction = false;
+				Deactivate();
 			}
 
 			SetHighlight(false);
